@@ -1,0 +1,28 @@
+using UnityEngine;
+
+namespace fs
+{
+	/// <summary>
+	/// Adds no saved state of its own and persists exactly what PropsData does.
+	/// </summary>
+	public class RestingPlaceData : PropsData
+	{
+		public RestingPlaceInfo restingPlaceInfo { get { return entityInfo as RestingPlaceInfo; } }
+
+		public RestingPlaceData(RestingPlaceInfo info) : base(info)
+		{
+		}
+
+		public override Value Serialize()
+		{
+			var res = base.Serialize();
+
+			return res;
+		}
+
+		public override bool Deserialize(Value value)
+		{
+			return base.Deserialize(value);
+		}
+	}
+}
