@@ -1,0 +1,212 @@
+// Stands in for the Unity engine: application, log, resources, time, random and cursor.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public enum LogType { Error, Assert, Warning, Log, Exception }
+	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
+	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorLockMode { None, Locked, Confined }
+
+	public static partial class Application
+	{
+		internal static readonly List<string> s_levels = new List<string> { "pre_load" };
+		public delegate void LogCallback(string condition, string stackTrace, LogType type);
+		public static event LogCallback logMessageReceived;
+		internal static void Logged(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
+		public static void RegisterLogCallback(LogCallback handler) => logMessageReceived = handler;
+		public static bool isPlaying => true;
+		public static bool isEditor => false;
+		public static bool isLoadingLevel => EngineHost.s_levelLoads.Count > 0;
+		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
+		public static string version { get; set; } = "1.0";
+		public static string unityVersion => "5.2.0f3";
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string persistentDataPath => Dir(EngineHost.persistentDataPath);
+		public static string dataPath => Dir(EngineHost.dataPath);
+		static string Dir(string p) { Directory.CreateDirectory(p); return p.Replace('\\', '/'); }
+		public static int loadedLevel { get; internal set; }
+		public static string loadedLevelName => s_levels[loadedLevel];
+		public static int levelCount => s_levels.Count;
+		public static void Quit() => EngineHost.quitRequested = true;
+		static int Level(string name) { if (!s_levels.Contains(name)) s_levels.Add(name); return s_levels.IndexOf(name); }
+		static int Level(int index) { while (s_levels.Count <= index) s_levels.Add(s_levels.Count.ToString()); return index; }
+		// The scene's file is not written, so loading (at the end of this frame) only clears the scene's objects.
+		static AsyncOperation Load(int level) { var op = new AsyncOperation { m_level = level }; EngineHost.s_levelLoads.Add(op); return op; }
+		public static void LoadLevel(string name) => Load(Level(name));
+		public static void LoadLevel(int index) => Load(Level(index));
+		public static AsyncOperation LoadLevelAsync(string name) => Load(Level(name));
+		public static AsyncOperation LoadLevelAsync(int index) => Load(Level(index));
+		public static void OpenURL(string url) { }
+	}
+
+	public static partial class Debug
+	{
+		public static bool isDebugBuild => false;
+		static void Write(LogType type, object message, string trace = "")
+		{
+			string text = message?.ToString() ?? "Null";
+			Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+			Application.Logged(text, trace, type);
+		}
+		public static void Log(object message) => Write(LogType.Log, message);
+		public static void Log(object message, Object context) => Write(LogType.Log, message);
+		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
+		public static void LogWarning(object message) => Write(LogType.Warning, message);
+		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
+		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
+		public static void LogError(object message) => Write(LogType.Error, message);
+		public static void LogError(object message, Object context) => Write(LogType.Error, message);
+		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
+		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
+		public static void LogException(Exception exception, Object context) => LogException(exception);
+		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
+		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
+		public static void Break() { }
+	}
+
+	public static partial class Resources
+	{
+		internal static readonly Dictionary<string, Object> s_cache = new Dictionary<string, Object>();
+		static readonly string[] s_text = { ".txt", ".json", ".bytes", ".xml", ".csv", ".html", ".htm", ".yaml" }, s_images = { ".png", ".jpg", ".jpeg" };
+
+		public static Object Load(string path) => Load(path, typeof(Object));
+		public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
+		// Reads Resources/ beside the program: text files as TextAsset, images as Texture2D; a missing asset is null.
+		public static Object Load(string path, Type type)
+		{
+			string key = type.FullName + ":" + path;
+			if (s_cache.TryGetValue(key, out var hit) && hit) return hit;
+			var dir = Path.GetDirectoryName(Path.Combine(EngineHost.resourcesPath, path));
+			if (!Directory.Exists(dir)) return null;
+			var stem = Path.GetFileName(path);
+			foreach (var f in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
+			{
+				var o = FromFile(f, type);
+				if (o != null) { o.name = stem; return s_cache[key] = o; }
+			}
+			return null;
+		}
+
+		static Object FromFile(string file, Type type)
+		{
+			string ext = Path.GetExtension(file).ToLowerInvariant();
+			if (s_text.Contains(ext) && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(File.ReadAllBytes(file));
+			if (s_images.Contains(ext) && type.IsAssignableFrom(typeof(Texture2D)))
+			{
+				var img = StbImageSharp.ImageResult.FromMemory(File.ReadAllBytes(file), StbImageSharp.ColorComponents.RedGreenBlueAlpha);
+				var tex = new Texture2D(img.Width, img.Height);
+				for (int y = 0; y < img.Height; y++)
+					for (int x = 0; x < img.Width; x++)
+					{
+						int i = ((img.Height - 1 - y) * img.Width + x) * 4;
+						tex.m_pixels[y * img.Width + x] = new Color32(img.Data[i], img.Data[i + 1], img.Data[i + 2], img.Data[i + 3]);
+					}
+				return tex;
+			}
+			// Other assets (sounds, materials) are blank placeholders of the asked type; prefabs and scenes are not written.
+			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !s_text.Contains(ext) && !s_images.Contains(ext))
+				return (Object)Activator.CreateInstance(type, true);
+			return null;
+		}
+
+		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
+		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
+		public static Object[] LoadAll(string path, Type type)
+		{
+			var dir = Path.Combine(EngineHost.resourcesPath, path);
+			if (!Directory.Exists(dir)) return new Object[0];
+			return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(s => s, StringComparer.Ordinal)
+				.Select(n => Load(path.TrimEnd('/') + "/" + n, type)).Where(o => o != null).ToArray();
+		}
+		public static Object GetBuiltinResource(Type type, string path) => type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null;
+		public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
+		public static void UnloadAsset(Object asset) { foreach (var k in s_cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) s_cache.Remove(k); }
+		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { m_done = true };
+	}
+
+	public static partial class Time
+	{
+		public static float time { get; internal set; }
+		public static float deltaTime { get; internal set; }
+		public static float unscaledTime { get; internal set; }
+		public static float unscaledDeltaTime { get; internal set; }
+		public static float realtimeSinceStartup { get; internal set; }
+		public static float fixedTime { get; internal set; }
+		public static float timeSinceLevelLoad { get; internal set; }
+		public static float smoothDeltaTime => deltaTime;
+		public static int frameCount { get; internal set; }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float maximumDeltaTime { get; set; } = 0.3333333f;
+		public static float timeScale { get; set; } = 1;
+	}
+
+	public static partial class Random
+	{
+		static System.Random s_random = new System.Random(0);
+		static int s_seed;
+		public static int seed { get => s_seed; set { s_seed = value; s_random = new System.Random(value); } }
+		public static void InitState(int value) => seed = value;
+		public static float value => (float)s_random.NextDouble();
+		public static float Range(float min, float max) => min + (max - min) * value;
+		public static int Range(int min, int max) => max <= min ? min : s_random.Next(min, max);
+		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
+		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
+		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
+		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
+	}
+
+	public static partial class Cursor
+	{
+		public static bool visible { get; set; } = true;
+		public static CursorLockMode lockState { get; set; }
+		public static Texture2D texture { get; private set; }
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
+	}
+
+	public partial struct LayerMask
+	{
+		// The project's layer table is not in the source: built-in layers keep Unity's numbers, other names get the next free user layer.
+		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
+		static readonly List<string> s_layers = new List<string>(s_names.Concat(new string[24]));
+		int m_Mask;
+		public int value { get => m_Mask; set => m_Mask = value; }
+		public static implicit operator int(LayerMask m) => m.m_Mask;
+		public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
+		public static int NameToLayer(string name)
+		{
+			if (string.IsNullOrEmpty(name)) return -1;
+			int i = s_layers.IndexOf(name);
+			if (i < 0) { i = s_layers.FindIndex(8, n => n == null); if (i >= 0) s_layers[i] = name; }
+			return i;
+		}
+		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layers[layer] ?? "" : "";
+		public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+	}
+
+	[AttributeUsage(AttributeTargets.Field)] public sealed partial class SerializeField : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public sealed partial class HideInInspector : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed partial class ExecuteInEditMode : Attribute { }
+	[AttributeUsage(AttributeTargets.Class)] public sealed partial class DisallowMultipleComponent : Attribute { }
+	[AttributeUsage(AttributeTargets.Field)] public partial class PropertyAttribute : Attribute { }
+	public sealed partial class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
+	public partial class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
+	public partial class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
+	public partial class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute(float height = 8) { this.height = height; } }
+	public partial class MultilineAttribute : PropertyAttribute { public readonly int lines; public MultilineAttribute(int lines = 3) { this.lines = lines; } }
+	public partial class TextAreaAttribute : PropertyAttribute { public readonly int minLines, maxLines; public TextAreaAttribute(int minLines = 3, int maxLines = 3) { this.minLines = minLines; this.maxLines = maxLines; } }
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed partial class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed partial class AddComponentMenu : Attribute { public readonly string componentMenu; public readonly int componentOrder; public AddComponentMenu(string menuName, int order = 0) { componentMenu = menuName; componentOrder = order; } }
+	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
+	public sealed partial class RequireComponent : Attribute
+	{
+		public Type m_Type0, m_Type1, m_Type2;
+		public RequireComponent(Type requiredComponent, Type requiredComponent2 = null, Type requiredComponent3 = null) { m_Type0 = requiredComponent; m_Type1 = requiredComponent2; m_Type2 = requiredComponent3; }
+	}
+}
