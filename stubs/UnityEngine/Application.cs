@@ -50,7 +50,7 @@ namespace UnityEngine
 		static void Write(LogType type, object message, string trace = "")
 		{
 			string text = message?.ToString() ?? "Null";
-			Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+			Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + trace : ""));
 			Application.Logged(text, trace, type);
 		}
 		public static void Log(object message) => Write(LogType.Log, message);
@@ -133,13 +133,15 @@ namespace UnityEngine
 
 	public static partial class Time
 	{
-		public static float time { get; internal set; }
+		// Sums are kept in double so that whole numbers of steps land on exact times.
+		internal static double s_time, s_unscaled, s_fixed, s_level;
+		public static float time => (float)s_time;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
+		public static float unscaledTime => (float)s_unscaled;
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
-		public static float fixedTime { get; internal set; }
-		public static float timeSinceLevelLoad { get; internal set; }
+		public static float realtimeSinceStartup => (float)s_unscaled;
+		public static float fixedTime => (float)s_fixed;
+		public static float timeSinceLevelLoad => (float)s_level;
 		public static float smoothDeltaTime => deltaTime;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;

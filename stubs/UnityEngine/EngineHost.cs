@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
-		internal static readonly List<(Object obj, float at)> s_pendingDestroy = new List<(Object, float)>();
+		internal static readonly List<(Object obj, double at)> s_pendingDestroy = new List<(Object, double)>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> s_invokes = new List<Invocation>();
 		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysPrev = new HashSet<KeyCode>();
@@ -22,7 +22,7 @@ namespace UnityEngine
 		internal static int s_phase;
 		static float s_fixedAccumulator;
 		static bool s_quitSent;
-		internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public double at; public float rate; }
 
 		public static bool quitRequested { get; internal set; }
 		public static Vector3 mousePosition { get; set; }
@@ -44,10 +44,9 @@ namespace UnityEngine
 			Time.frameCount++;
 			Time.unscaledDeltaTime = step;
 			Time.deltaTime = step * Time.timeScale;
-			Time.time += Time.deltaTime;
-			Time.timeSinceLevelLoad += Time.deltaTime;
-			Time.unscaledTime += step;
-			Time.realtimeSinceStartup += step;
+			Time.s_time += Time.deltaTime;
+			Time.s_level += Time.deltaTime;
+			Time.s_unscaled += step;
 			s_phase = 0;
 			CallStarts();
 			s_fixedAccumulator += Time.deltaTime;
@@ -55,7 +54,7 @@ namespace UnityEngine
 			while (s_fixedAccumulator >= step * 0.9999f && step > 0)
 			{
 				s_fixedAccumulator -= step;
-				Time.fixedTime += step;
+				Time.s_fixed += step;
 				Time.deltaTime = step;
 				s_phase = 1;
 				Each("FixedUpdate");
@@ -67,7 +66,7 @@ namespace UnityEngine
 			Each("Update");
 			foreach (var i in s_invokes.ToArray())
 			{
-				if (i.at > Time.time || !s_invokes.Contains(i)) continue;
+				if (i.at > Time.s_time + 1e-6 || !s_invokes.Contains(i)) continue;
 				if (i.rate >= 0) i.at += Math.Max(i.rate, 1e-5f); else s_invokes.Remove(i);
 				if (i.owner && i.owner.gameObject.activeInHierarchy) Call(i.owner, i.method); else if (!i.owner) s_invokes.Remove(i);
 			}
@@ -77,7 +76,7 @@ namespace UnityEngine
 			s_phase = 4;
 			Resume(4);
 			foreach (var d in s_pendingDestroy.ToArray())
-				if (d.at <= Time.time) { s_pendingDestroy.Remove(d); DestroyNow(d.obj); }
+				if (d.at <= Time.s_time + 1e-6) { s_pendingDestroy.Remove(d); DestroyNow(d.obj); }
 			foreach (var op in s_levelLoads.ToArray()) { s_levelLoads.Remove(op); LoadLevelNow(op); }
 			s_keysPrev.Clear(); s_keysPrev.UnionWith(s_keys);
 			s_buttonsPrev.Clear(); s_buttonsPrev.UnionWith(s_buttons);
@@ -91,11 +90,12 @@ namespace UnityEngine
 			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
 			mousePosition = Vector3.zero;
 			quitRequested = s_quitSent = false;
-			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = Time.timeSinceLevelLoad = 0;
+			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.s_level = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; s_fixedAccumulator = 0;
 			Application.s_levels.RemoveRange(1, Application.s_levels.Count - 1);
 			Application.loadedLevel = 0;
 			Resources.s_cache.Clear();
+			Random.seed = 0;
 		}
 
 		static void CallStarts()
@@ -347,7 +347,7 @@ namespace UnityEngine
 			foreach (var go in s_objects.ToArray())
 				if (go.transform.parent is null && !go.m_kept) DestroyNow(go);
 			Application.loadedLevel = op.m_level;
-			Time.timeSinceLevelLoad = 0;
+			Time.s_level = 0;
 			op.m_done = true;
 			foreach (var b in s_behaviours.ToArray()) if (b) Call(b, "OnLevelWasLoaded", op.m_level);
 		}
@@ -381,7 +381,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal int m_frame, m_phase;
-		internal float m_until;
+		internal double m_until;
 		internal bool m_done;
 		internal Coroutine() { }
 
@@ -394,7 +394,7 @@ namespace UnityEngine
 				case WaitForFixedUpdate _: return phase == 1 && (later || m_phase < 1);
 				case Coroutine c: return phase == 2 && c.m_done;
 				case AsyncOperation a: return phase == 2 && a.isDone;
-				default: return phase == 2 && later && Time.time >= m_until;
+				default: return phase == 2 && later && Time.s_time >= m_until;
 			}
 		}
 
@@ -410,12 +410,17 @@ namespace UnityEngine
 				if (!more)
 				{
 					if (m_stack.Count > 0) m_stack.Pop();
-					if (m_stack.Count == 0) { m_done = true; EngineHost.s_coroutines.Remove(this); }
+					if (m_stack.Count == 0)
+					{
+						m_done = true;
+						EngineHost.s_coroutines.Remove(this);
+						foreach (var x in EngineHost.s_coroutines.ToArray()) if (x.m_wait == this && !x.m_done) x.Step();
+					}
 					continue;
 				}
 				var cur = top.Current;
 				if (cur is IEnumerator e2) { m_stack.Push(e2); continue; }
-				m_until = cur is WaitForSeconds w ? Time.time + w.m_seconds : 0;
+				m_until = cur is WaitForSeconds w ? Time.s_time + w.m_seconds - 1e-6 : 0;
 				m_wait = cur; m_frame = Time.frameCount; m_phase = EngineHost.s_phase;
 				if (cur is Coroutine c && c.m_done) continue;
 				return;

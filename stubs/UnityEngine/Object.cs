@@ -27,7 +27,7 @@ namespace UnityEngine
 		public static implicit operator bool(Object o) => !Dead(o);
 
 		public static void Destroy(Object obj) => Destroy(obj, 0);
-		public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineHost.s_pendingDestroy.Add((obj, Time.time + t)); }
+		public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineHost.s_pendingDestroy.Add((obj, Time.s_time + t)); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => EngineHost.DestroyNow(obj);
 		public static void DestroyObject(Object obj, float t = 0) => Destroy(obj, t);
 		public static void DontDestroyOnLoad(Object target)
@@ -224,7 +224,7 @@ namespace UnityEngine
 		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
 		public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.m_owner == this);
 		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.s_invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, at = Time.time + time, rate = repeatRate });
+		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.s_invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, at = Time.s_time + time, rate = repeatRate });
 		public void CancelInvoke() => EngineHost.s_invokes.RemoveAll(i => i.owner == this);
 		public void CancelInvoke(string methodName) => EngineHost.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName);
 		public bool IsInvoking() => EngineHost.s_invokes.Exists(i => i.owner == this);
