@@ -86,7 +86,8 @@ namespace UnityEngine
 			var dir = Path.GetDirectoryName(Path.Combine(EngineHost.resourcesPath, path));
 			if (!Directory.Exists(dir)) return null;
 			var stem = Path.GetFileName(path);
-			foreach (var f in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
+			foreach (var f in Directory.GetFiles(dir).Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta"))
+				.OrderBy(f => Path.GetFileNameWithoutExtension(f) != stem).ThenBy(f => f, StringComparer.Ordinal))
 			{
 				var o = FromFile(f, type);
 				if (o != null) { o.name = stem; return s_cache[key] = o; }
@@ -110,8 +111,9 @@ namespace UnityEngine
 					}
 				return tex;
 			}
-			// Other assets (sounds, materials) are blank placeholders of the asked type; prefabs and scenes are not written.
-			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !s_text.Contains(ext) && !s_images.Contains(ext))
+			// Other assets (sounds, shaders) are blank placeholders of the asked type; prefabs and scenes are not written.
+			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(Texture).IsAssignableFrom(type)
+				&& type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				return (Object)Activator.CreateInstance(type, true);
 			return null;
 		}

@@ -27,8 +27,9 @@ namespace UnityEngine
 		public static bool quitRequested { get; internal set; }
 		public static Vector3 mousePosition { get; set; }
 		public static string[] joystickNames { get; set; } = new string[0];
-		public static string persistentDataPath { get; set; } = PathFrom("FS_PERSISTENT_DATA_PATH", "persistent");
-		public static string dataPath { get; set; } = PathFrom("FS_DATA_PATH", "data");
+		static string s_persistent, s_data;
+		public static string persistentDataPath { get => s_persistent ?? PathFrom("FS_PERSISTENT_DATA_PATH", "persistent"); set => s_persistent = value; }
+		public static string dataPath { get => s_data ?? PathFrom("FS_DATA_PATH", "data"); set => s_data = value; }
 		public static string resourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		static string PathFrom(string env, string sub) => Environment.GetEnvironmentVariable(env) is string s && s != "" ? s : Path.Combine(Path.GetTempPath(), "fs-unity", sub);
 
@@ -88,7 +89,7 @@ namespace UnityEngine
 			foreach (var go in s_objects.ToArray()) if (go.transform.parent is null) DestroyNow(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_levelLoads.Clear();
 			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
-			mousePosition = Vector3.zero;
+			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
 			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.s_level = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; s_fixedAccumulator = 0;
@@ -302,9 +303,15 @@ namespace UnityEngine
 						yield return f;
 		}
 
-		static void CopyFields(object src, object dst, Dictionary<object, object> map)
+		// Values the engine's serializer keeps are copied (references into the copied hierarchy remapped); others keep the copy's own value.
+		static readonly object s_skip = new object();
+		static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth = 0)
 		{
-			foreach (var f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
+			foreach (var f in Fields(src.GetType()))
+			{
+				var v = CopyValue(f.GetValue(src), map, depth);
+				if (v != s_skip) f.SetValue(dst, v);
+			}
 		}
 
 		static object CloneObject(object src, Dictionary<object, object> map)
@@ -316,28 +323,28 @@ namespace UnityEngine
 
 		static object CopyValue(object v, Dictionary<object, object> map, int depth)
 		{
-			if (v is null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum || v is Delegate) return v;
+			if (v is null || v is string || v.GetType().IsValueType) return v;
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
+			var type = v.GetType();
 			if (v is Array a)
 			{
-				var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
+				var n = Array.CreateInstance(type.GetElementType(), a.Length);
+				for (int i = 0; i < a.Length; i++) { var e = CopyValue(a.GetValue(i), map, depth + 1); n.SetValue(e == s_skip ? null : e, i); }
 				return n;
 			}
-			var type = v.GetType();
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var n = (IList)Activator.CreateInstance(type);
-				foreach (var e in (IList)v) n.Add(CopyValue(e, map, depth + 1));
+				foreach (var e in (IList)v) { var c = CopyValue(e, map, depth + 1); n.Add(c == s_skip ? null : c); }
 				return n;
 			}
-			if (depth < 7 && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (depth < 7 && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var n = Activator.CreateInstance(type, true);
-				foreach (var f in Fields(type)) f.SetValue(n, CopyValue(f.GetValue(v), map, depth + 1));
+				CopyFields(v, n, map, depth + 1);
 				return n;
 			}
-			return v;
+			return s_skip;
 		}
 		#endregion
 

@@ -199,7 +199,7 @@ namespace UnityEngine
 			{
 				var q = Normalize(this);
 				float sx = 2 * (q.w * q.x - q.y * q.z), ex, ey, ez;
-				if (Math.Abs(sx) > 0.99999f)
+				if (Math.Abs(sx) > 0.9999995f)
 				{
 					ex = Math.Sign(sx) * 90f;
 					ey = (float)Math.Atan2(2 * (q.w * q.y - q.x * q.z), 1 - 2 * (q.y * q.y + q.z * q.z)) * Mathf.Rad2Deg;
