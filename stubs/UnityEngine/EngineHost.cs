@@ -173,7 +173,8 @@ namespace UnityEngine
 		#region Destroy
 		internal static void DestroyNow(Object obj)
 		{
-			if (obj is null || obj.m_destroyed) return;
+			if (obj is null || obj.m_destroyed || obj.m_dying) return;
+			obj.m_dying = true;
 			if (obj is GameObject go)
 			{
 				var tree = go.Tree().ToList();

@@ -17,7 +17,7 @@ namespace UnityEngine
 		public static bool GetButtonDown(string name) => EngineHost.s_buttons.Contains(name) && !EngineHost.s_buttonsPrev.Contains(name);
 		public static bool GetButtonUp(string name) => !EngineHost.s_buttons.Contains(name) && EngineHost.s_buttonsPrev.Contains(name);
 		public static float GetAxis(string name) => EngineHost.s_axes.TryGetValue(name, out var v) ? v : 0;
-		public static float GetAxisRaw(string name) => Math.Sign(GetAxis(name));
+		public static float GetAxisRaw(string name) => GetAxis(name);
 		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);

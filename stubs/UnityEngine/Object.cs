@@ -14,7 +14,7 @@ namespace UnityEngine
 		static int s_ids;
 		readonly int m_id = ++s_ids;
 		string m_name = "";
-		internal bool m_destroyed;
+		internal bool m_destroyed, m_dying;
 		public HideFlags hideFlags { get; set; }
 		public virtual string name { get => m_name; set => m_name = value; }
 		public int GetInstanceID() => m_id;
