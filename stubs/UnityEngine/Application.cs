@@ -9,7 +9,6 @@ namespace UnityEngine
 	public enum LogType { Error, Assert, Warning, Log, Exception }
 	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
 	public enum CursorMode { Auto, ForceSoftware }
-	public enum CursorLockMode { None, Locked, Confined }
 
 	public static partial class Application
 	{
@@ -17,21 +16,14 @@ namespace UnityEngine
 		public delegate void LogCallback(string condition, string stackTrace, LogType type);
 		public static event LogCallback logMessageReceived;
 		internal static void Logged(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
-		public static void RegisterLogCallback(LogCallback handler) => logMessageReceived = handler;
 		public static bool isPlaying => true;
-		public static bool isEditor => false;
-		public static bool isLoadingLevel => EngineHost.s_levelLoads.Count > 0;
 		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
 		public static string version { get; set; } = "1.0";
-		public static string unityVersion => "5.2.0f3";
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
 		public static string persistentDataPath => Dir(EngineHost.persistentDataPath);
 		public static string dataPath => Dir(EngineHost.dataPath);
 		static string Dir(string p) { Directory.CreateDirectory(p); return p.Replace('\\', '/'); }
 		public static int loadedLevel { get; internal set; }
 		public static string loadedLevelName => s_levels[loadedLevel];
-		public static int levelCount => s_levels.Count;
 		public static void Quit() => EngineHost.quitRequested = true;
 		static int Level(string name) { if (!s_levels.Contains(name)) s_levels.Add(name); return s_levels.IndexOf(name); }
 		static int Level(int index) { while (s_levels.Count <= index) s_levels.Add(s_levels.Count.ToString()); return index; }
@@ -41,12 +33,10 @@ namespace UnityEngine
 		public static void LoadLevel(int index) => Load(Level(index));
 		public static AsyncOperation LoadLevelAsync(string name) => Load(Level(name));
 		public static AsyncOperation LoadLevelAsync(int index) => Load(Level(index));
-		public static void OpenURL(string url) { }
 	}
 
 	public static partial class Debug
 	{
-		public static bool isDebugBuild => false;
 		static void Write(LogType type, object message, string trace = "")
 		{
 			string text = message?.ToString() ?? "Null";
@@ -55,13 +45,10 @@ namespace UnityEngine
 		}
 		public static void Log(object message) => Write(LogType.Log, message);
 		public static void Log(object message, Object context) => Write(LogType.Log, message);
-		public static void LogFormat(string format, params object[] args) => Write(LogType.Log, string.Format(format, args));
 		public static void LogWarning(object message) => Write(LogType.Warning, message);
 		public static void LogWarning(object message, Object context) => Write(LogType.Warning, message);
-		public static void LogWarningFormat(string format, params object[] args) => Write(LogType.Warning, string.Format(format, args));
 		public static void LogError(object message) => Write(LogType.Error, message);
 		public static void LogError(object message, Object context) => Write(LogType.Error, message);
-		public static void LogErrorFormat(string format, params object[] args) => Write(LogType.Error, string.Format(format, args));
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		public static void LogException(Exception exception, Object context) => LogException(exception);
 		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
@@ -118,15 +105,6 @@ namespace UnityEngine
 			return null;
 		}
 
-		public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-		public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
-		public static Object[] LoadAll(string path, Type type)
-		{
-			var dir = Path.Combine(EngineHost.resourcesPath, path);
-			if (!Directory.Exists(dir)) return new Object[0];
-			return Directory.GetFiles(dir).Where(f => !f.EndsWith(".meta")).Select(Path.GetFileNameWithoutExtension).Distinct().OrderBy(s => s, StringComparer.Ordinal)
-				.Select(n => Load(path.TrimEnd('/') + "/" + n, type)).Where(o => o != null).ToArray();
-		}
 		public static Object GetBuiltinResource(Type type, string path) => type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null;
 		public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
 		public static void UnloadAsset(Object asset) { foreach (var k in s_cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) s_cache.Remove(k); }
@@ -136,18 +114,15 @@ namespace UnityEngine
 	public static partial class Time
 	{
 		// Sums are kept in double so that whole numbers of steps land on exact times.
-		internal static double s_time, s_unscaled, s_fixed, s_level;
+		internal static double s_time, s_unscaled, s_fixed;
 		public static float time => (float)s_time;
 		public static float deltaTime { get; internal set; }
 		public static float unscaledTime => (float)s_unscaled;
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup => (float)s_unscaled;
 		public static float fixedTime => (float)s_fixed;
-		public static float timeSinceLevelLoad => (float)s_level;
-		public static float smoothDeltaTime => deltaTime;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 0.3333333f;
 		public static float timeScale { get; set; } = 1;
 	}
 
@@ -156,20 +131,17 @@ namespace UnityEngine
 		static System.Random s_random = new System.Random(0);
 		static int s_seed;
 		public static int seed { get => s_seed; set { s_seed = value; s_random = new System.Random(value); } }
-		public static void InitState(int value) => seed = value;
 		public static float value => (float)s_random.NextDouble();
 		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max) => max <= min ? min : s_random.Next(min, max);
 		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
-		public static Quaternion rotation => Quaternion.Euler(Range(0f, 360f), Range(0f, 360f), Range(0f, 360f));
 	}
 
 	public static partial class Cursor
 	{
 		public static bool visible { get; set; } = true;
-		public static CursorLockMode lockState { get; set; }
 		public static Texture2D texture { get; private set; }
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
 	}
@@ -191,22 +163,13 @@ namespace UnityEngine
 			return i;
 		}
 		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layers[layer] ?? "" : "";
-		public static int GetMask(params string[] names) { int m = 0; foreach (var n in names) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed partial class SerializeField : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public sealed partial class HideInInspector : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed partial class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed partial class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Field)] public partial class PropertyAttribute : Attribute { }
-	public sealed partial class RangeAttribute : PropertyAttribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	public partial class HeaderAttribute : PropertyAttribute { public readonly string header; public HeaderAttribute(string header) { this.header = header; } }
-	public partial class TooltipAttribute : PropertyAttribute { public readonly string tooltip; public TooltipAttribute(string tooltip) { this.tooltip = tooltip; } }
-	public partial class SpaceAttribute : PropertyAttribute { public readonly float height; public SpaceAttribute(float height = 8) { this.height = height; } }
-	public partial class MultilineAttribute : PropertyAttribute { public readonly int lines; public MultilineAttribute(int lines = 3) { this.lines = lines; } }
-	public partial class TextAreaAttribute : PropertyAttribute { public readonly int minLines, maxLines; public TextAreaAttribute(int minLines = 3, int maxLines = 3) { this.minLines = minLines; this.maxLines = maxLines; } }
-	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed partial class ContextMenu : Attribute { public readonly string menuItem; public ContextMenu(string itemName) { menuItem = itemName; } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed partial class AddComponentMenu : Attribute { public readonly string componentMenu; public readonly int componentOrder; public AddComponentMenu(string menuName, int order = 0) { componentMenu = menuName; componentOrder = order; } }
+		[AttributeUsage(AttributeTargets.Class)] public sealed partial class ExecuteInEditMode : Attribute { }
+		[AttributeUsage(AttributeTargets.Field)] public sealed partial class RangeAttribute : Attribute { public RangeAttribute(float min, float max) { } }
+	[AttributeUsage(AttributeTargets.Method, AllowMultiple = true)] public sealed partial class ContextMenu : Attribute { public ContextMenu(string itemName) { } }
+	[AttributeUsage(AttributeTargets.Class)] public sealed partial class AddComponentMenu : Attribute { public AddComponentMenu(string menuName, int order = 0) { } }
 	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
 	public sealed partial class RequireComponent : Attribute
 	{

@@ -46,7 +46,6 @@ namespace UnityEngine
 			Time.unscaledDeltaTime = step;
 			Time.deltaTime = step * Time.timeScale;
 			Time.s_time += Time.deltaTime;
-			Time.s_level += Time.deltaTime;
 			Time.s_unscaled += step;
 			s_phase = 0;
 			CallStarts();
@@ -91,7 +90,7 @@ namespace UnityEngine
 			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
 			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
-			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.s_level = Time.deltaTime = Time.unscaledDeltaTime = 0;
+			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; s_fixedAccumulator = 0;
 			Application.s_levels.RemoveRange(1, Application.s_levels.Count - 1);
 			Application.loadedLevel = 0;
@@ -269,7 +268,7 @@ namespace UnityEngine
 
 		static GameObject CloneTree(GameObject src, Dictionary<object, object> map)
 		{
-			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, isStatic = src.isStatic, m_active = src.m_active };
+			var go = new GameObject(src.name) { tag = src.tag, layer = src.layer, m_active = src.m_active };
 			map[src] = go;
 			map[src.transform] = go.transform;
 			go.transform.localPosition = src.transform.localPosition;
@@ -355,7 +354,6 @@ namespace UnityEngine
 			foreach (var go in s_objects.ToArray())
 				if (go.transform.parent is null && !go.m_kept) DestroyNow(go);
 			Application.loadedLevel = op.m_level;
-			Time.s_level = 0;
 			op.m_done = true;
 			foreach (var b in s_behaviours.ToArray()) if (b) Call(b, "OnLevelWasLoaded", op.m_level);
 		}
@@ -377,8 +375,6 @@ namespace UnityEngine
 		internal int m_level;
 		public bool isDone => m_done;
 		public float progress => m_done ? 1 : 0.9f;
-		public bool allowSceneActivation { get; set; } = true;
-		public int priority { get; set; }
 	}
 
 	public sealed partial class Coroutine : YieldInstruction

@@ -22,14 +22,9 @@ namespace UnityEngine
 		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
 		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static Vector3 mousePosition => EngineHost.mousePosition;
-		public static Vector2 mouseScrollDelta => new Vector2(0, GetAxis("Mouse ScrollWheel"));
 		public static bool anyKey => EngineHost.s_keys.Count > 0 || EngineHost.s_buttons.Count > 0;
 		public static bool anyKeyDown => EngineHost.s_keys.Any(k => !EngineHost.s_keysPrev.Contains(k)) || EngineHost.s_buttons.Any(b => !EngineHost.s_buttonsPrev.Contains(b));
-		public static string inputString => "";
-		public static bool mousePresent => true;
-		public static int touchCount => 0;
 		public static string[] GetJoystickNames() => EngineHost.joystickNames;
-		public static void ResetInputAxes() { EngineHost.s_axes.Clear(); EngineHost.s_keys.Clear(); EngineHost.s_buttons.Clear(); }
 	}
 
 	public enum KeyCode

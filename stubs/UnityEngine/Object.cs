@@ -7,7 +7,6 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum SendMessageOptions { RequireReceiver, DontRequireReceiver }
-	[Flags] public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
 
 	public partial class Object
 	{
@@ -15,7 +14,6 @@ namespace UnityEngine
 		readonly int m_id = ++s_ids;
 		string m_name = "";
 		internal bool m_destroyed, m_dying;
-		public HideFlags hideFlags { get; set; }
 		public virtual string name { get => m_name; set => m_name = value; }
 		public int GetInstanceID() => m_id;
 		public override int GetHashCode() => m_id;
@@ -29,7 +27,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) => Destroy(obj, 0);
 		public static void Destroy(Object obj, float t) { if (!Dead(obj)) EngineHost.s_pendingDestroy.Add((obj, Time.s_time + t)); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets = false) => EngineHost.DestroyNow(obj);
-		public static void DestroyObject(Object obj, float t = 0) => Destroy(obj, t);
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -78,7 +75,6 @@ namespace UnityEngine
 		public GameObject gameObject => this;
 		public string tag { get; set; } = "Untagged";
 		public int layer { get; set; }
-		public bool isStatic { get; set; }
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => m_active && !m_destroyed && (m_transform.parent is null || m_transform.parent.gameObject.activeInHierarchy);
 		public bool CompareTag(string t) => tag == t;
@@ -154,7 +150,6 @@ namespace UnityEngine
 			return EngineHost.s_objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
 		}
 		public static GameObject FindGameObjectWithTag(string tag) => EngineHost.s_objects.FirstOrDefault(g => g.tag == tag && g.activeInHierarchy);
-		public static GameObject FindWithTag(string tag) => FindGameObjectWithTag(tag);
 		public static GameObject[] FindGameObjectsWithTag(string tag) => EngineHost.s_objects.Where(g => g.tag == tag && g.activeInHierarchy).ToArray();
 	}
 
@@ -209,7 +204,6 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool m_started;
-		public bool useGUILayout { get; set; } = true;
 		public static void print(object message) => Debug.Log(message);
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName, object value = null)
@@ -218,7 +212,6 @@ namespace UnityEngine
 			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!", this); return null; }
 			return EngineHost.StartCoroutine(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
 		}
-		public Coroutine StartCoroutine_Auto(IEnumerator routine) => StartCoroutine(routine);
 		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_method == methodName);
 		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_root == routine);
 		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
