@@ -36,7 +36,7 @@ namespace fs
             gameObject.SetActive(false);
         }
 
-        public override void Spawn(fastJSON.BaseEntityData data)
+        public override void Spawn(BaseEntityData data)
         {
             base.Spawn(data);
             if (m_particleEmitters != null) {

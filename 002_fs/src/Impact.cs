@@ -22,7 +22,7 @@ namespace fs
             impact.rotation = Quaternion.LookRotation(normal);
         }
 
-        public override void Spawn(fastJSON.BaseEntityData data)
+        public override void Spawn(BaseEntityData data)
         {
             base.Spawn(data);
         }

@@ -29,7 +29,7 @@ namespace fs
             m_pTargetPosition = m_pClosePosition;
         }
 
-        public override void Spawn(fastJSON.BaseEntityData data)
+        public override void Spawn(BaseEntityData data)
         {
             base.Spawn(data);
 

@@ -201,7 +201,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
 		// Offset according to type
 		switch (killedAI.type) {
-		case AI.AIType.sPerson:
+		case Types.ENTITY_ENEMY:
 			n = 1 << (int)AITypeOffset.Hybrid;
 
 			// subType 5 kills are counted for life. The third one (count > 2) unlocks
@@ -241,7 +241,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 				}
 			}
 			break;
-		case AI.AIType.sAnimal:
+		case Types.ENTITY_ANIMAL:
 			n = 1 << (int)AITypeOffset.Animal;
 
 			// Distinct type
@@ -264,7 +264,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
 		// Distinct kind
 		if ((m_pKilledEnemiesTypes & n) == 0) {
-			// Any AIType other than sPerson or sAnimal counts as NPC.
+			// Any type other than enemy (hybrid) or animal counts as NPC.
 			m_pKilledEnemiesTypes |= n;
 		}
 	}

@@ -94,7 +94,7 @@ namespace fs
 				// When true, Steam relaunches the game itself, so this process quits.
 				if (SteamAPI.RestartAppIfNecessary(new AppId_t(STEAM_APP_ID)))
 				{
-					Process.Start("steam://rungameid/" + STEAM_APP_ID);
+					RunThroughSteam();
 					Application.Quit();
 					return;
 				}
@@ -113,7 +113,7 @@ namespace fs
 			if (!m_pInitialized)
 			{
 				UnityEngine.Debug.LogError("[Steamworks.NET] SteamAPI_Init() failed. Refer to Valve's documentation or the comment above this line for more information.", this);
-				Process.Start("steam://rungameid/" + STEAM_APP_ID);
+				RunThroughSteam();
 				Application.Quit();
 			}
 			else {
@@ -170,6 +170,21 @@ namespace fs
 				return;
 
 			SteamAPI.Shutdown();
+		}
+
+		/// <summary>
+		/// Opens the game's Steam link. Without a Steam client nothing opens it and the start fails;
+		/// the callers quit all the same.
+		/// </summary>
+		private static void RunThroughSteam()
+		{
+			try
+			{
+				Process.Start(new ProcessStartInfo("steam://rungameid/" + STEAM_APP_ID) { UseShellExecute = true });
+			}
+			catch (System.ComponentModel.Win32Exception)
+			{
+			}
 		}
 
 		//-----------------------------------------------------------------------------

@@ -215,6 +215,16 @@ namespace fs
 			}
         }
 
+        /// <summary>
+        /// Snaps pos on x and z to the node grid (steps of nodeSize from snapPosition), so equal
+        /// spots give equal Int3 positions, and tells whether it lies inside the world box.
+        /// </summary>
+        public bool CheckAndAdjustPosition ( ref Vector3 pos ) {
+            pos.x = Mathf.Round((pos.x - m_snapPosition.x) / m_nodeSize) * m_nodeSize + m_snapPosition.x;
+            pos.z = Mathf.Round((pos.z - m_snapPosition.z) / m_nodeSize) * m_nodeSize + m_snapPosition.z;
+            return new Bounds(m_worldCenter, m_worldSize).Contains(pos);
+        }
+
         public WorldGraphNode AddNode ( UnityEngine.Vector3 pos ) {
             // 阻塞模式开始直到路径查找线程允许
             active.BlockUntilPathQueueBlocked();

@@ -1,0 +1,9 @@
+// Namespaces of outside code that the game's files name in `using` but take nothing from (pb and
+// pb.ECSystem, FSMaterials, FSDataBase, fastJSON, Unibill.Impl.UnibillParser). A namespace exists
+// only with a type in it, so each holds one internal marker.
+namespace pb { internal static class Namespace { } }
+namespace pb.ECSystem { internal static class Namespace { } }
+namespace FSMaterials { internal static class Namespace { } }
+namespace FSDataBase { internal static class Namespace { } }
+namespace fastJSON { internal static class Namespace { } }
+namespace Unibill.Impl.UnibillParser { internal static class Namespace { } }
