@@ -145,8 +145,8 @@ public class AudioBackgroundSound : CoreObject
         base.OnCreateLink(another);
 
         if (another is CoreManager) {
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.Signals.Pause, this, OnCorePause);
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.Signals.Resume, this, OnCoreResume);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Pause, this, OnCorePause);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Resume, this, OnCoreResume);
         }
     }
 

@@ -15,6 +15,7 @@ namespace fs
     public sealed class InfoManager: Manager
     {
         static InfoManager s_instance = null;
+        public const int ENTITIES_OFSET = 100000;
         Texture2D m_pItemIcons;
 
         WorldInfo m_pWorldInfo;

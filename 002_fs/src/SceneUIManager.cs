@@ -753,7 +753,7 @@ namespace fs
 		/* Public properties */
 #region Public properties
 		// Access
-		public override int type { get { return (int) CoreModule.UI; } }
+		public override int type { get { return Types.MANAGER_UI; } }
 		
 		public static SceneUIManager instance { get { return s_instance; } }
 

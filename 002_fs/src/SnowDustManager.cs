@@ -27,7 +27,7 @@ namespace fs
 			if( CoreManager.isPaused ) return;
 
 			// Every fourth frame, and only when a weather manager exists.
-			if( CoreManager.FrameIsUpdatable( CoreFrame.CheckFourth ) && WeatherManager.instance != null )
+			if( CoreManager.FrameIsUpdatable( Consts.C_FRAME_4 ) && WeatherManager.instance != null )
 			{
 				for( int i = 0; i < m_pAreas.Count; i++ )
 				{

@@ -459,7 +459,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 				// Check difficulty done
 				int diffAchievement;
 				// Any difficulty other than EASY counts as THROUGH_HELL.
-				if (Game.difficulty == Game.Difficulty.EASY) {
+				if (Game.difficulty == Difficulty.Easy) {
 					diffAchievement = (int)Achievement.EASY_WALK;
 
 					// Check doesn't count: Easy and nobody died
@@ -511,7 +511,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 			case FSClientGameState.fsSignal_PlayerDead:
 				// Only a death on Easy marks the run, so deaths on other difficulties leave
 				// DOESNT_COUNT possible there.
-				if (m_pWasDeadLastGame == 0 && Game.difficulty == Game.Difficulty.EASY) {
+				if (m_pWasDeadLastGame == 0 && Game.difficulty == Difficulty.Easy) {
 					m_pWasDeadLastGame = 1;
 				}
 				// BEAST_NUMBER unlocks at the 666th lifetime death (> 665).

@@ -193,7 +193,7 @@ namespace fs
                     GameObject item = NGUITools.AddChild(m_pGrid.gameObject, m_pItemPrefab.gameObject);
                     // The zero-padded index in the name keeps the grid's sort order the same as
                     // the list order.
-                    item.name = string.Format("{0}_{1}", i.AddZeroes(2), controls[i]);
+                    item.name = string.Format("{0}_{1}", UITools.AddZeroes(i, 2), controls[i]);
                     UIControlItem script = item.GetComponent<UIControlItem>();
                     script.Init(controls[i]);
 

@@ -30,6 +30,17 @@ namespace fs
 		public const int TYPE_VECTOR2I = 14;
 		public const int TYPE_UNITY_OBJECT = 15;
 		public const int TYPE_BOUNDS = 16;
+
+		/// <summary>
+		/// Names for the tags that item data uses: a number is exact, a pair is a range.
+		/// </summary>
+		public static class Type
+		{
+			public const int Int = TYPE_INTEGER;
+			public const int Float = TYPE_FLOAT;
+			public const int IntRange = TYPE_VECTOR2I;
+			public const int FloatRange = TYPE_VECTOR2;
+		}
 		
 		int m_pType;
 		object m_pData;

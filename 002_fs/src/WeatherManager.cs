@@ -331,8 +331,8 @@ namespace fs {
             Tools.CreateLink(this, CoreManager.instance);
 
             // Connect to signals
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.SignalType.Pause, this, this.OnPause);
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.SignalType.Resume, this, this.OnResume);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Pause, this, this.OnPause);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Resume, this, this.OnResume);
         }
         /// <summary> This function is called before the first frame update. </summary>
         protected override void Start () {
