@@ -336,7 +336,7 @@ namespace fs
 			if ( Probability.Occurrence( hit.damageData.damage * 0.3f / aiInfo.stunBaseValue ) )
 				Stun();
 
-			EmitSignal( MessageType.Hit, new Value( hit ) );
+			EmitSignal( ON_HIT, new Value( hit ) );
 		}
 
 		public void Stun()

@@ -202,7 +202,7 @@ namespace fs
                                         // Only the player, or a character hostile to this animal,
                                         // becomes a personal enemy when it hits. Hits between
                                         // friends do not start a feud.
-                                        if(!IsEnemy(chr) && (chr.type == EntityType.Player || chr.IsEnemy(this)))
+                                        if(!IsEnemy(chr) && (chr.type == Types.ENTITY_PLAYER || chr.IsEnemy(this)))
                                         {
                                             aiData.AddPersonalEnemy(chr.uid);
                                             ResetTarget();
@@ -548,7 +548,7 @@ namespace fs
 
             // Only structures with subType 1 are handled as doors. Other live obstacles keep the
             // animal attacking until they die or are removed.
-            if(m_pPathObstacleTarget.type == EntityType.Structure && m_pPathObstacleTarget.subType == 1)
+            if(m_pPathObstacleTarget.type == Types.ENTITY_BASE && m_pPathObstacleTarget.subType == Types.BASE_DOOR)
             {
                 Door door = m_pPathObstacleTarget as Door;
 
@@ -1060,9 +1060,9 @@ namespace fs
             Highlight(Consts.HC_ANIMAL);
         }
         
-        public override EntityType type
+        public override int type
         {
-            get { return EntityType.Animal; }
+            get { return Types.ENTITY_ANIMAL; }
         }
         
         public AnimalData animalData

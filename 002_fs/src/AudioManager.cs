@@ -263,7 +263,7 @@ namespace fs
         }
 
         // properties
-        public override int type { get { return (int)Type.AudioManager; } }
+        public override int type { get { return Types.MANAGER_AUDIO; } }
         static public AudioManager instance { get { return s_instance; } }
 
         // members

@@ -134,7 +134,7 @@ namespace fs
         }
 
         // properties
-        public override int type { get { return (int)Type.AudioObject;} }
+        public override int type { get { return Types.CONTROLLER_AUDIO;} }
 
         // members
         protected CoreObject m_pTarget;

@@ -172,7 +172,7 @@ namespace fs
         }
 
         // properties
-        public override int type { get { return (int)Type.Building; } }
+        public override int type { get { return Types.MANAGER_BUILDING; } }
         /// <summary>
         /// Only the building's height is added; the x and z of the offset are used as they are.
         /// </summary>

@@ -213,7 +213,7 @@ namespace fs
 
         #region properties
 
-        public override int type { get { return (int)Type.BuildingFloor; } }
+        public override int type { get { return Types.MANAGER_BUILDING_FLOOR; } }
         public bool visible { get { return m_pVisible; } }
         public int level { get { return m_level; } }
         public Building building { get { return m_pBuilding; } set { m_pBuilding = value; } }

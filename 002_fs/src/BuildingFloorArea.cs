@@ -23,7 +23,7 @@ namespace fs
 		private BuildingFloor					m_pFloor;
 		private float							m_pVolume;
 
-		public override int						type				{ get { return EntityType.BUILDING_AREA; } }
+		public override int						type				{ get { return Types.TRIGGER_BUILDING_FLOOR_AREA; } }
 		public BuildingFloor					floor				{ get { return m_pFloor; } }
 		public int								level				{ get { return m_pFloor.level; } }
 		public float							windSoundVolumeFactor	{ get { return m_windSoundVolumeFactor; } }
@@ -110,17 +110,17 @@ namespace fs
 
 			// Construction pieces not allowed inside buildings are ignored completely and never
 			// join the floor.
-			if (entity != null && entity.type == EntityType.CONSTRUCTION)
+			if (entity != null && entity.type == Types.ENTITY_BASE)
 			{
 				switch (entity.subType)
 				{
-					case ConstructionType.UNDER_CONSTRUCTION:
+					case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
 						UnderConstructionObject i = entity as UnderConstructionObject;
 
 						if (!i.allowedPlacingInBuilding)
 							return;
 						break;
-					case ConstructionType.CONSTRUCTION:
+					case Types.BASE_CONSTRUCTION_OBJECT:
 						ConstructionObject c = entity as ConstructionObject;
 
 						if (!c.allowedPlacingInBuilding)
@@ -129,7 +129,7 @@ namespace fs
 				}
 			}
 			else
-				if (entity != null && entity.type == EntityType.CAMP && entity.subType == CampType.CAMPFIRE)
+				if (entity != null && entity.type == Types.ENTITY_PROPS && entity.subType == Types.PROPS_CAMPFIRE)
 					Tools.CreateLink(this, entity);
 
 			if (entity != null)
@@ -170,17 +170,17 @@ namespace fs
 
 			Entity entity = ett as Entity;
 
-			if (entity != null && entity.type == EntityType.CONSTRUCTION)
+			if (entity != null && entity.type == Types.ENTITY_BASE)
 			{
 				switch (entity.subType)
 				{
-					case ConstructionType.UNDER_CONSTRUCTION:
+					case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
 						UnderConstructionObject i = entity as UnderConstructionObject;
 
 						if (!i.allowedPlacingInBuilding)
 							return;
 						break;
-					case ConstructionType.CONSTRUCTION:
+					case Types.BASE_CONSTRUCTION_OBJECT:
 						ConstructionObject c = entity as ConstructionObject;
 
 						if (!c.allowedPlacingInBuilding)

@@ -19,7 +19,7 @@ namespace fs
 		protected Vector3 m_pSourcePosition;
 		protected Vector3 m_pPrevPoint;
 
-		public override int type					{ get { return EntityType.BULLET; } }
+		public override int type					{ get { return Types.ENTITY_BULLET; } }
 
 		public BulletData bulletData				{ get { return baseEntityData as BulletData; } }
 		public BulletInfo bulletInfo				{ get { return bulletData.bulletInfo; } }
@@ -88,7 +88,7 @@ namespace fs
 
 			float pm			= 1.0f;
 
-			if (parent.type == EntityType.PLAYER)
+			if (parent.type == Types.ENTITY_PLAYER)
 			{
 				Player player	= parent as Player;
 

@@ -375,7 +375,7 @@ namespace fs
 				
 				// Only characters make attack noise; inside a building the range is scaled by the
 				// average over the active floors.
-				if( type == EntityType.Character )
+				if( type == Types.ENTITY_PLAYER )
 				{
 					float noiseDistance = chrData.attackNoiseDistance;
 					
@@ -417,7 +417,7 @@ namespace fs
 						AudioManager.PlayEffect( impLayerType.GetRandomArmedImpactSound(chrData.armedType), attackPivot.position );
 					}
 
-					if( type == EntityType.Character )
+					if( type == Types.ENTITY_PLAYER )
 					{
 						float noiseDistance = chrData.attackNoiseDistance;
 

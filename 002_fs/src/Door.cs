@@ -447,7 +447,7 @@ namespace fs
 
         public override int subType
         {
-            get { return (int)EntityType.Door; }
+            get { return Types.BASE_DOOR; }
         }
 
         public override bool canHighlight

@@ -75,7 +75,7 @@ namespace fs
 
         public override int type
         {
-            get { return (int)EntityType.Effect; }
+            get { return Types.ENTITY_EFFECT; }
         }
     }
 }

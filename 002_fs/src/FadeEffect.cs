@@ -344,7 +344,7 @@ namespace fs
 		{
 			get
 			{
-				return (int)Type.FadeEffect;
+				return Types.CONTROLLER_FADE_EFFECT;
 			}
 		}
 

@@ -6,6 +6,6 @@ namespace fs
 		/// <summary>
 		/// Reports the Gaz entry of the vehicle type enum as this vehicle's subtype.
 		/// </summary>
-		public override int subType { get { return (int)Type.Gaz; } }
+		public override int subType { get { return Types.VEHICLE_GAZM20; } }
 	}
 }

@@ -8,7 +8,7 @@ namespace fs
 	public class Hateful : Enemy 
 	{
 		public HatefulData hatefulData { get { return entityData as HatefulData; } }
-		public override int subType { get { return (int)SubType.Piercer; } }
+		public override int subType { get { return Types.ENEMY_PIERCER; } }
 		
 		private AudioItemInfo m_pWalkSound2;
 		protected float m_pNextIdleSoundTime;

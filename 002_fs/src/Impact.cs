@@ -38,7 +38,7 @@ namespace fs
 
         public override int subType
         {
-            get { return (int)EffectType.Impact; }
+            get { return Types.EFFECT_IMPACT; }
         }
     }
 }

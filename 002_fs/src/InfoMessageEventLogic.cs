@@ -12,7 +12,7 @@ namespace fs
         {
             get
             {
-                return ObjectTypes.Object_Trigger_QuestTools;
+                return Types.TRIGGER_EVENT_LOGIC;
             }
         }
 

@@ -26,7 +26,7 @@ namespace fs
 		{
 			get
 			{
-				return ObjectTypes.BulletPhysics;
+				return Types.OBJECT_BASE;
 			}
 		}
 

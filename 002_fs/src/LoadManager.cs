@@ -29,7 +29,7 @@ namespace fs
 		{
 			get
 			{
-				return (int)ManagerType.Load;
+				return Types.MANAGER_LOAD;
 			}
 		}
 		

@@ -12,6 +12,6 @@ namespace fs
 
         // props
 
-        public override int subType => (int)SubType.MariaSakharova;
+        public override int subType => Types.PLAYER_MARIA;
     }
 }

@@ -12,7 +12,7 @@ namespace fs
 		{
 			get
 			{
-				return SubTypes.SubType_Muzzle_Standard;
+				return Types.EFFECT_MUZZLE;
 			}
 		}
 

@@ -18,7 +18,7 @@ namespace fs
 
         // props
 
-        public override int type => (int)Type.NPC;
+        public override int type => Types.ENTITY_NPC;
 
         /// <summary>
         /// This is null when entityData is not NPCData, and then npcInfo and dialogId throw.

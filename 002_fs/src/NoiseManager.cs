@@ -30,7 +30,7 @@ namespace fs
 		{
 			get
 			{
-				return (int)ManagerType.Noise;
+				return Types.MANAGER_NOISE;
 			}
 		}
 		

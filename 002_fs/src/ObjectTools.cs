@@ -28,7 +28,7 @@ namespace fs {
         /// </summary>
         public static string GetObjectFilter(CoreObject obj) {
             string filter = "object";
-            if (obj.objectType == CoreObject.BASE_ENTITY) {
+            if (obj.objectType == Types.OBJECT_ENTITY) {
                 Entity et = obj as Entity;
                 var et_t = et.type;
                 var et_st = et.subType;
@@ -37,7 +37,7 @@ namespace fs {
                     // The base, item and prop subtypes are matched by raw numbers here, while
                     // CreateBaseEntityData matches named constants, so the two tables must be kept
                     // in step by hand.
-                    case Type.base_e:
+                    case Types.ENTITY_BASE:
                         filter += "/base";
                         switch (et_st) {
                             case 0: filter += "/misc"; break;
@@ -46,7 +46,7 @@ namespace fs {
                             case 4: filter += "/construction"; break;
                         }
                         break;
-                    case Type.item:
+                    case Types.ENTITY_ITEM:
                         filter += "/item";
                         switch (et_st) {
                             case 4: filter += "/ammo"; break;
@@ -63,7 +63,7 @@ namespace fs {
                             case 11: filter += "/explosive"; break;
                         }
                         break;
-                    case Type.prop:
+                    case Types.ENTITY_PROPS:
                         filter += "/props";
                         switch (et_st) {
                             case 5: filter += "/resting_place"; break;
@@ -74,13 +74,13 @@ namespace fs {
                             case 6: filter += "/portable_resting_place"; break;
                         }
                         break;
-                    case Type.npc:
+                    case Types.ENTITY_NPC:
                         filter += "/npc";
                         break;
-                    case Type.animal:
+                    case Types.ENTITY_ANIMAL:
                         filter += "/animal";
                         break;
-                    case Type.enemy:
+                    case Types.ENTITY_ENEMY:
                         // Enemies replace the "object/entity" prefix instead of extending it, so
                         // their filter starts at the root as "enemy/...".
                         filter = "enemy";
@@ -91,56 +91,56 @@ namespace fs {
                             case EnemyInfo.SUBTYPE_SLINK: filter += "/slink"; break;
                         }
                         break;
-                    case Type.vehicle:
+                    case Types.ENTITY_VEHICLE:
                         filter += "/vehicle";
                         break;
                 }
-            } else if (obj.objectType == CoreObject.BASE) {
+            } else if (obj.objectType == Types.OBJECT_BASE) {
                 filter += "/base";
-            } else if (obj.objectType == CoreObject.CONTROLLER) {
+            } else if (obj.objectType == Types.OBJECT_CONTROLLER) {
                 filter += "/controller";
-            } else if (obj.objectType == CoreObject.HANDLER) {
+            } else if (obj.objectType == Types.OBJECT_HANDLER) {
                 filter += "/handler";
-            } else if (obj.objectType == CoreObject.MANAGER) {
+            } else if (obj.objectType == Types.OBJECT_MANAGER) {
                 filter += "/manager";
                 
                 var man = obj as Manager;
                 switch (man.type) {
-                    case Manager.TYPE_WEATHER: filter += "/weather"; break;
-                    case Manager.TYPE_VIDEO: filter += "/video"; break;
-                    case Manager.TYPE_UI: filter += "/ui"; break;
-                    case Manager.TYPE_TERRAIN: filter += "/terrain"; break;
-                    case Manager.TYPE_SNOW_DUST: filter += "/snow_dust"; break;
-                    case Manager.TYPE_SCENE: filter += "/scene"; break;
-                    case Manager.TYPE_POOL: filter += "/pool"; break;
-                    case Manager.TYPE_PATH: filter += "/path"; break;
-                    case Manager.TYPE_INFO: filter += "/info"; break;
-                    case Manager.TYPE_NOISE: filter += "/noise"; break;
-                    case Manager.TYPE_LOAD: filter += "/load"; break;
-                    case Manager.TYPE_INPUT: filter += "/input"; break;
-                    case Manager.TYPE_HEARING: filter += "/hearing"; break;
-                    case Manager.TYPE_FOOT_STEP: filter += "/foot_step"; break;
-                    case Manager.TYPE_DECAL: filter += "/decal"; break;
-                    case Manager.TYPE_CORE: filter += "/core"; break;
-                    case Manager.TYPE_BUILDING_FLOOR: filter += "/building_floor"; break;
-                    case Manager.TYPE_BUILDING: filter += "/building"; break;
-                    case Manager.TYPE_AUDIO: filter += "/audio"; break;
+                    case Types.MANAGER_WEATHER: filter += "/weather"; break;
+                    case Types.MANAGER_VIDEO: filter += "/video"; break;
+                    case Types.MANAGER_UI: filter += "/ui"; break;
+                    case Types.MANAGER_TERRAIN: filter += "/terrain"; break;
+                    case Types.MANAGER_SNOW_DUST: filter += "/snow_dust"; break;
+                    case Types.MANAGER_SCENE: filter += "/scene"; break;
+                    case Types.MANAGER_POOL: filter += "/pool"; break;
+                    case Types.MANAGER_PATH: filter += "/path"; break;
+                    case Types.MANAGER_INFO: filter += "/info"; break;
+                    case Types.MANAGER_NOISE: filter += "/noise"; break;
+                    case Types.MANAGER_LOAD: filter += "/load"; break;
+                    case Types.MANAGER_INPUT: filter += "/input"; break;
+                    case Types.MANAGER_HEARING: filter += "/hearing"; break;
+                    case Types.MANAGER_FOOT_STEP: filter += "/foot_step"; break;
+                    case Types.MANAGER_DECAL: filter += "/decal"; break;
+                    case Types.MANAGER_CORE: filter += "/core"; break;
+                    case Types.MANAGER_BUILDING_FLOOR: filter += "/building_floor"; break;
+                    case Types.MANAGER_BUILDING: filter += "/building"; break;
+                    case Types.MANAGER_AUDIO: filter += "/audio"; break;
                 }
-            } else if (obj.objectType == CoreObject.SPAWNER) {
+            } else if (obj.objectType == Types.OBJECT_SPAWNER) {
                 filter += "/spawner";
-            } else if (obj.objectType == CoreObject.TRIGGER) {
+            } else if (obj.objectType == Types.OBJECT_TRIGGER) {
                 filter += "/trigger";
                 
                 var trg = obj as Trigger;
                 switch (trg.type) {
-                    case Trigger.DIRECT: filter += "/aim"; break;
-                    case Trigger.AREA_SOUND: filter += "/area"; break;
-                    case Trigger.BUILDING_FLOOR_SET: filter += "/building_floor_area"; break;
-                    case Trigger.ENTER_SCENE: filter += "/scene_entry_point"; break;
+                    case Types.TRIGGER_AIM: filter += "/aim"; break;
+                    case Types.TRIGGER_AREA: filter += "/area"; break;
+                    case Types.TRIGGER_BUILDING_FLOOR_AREA: filter += "/building_floor_area"; break;
+                    case Types.TRIGGER_SCENE_ENTRY_POINT: filter += "/scene_entry_point"; break;
                     // The tag spelling is kept exactly as written, since any filter string matched
                     // against it must use the same spelling.
-                    case Trigger.MARKER: filter += "/trasparent"; break;
-                    case Trigger.EVENT: filter += "/event"; break;
+                    case Types.TRIGGER_TRANSPARENT: filter += "/trasparent"; break;
+                    case Types.TRIGGER_EVENT: filter += "/event"; break;
                 }
             }
             return filter;
@@ -161,7 +161,7 @@ namespace fs {
                 int st = info.subType;
                 
                 switch (t) {
-                    case Type.base_e:
+                    case Types.ENTITY_BASE:
                         switch (st) {
                             // Each branch casts with "as". If the info object's class does not
                             // match its type or subtype numbers, the constructor receives null.
@@ -183,22 +183,22 @@ namespace fs {
                             default: data = new BaseEntityData(info); break;
                         }
                         break;
-                    case Type.effect:
+                    case Types.ENTITY_EFFECT:
                         data = new EffectData(info as EffectInfo);
                         break;
-                    case Type.player:
+                    case Types.ENTITY_PLAYER:
                         data = new PlayerData(info as PlayerInfo);
                         break;
-                    case Type.npc:
+                    case Types.ENTITY_NPC:
                         switch(st) {
                             case NPCInfo.SUBTYPE_HUMAN: data = new HumanNPCData(info as HumanNPCInfo); break;
                             default: data = new NPCData(info as NPCInfo); break;
                         }
                         break;
-                    case Type.animal:
+                    case Types.ENTITY_ANIMAL:
                         data = new AnimalData(info as AnimalInfo);
                         break;
-                    case Type.enemy:
+                    case Types.ENTITY_ENEMY:
                         switch (st) {
                             case EnemyInfo.SUBTYPE_GAUNT: data = new GauntData(info as GauntInfo); break;
                             case EnemyInfo.SUBTYPE_PIERCER: data = new PiercerData(info as PiercerInfo); break;
@@ -206,13 +206,13 @@ namespace fs {
                             default: data = new EnemyData(info as EnemyInfo); break;
                         }
                         break;
-                    case Type.bullet:
+                    case Types.ENTITY_BULLET:
                         data = new BulletData(info as BulletInfo);
                         break;
-                    case Type.vehicle:
+                    case Types.ENTITY_VEHICLE:
                         data = new VehicleData(info as VehicleInfo);
                         break;
-                    case Type.prop:
+                    case Types.ENTITY_PROPS:
                         switch (st) {
                             case PropInfo.SUBTYPE_RESTING_PLACE: data = new RestingPlaceData(info as RestingPlaceInfo); break;
                             case PropInfo.SUBTYPE_HIDDEN_PLACE: data = new HiddenPlaceData(info as HiddenPlaceInfo); break;
@@ -226,7 +226,7 @@ namespace fs {
                             case PropInfo.SUBTYPE_TRAP: data = new TrapData(info as TrapInfo); break;
                         }
                         break;
-                    case Type.item:
+                    case Types.ENTITY_ITEM:
                         switch (st) {
                             case ItemInfo.SUBTYPE_ARMOR: data = new ArmorItemData(info as ArmorItemInfo); break;
                             case ItemInfo.SUBTYPE_BAG: data = new BagItemData(info as BagItemInfo); break;
@@ -492,7 +492,7 @@ namespace fs {
             int t = obj.type;
             int st;
             switch (t) {
-                case Type.base_e:
+                case Types.ENTITY_BASE:
                     st = entity.subType;
                     switch (st) {
                         case 3:
@@ -606,7 +606,7 @@ namespace fs {
         }
 
         public static float Distance(Vector3 actorPos, BaseObject actor, BaseObject target) {
-            if (actor.objectType == CoreObject.BASE_ENTITY && target.objectType == CoreObject.BASE_ENTITY) {
+            if (actor.objectType == Types.OBJECT_ENTITY && target.objectType == Types.OBJECT_ENTITY) {
                 Entity e1 = actor as Entity, e2 = target as Entity;
                 if (e1 != null && e2 != null) {
                     return Tools.Distance(actorPos, e1.collider, e2.collider);

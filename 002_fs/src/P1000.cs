@@ -46,6 +46,6 @@ namespace fs
 
         // props
 
-        public override int subType => (int)SubType.P1000;
+        public override int subType => Types.NPC_P1000;
     }
 }

@@ -387,7 +387,7 @@ namespace fs
 			{
 				// Hit signals are connected only when the target is a Player; other entities give
 				// no blood vignette.
-				Tools.ConnectSignal(m_pPlayer, (int)PlayerSignal.PlayerHit, this, new SignalDelegate(OnPlayerHit));
+				Tools.ConnectSignal(m_pPlayer, Entity.ON_HIT, this, new SignalDelegate(OnPlayerHit));
 			}
 		}
 
@@ -557,7 +557,7 @@ namespace fs
 			return true;
 		}
 
-		public override int type				{ get { return (int)ControllerType.PlayerCamera; } }
+		public override int type				{ get { return Types.CONTROLLER_CAMERA; } }
 
 		public Entity target					{ get { return m_pTarget; } }
 		public Camera camera					{ get { return m_pCamera; } }

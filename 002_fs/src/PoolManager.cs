@@ -21,7 +21,7 @@ namespace fs
 		{
 			get
 			{
-				return (int)ManagerType.Pool;
+				return Types.MANAGER_POOL;
 			}
 		}
 		

@@ -247,9 +247,9 @@ namespace fs {
             if (entity == null) { return false; }
 
             switch (entity.type) {
-                case (int)GameEntityType.NPC:
-                case (int)GameEntityType.Ally:
-                case (int)GameEntityType.Enemy:
+                case Types.ENTITY_NPC:
+                case Types.ENTITY_ANIMAL:
+                case Types.ENTITY_ENEMY:
                     NPC npc = entity as NPC;
                     if (npc == null) { return false; }
 
@@ -265,7 +265,7 @@ namespace fs {
                     return false;
 
 
-                case (int)GameEntityType.Item:
+                case Types.ENTITY_ITEM:
                     Item item = entity as Item;
                     // If the whole stack fits, it is picked up entirely. Otherwise a stack of more
                     // than one can be partly taken through the amount dialog, while a single or
@@ -291,9 +291,9 @@ namespace fs {
                     // was shown.
                     return true;
 
-                case (int)GameEntityType.Interactive:
+                case Types.ENTITY_PROPS:
                     switch (entity.subType) {
-                        case (int)InteractiveType.ResourceSource:
+                        case Types.PROPS_RESOURCE_SOURCE:
                             ResourceSource source = entity as ResourceSource;
                             InventoryItem tool = null;
                             switch (source.resourceSourceType) {
@@ -325,7 +325,7 @@ namespace fs {
                                     return true;
                             }
 
-                        case (int)InteractiveType.SleepingBag:
+                        case Types.PROPS_PORTABLE_RESTING_PLACE:
                             if (isAlternativeUse) {
                                 Player.instance.PickupEntity(entity);
                             } else {
@@ -333,7 +333,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.RestingPlace:
+                        case Types.PROPS_RESTING_PLACE:
                             // Without the rest popup the player rests for a fixed 6 in
                             // RestingData.
                             if (PopupRest.instance == null) {
@@ -343,15 +343,15 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.HidingPlace:
+                        case Types.PROPS_HIDDEN_PLACE:
                             Player.instance.ToEntity(entity);
                             return true;
 
-                        case (int)InteractiveType.Container:
+                        case Types.PROPS_CONTAINER:
                             TryOpenLock(entity as Container);
                             return true;
 
-                        case (int)InteractiveType.Campfire:
+                        case Types.PROPS_CAMPFIRE:
                             if (isAlternativeUse) {
                                 entity.Toggle(Player.instance);
                             } else {
@@ -359,7 +359,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.Radio:
+                        case Types.PROPS_RADIO:
                             if (isAlternativeUse) {
                                 Player.instance.PickupEntity(entity);
                             } else {
@@ -367,7 +367,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.Workbench:
+                        case Types.PROPS_WORKBENCH:
                             SceneUIManager.instance.OpenInteractionPanel("Workbench");
                             return true;
 
@@ -382,16 +382,16 @@ namespace fs {
                     }
 
 
-                case (int)GameEntityType.Undefined:
+                case Types.ENTITY_OBJECT:
                     return true;
 
 
-                case (int)GameEntityType.Static:
+                case Types.ENTITY_BASE:
                     switch (entity.subType) {
-                        case (int)StaticType.Undefined:
+                        case Types.BASE_MISC:
                             return true;
 
-                        case (int)StaticType.Door:
+                        case Types.BASE_DOOR:
                             Door door = entity as Door;
                             if (isAlternativeUse) {
                                 TryOpenLock(door);
@@ -406,7 +406,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)StaticType.UnderConstruction:
+                        case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
                             if (isAlternativeUse) {
                                 UnderConstructionObject obj = entity as UnderConstructionObject;
                                 bool success = obj.BuildIteration(Player.instance, Player.instance.buildingSkill, Player.instance.inventory);
@@ -419,7 +419,7 @@ namespace fs {
                     }
 
 
-                case (int)GameEntityType.Vehicle:
+                case Types.ENTITY_VEHICLE:
                     if (isAlternativeUse) {
                         SceneUIManager.instance.OpenInteractionPanel("Vehicle");
                     } else {
@@ -477,25 +477,25 @@ namespace fs {
             string btn1 = Control.isJoystick ? "(LB)" : string.Format("\"{0}\"", Control.GetText("action"));
             string btn2 = Control.isJoystick ? "(RT)" : string.Format("\"{0}\"", Control.GetText("fire1"));
             switch (entity.type) {
-                case (int)GameEntityType.Vehicle:
+                case Types.ENTITY_VEHICLE:
                     // In a vehicle only Exit is offered; outside, press drives and hold searches,
                     // which matches ProcessUseEntity's Vehicle branch.
                     return Player.instance.isInVehicle ? FormatActionHint(btn1, btn1, Tr.T("ui.action.exit"), null) : FormatActionHint(btn1, btn1, Tr.T("ui.action.drive"), Tr.T("ui.action.search"));
 
-                case (int)GameEntityType.Item:
+                case Types.ENTITY_ITEM:
                     return FormatActionHint(btn1, btn1, Tr.T("ui.action.pick_up"), null);
 
-                case (int)GameEntityType.NPC:
-                case (int)GameEntityType.Ally:
-                case (int)GameEntityType.Enemy:
+                case Types.ENTITY_NPC:
+                case Types.ENTITY_ANIMAL:
+                case Types.ENTITY_ENEMY:
                     NPC npc = entity as NPC;
                     if (npc.isDead) { return FormatActionHint(btn1, btn1, Tr.T("ui.action.search"), null); }
                     if (npc.canTalk) { return FormatActionHint(btn1, btn1, Tr.T("ui.action.talk"), null); }
                     break;
 
-                case (int)GameEntityType.Interactive:
+                case Types.ENTITY_PROPS:
                     switch (entity.subType) {
-                        case (int)InteractiveType.ResourceSource:
+                        case Types.PROPS_RESOURCE_SOURCE:
                             ResourceSource s = entity as ResourceSource;
                             ItemInfo resource = s.resource;
                             switch (s.resourceSourceType) {
@@ -526,28 +526,28 @@ namespace fs {
                                     return FormatActionHint(string.Empty, btn1, null, string.Format(Tr.T("ui.hint.extract"), resource.name));
                             }
 
-                        case (int)InteractiveType.RestingPlace:
+                        case Types.PROPS_RESTING_PLACE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.rest"), null);
 
-                        case (int)InteractiveType.SleepingBag:
+                        case Types.PROPS_PORTABLE_RESTING_PLACE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.rest"), Tr.T("ui.action.pick_up"));
 
-                        case (int)InteractiveType.HidingPlace:
+                        case Types.PROPS_HIDDEN_PLACE:
                             return FormatActionHint(btn1, btn1, Player.instance.isHidden ? Tr.T("ui.action.unhide") : Tr.T("ui.action.hide"), null);
 
-                        case (int)InteractiveType.Torch:
+                        case Types.PROPS_LIGHT_SOURCE:
                             return FormatActionHint(btn1, btn1, entity.isActivated ? Tr.T("ui.action.choke_fire") : Tr.T("ui.action.kindle_fire"), null);
 
-                        case (int)InteractiveType.Container:
+                        case Types.PROPS_CONTAINER:
                             Container cont = entity as Container;
                             bool blocked = cont != null && cont.isBlocked;
                             // Examine is offered on hold only for blocked containers.
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.search"), blocked ? Tr.T("ui.action.examine") : null);
 
-                        case (int)InteractiveType.Campfire:
+                        case Types.PROPS_CAMPFIRE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.examine"), entity.isActivated ? Tr.T("ui.action.choke_fire") : Tr.T("ui.action.kindle_fire"));
 
-                        case (int)InteractiveType.Radio:
+                        case Types.PROPS_RADIO:
                             Radio radio = entity as Radio;
                             // A radio with no charge adds the battery hint first. Its press hint
                             // is dropped because first becomes null, and FormatActionHint skips
@@ -558,19 +558,19 @@ namespace fs {
                             res.AddRange(FormatActionHint(btn1, btn1, radio.isCharged ? (radio.isActivated ? Tr.T("ui.action.off") : Tr.T("ui.action.on")) : null, Tr.T("ui.action.pick_up")));
                             return res;
 
-                        case (int)InteractiveType.Workbench:
+                        case Types.PROPS_WORKBENCH:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.use"), null);
 
                         default:
                             return res;
                     }
 
-                case (int)GameEntityType.Static:
+                case Types.ENTITY_BASE:
                     switch (entity.subType) {
-                        case (int)StaticType.Undefined:
+                        case Types.BASE_MISC:
                             return res;
 
-                        case (int)StaticType.Door:
+                        case Types.BASE_DOOR:
                             Door d = entity as Door;
                             if (d != null) {
                                 // Doors that are in motion are treated by the state they are
@@ -583,7 +583,7 @@ namespace fs {
                             }
                             return res;
 
-                        case (int)StaticType.UnderConstruction:
+                        case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
                             UnderConstructionObject c = entity as UnderConstructionObject;
                             res.AddRange(FormatActionHint(string.Empty, btn1, null, Tr.T("ui.action.build")));
                             string cancelBtn = Control.isJoystick ? "(B)" : string.Format("\"{0}\"", Control.GetText("cancel_under_construction"));

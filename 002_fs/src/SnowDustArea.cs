@@ -65,7 +65,7 @@ namespace fs
 		}
 
 		#region properties
-		public override int type { get { return ( int ) TriggerType.SnowDustArea; } }
+		public override int type { get { return Types.TRIGGER_SNOW_DUST_AREA; } }
 		#endregion
 	}
 }

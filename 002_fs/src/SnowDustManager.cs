@@ -49,7 +49,7 @@ namespace fs
 		#endregion
 
 		#region properties
-		public override int type { get { return ( int ) ManagerType.SnowDustManager; } }
+		public override int type { get { return Types.MANAGER_SNOW_DUST; } }
 		public static SnowDustManager instance { get { return s_instance; } }
 		#endregion
 	}

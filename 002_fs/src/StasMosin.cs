@@ -13,6 +13,6 @@ namespace fs
 			base.Awake();
 		}
 
-		public override int subType				{ get { return (int)PlayerType.StasMosin; } }
+		public override int subType				{ get { return Types.PLAYER_STAS; } }
 	}
 }

@@ -27,7 +27,7 @@ namespace fs
 
 		public override int type
 		{
-			get { return (int)ManagerType.Steamworks; }
+			get { return Types.MANAGER_STEAMWORKS; }
 		}
 
 		/// <summary>

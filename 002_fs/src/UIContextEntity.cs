@@ -26,7 +26,7 @@ namespace fs
 			// nothing.
 			switch (entity.type)
 			{
-			case EntityType.Furniture:
+			case Types.ENTITY_PROPS:
 				switch (entity.subType)
 				{
 				case FurnitureSubType.Bed:
@@ -51,7 +51,7 @@ namespace fs
 				}
 				break;
 				
-			case EntityType.Container:
+			case Types.ENTITY_BASE:
 				switch (entity.subType)
 				{
 				case ContainerSubType.Closet:

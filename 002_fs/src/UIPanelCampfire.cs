@@ -145,7 +145,7 @@ namespace fs
 			}
 			// Subtype 2 marks the campfire among Furnance entities. Any other entity is rejected
 			// before base Open, so the panel does not open for it.
-			if (e.type != EntityType.Furnance || e.subType != 2/*Campfire*/)
+			if (e.type != Types.ENTITY_PROPS || e.subType != Types.PROPS_CAMPFIRE)
 			{
 				Log.Error("Entity for UIPanelCampfire.Open must be an Campfire entity! Error emmiter: " + Tools.GetFullName(transform));
 				return;

@@ -14,14 +14,14 @@ namespace fs
         {
             get
             {
-                return (int)EntityType.Construction;
+                return Types.ENTITY_BASE;
             }
         }
         public override int subType
         {
             get
             {
-                return (int)ConstructionType.UnderConstruction;
+                return Types.BASE_UNDER_CONSTRUCTION_OBJECT;
             }
         }
 

@@ -822,7 +822,7 @@ namespace fs
 		public VehicleData vehicleData { get { return entityData as VehicleData; } }
 		public VehicleInfo vehicleInfo { get { return vehicleData.vehicleInfo; } }
 		
-		public override int type { get { return (int) EntityType.Vehicle; } }
+		public override int type { get { return Types.ENTITY_VEHICLE; } }
 		public override bool canHighlight { get { return true; } }
 		public override bool canUse { get { return true; } }
 		public override bool isDead { get { return Player.instance == null || Player.instance.parentVehicle == null || Player.instance.parentVehicle != this; } }

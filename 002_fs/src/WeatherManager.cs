@@ -1021,7 +1021,7 @@ namespace fs {
         public static float dayTime => s_instance == null ? 0.0f : s_instance.m_time;
         public static float sunIntensity => (s_instance == null || s_instance.m_sun == null) ? 0.0f : s_instance.m_sun.intensity;
         public static float phase => s_instance == null ? 0.0f : s_instance.m_phase;
-        public override int type => (int)ManagerType.WEATHER;
+        public override int type => Types.MANAGER_WEATHER;
 
         #endregion
     }
