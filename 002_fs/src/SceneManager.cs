@@ -907,7 +907,7 @@ namespace fs
 
 			// Game time runs fast during the activity. The scale is computed from 2 hours and
 			// reset to 1 on exit.
-			CoreManager.logicTimeScale = Tools.RealToWorldTime(Tools.HoursToSeconds(2.0f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(2.0f));
 
 			while (true)
 			{
@@ -1005,7 +1005,7 @@ namespace fs
 			}
 
 			m_pWorldMapMove = true;
-			CoreManager.logicTimeScale = Tools.RealToWorldTime(Tools.HoursToSeconds(0.2f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(0.2f));
 			m_pUpdateWorldMapMove = Coroutine.StartCoroutineWithResult(this, WorldMapProccess());
 			EmitSignal(ON_WORLD_MAP_MOVE_STARTED);
 
@@ -1159,7 +1159,7 @@ namespace fs
 			bool canceled = false;
 			string err = string.Empty;
 
-			CoreManager.logicTimeScale = Tools.RealToWorldTime(Tools.HoursToSeconds(2.0f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(2.0f));
 
 			while (true)
 			{

@@ -681,7 +681,7 @@ namespace fs
 		{
 			// Burns fuel rate × world time of this step × (1 + speed/50). At 50 m/s that is twice
 			// the idle rate. Idling in FreeRunning burns too.
-			m_pFuel -= m_pFuelConsumptionRate * Tools.RealToWorldTime( CoreManager.fixedDeltaTime * CoreManager.logicTimeScale ) * ( 1f + m_pRigidbody.velocity.magnitude / 50f );
+			m_pFuel -= m_pFuelConsumptionRate * WeatherManager.RealToWorldTime( CoreManager.fixedDeltaTime * CoreManager.logicTimeScale ) * ( 1f + m_pRigidbody.velocity.magnitude / 50f );
 			
 			if( m_pFuel <= 0 ) 
 			{
