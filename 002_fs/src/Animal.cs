@@ -561,7 +561,7 @@ namespace fs
 
                 // Unlocked doors, and doors with no lock, are simply toggled. The result of the
                 // toggle decides whether the way is clear.
-                if(door.lockedType == LockedType.Unlocked || door.lockType == LockType.None)
+                if(door.lockedType == LockedType.Unlocked || door.lockType == LockType.NoLock)
                 {
                     return door.Activate(ActivationType.Toggle);
                 }

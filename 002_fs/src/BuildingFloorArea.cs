@@ -114,13 +114,13 @@ namespace fs
 			{
 				switch (entity.subType)
 				{
-					case ConstructionType.UNDER_CONSTRUCTION:
+					case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
 						UnderConstructionObject i = entity as UnderConstructionObject;
 
 						if (!i.allowedPlacingInBuilding)
 							return;
 						break;
-					case ConstructionType.CONSTRUCTION:
+					case Types.BASE_CONSTRUCTION_OBJECT:
 						ConstructionObject c = entity as ConstructionObject;
 
 						if (!c.allowedPlacingInBuilding)
@@ -174,13 +174,13 @@ namespace fs
 			{
 				switch (entity.subType)
 				{
-					case ConstructionType.UNDER_CONSTRUCTION:
+					case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
 						UnderConstructionObject i = entity as UnderConstructionObject;
 
 						if (!i.allowedPlacingInBuilding)
 							return;
 						break;
-					case ConstructionType.CONSTRUCTION:
+					case Types.BASE_CONSTRUCTION_OBJECT:
 						ConstructionObject c = entity as ConstructionObject;
 
 						if (!c.allowedPlacingInBuilding)

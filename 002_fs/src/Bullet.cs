@@ -94,13 +94,13 @@ namespace fs
 
 				switch (player.activeWeapon.weaponData.weaponClass)
 				{
-					case WeaponClass.HUMAN_FIREARM:
+					case Types.WEAPON_CLASS_FIREARM:
 						skill	= player.firearmWeaponSkill;
 						break;
-					case WeaponClass.HUMAN_TECH:
+					case Types.WEAPON_CLASS_TECH:
 						skill	= player.techWeaponSkill;
 						break;
-					case WeaponClass.HUMAN_BIO:
+					case Types.WEAPON_CLASS_BIO:
 						skill	= player.bioWeaponSkill;
 						break;
 				}

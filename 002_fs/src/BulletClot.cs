@@ -5,7 +5,7 @@ namespace fs
 	[AddComponentMenu("Northwind Games/Bullet/Clot")]
 	public class BulletClot : Bullet
 	{
-		public override int subType								{ get { return BulletType.CLOT; } }
+		public override int subType								{ get { return Types.BULLET_CLOT; } }
 
 		public override void Spawn(BaseEntityData data)
 		{

@@ -5,7 +5,7 @@ namespace fs
 	[AddComponentMenu("Northwind Games/Bullet/Gun Powder")]
 	public class BulletGunPowder : Bullet
 	{
-		public override int subType								{ get { return BulletType.GUNPOWDER; } }
+		public override int subType								{ get { return Types.BULLET_GUNPOWDER; } }
 
 		public override void Spawn(BaseEntityData data)
 		{

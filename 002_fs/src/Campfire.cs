@@ -149,9 +149,10 @@ namespace fs {
 					baseEntityData.CreateOnDespawnData(),
 					position,
 					rotation,
+					parameters: null,
 					floor: floor,
-					spawnChangeScale: spawnChangeScale,
-					spawnScale: spawnScale
+					changeScale: spawnChangeScale,
+					scale: spawnScale
 					);
 
 				// Return at once; the entity must not process aura hits after it despawns.

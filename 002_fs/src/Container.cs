@@ -27,7 +27,7 @@ namespace fs {
 				case LockType.Key: {
 					// A uid key opens only on an exact lockUid match. An item key opens only when
 					// its item id equals lockId.
-					if (keyType == KeyType.Uid && data.picklockMethod == PicklockMethod.Uid) {
+					if (keyType == KeyType.Code && data.picklockMethod == PicklockMethod.Uid) {
 						if (lockUid == data.uid) {
 							lockedType = LockedType.Unlocked;
 							return true;
@@ -45,7 +45,7 @@ namespace fs {
 							// locks use up one resource of tool 610036; other key locks use up one
 							// unit of tool 610035.
 							if (data.level >= lockLevel) {
-								if (keyType == KeyType.Uid || keyType == KeyType.ElectronicKeyId) {
+								if (keyType == KeyType.Code || keyType == KeyType.ElectronicKeyId) {
 									if (data.item.id == 610036 && data.item.DecreaseResource(1)) {
 										lockedType = LockedType.Unlocked;
 										return true;

@@ -94,7 +94,7 @@ namespace fs {
 			// Each list is cleared before refilling, so calling Deserialize again replaces content
 			// instead of appending.
 			m_pChecksList.Clear();
-			Value v = null;
+			Value v = default(Value);
 			ValueList list = null;
 			if(dict.TryGetValue("checks_list", out v)) {
 				list = v.ToList();

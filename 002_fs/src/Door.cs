@@ -170,7 +170,7 @@ namespace fs
                     {
                         // Manual picking of a KeyId lock succeeds when the supplied uid matches
                         // the world value stored under lockUid.
-                        if (keyType == KeyType.KeyId && data.picklockMethod == PicklockMethod.ManualPicklock)
+                        if (keyType == KeyType.KeyId && data.picklockMethod == PicklockMethod.Uid)
                         {
                             WorldData worldData = WorldData.instance;
                             if (worldData != null) {

@@ -130,7 +130,7 @@ public abstract class Entity : BaseEntity, IHitable {
     protected virtual void UpdateVisibility() {}
 
     protected virtual void SetVisibilityImmediately(bool v) {
-        m_pVisibility = v ? VisibilityType.Visible : VisibilityType.Hidden;
+        m_pVisibility = v ? VisibilityType.Visible : VisibilityType.Invisible;
         UpdateVisible();
     }
 

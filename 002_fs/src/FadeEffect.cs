@@ -100,7 +100,7 @@ namespace fs
 				StopCoroutine("Fading");
 			}
 
-			m_pFadeType = v ? FadeEffectType.FadeOut : FadeEffectType.FadeIn;
+			m_pFadeType = v ? FadeEffectType.Out : FadeEffectType.In;
 			m_pFadingTime = time;
 			// Calculate the time point for animation progress
 			if (prevFadeType == FadeEffectType.None)
@@ -109,7 +109,7 @@ namespace fs
 			}
 			else
 			{
-				m_pTimePassed = (m_pFadeType == FadeEffectType.FadeOut) ? time * m_pFadeScreen.alpha : (1f - m_pFadeScreen.alpha) * time;
+				m_pTimePassed = (m_pFadeType == FadeEffectType.Out) ? time * m_pFadeScreen.alpha : (1f - m_pFadeScreen.alpha) * time;
 			}
 			StartCoroutine("Fading");
 
@@ -294,7 +294,7 @@ namespace fs
 
 			while (m_pTimePassed < m_pFadingTime)
 			{
-				if (m_pFadeType == FadeEffectType.FadeOut)
+				if (m_pFadeType == FadeEffectType.Out)
 				{
 					m_pFadeScreen.alpha = m_pTimePassed / m_pFadingTime;
 				}
@@ -308,7 +308,7 @@ namespace fs
 				m_pTimePassed += CoreManager.realDeltaTime;
 			}
 
-			if (m_pFadeType == FadeEffectType.FadeOut)
+			if (m_pFadeType == FadeEffectType.Out)
 			{
 				m_pFadeScreen.alpha = 1f;
 			}

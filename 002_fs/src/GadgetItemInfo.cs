@@ -4,6 +4,8 @@ namespace fs
 {
     public class GadgetItemInfo : ItemInfo
     {
+        public const int FLASHLIGHT = Types.GADGET_FLASHLIGHT;
+
         protected int m_pGadgetType;
 
         public GadgetItemInfo(int id,ValueDictionary parameters) : base(id, parameters)

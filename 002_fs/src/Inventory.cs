@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using pb;
-using pb.ECSystem;
 using UnityEngine;
 
 namespace fs
@@ -298,7 +296,7 @@ namespace fs
         /// on top of 10 is 16, against the limit. A carriedWeight or item weight of -1 turns the
         /// check off.
         /// </summary>
-        public bool CanAdd(InventoryItem item, int quantity, bool weightCheck)
+        public bool CanAdd(InventoryItem item, int quantity, bool weightCheck = true)
         {
             if (quantity < 0)
                 return false;
@@ -309,7 +307,7 @@ namespace fs
             return true;
         }
 
-        public bool CanAdd(InventoryItem item, bool weightCheck)
+        public bool CanAdd(InventoryItem item, bool weightCheck = true)
         {
             if (weightCheck == true && m_pEntityData.carriedWeight != -1 && item.weight != -1 && weight + item.weight > m_pEntityData.carriedWeight)
                 return false;

@@ -1,4 +1,3 @@
-using pb.ECSystem;
 using UnityEngine;
 
 namespace fs
@@ -85,7 +84,7 @@ namespace fs
         /// Returns false and changes nothing if CanEquip rejects the item. A null inventoryItem
         /// passes CanEquip, so its slot assignment here throws.
         /// </summary>
-        public bool Equip(InventoryItem inventoryItem, Item item)
+        public bool Equip(InventoryItem inventoryItem, Item item = null)
         {
             if (CanEquip(inventoryItem) == false)
                 return false;

@@ -162,12 +162,12 @@ public abstract class Item : Entity
         if (parameters.TryGetValue("quantity", out value))
         {
             // explicit value
-            if (value.type == Value.Type.Int)
+            if (value.type == Value.TYPE_INTEGER)
             {
                 itemData.quantity = (int)value;
             }
             // ranged value
-            else if (value.type == Value.Type.IntRange)
+            else if (value.type == Value.TYPE_VECTOR2I)
             {
                 itemData.quantity = UnityEngine.Random.Range(value.ToVector2i().x, value.ToVector2i().y);
             }
@@ -178,12 +178,12 @@ public abstract class Item : Entity
         if (parameters.TryGetValue("max_resource", out value))
         {
             // relative value
-            if (value.type == Value.Type.Float)
+            if (value.type == Value.TYPE_FLOAT)
             {
                 itemData.maxResource = Mathf.RoundToInt(value.ToFloat() * itemData.maxResource);
             }
             // ranged value
-            else if (value.type == Value.Type.FloatRange)
+            else if (value.type == Value.TYPE_VECTOR2)
             {
                 itemData.maxResource = Mathf.RoundToInt(UnityEngine.Random.Range(value.ToVector2().x, value.ToVector2().y) * itemData.maxResource);
             }
@@ -192,14 +192,14 @@ public abstract class Item : Entity
         if (parameters.TryGetValue("resource", out value))
         {
             // relative value
-            if (value.type == Value.Type.Float)
+            if (value.type == Value.TYPE_FLOAT)
             {
                 // The factor is a fraction of maxResource: 0.25 of 80 rounds to 20. Nothing clamps
                 // the result to maxResource.
                 itemData.resource = Mathf.RoundToInt(value.ToFloat() * itemData.maxResource);
             }
             // ranged value
-            else if (value.type == Value.Type.FloatRange)
+            else if (value.type == Value.TYPE_VECTOR2)
             {
                 itemData.resource = Mathf.RoundToInt(UnityEngine.Random.Range(value.ToVector2().x, value.ToVector2().y) * itemData.maxResource);
             }
@@ -208,12 +208,12 @@ public abstract class Item : Entity
         if (parameters.TryGetValue("energy_resource", out value))
         {
             // relative value
-            if (value.type == Value.Type.Float)
+            if (value.type == Value.TYPE_FLOAT)
             {
                 itemData.energyResource = Mathf.RoundToInt(value.ToFloat() * itemData.maxEnergyResource);
             }
             // ranged value
-            else if (value.type == Value.Type.FloatRange)
+            else if (value.type == Value.TYPE_VECTOR2)
             {
                 itemData.energyResource = Mathf.RoundToInt(UnityEngine.Random.Range(value.ToVector2().x, value.ToVector2().y) * itemData.maxEnergyResource);
             }

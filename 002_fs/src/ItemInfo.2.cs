@@ -63,3 +63,47 @@ namespace fs
 		}
 	}
 }
+
+namespace fs
+{
+	/// <summary>
+	/// These kinds add no members of their own; the kind is told by the class alone.
+	/// </summary>
+	public class BagItemInfo : ItemInfo
+	{
+		public BagItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
+		{
+		}
+	}
+
+	public class PotItemInfo : ItemInfo
+	{
+		public PotItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
+		{
+		}
+	}
+
+	public class ContainerItemInfo : ItemInfo
+	{
+		public ContainerItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
+		{
+		}
+	}
+
+	public class UniqueItemInfo : ItemInfo
+	{
+		public UniqueItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
+		{
+		}
+	}
+
+	/// <summary>
+	/// The drain time is ItemInfo's energy_consumption_time.
+	/// </summary>
+	public class FlashlightItemInfo : GadgetItemInfo
+	{
+		public FlashlightItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
+		{
+		}
+	}
+}

@@ -10,6 +10,20 @@ namespace fs
     /// </summary>
     public class ItemInfo : EntityInfo
     {
+		// Item kinds (the info's sub type), as InfoManager builds the infos.
+		public const int SUBTYPE_WEAPON = Types.ITEM_WEAPON;
+		public const int SUBTYPE_GADGET = Types.ITEM_GADGET;
+		public const int SUBTYPE_USABLE = Types.ITEM_USABLE;
+		public const int SUBTYPE_AMMO = Types.ITEM_AMMO;
+		public const int SUBTYPE_ARMOR = Types.ITEM_ARMOR;
+		public const int SUBTYPE_BAG = Types.ITEM_BAG;
+		public const int SUBTYPE_UNIQUE = Types.ITEM_UNIQUE;
+		public const int SUBTYPE_MISC = Types.ITEM_MISC;
+		public const int SUBTYPE_EXPLOSIVE = Types.ITEM_EXPLOSIVE;
+		public const int SUBTYPE_NOTES = Types.ITEM_NOTE;
+		public const int SUBTYPE_POT = Types.ITEM_POT;
+		public const int SUBTYPE_CONTAINER = Types.ITEM_CONTAINER;
+
 		protected int m_pWeight;
 		protected bool m_pStoredSeparately;
 		protected int m_pResource;

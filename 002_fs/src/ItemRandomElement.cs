@@ -65,11 +65,11 @@ public sealed class ItemRandomElement
         // (2,4) yields 2 to 4.
         v = m_pQuantity[UnityEngine.Random.Range(0, m_pQuantity.Count)];
         int quantity = 0;
-        if (v.type == Value.Type.Int)
+        if (v.type == Value.TYPE_INTEGER)
         {
             quantity = (int)v;
         }
-        else if (v.type == Value.Type.IntRange)
+        else if (v.type == Value.TYPE_VECTOR2I)
         {
             quantity = UnityEngine.Random.Range(v.ToVector2i().x, v.ToVector2i().y + 1);
         }
@@ -105,33 +105,33 @@ public sealed class ItemRandomElement
 
                 // determine resource
                 v = m_pResource[UnityEngine.Random.Range(0, m_pResource.Count)];
-                if (v.type == Value.Type.Float)
+                if (v.type == Value.TYPE_FLOAT)
                 {
                     resource = (float)v;
                 }
-                else if (v.type == Value.Type.FloatRange)
+                else if (v.type == Value.TYPE_VECTOR2)
                 {
                     resource = UnityEngine.Random.Range(v.ToVector2().x, v.ToVector2().y);
                 }
 
                 // determine max resource
                 v = m_pMaxResource[UnityEngine.Random.Range(0, m_pMaxResource.Count)];
-                if (v.type == Value.Type.Float)
+                if (v.type == Value.TYPE_FLOAT)
                 {
                     maxResource = (float)v;
                 }
-                else if (v.type == Value.Type.FloatRange)
+                else if (v.type == Value.TYPE_VECTOR2)
                 {
                     maxResource = UnityEngine.Random.Range(v.ToVector2().x, v.ToVector2().y);
                 }
 
                 // determine energy resource
                 v = m_pEnergyResource[UnityEngine.Random.Range(0, m_pEnergyResource.Count)];
-                if (v.type == Value.Type.Float)
+                if (v.type == Value.TYPE_FLOAT)
                 {
                     energyResource = (float)v;
                 }
-                else if (v.type == Value.Type.FloatRange)
+                else if (v.type == Value.TYPE_VECTOR2)
                 {
                     energyResource = UnityEngine.Random.Range(v.ToVector2().x, v.ToVector2().y);
                 }

@@ -36,7 +36,7 @@ public sealed class ItemRandomScheme : List<Pair<ItemRandomElement, float>>
     {
         items = new List<ItemData>();
 
-        if (IsEmpty())
+        if (Count == 0)
             return false;
 
         List<ItemData> list;

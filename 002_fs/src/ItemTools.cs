@@ -333,8 +333,8 @@ namespace fs
 					continue;
 				}
 
-				itemResource.resource = data.GetValue<int> ("resource");
-				itemResource.maxResource = data.GetValue<int> ("max_resource");
+				itemResource.resource = data.GetValue<int> ("resource", 0);
+				itemResource.maxResource = data.GetValue<int> ("max_resource", 0);
 				itemResource.resourceFactor = itemResource.maxResourceFactor = 1f;
 
 				var quantity = data.GetValue<int> ("quantity", 1); 

@@ -146,9 +146,10 @@ namespace fs {
 					baseEntityData.CreateOnDespawnData(),
 					position,
 					rotation,
+					parameters: null,
 					floor: floor,
-					spawnChangeScale: spawnChangeScale,
-					spawnScale: spawnScale
+					changeScale: spawnChangeScale,
+					scale: spawnScale
 					);
 
 				ObjectTools.DespawnBaseEntity(this);

@@ -493,6 +493,10 @@ namespace fs
     public class ConstructionObjectInfo
     : EntityInfo
     {
+        public const int MISC = Types.CONSTRUCTION_MISC;
+        public const int BUILDING = Types.CONSTRUCTION_BUILDING;
+        public const int BARRAGE = Types.CONSTRUCTION_BARRAGE;
+
         public ConstructionObjectInfo(int id, ValueDictionary parameters)
         : base(id, parameters)
         {
@@ -840,6 +844,11 @@ namespace fs
     public class ResourceSourceInfo
     : PropsInfo
     {
+        /// <summary>
+        /// Extracted by hand, with no tool.
+        /// </summary>
+        public const int TOOL_HANDS = Types.TOOL_CLASS_NONE;
+
         public ResourceSourceInfo(int id, ValueDictionary parameters)
         : base(id, parameters)
         {

@@ -911,7 +911,7 @@ namespace fs
                     }
                 }
                 // Steamworks fishing stats - THIS IS ONLY WHERE THE RELATED FISHING ACTION HAPPENS
-                if( data.tool != null && data.tool.toolClass == (int)ToolClass.FishingPole)
+                if( data.tool != null && data.tool.toolClass == Types.TOOL_CLASS_FISH)
                 {
                     if (SteamworksManager.statsValid)
                     {
@@ -1065,19 +1065,19 @@ namespace fs
                 {
                     switch (activeWeapon.weapon.weaponClass)
                     {
-                        case (int)WeaponClass.Melee:
+                        case Types.WEAPON_CLASS_MELEE:
                             if (m_pSwitchWeaponMelee != null)
                             {
                                 AudioManager.PlayEffect(m_pSwitchWeaponMelee);
                             }
                             break;
-                        case (int)WeaponClass.Technological:
+                        case Types.WEAPON_CLASS_TECH:
                             if (m_pSwitchWeaponTech != null)
                             {
                                 AudioManager.PlayEffect(m_pSwitchWeaponTech);
                             }
                             break;
-                        case (int)WeaponClass.Firearm:
+                        case Types.WEAPON_CLASS_FIREARM:
                             if (m_pSwitchWeaponFirearm != null)
                             {
                                 AudioManager.PlayEffect(m_pSwitchWeaponFirearm);
@@ -1161,7 +1161,7 @@ namespace fs
                     // Handguns hang from the hand pivot with their own fixed rotation, and every
                     // other weapon with none.
                     ItemTools.AttachTo(m_handsPivots[1], slot.item, Vector3.zero,
-                        weapon.type == (int)ItemType.Weapon && weapon.subType == (int)WeaponType.Handgun ? C_PISTOL_PIVOT_ANGLE : Quaternion.identity);
+                        weapon.type == Types.ITEM_WEAPON && weapon.subType == Types.WEAPON_PISTOLET ? C_PISTOL_PIVOT_ANGLE : Quaternion.identity);
                     if (activate || isActive)
                     {
                         ActivateWeapon(slot, true);
@@ -1270,7 +1270,7 @@ namespace fs
 
                 // This assumes every gadget's info is a GadgetItemInfo.
                 GadgetItemInfo itemInfo = gadget.info as GadgetItemInfo;
-                if (itemInfo.gadgetType == (int)GadgetType.Flashlight)
+                if (itemInfo.gadgetType == Types.GADGET_FLASHLIGHT)
                 {
                     EquipFlashlight(slot, gadget, signal);
                 }
@@ -1673,7 +1673,7 @@ namespace fs
             for (int i = 0; i < items.Count; ++i)
             {
                 // Picking up a note records it with the current game time.
-                if (items[i].type == (int)ItemType.Note)
+                if (items[i].type == Types.ITEM_NOTE)
                 {
                     WorldData.instance.SetNote((items[i].info as NoteItemInfo).noteId, WeatherManager.gameTime, (ValueDictionary)null);
                 }
@@ -2919,7 +2919,7 @@ namespace fs
         {                                                                
             // Digging needs a spade. The ray starts 0.25 above the feet and looks 1 unit down for
             // bare terrain outside buildings.
-            if (activeWeapon == null || activeWeapon.toolClass != (int)ToolClass.Spade)
+            if (activeWeapon == null || activeWeapon.toolClass != Types.TOOL_CLASS_DIG)
                 return false;
 
             if (Physics.Raycast(position + Vector3.up * C_WALL_VISION_THRESHOLD, Vector3.down, out m_pGenericHit, 1f, Consts.LM_FLOOR) &&
@@ -3148,7 +3148,7 @@ namespace fs
                         // (3, 1, 3).
                         PlayerPositionType loadPosType = (PlayerPositionType)PlayerGameData.instance.loadedPlayerPosition["player_position_type"].ToInt();
                         Spawn spawn;
-                        if(loadPosType == PlayerPositionType.Point)
+                        if(loadPosType == PlayerPositionType.Spawn)
                         {
                             spawn = SceneManager.instance.GetRandomSpawnPlayerPoint();
                         }
@@ -3161,7 +3161,7 @@ namespace fs
                             spawn = SceneManager.instance.GetEntrySpawn(WorldData.instance.currentScene.info.GetRandomEntryPoint().uid);
                         }
 
-                        if(spawn == null && loadPosType != PlayerPositionType.Point)
+                        if(spawn == null && loadPosType != PlayerPositionType.Spawn)
                         {
                             spawn = SceneManager.instance.GetRandomSpawnPlayerPoint();
                         }
@@ -3662,7 +3662,7 @@ namespace fs
                         // Extraction needs a resource that asks for a tool class and an equipped
                         // weapon of exactly that class.
                         if (slot != null && slot.isEquiped && 
-                            resource.toolClass != (int)ToolClass.None &&
+                            resource.toolClass != Types.TOOL_CLASS_NONE &&
                             slot.toolClass == resource.toolClass)
                         {
                             ExtractResourceData extractData = new ExtractResourceData(this, resource, slot, gatheringSkill, 0f);
@@ -3767,7 +3767,7 @@ namespace fs
             ShotResult result;
             // -1 means unarmed and 0x06 means thrown, as produced by GetActiveWeaponType.
             int weaponType = GetActiveWeaponType();
-            if (weaponType != -1 && weaponType != (int)WeaponType.Melee && weaponType != 0x06)
+            if (weaponType != -1 && weaponType != Types.WEAPON_MELEE && weaponType != 0x06)
             {
                 result = activeWeapon.weapon.Shot(m_pTarget);
             }
@@ -3776,7 +3776,7 @@ namespace fs
                 // Unarmed
                 result = new ShotResult(stamina >= 6f, string.Empty, 0);
             }
-            else if (weaponType == (int)WeaponType.Melee)
+            else if (weaponType == Types.WEAPON_MELEE)
             {
                 result = new ShotResult(stamina >= activeWeapon.weaponData.staminaConsumption, string.Empty, 0);
             }
@@ -3884,7 +3884,7 @@ namespace fs
             if (m_pTarget.target != null || m_pAimTarget == null) return false;
 
             ResourceSource resource = m_pAimTarget as ResourceSource;
-            return resource != null && resource.toolClass == (int)ToolClass.Axe && activeWeapon.toolClass == (int)ToolClass.Axe;
+            return resource != null && resource.toolClass == Types.TOOL_CLASS_WOOD && activeWeapon.toolClass == Types.TOOL_CLASS_WOOD;
         }
 
         /// <summary>
@@ -4066,8 +4066,8 @@ namespace fs
 
             switch (weapon.weaponType)
             {
-                case (int)WeaponType.Melee: return 2;
-                case (int)WeaponType.Handgun: return 3;
+                case Types.WEAPON_MELEE: return 2;
+                case Types.WEAPON_PISTOLET: return 3;
                 case 6: // Thrown
                     return 1;
                 default: return 4;

@@ -54,26 +54,26 @@ namespace fs
 
 		protected List<CraftingRecipe> m_pLearnedCraftRecipes = new List<CraftingRecipe>();
 
-		protected InventorySlot m_pArmorBodySlot = new InventorySlot((int) InventoryGrid.SlotType.Armor, (int) BodyArmorClass.Body);
-		protected InventorySlot m_pArmorHeadSlot = new InventorySlot((int)InventoryGrid.SlotType.Armor, (int) BodyArmorClass.Head);
-		protected InventorySlot m_pWeapon1Slot = new InventorySlot((int)InventoryGrid.SlotType.Weapon);
-		protected InventorySlot m_pWeapon2Slot = new InventorySlot((int)InventoryGrid.SlotType.Weapon);
+		protected InventorySlot m_pArmorBodySlot = new InventorySlot(Types.ITEM_ARMOR, Types.ARMOR_BODY);
+		protected InventorySlot m_pArmorHeadSlot = new InventorySlot(Types.ITEM_ARMOR, Types.ARMOR_HEAD);
+		protected InventorySlot m_pWeapon1Slot = new InventorySlot(Types.ITEM_WEAPON);
+		protected InventorySlot m_pWeapon2Slot = new InventorySlot(Types.ITEM_WEAPON);
 		protected InventorySlot[] m_pGadgets = new InventorySlot[]
 		{
-			new InventorySlot((int)InventoryGrid.SlotType.Gadget),
-			new InventorySlot((int)InventoryGrid.SlotType.Gadget),
-			new InventorySlot((int)InventoryGrid.SlotType.Gadget)
+			new InventorySlot(Types.ITEM_GADGET),
+			new InventorySlot(Types.ITEM_GADGET),
+			new InventorySlot(Types.ITEM_GADGET)
 		};
 		protected InventorySlot[] m_pBags = new InventorySlot[]
 		{
-			new InventorySlot((int)InventoryGrid.SlotType.Bag),
-			new InventorySlot((int)InventoryGrid.SlotType.Bag),
-			new InventorySlot((int)InventoryGrid.SlotType.Bag)
+			new InventorySlot(Types.ITEM_BAG),
+			new InventorySlot(Types.ITEM_BAG),
+			new InventorySlot(Types.ITEM_BAG)
 		};
 		protected InventorySlot[] m_pItems = new InventorySlot[]
 		{
-			new InventorySlot(new int[] { (int) CategoryType.UsableItem }),
-			new InventorySlot(new int[] { (int) CategoryType.UsableItem })
+			new InventorySlot(new int[] { Types.ITEM_USABLE }),
+			new InventorySlot(new int[] { Types.ITEM_USABLE })
 		};
 		protected InventorySlot m_pActiveWeapon;
 		protected int m_pActiveItem;
@@ -1126,26 +1126,26 @@ namespace fs
 					switch( m_pActiveWeapon.weaponData.weaponClass )
 					{
 						//Биооружие
-						case BaseWeaponClass.Bio:
+						case Types.WEAPON_CLASS_BIO:
 							s = playerInfo.bioSkillFactor * bioWeapon;
 							break;
 						//Огнестрельное
-						case BaseWeaponClass.Firearm:
+						case Types.WEAPON_CLASS_FIREARM:
 							s = playerInfo.firearmSkillFactor * firearmWeapon;
 							break;
 						//Рукопашное
-						case BaseWeaponClass.Melee:
+						case Types.WEAPON_CLASS_MELEE:
 							// Melee and unarmed damage are cut by the summed condition penalties
 							// from burns, fractures and fatigue.
 							d *= 1.0f - meleeAffectionTotal;
 							s = playerInfo.meleeSkillFactor * meleeWeapon + playerInfo.strengthMeleeSkillFactor * strength;
 							break;
 						//Техническое
-						case BaseWeaponClass.Tech:
+						case Types.WEAPON_CLASS_TECH:
 							s = playerInfo.techSkillFactor * techWeapon;
 							break;
 						//Взрывчатое
-						case BaseWeaponClass.Explosive:
+						case Types.WEAPON_CLASS_EXPLOSIVES:
 							s = playerInfo.explosivesSkillFactor * explosives;
 							break;
 					}
@@ -1183,7 +1183,7 @@ namespace fs
 			get {
 				if( m_pActiveWeapon != null )
 				{
-					if( m_pActiveWeapon.weaponData.weaponType == BaseWeaponType.Melee )
+					if( m_pActiveWeapon.weaponData.weaponType == Types.WEAPON_MELEE )
 						return ArmedType.Melee;
 					else
 						return ArmedType.BulletWeapon;
@@ -1210,7 +1210,7 @@ namespace fs
 
 				// Melee weapons can only extend the hit range beyond the character's base, never
 				// shorten it.
-				if( m_pActiveWeapon != null && m_pActiveWeapon.weaponData.weaponType == BaseWeaponType.Melee )
+				if( m_pActiveWeapon != null && m_pActiveWeapon.weaponData.weaponType == Types.WEAPON_MELEE )
 					v = Mathf.Max( v, m_pActiveWeapon.weaponData.range );
 					
 				return v;

@@ -310,9 +310,9 @@ namespace fs {
                                     // Gathering happens only on the alternative (hold) use. A
                                     // plain press does nothing but still counts as handled.
                                     if (isAlternativeUse) {
-                                        // A resource with ToolClass.None is extracted with a null
+                                        // A resource with Types.TOOL_CLASS_NONE is extracted with a null
                                         // tool.
-                                        if (source.toolClass != ToolClass.None) {
+                                        if (source.toolClass != Types.TOOL_CLASS_NONE) {
                                             tool = Player.instance.inventory.FindByToolClass(source.toolClass);
                                             if (tool == null) {
                                                 SceneUIManager.ShowMessage(string.Format(Tr.T("ui.message.you_dont_have"), StringTools.ToolClassToString(source.toolClass)));
@@ -440,7 +440,7 @@ namespace fs {
             // Broken locks only show a message and never open.
             if (l.lockType == LockType.Broken) {
                 SceneUIManager.ShowMessage(Tr.T("ui.hint.lock_broken"));
-            } else if (l.lockedType == LockedType.None || l.lockType == LockType.None) {
+            } else if (l.lockedType == LockedType.Unlocked || l.lockType == LockType.NoLock) {
                 if (l is Door) {
                     (l as Door).Toggle(Player.instance);
                 } else if (l is Container) {
@@ -507,14 +507,14 @@ namespace fs {
                                     // The chop hint requires the active weapon to be equipped and
                                     // to have exactly the source's tool class. A source with no
                                     // tool class always shows the need-axe message.
-                                    if (weapon == null || !weapon.isEquiped || s.toolClass == ToolClass.None || weapon.toolClass != s.toolClass) {
+                                    if (weapon == null || !weapon.isEquiped || s.toolClass == Types.TOOL_CLASS_NONE || weapon.toolClass != s.toolClass) {
                                         res.Add(string.Format(Tr.T("ui.message.you_need_axe"), resource.name));
                                         return res;
                                     }
                                     return FormatActionHint(btn2, string.Empty, Tr.T("ui.action.chop_tree"), null);
 
                                 default:
-                                    if (s.toolClass != ToolClass.None) {
+                                    if (s.toolClass != Types.TOOL_CLASS_NONE) {
                                         InventoryItem tool = Player.instance.inventory.FindByToolClass(s.toolClass);
                                         if (tool == null) {
                                             res.Add(string.Format(Tr.T("ui.hint.you_need_to_gather"), StringTools.ToolClassToString(s.toolClass), resource.name));

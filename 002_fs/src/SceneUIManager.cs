@@ -501,9 +501,9 @@ namespace fs
 			// silently accepted.
 			switch (item.usableType)
 			{
-				case UsableItemType.Drink: PlaySound("use_drink"); successSound = true; break;
-				case UsableItemType.Food: PlaySound("use_food"); successSound = true; break;
-				case UsableItemType.Medicament: PlaySound("use_medicament"); successSound = true; break;
+				case Types.USABLE_DRINK: PlaySound("use_drink"); successSound = true; break;
+				case Types.USABLE_FOOD: PlaySound("use_food"); successSound = true; break;
+				case Types.USABLE_MED: PlaySound("use_medicament"); successSound = true; break;
 			}
 
 			if (successSound) ShowMessage(string.Format(Tr.T("ui.message.item_consumed"), item.name));

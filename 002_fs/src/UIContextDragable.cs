@@ -25,7 +25,7 @@ namespace fs
 				if (player != null && item.inventory == player.inventory) //player is owner
 				{
 					//Player is able to change weapon
-					if (dragableItem.item.type == ItemType.Weapon || dragableItem.item.isThrowable)
+					if (dragableItem.item.type == Types.ITEM_WEAPON || dragableItem.item.isThrowable)
 					{
 						InventorySlot slot = dragableItem.item.slot;
 						// Weapon slots toggle the active weapon; the second argument is true only
@@ -103,12 +103,12 @@ namespace fs
 					AddAction(Tr.T("ui.action.cook"), CookItem, true);
 				}
 				//cooking pot
-				else if (item.type == ItemType.CookingPot && panel.rawSlot.item != null && panel.rawSlot.item.requirePot && panel.potSlot.item == null)
+				else if (item.type == Types.ITEM_POT && panel.rawSlot.item != null && panel.rawSlot.item.requirePot && panel.potSlot.item == null)
 				{
 					AddAction(string.Format(Tr.T("ui.action.place_in_fireplace"), panel.slotsEntity.name), PlaceCookingPot, true);
 				}
 				//cooking container
-				else if (item.type == ItemType.CookingContainer && panel.rawSlot.item != null && panel.rawSlot.item.requiredContainers.Length > 0)
+				else if (item.type == Types.ITEM_CONTAINER && panel.rawSlot.item != null && panel.rawSlot.item.requiredContainers.Length > 0)
 				{
 					bool isCompatible = false;
 					// The container must match one of the raw item's required container ids by id.

@@ -139,7 +139,7 @@ namespace fs
 
                     // Resource is shown only for separately stored items, except the
                     // DifferentlyStored subtype; a live item shows current/max, e.g. "30/100".
-                    if (itemInfo.storedSeparately && itemInfo.subType != (int)ItemSubtype.DifferentlyStored) {
+                    if (itemInfo.storedSeparately && itemInfo.subType != Types.ITEM_NOTE) {
                         AddStat (false, Tr.T ("string.resource") + ": " + (m_pItem != null ? m_pItem.resource + "/" + m_pItem.maxResource : m_pInfo.resource.ToString()));
                     }
 
@@ -150,7 +150,7 @@ namespace fs
                     }
 
                     switch (itemInfo.subType) {
-                    case (int)ItemSubtype.WeaponGun:
+                    case Types.ITEM_WEAPON:
                         WeaponItemInfo weaponInfo = itemInfo as WeaponItemInfo;
                         // Per-instance weapon data, when present, overrides the base info values
                         // for every stat except bullet speed, ammo type and multi-bullet count.
@@ -164,25 +164,25 @@ namespace fs
                         AddStat (true, Tr.T ("string.damage") + ": " + (weaponData == null ? weaponInfo.damage : weaponData.damage) + (weaponInfo.multiBullets ? " x" + weaponInfo.multiBulletsCount : string.Empty));
                         AddStat (true, Tr.T ("string.range") + ": " + (weaponData == null ? weaponInfo.range : weaponData.range));
                         AddStat (true, Tr.T ("string.noise_distance") + ": " + (weaponData == null ? weaponInfo.noiseDistance : weaponData.noiseDistance));
-                        if (weaponInfo.weaponClass == (int)WeaponClass.Firearm) {
+                        if (weaponInfo.weaponClass == Types.WEAPON_CLASS_FIREARM) {
                             AddStat (false, Tr.T ("string.ammo_type") + ": " + weaponInfo.ammoInfo.name);
                             AddStat (false, Tr.T ("string.ammo_capacity") + ": " + (weaponData == null ? weaponInfo.ammoCapacity : weaponData.ammoCapacity));
                             AddStat (false, Tr.T ("string.reload_time") + ": " + (weaponData == null ? weaponInfo.reloadTime : weaponData.reloadTime));
                             AddStat (false, Tr.T ("string.bullet_speed") + ": " + weaponInfo.bulletSpeed);
                         }
                         break;
-                    case (int)ItemSubtype.Armor:
+                    case Types.ITEM_ARMOR:
                         ArmorItemInfo armorInfo = itemInfo as ArmorItemInfo;
                         ArmorItemData armorData = m_pItem == null ? null : m_pItem.data as ArmorItemData;
                         AddStat (true, Tr.T ("string.defence") + ": " + (armorData == null ? armorInfo.defence : armorData.defence));
                         AddStat (false, Tr.T ("string.temp_bonus") + ": " + (armorData == null ? armorInfo.temperatureBonus : armorData.temperatureBonus));
                         break;
-                    case (int)ItemSubtype.Backpack:
+                    case Types.ITEM_BAG:
                         // Carried weight is in grams like item weight; 20000 shows as a capacity
                         // of 20.
                         AddStat (true, Tr.T ("string.capacity") + ": " + itemInfo.carriedWeight / 1000.0f);
                         break;
-                    case (int)ItemSubtype.Other:
+                    case Types.ITEM_MISC:
                         if (itemInfo.isCookable) {
                             AddStat (true, Tr.T ("string.require_pot") + ": " + Tr.T (itemInfo.requirePot ? "string.yes" : "string.no"));
                             ItemInfo[] requiredContainers = itemInfo.requiredContainers;
@@ -200,11 +200,11 @@ namespace fs
                             AddStat (true, Tr.T ("string.suitable_containers") + ": " + buffer);
                         }
                         break;
-                    case (int)ItemSubtype.RestoringMedical:
+                    case Types.ITEM_USABLE:
                         switch (itemInfo.usableType) {
-                        case (int)ItemUsableType.UsableAsMed:
-                        case (int)ItemUsableType.UsableAsFood:
-                        case (int)ItemUsableType.UsableAsDrink:
+                        case Types.USABLE_MED:
+                        case Types.USABLE_FOOD:
+                        case Types.USABLE_DRINK:
                             UsableItemInfo usableInfo = itemInfo as UsableItemInfo;
                             if (usableInfo == null) {
                                 break;

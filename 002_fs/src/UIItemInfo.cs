@@ -135,7 +135,7 @@ namespace fs
                         AddStat (true, Tr.T ("string.damage") + ": " + weaponInfo.damage + (weaponInfo.multiBullets ? " x" + weaponInfo.multiBulletsCount : string.Empty));
                         AddStat (true, Tr.T ("string.range") + ": " + weaponInfo.range);
                         AddStat (true, Tr.T ("string.noise_distance") + ": " + weaponInfo.noiseDistance);
-                        if (weaponInfo.weaponClass == (int)WeaponClass.Firearm) {
+                        if (weaponInfo.weaponClass == Types.WEAPON_CLASS_FIREARM) {
                             AddStat (false, Tr.T ("string.ammo_type") + ": " + weaponInfo.ammoInfo.name);
                             AddStat (false, Tr.T ("string.ammo_capacity") + ": " + weaponInfo.ammoCapacity);
                             AddStat (false, Tr.T ("string.reload_time") + ": " + weaponInfo.reloadTime);

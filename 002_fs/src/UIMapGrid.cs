@@ -353,7 +353,7 @@ namespace fs
                     int tX = uiCell.coord.x + x;
                     int tY = uiCell.coord.y + y;
                     if(tX >= 0 && WorldInfo.MAP_GRID_SIZE_X > tX && tY >= 0 && WorldInfo.MAP_GRID_SIZE_Y > tY 
-                        && m_pCellGrid[tX, tY] != null && m_pCellGrid[tX, tY].state == WorldMapCellState.Closed)
+                        && m_pCellGrid[tX, tY] != null && m_pCellGrid[tX, tY].state == WorldMapCellState.Hidden)
                     {
                         m_pCellGrid[tX, tY].SetState(WorldMapCellState.Half, immediately);
                     }

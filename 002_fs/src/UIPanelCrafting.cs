@@ -446,7 +446,7 @@ namespace fs
 					{
 						SteamworksManager.stats.AddCraftedCampfires(cr.quantity);
 					}
-					else if(cr.subType == (int)ItemSubType.Ammo)
+					else if(cr.type == Types.ITEM_AMMO)
 					{
 						SteamworksManager.stats.AddCraftedBullets(cr.quantity);
 					}

@@ -21,7 +21,7 @@ namespace fs
         {
             get
             {
-                return (int)ConstructionType.UnderConstruction;
+                return Types.BASE_UNDER_CONSTRUCTION_OBJECT;
             }
         }
 
@@ -202,7 +202,7 @@ namespace fs
     
             if (result.constructed)
             {
-                if (constructionObject.constructionType == ConstructionType.World)
+                if (constructionObject.constructionType == Types.CONSTRUCTION_BUILDING)
                 {
                     WorldMapElementData currentWorldMapElement = WorldData.instance.GetCurrentMapElement(false);
                     // The flag is only ever set here, never cleared, so the element keeps its mark
@@ -248,7 +248,7 @@ namespace fs
 
             if (result.constructed)
             {
-                if (constructionObject.constructionType == ConstructionType.World)
+                if (constructionObject.constructionType == Types.CONSTRUCTION_BUILDING)
                 {
                     WorldMapElementData currentWorldMapElement = WorldData.instance.GetCurrentMapElement(false);
                     if (currentWorldMapElement != null && !currentWorldMapElement.hasPlayerBuildings)

@@ -7,6 +7,17 @@ namespace fs
 	/// </summary>
 	public class UsableItemInfo : ItemInfo
     {
+		// Usable types. Supplies are the drinks: InfoManager gives both food and drink a
+		// SuppliesItemInfo.
+		public const int SUBTYPE_MED = Types.USABLE_MED;
+		public const int SUBTYPE_FOOD = Types.USABLE_FOOD;
+		public const int SUBTYPE_CAMPFIRE = Types.USABLE_CAMPFIRE;
+		public const int SUBTYPE_RADIO = Types.USABLE_RADIO;
+		public const int SUBTYPE_PORTABLE_RESTING_PLACE = Types.USABLE_PORTABLE_RESTING_PLACE;
+		public const int SUBTYPE_SUPPLIES = Types.USABLE_DRINK;
+		public const int SUBTYPE_PORTABLE_TRAP = Types.USABLE_PORTABLE_TRAP;
+		public const int SUBTYPE_FUEL = Types.USABLE_FUEL;
+
 		protected float m_pHealth;
 		protected float m_pBleeding;
 		protected float m_pTemperature;

@@ -28,10 +28,7 @@ namespace fs
 		{
 			base.Spawn (data);
 
-			m_pEmptySound = InfoManager.GetActionAudioInfo (
-				ActionAudioTypes.FIREARM_EMPTY,
-				AudioActionTarget.Self | AudioActionTarget.Player
-			);
+			m_pEmptySound = InfoManager.GetActionAudioInfo ("firearm_empty");
 		}
 
 		/// <summary>

@@ -165,7 +165,7 @@ namespace fs
             ValueList cells = _mdict["world_map_grid"].ToList();
             foreach (ValueDictionary item in cells)
             {
-                if (item.GetValue<int>("state", (int)WorldMapCellState.None) != (int)WorldMapCellState.Open)
+                if (item.GetValue<int>("state", (int)WorldMapCellState.Hidden) != (int)WorldMapCellState.Open)
                     continue;
 
                 Value posv;
@@ -512,7 +512,7 @@ namespace fs
             m_pWorldMapGrid[pos.x, pos.y].state = state;
 
             // Opening a cell reveals every hidden element whose centre lies inside it.
-            if (state != WorldMapCellState.None)
+            if (state != WorldMapCellState.Hidden)
             {
                 WorldMapCell cell = m_pWorldMapGrid[pos.x, pos.y];
                 foreach (WorldMapElementData element in m_pWorldMapData.Values)

@@ -39,7 +39,7 @@ namespace fs
             // Only the coordinate and state are read back. The rectangle stays as the constructor
             // built it, so the cell must be made with the same coordinate first.
             m_pCoord = _mdict.GetValue<Vector2i>("position", Vector2i.zero);
-            m_pState = (WorldMapCellState)_mdict.GetValue<int>("state", (int)WorldMapCellState.None);
+            m_pState = (WorldMapCellState)_mdict.GetValue<int>("state", (int)WorldMapCellState.Hidden);
             return true;
         }
         //------------------------------------------------------------------------------------

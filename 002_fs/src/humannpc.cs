@@ -552,7 +552,7 @@ namespace fs {
 
 			if (m_pWeapon != null) {
 				if (m_pWeapon.weaponData.isThrowable) {
-					weaponType = fs.Consts.WEAPONTYPE_THROW;
+					weaponType = fs.Types.WEAPON_THROW;
 				} else {
 					weaponType = m_pWeapon.weaponData.weaponType;
 				}
@@ -692,7 +692,7 @@ namespace fs {
 		private void UpdateAttackType()
 		{
 			UpdateActiveWeaponType();
-			m_pIsRangedWeapon = weaponType != fs.Consts.WEAPONTYPE_MELEE && weaponType != -1;
+			m_pIsRangedWeapon = weaponType != fs.Types.WEAPON_MELEE && weaponType != -1;
 
 			if (m_pIsRangedWeapon)
 				ResetShots();
@@ -765,7 +765,7 @@ namespace fs {
 				if (door == null) return false;
 				if (door.isOpened) return true;
 
-				if (door.lockedType == LockedType.Unlocked || door.lockType == LockType.No) {
+				if (door.lockedType == LockedType.Unlocked || door.lockType == LockType.NoLock) {
 					return door.Activate(ActivationType.Toggle);
 				} else {
 					if (door.lockType == LockType.Simple) {
@@ -806,7 +806,7 @@ namespace fs {
 			// Only firearms go through Shot. Melee, unarmed and thrown attacks count as a
 			// successful attack straight away, and their effect comes from the animation event
 			// that calls OnAttack.
-			if (weaponType != -1 && weaponType != fs.Consts.WEAPONTYPE_MELEE && weaponType != fs.Consts.WEAPONTYPE_THROW) {
+			if (weaponType != -1 && weaponType != fs.Types.WEAPON_MELEE && weaponType != fs.Types.WEAPON_THROW) {
 				result = m_pWeapon.Shot(m_pTarget);
 			} else {
 				result = new ShotResult(true, string.Empty, 0);
@@ -818,20 +818,20 @@ namespace fs {
 				m_pAttackType = ItemTools.GetWeaponAttackType(weaponType);
 
 				switch (weaponType) {
-					case fs.Consts.WEAPONTYPE_MELEE:
+					case fs.Types.WEAPON_MELEE:
 						m_animator.Play("melee_weapon", AL_ATTACK);
 						break;
-					case fs.Consts.WEAPONTYPE_PISTOLET:
+					case fs.Types.WEAPON_PISTOLET:
 						m_animator.Play("pistolet", AL_ATTACK);
 						lastShootTime = Time.time;
 						nextShootTime = lastShootTime + m_pWeapon.weaponData.attackRate;
 						break;
-					case fs.Consts.WEAPONTYPE_SHOTGUN:
+					case fs.Types.WEAPON_SHOTGUN:
 						m_animator.Play("shotgun", AL_ATTACK);
 						lastShootTime = Time.time;
 						nextShootTime = lastShootTime + m_pWeapon.weaponData.attackRate;
 						break;
-					case fs.Consts.WEAPONTYPE_SHORT_RIFLE:
+					case fs.Types.WEAPON_SHORT_RIFLE:
 						m_animator.Play("short_rifle", AL_ATTACK);
 						lastShootTime = Time.time;
 						nextShootTime = lastShootTime + m_pWeapon.weaponData.attackRate;
@@ -839,7 +839,7 @@ namespace fs {
 					case -1:
 						m_animator.Play("melee", AL_ATTACK);
 						break;
-					case fs.Consts.WEAPONTYPE_THROW:
+					case fs.Types.WEAPON_THROW:
 						m_animator.Play("throw", AL_ATTACK);
 						break;
 				}
