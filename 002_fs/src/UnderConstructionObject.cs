@@ -14,7 +14,7 @@ namespace fs
         {
             get
             {
-                return (int)EntityType.Construction;
+                return Types.ENTITY_BASE;
             }
         }
         public override int subType
