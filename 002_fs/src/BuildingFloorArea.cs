@@ -129,7 +129,7 @@ namespace fs
 				}
 			}
 			else
-				if (entity != null && entity.type == EntityType.CAMP && entity.subType == CampType.CAMPFIRE)
+				if (entity != null && entity.type == EntityType.CAMP && entity.subType == Types.PROPS_CAMPFIRE)
 					Tools.CreateLink(this, entity);
 
 			if (entity != null)

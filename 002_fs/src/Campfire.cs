@@ -501,7 +501,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.CAMPFIRE;
+				return Types.PROPS_CAMPFIRE;
 			}
 		}
 

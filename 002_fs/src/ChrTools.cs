@@ -320,7 +320,7 @@ namespace fs
 			{
 				BaseEntity entity = hit.collider.GetComponent<BaseEntity>();
 				// Only closed doors count as blocking; open doors and other entities give null.
-				if (entity != null && entity.type == BaseEntityType.Door && entity.subType == BaseEntitySubType.Door)
+				if (entity != null && entity.type == Types.ENTITY_BASE && entity.subType == Types.BASE_DOOR)
 				{
 					Door door = entity as Door;
 					if (!door.isOpened)

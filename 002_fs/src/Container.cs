@@ -83,7 +83,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.CONTAINER;
+				return Types.PROPS_CONTAINER;
 			}
 		}
 

@@ -119,7 +119,7 @@ namespace fs
             }
 
             // Sounds
-            if (doorInfo.doorType == (int)DoorType.Hinged) {
+            if (doorInfo.doorType == Types.DOOR_HINGED) {
                 if (materialType == MaterialType.Wood)
                     m_pActivationSound = InfoManager.GetDoorAudioInfo("wood_hinged");
                 else

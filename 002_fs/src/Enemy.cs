@@ -392,7 +392,7 @@ namespace fs
             Chr chr = sender as Chr;
             // The signal must be a faction change carrying the new faction as its first argument.
             // Anything else returns false.
-            if(chr == null || signalType != ChrSignalType.FactionChanged || optional.Length < 1)
+            if(chr == null || signalType != Chr.ON_FACTION_CHANGE || optional.Length < 1)
             {
                 return false;
             }

@@ -341,7 +341,7 @@ namespace fs
             }
         }
 
-        public override int subType { get { return EnemySubType.Gaunt; } }
+        public override int subType { get { return Types.ENEMY_GAUNT; } }
         public GauntData gauntData { get { return entityData as GauntData; } }
         /// <summary>
         /// Ranged attacks are only possible while spit attempts remain.

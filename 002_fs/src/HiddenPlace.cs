@@ -16,7 +16,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.HIDDEN_PLACE;
+				return Types.PROPS_HIDDEN_PLACE;
 			}
 		}
 

@@ -289,7 +289,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.LIGHT_SOURCE;
+				return Types.PROPS_LIGHT_SOURCE;
 			}
 		}
 

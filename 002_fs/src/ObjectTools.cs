@@ -85,10 +85,10 @@ namespace fs {
                         // their filter starts at the root as "enemy/...".
                         filter = "enemy";
                         switch (et_st) {
-                            case EnemyInfo.SUBTYPE_GAUNT: filter += "/gaunt"; break;
-                            case EnemyInfo.SUBTYPE_PIERCER: filter += "/piercer"; break;
-                            case EnemyInfo.SUBTYPE_JACKAL_JUMPER: filter += "/jackal_jumper"; break;
-                            case EnemyInfo.SUBTYPE_SLINK: filter += "/slink"; break;
+                            case Types.ENEMY_GAUNT: filter += "/gaunt"; break;
+                            case Types.ENEMY_PIERCER: filter += "/piercer"; break;
+                            case Types.ENEMY_JACKAL_JUMPER: filter += "/jackal_jumper"; break;
+                            case Types.ENEMY_SLINK: filter += "/slink"; break;
                         }
                         break;
                     case Type.vehicle:
@@ -191,7 +191,7 @@ namespace fs {
                         break;
                     case Type.npc:
                         switch(st) {
-                            case NPCInfo.SUBTYPE_HUMAN: data = new HumanNPCData(info as HumanNPCInfo); break;
+                            case Types.NPC_HUMAN: data = new HumanNPCData(info as HumanNPCInfo); break;
                             default: data = new NPCData(info as NPCInfo); break;
                         }
                         break;
@@ -200,9 +200,9 @@ namespace fs {
                         break;
                     case Type.enemy:
                         switch (st) {
-                            case EnemyInfo.SUBTYPE_GAUNT: data = new GauntData(info as GauntInfo); break;
-                            case EnemyInfo.SUBTYPE_PIERCER: data = new PiercerData(info as PiercerInfo); break;
-                            case EnemyInfo.SUBTYPE_JACKAL_JUMPER: data = new JackalJumperData(info as JackalJumperInfo); break;
+                            case Types.ENEMY_GAUNT: data = new GauntData(info as GauntInfo); break;
+                            case Types.ENEMY_PIERCER: data = new PiercerData(info as PiercerInfo); break;
+                            case Types.ENEMY_JACKAL_JUMPER: data = new JackalJumperData(info as JackalJumperInfo); break;
                             default: data = new EnemyData(info as EnemyInfo); break;
                         }
                         break;
@@ -214,16 +214,16 @@ namespace fs {
                         break;
                     case Type.prop:
                         switch (st) {
-                            case PropInfo.SUBTYPE_RESTING_PLACE: data = new RestingPlaceData(info as RestingPlaceInfo); break;
-                            case PropInfo.SUBTYPE_HIDDEN_PLACE: data = new HiddenPlaceData(info as HiddenPlaceInfo); break;
-                            case PropInfo.SUBTYPE_CONTAINER: data = new ContainerData(info as ContainerInfo); break;
-                            case PropInfo.SUBTYPE_CAMPFIRE: data = new CampfireData(info as CampfireInfo); break;
-                            case PropInfo.SUBTYPE_RADIO: data = new RadioData(info as RadioInfo); break;
-                            case PropInfo.SUBTYPE_PORTABLE_RESTING_PLACE: data = new PortableRestingPlaceData(info as PortableRestingPlaceInfo); break;
-                            case PropInfo.SUBTYPE_RESOURCE_SOURCE: data = new ResourceSourceData(info as ResourceSourceInfo); break;
-                            case PropInfo.SUBTYPE_LIGHT_SOURCE: data = new LightSourceData(info as LightSourceInfo); break;
-                            case PropInfo.SUBTYPE_WORKBENCH: data = new WorkbenchData(info as WorkbenchInfo); break;
-                            case PropInfo.SUBTYPE_TRAP: data = new TrapData(info as TrapInfo); break;
+                            case Types.PROPS_RESTING_PLACE: data = new RestingPlaceData(info as RestingPlaceInfo); break;
+                            case Types.PROPS_HIDDEN_PLACE: data = new HiddenPlaceData(info as HiddenPlaceInfo); break;
+                            case Types.PROPS_CONTAINER: data = new ContainerData(info as ContainerInfo); break;
+                            case Types.PROPS_CAMPFIRE: data = new CampfireData(info as CampfireInfo); break;
+                            case Types.PROPS_RADIO: data = new RadioData(info as RadioInfo); break;
+                            case Types.PROPS_PORTABLE_RESTING_PLACE: data = new PortableRestingPlaceData(info as PortableRestingPlaceInfo); break;
+                            case Types.PROPS_RESOURCE_SOURCE: data = new ResourceSourceData(info as ResourceSourceInfo); break;
+                            case Types.PROPS_LIGHT_SOURCE: data = new LightSourceData(info as LightSourceInfo); break;
+                            case Types.PROPS_WORKBENCH: data = new WorkbenchData(info as WorkbenchInfo); break;
+                            case Types.PROPS_TRAP: data = new TrapData(info as TrapInfo); break;
                         }
                         break;
                     case Type.item:

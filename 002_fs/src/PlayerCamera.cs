@@ -387,7 +387,7 @@ namespace fs
 			{
 				// Hit signals are connected only when the target is a Player; other entities give
 				// no blood vignette.
-				Tools.ConnectSignal(m_pPlayer, (int)PlayerSignal.PlayerHit, this, new SignalDelegate(OnPlayerHit));
+				Tools.ConnectSignal(m_pPlayer, Entity.ON_HIT, this, new SignalDelegate(OnPlayerHit));
 			}
 		}
 

@@ -232,7 +232,7 @@ namespace fs
             // 玩家位置
             m_pLoadedPlayerPosition = new ValueDictionary();
             // A new game starts at the story start entry, not at a stored world position.
-            m_pLoadedPlayerPosition["player_position_type"]  = (Value)(int)PlayerGoPosType.GOPOS_TYPE_ENTRY;
+            m_pLoadedPlayerPosition["player_position_type"]  = (Value)(int)PlayerPositionType.Entry;
             m_pLoadedPlayerPosition["player_position_entry"] = (Value)InfoManager.worldInfo.storyModeStartLocation.uid;
             m_pLoadedPlayerPosition["player_position_scene"] = (Value)(string.Empty);
             m_pLoadedPlayerPosition["player_position"]       = (Value)Vector3.zero;

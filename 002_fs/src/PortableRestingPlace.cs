@@ -19,7 +19,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.PORTABLE_RESTING_PLACE;
+				return Types.PROPS_PORTABLE_RESTING_PLACE;
 			}
 		}
 

@@ -293,15 +293,15 @@ namespace fs {
 
                 case (int)GameEntityType.Interactive:
                     switch (entity.subType) {
-                        case (int)InteractiveType.ResourceSource:
+                        case Types.PROPS_RESOURCE_SOURCE:
                             ResourceSource source = entity as ResourceSource;
                             InventoryItem tool = null;
                             switch (source.resourceSourceType) {
-                                case (int)ResourceSourceType.Fishing:
+                                case Types.RESOURCE_SOURCE_FISH_PLACE:
                                     PopupFishing.instance.Open(entity as ResourceSource);
                                     return true;
 
-                                case (int)ResourceSourceType.Wood:
+                                case Types.RESOURCE_SOURCE_TREE:
                                     // Wood is not used through this action; the hint asks for a
                                     // swing of the equipped tool instead.
                                     return true;
@@ -325,7 +325,7 @@ namespace fs {
                                     return true;
                             }
 
-                        case (int)InteractiveType.SleepingBag:
+                        case Types.PROPS_PORTABLE_RESTING_PLACE:
                             if (isAlternativeUse) {
                                 Player.instance.PickupEntity(entity);
                             } else {
@@ -333,7 +333,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.RestingPlace:
+                        case Types.PROPS_RESTING_PLACE:
                             // Without the rest popup the player rests for a fixed 6 in
                             // RestingData.
                             if (PopupRest.instance == null) {
@@ -343,15 +343,15 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.HidingPlace:
+                        case Types.PROPS_HIDDEN_PLACE:
                             Player.instance.ToEntity(entity);
                             return true;
 
-                        case (int)InteractiveType.Container:
+                        case Types.PROPS_CONTAINER:
                             TryOpenLock(entity as Container);
                             return true;
 
-                        case (int)InteractiveType.Campfire:
+                        case Types.PROPS_CAMPFIRE:
                             if (isAlternativeUse) {
                                 entity.Toggle(Player.instance);
                             } else {
@@ -359,7 +359,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.Radio:
+                        case Types.PROPS_RADIO:
                             if (isAlternativeUse) {
                                 Player.instance.PickupEntity(entity);
                             } else {
@@ -367,7 +367,7 @@ namespace fs {
                             }
                             return true;
 
-                        case (int)InteractiveType.Workbench:
+                        case Types.PROPS_WORKBENCH:
                             SceneUIManager.instance.OpenInteractionPanel("Workbench");
                             return true;
 
@@ -495,14 +495,14 @@ namespace fs {
 
                 case (int)GameEntityType.Interactive:
                     switch (entity.subType) {
-                        case (int)InteractiveType.ResourceSource:
+                        case Types.PROPS_RESOURCE_SOURCE:
                             ResourceSource s = entity as ResourceSource;
                             ItemInfo resource = s.resource;
                             switch (s.resourceSourceType) {
-                                case (int)ResourceSourceType.Fishing:
+                                case Types.RESOURCE_SOURCE_FISH_PLACE:
                                     return FormatActionHint(btn1, string.Empty, Tr.T("ui.action.fishing"), null);
 
-                                case (int)ResourceSourceType.Wood:
+                                case Types.RESOURCE_SOURCE_TREE:
                                     InventorySlot weapon = Player.instance.activeWeapon;
                                     // The chop hint requires the active weapon to be equipped and
                                     // to have exactly the source's tool class. A source with no
@@ -526,28 +526,28 @@ namespace fs {
                                     return FormatActionHint(string.Empty, btn1, null, string.Format(Tr.T("ui.hint.extract"), resource.name));
                             }
 
-                        case (int)InteractiveType.RestingPlace:
+                        case Types.PROPS_RESTING_PLACE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.rest"), null);
 
-                        case (int)InteractiveType.SleepingBag:
+                        case Types.PROPS_PORTABLE_RESTING_PLACE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.rest"), Tr.T("ui.action.pick_up"));
 
-                        case (int)InteractiveType.HidingPlace:
+                        case Types.PROPS_HIDDEN_PLACE:
                             return FormatActionHint(btn1, btn1, Player.instance.isHidden ? Tr.T("ui.action.unhide") : Tr.T("ui.action.hide"), null);
 
-                        case (int)InteractiveType.Torch:
+                        case Types.PROPS_LIGHT_SOURCE:
                             return FormatActionHint(btn1, btn1, entity.isActivated ? Tr.T("ui.action.choke_fire") : Tr.T("ui.action.kindle_fire"), null);
 
-                        case (int)InteractiveType.Container:
+                        case Types.PROPS_CONTAINER:
                             Container cont = entity as Container;
                             bool blocked = cont != null && cont.isBlocked;
                             // Examine is offered on hold only for blocked containers.
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.search"), blocked ? Tr.T("ui.action.examine") : null);
 
-                        case (int)InteractiveType.Campfire:
+                        case Types.PROPS_CAMPFIRE:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.examine"), entity.isActivated ? Tr.T("ui.action.choke_fire") : Tr.T("ui.action.kindle_fire"));
 
-                        case (int)InteractiveType.Radio:
+                        case Types.PROPS_RADIO:
                             Radio radio = entity as Radio;
                             // A radio with no charge adds the battery hint first. Its press hint
                             // is dropped because first becomes null, and FormatActionHint skips
@@ -558,7 +558,7 @@ namespace fs {
                             res.AddRange(FormatActionHint(btn1, btn1, radio.isCharged ? (radio.isActivated ? Tr.T("ui.action.off") : Tr.T("ui.action.on")) : null, Tr.T("ui.action.pick_up")));
                             return res;
 
-                        case (int)InteractiveType.Workbench:
+                        case Types.PROPS_WORKBENCH:
                             return FormatActionHint(btn1, btn1, Tr.T("ui.action.use"), null);
 
                         default:

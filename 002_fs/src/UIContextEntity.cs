@@ -29,10 +29,10 @@ namespace fs
 			case EntityType.Furniture:
 				switch (entity.subType)
 				{
-				case FurnitureSubType.Bed:
+				case Types.PROPS_RESTING_PLACE:
 					break;
 					
-				case FurnitureSubType.Campfire:
+				case Types.PROPS_CAMPFIRE:
 					Campfire campfire = m_pActiveEntity as Campfire;
 					if (campfire != null)
 					{
@@ -43,10 +43,7 @@ namespace fs
 					}
 					break;
 					
-				case FurnitureSubType.Container:
-					break;
-					
-				case FurnitureSubType.Seat:
+				case Types.PROPS_CONTAINER:
 					break;
 				}
 				break;
@@ -54,10 +51,7 @@ namespace fs
 			case EntityType.Container:
 				switch (entity.subType)
 				{
-				case ContainerSubType.Closet:
-					break;
-					
-				case ContainerSubType.Door:
+				case Types.BASE_DOOR:
 					Door door = m_pActiveEntity as Door;
 					if (door != null)
 					{
