@@ -36,7 +36,8 @@ namespace fs
         public ActivationData(ActivationType type, BaseObject activator)
         {
             this.type = type;
-            this.activatorType = ActivatorType.Object;
+            // Entities are told apart from other objects, so props can act for the entity.
+            this.activatorType = activator is Entity ? ActivatorType.Entity : ActivatorType.Object;
             this.activatorObject = activator;
             this.immediately = false;
         }

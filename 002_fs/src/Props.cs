@@ -1,0 +1,21 @@
+using UnityEngine;
+
+namespace fs
+{
+	/// <summary>
+	/// Base of the world's props: containers, campfires, light sources, hiding and resting places,
+	/// resource sources, radios, workbenches and traps. The subtype tells them apart.
+	/// </summary>
+	[AddComponentMenu("LansaRix Studio/Props/Props")]
+	public class Props : Entity
+	{
+		public override void Highlight()
+		{
+			base.Highlight(Consts.HC_PROPS);
+		}
+
+		public PropsData propsData { get { return entityData as PropsData; } }
+
+		public override int type { get { return Types.ENTITY_PROPS; } }
+	}
+}

@@ -1,0 +1,15 @@
+using UnityEngine;
+
+namespace fs
+{
+	/// <summary>
+	/// A trap set in the world. Its damage values live in TrapData; it is not used by hand.
+	/// </summary>
+	[AddComponentMenu("LansaRix Studio/Props/Trap")]
+	public class Trap : Props
+	{
+		public TrapData trapData { get { return entityData as TrapData; } }
+
+		public override int subType { get { return Types.PROPS_TRAP; } }
+	}
+}
