@@ -290,7 +290,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.LIGHT_SOURCE;
+				return Types.PROPS_LIGHT_SOURCE;
 			}
 		}
 

@@ -297,11 +297,11 @@ namespace fs {
                             ResourceSource source = entity as ResourceSource;
                             InventoryItem tool = null;
                             switch (source.resourceSourceType) {
-                                case (int)ResourceSourceType.Fishing:
+                                case Types.RESOURCE_SOURCE_FISH_PLACE:
                                     PopupFishing.instance.Open(entity as ResourceSource);
                                     return true;
 
-                                case (int)ResourceSourceType.Wood:
+                                case Types.RESOURCE_SOURCE_TREE:
                                     // Wood is not used through this action; the hint asks for a
                                     // swing of the equipped tool instead.
                                     return true;
@@ -499,10 +499,10 @@ namespace fs {
                             ResourceSource s = entity as ResourceSource;
                             ItemInfo resource = s.resource;
                             switch (s.resourceSourceType) {
-                                case (int)ResourceSourceType.Fishing:
+                                case Types.RESOURCE_SOURCE_FISH_PLACE:
                                     return FormatActionHint(btn1, string.Empty, Tr.T("ui.action.fishing"), null);
 
-                                case (int)ResourceSourceType.Wood:
+                                case Types.RESOURCE_SOURCE_TREE:
                                     InventorySlot weapon = Player.instance.activeWeapon;
                                     // The chop hint requires the active weapon to be equipped and
                                     // to have exactly the source's tool class. A source with no
