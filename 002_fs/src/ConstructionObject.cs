@@ -15,7 +15,7 @@ namespace fs
 		{
 			base.Awake();
 
-			foreach (Spawner s in GetComponentsInChildren<Spawner>(true))
+			foreach (Spawner s in GetComponentsInChildren<Spawner>())
 				if (s.spawnerType == Spawner.SpawnerType.Manual)
 					m_pManualSpawners.Add(s);
 		}
@@ -29,8 +29,8 @@ namespace fs
 	}
 
 	/// <summary>
-	/// A construction holding a building. On spawn the building, its floors and entries take the
-	/// uids saved in the data, so saved floor links find them again.
+	/// A construction holding a building (its own, not the floor it stands on). On spawn the
+	/// floors and entries take the uids saved in the data, so saved floor links find them again.
 	/// </summary>
 	public class BuildingConstructionObject : ConstructionObject
 	{
@@ -40,7 +40,7 @@ namespace fs
 		{
 			base.Awake();
 
-			m_pBuilding = GetComponentInChildren<Building>(true);
+			m_pBuilding = GetComponentInChildren<Building>();
 		}
 
 		public override void Spawn(BaseEntityData data)
@@ -51,9 +51,6 @@ namespace fs
 
 			if (d == null || m_pBuilding == null)
 				return;
-
-			if (!string.IsNullOrEmpty(d.buildingUid))
-				uid = d.buildingUid;
 
 			foreach (KeyValuePair<int, string> kv in d.buildingFloorUids)
 				if (kv.Key < m_pBuilding.floors.Count)
@@ -68,6 +65,6 @@ namespace fs
 			}
 		}
 
-		public Building building { get { return m_pBuilding; } }
+		public new Building building { get { return m_pBuilding; } }
 	}
 }

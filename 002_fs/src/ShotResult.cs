@@ -9,7 +9,7 @@ namespace fs
         public string message;
         public int usedAmmo;
 
-        public ShotResult(bool success, string message, int usedAmmo)
+        public ShotResult(bool success, string message = "", int usedAmmo = 0)
         {
             this.success = success;
             this.message = message;
