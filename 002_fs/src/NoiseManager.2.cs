@@ -6,31 +6,45 @@ namespace fs
 	public sealed partial class NoiseManager
 	{
 		/// <summary>
-		/// The nearest managed source heard from the actor's position: within the source's own
-		/// noise distance and the 50 unit cap, and not in the ignore list.
+		/// The nearest managed source the actor can hear: within the source's own noise distance,
+		/// within C_MAX_NOISE_DISTANCE and within C_MAX_NOISE_DISTANCE_VERTICAL in height. Sources
+		/// in the ignore list and silent sources are skipped.
 		/// </summary>
 		private bool TryGetNearNoiseSourceInternal(Vector3 actor, List<INoiseSource> ignoreList, out NoiseData source)
 		{
 			source = NoiseData.none;
-			float best = float.MaxValue;
-			INoiseSource found = null;
 
-			foreach (var s in m_pNoiseSources)
+			INoiseSource nearest = null;
+			float nearestDistance = float.MaxValue;
+
+			foreach (var it in m_pNoiseSources)
 			{
-				if (s == null || (ignoreList != null && ignoreList.Contains(s)))
+				if (ignoreList != null && ignoreList.Contains(it))
 					continue;
-				float distance = Vector3.Distance(actor, s.position);
-				if (distance <= Consts.C_MAX_NOISE_DISTANCE && distance <= s.noiseDistance && distance < best)
+
+				float noise = it.noiseDistance;
+				if (noise <= 0f)
+					continue;
+
+				Vector3 p = it.position;
+				if (Mathf.Abs(p.y - actor.y) > Consts.C_MAX_NOISE_DISTANCE_VERTICAL)
+					continue;
+
+				float distance = Vector3.Distance(actor, p);
+				if (distance <= noise && distance <= Consts.C_MAX_NOISE_DISTANCE && distance < nearestDistance)
 				{
-					best = distance;
-					found = s;
+					nearest = it;
+					nearestDistance = distance;
 				}
 			}
 
-			if (found == null)
+			if (nearest == null)
 				return false;
-			source = new NoiseData(found);
+
+			source = new NoiseData(nearest);
 			return true;
 		}
 	}
+
+	namespace NoisePool { }
 }
