@@ -19,7 +19,7 @@ namespace fs
 		protected Vector3 m_pSourcePosition;
 		protected Vector3 m_pPrevPoint;
 
-		public override int type					{ get { return EntityType.BULLET; } }
+		public override int type					{ get { return Types.ENTITY_BULLET; } }
 
 		public BulletData bulletData				{ get { return baseEntityData as BulletData; } }
 		public BulletInfo bulletInfo				{ get { return bulletData.bulletInfo; } }
@@ -88,19 +88,19 @@ namespace fs
 
 			float pm			= 1.0f;
 
-			if (parent.type == EntityType.PLAYER)
+			if (parent.type == Types.ENTITY_PLAYER)
 			{
 				Player player	= parent as Player;
 
 				switch (player.activeWeapon.weaponData.weaponClass)
 				{
-					case WeaponClass.HUMAN_FIREARM:
+					case Types.WEAPON_CLASS_FIREARM:
 						skill	= player.firearmWeaponSkill;
 						break;
-					case WeaponClass.HUMAN_TECH:
+					case Types.WEAPON_CLASS_TECH:
 						skill	= player.techWeaponSkill;
 						break;
-					case WeaponClass.HUMAN_BIO:
+					case Types.WEAPON_CLASS_BIO:
 						skill	= player.bioWeaponSkill;
 						break;
 				}

@@ -557,7 +557,7 @@ namespace fs
 			return true;
 		}
 
-		public override int type				{ get { return (int)ControllerType.PlayerCamera; } }
+		public override int type				{ get { return Types.CONTROLLER_CAMERA; } }
 
 		public Entity target					{ get { return m_pTarget; } }
 		public Camera camera					{ get { return m_pCamera; } }

@@ -27,7 +27,7 @@ namespace fs
 			if( CoreManager.isPaused ) return;
 
 			// Every fourth frame, and only when a weather manager exists.
-			if( CoreManager.FrameIsUpdatable( CoreFrame.CheckFourth ) && WeatherManager.instance != null )
+			if( CoreManager.FrameIsUpdatable( Consts.C_FRAME_4 ) && WeatherManager.instance != null )
 			{
 				for( int i = 0; i < m_pAreas.Count; i++ )
 				{
@@ -49,7 +49,7 @@ namespace fs
 		#endregion
 
 		#region properties
-		public override int type { get { return ( int ) ManagerType.SnowDustManager; } }
+		public override int type { get { return Types.MANAGER_SNOW_DUST; } }
 		public static SnowDustManager instance { get { return s_instance; } }
 		#endregion
 	}

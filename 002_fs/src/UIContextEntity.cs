@@ -26,7 +26,7 @@ namespace fs
 			// nothing.
 			switch (entity.type)
 			{
-			case EntityType.Furniture:
+			case Types.ENTITY_PROPS:
 				switch (entity.subType)
 				{
 				case Types.PROPS_RESTING_PLACE:
@@ -48,7 +48,7 @@ namespace fs
 				}
 				break;
 				
-			case EntityType.Container:
+			case Types.ENTITY_BASE:
 				switch (entity.subType)
 				{
 				case Types.BASE_DOOR:

@@ -681,7 +681,7 @@ namespace fs
 		{
 			// Burns fuel rate × world time of this step × (1 + speed/50). At 50 m/s that is twice
 			// the idle rate. Idling in FreeRunning burns too.
-			m_pFuel -= m_pFuelConsumptionRate * Tools.RealToWorldTime( CoreManager.fixedDeltaTime * CoreManager.logicTimeScale ) * ( 1f + m_pRigidbody.velocity.magnitude / 50f );
+			m_pFuel -= m_pFuelConsumptionRate * WeatherManager.RealToWorldTime( CoreManager.fixedDeltaTime * CoreManager.logicTimeScale ) * ( 1f + m_pRigidbody.velocity.magnitude / 50f );
 			
 			if( m_pFuel <= 0 ) 
 			{
@@ -822,7 +822,7 @@ namespace fs
 		public VehicleData vehicleData { get { return entityData as VehicleData; } }
 		public VehicleInfo vehicleInfo { get { return vehicleData.vehicleInfo; } }
 		
-		public override int type { get { return (int) EntityType.Vehicle; } }
+		public override int type { get { return Types.ENTITY_VEHICLE; } }
 		public override bool canHighlight { get { return true; } }
 		public override bool canUse { get { return true; } }
 		public override bool isDead { get { return Player.instance == null || Player.instance.parentVehicle == null || Player.instance.parentVehicle != this; } }
