@@ -214,9 +214,12 @@ namespace fs
             audio.Play();
         }
 
-        static public void PlayEffect(AudioSource audio, AudioItemInfo audioItem)
+        static public void PlayEffect(AudioSource audio, AudioItemInfo audioItem, float delay = 0, AudioRolloffMode? rolloffMode = null)
         {
             PlayEffect(audio, audioItem, 0);
+            // Set after the setup above; a delay starts the clip again that much later.
+            if (rolloffMode.HasValue) audio.rolloffMode = rolloffMode.Value;
+            if (delay > 0) audio.PlayDelayed(delay);
         }
 
         static public void PlayFootStep(AudioSource audio, AudioClip clip, float volumeFactor, float maxDistance)

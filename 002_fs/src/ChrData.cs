@@ -70,7 +70,7 @@ namespace fs
             health = Tools.ClampNoneZero(health - damageData.damage);
         }
 
-        public virtual BulletData CreateBulletData(WeaponItemData weapon)
+        public virtual BulletData CreateBulletData(WeaponItemData weapon = null)
         {
             return null;
         }

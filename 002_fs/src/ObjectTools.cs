@@ -287,8 +287,8 @@ namespace fs {
             return SpawnObject(info, null, spawn.center, spawn.randomRotation, parameters, floor, spawn.randomizeScale, spawn.randomScale);
         }
 
-        public static GameObject SpawnObject(ObjectInfo info, BaseEntityData data, Vector3 pos, Quaternion rot) {
-            return SpawnObject(info, data, pos, rot, null, null, false, Vector3.one);
+        public static GameObject SpawnObject(ObjectInfo info, BaseEntityData data, Vector3 pos, Quaternion rot, BuildingFloor floor = null, bool spawnChangeScale = false, Vector3 spawnScale = default(Vector3)) {
+            return SpawnObject(info, data, pos, rot, null, floor, spawnChangeScale, spawnChangeScale ? spawnScale : Vector3.one);
         }
 
         /// <summary>
@@ -355,7 +355,7 @@ namespace fs {
             return SpawnBaseEntity(data, point.center, point.randomRotation, floor, point.randomizeScale, point.randomScale);
         }
         
-        public static BaseEntity SpawnBaseEntity(BaseEntityData data, Vector3 pos, Quaternion rot, BuildingFloor floor) {
+        public static BaseEntity SpawnBaseEntity(BaseEntityData data, Vector3 pos, Quaternion rot, BuildingFloor floor = null) {
             return SpawnBaseEntity(data, pos, rot, floor, false, Vector3.one);
         }
 
@@ -408,7 +408,7 @@ namespace fs {
             return SpawnBaseEntity(data, pos, rot, floor, changeScale, scale);
         }
         
-        public static BaseEntity SpawnBaseEntity(BaseEntityInfo baseEntityInfo, Vector3 pos, Quaternion rot, BuildingFloor floor) {
+        public static BaseEntity SpawnBaseEntity(BaseEntityInfo baseEntityInfo, Vector3 pos, Quaternion rot, BuildingFloor floor = null) {
             return SpawnBaseEntity(baseEntityInfo, pos, rot, floor, false, Vector3.one);
         }
         

@@ -354,7 +354,7 @@ namespace fs
 			return false;
 		}
 
-		public Value Serialize(Value parameters)
+		public Value Serialize(Value parameters = default(Value))
 		{
 			ValueDictionary result = new ValueDictionary();
 

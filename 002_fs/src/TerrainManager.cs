@@ -26,7 +26,7 @@ namespace fs
 			m_pActiveTerrain = this.transform.GetComponentInChildren<Terrain>();
 			s_instance = this;
 
-			Terrain pTerrain = this.terrain;
+			Terrain pTerrain = TerrainManager.terrain;
 			if (pTerrain != null)
 			{
 				pTerrain.transform.position = Vector3.zero;
