@@ -33,7 +33,7 @@ namespace fs
 
 		/// <summary>
 		/// Takes one unit, or longExtractionQuantity units with longExtractionProbability when the
-		/// extraction lasts at least longExtractionPeriod. A limited source gives no more than it
+		/// extraction lasts longer than longExtractionPeriod. A limited source gives no more than it
 		/// holds. Returns null when nothing is left or there is no resource.
 		/// </summary>
 		public ItemData Extract(float duration)
@@ -43,7 +43,7 @@ namespace fs
 				return null;
 
 			int q = 1;
-			if (duration >= data.longExtractionPeriod && Probability.Occurrence(data.longExtractionProbability))
+			if (duration > data.longExtractionPeriod && Probability.Occurrence(data.longExtractionProbability))
 				q = data.longExtractionQuantity;
 
 			if (!data.isUnlimited)
