@@ -1,0 +1,120 @@
+// Stands in for the Unity engine: the Animator keeps its parameters and the state played on each layer; nothing is animated and no animation events fire.
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+
+	public struct AnimatorStateInfo
+	{
+		internal float m_start, m_speed;
+		public int shortNameHash { get; internal set; }
+		public int fullPathHash { get; internal set; }
+		public int tagHash { get; internal set; }
+		public float length { get; internal set; }
+		public float speed => m_speed;
+		// Time since the state was entered, in clip lengths.
+		public float normalizedTime => length > 0f ? (Time.time - m_start) * m_speed / length : 0f;
+		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortNameHash || h == fullPathHash; }
+		public bool IsTag(string tag) => Animator.StringToHash(tag) == tagHash;
+	}
+
+	public partial class StateMachineBehaviour : ScriptableObject
+	{
+		public virtual void OnStateEnter(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateUpdate(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateExit(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateMove(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateIK(Animator animator, AnimatorStateInfo stateInfo, int layerIndex) { }
+		public virtual void OnStateMachineEnter(Animator animator, int stateMachinePathHash) { }
+		public virtual void OnStateMachineExit(Animator animator, int stateMachinePathHash) { }
+	}
+
+	public partial class Animator : Behaviour
+	{
+		readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
+		readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
+		readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
+		readonly Dictionary<int, AnimatorStateInfo> m_states = new Dictionary<int, AnimatorStateInfo>();
+		readonly Dictionary<int, float> m_weights = new Dictionary<int, float>();
+		readonly Vector3[] m_ikPos = new Vector3[4];
+		readonly float[] m_ikWeight = new float[4];
+		// The state machine behaviours that the controller asset would hold; the host adds them.
+		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+		// Clip length given to a played state (the clips themselves are not loaded).
+		public float stateLength = 1f;
+		public float speed { get; set; } = 1f;
+
+		public static int StringToHash(string name)
+		{
+			uint crc = 0xFFFFFFFF;
+			foreach (byte b in System.Text.Encoding.UTF8.GetBytes(name))
+			{
+				crc ^= b;
+				for (int i = 0; i < 8; i++) crc = (crc >> 1) ^ (0xEDB88320 & (uint)-(int)(crc & 1));
+			}
+			return (int)~crc;
+		}
+
+		public void SetFloat(string name, float value) => m_floats[StringToHash(name)] = value;
+		public void SetFloat(int id, float value) => m_floats[id] = value;
+		public void SetFloat(int id, float value, float dampTime, float deltaTime) => m_floats[id] = value;
+		public float GetFloat(string name) => GetFloat(StringToHash(name));
+		public float GetFloat(int id) => m_floats.TryGetValue(id, out float v) ? v : 0f;
+		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
+		public void SetInteger(int id, int value) => m_ints[id] = value;
+		public int GetInteger(int id) => m_ints.TryGetValue(id, out int v) ? v : 0;
+		public void SetBool(string name, bool value) => m_bools[StringToHash(name)] = value;
+		public void SetBool(int id, bool value) => m_bools[id] = value;
+		public bool GetBool(int id) => m_bools.TryGetValue(id, out bool v) && v;
+		public void SetTrigger(string name) => m_bools[StringToHash(name)] = true;
+		public void SetTrigger(int id) => m_bools[id] = true;
+		public void ResetTrigger(string name) => m_bools[StringToHash(name)] = false;
+		public void ResetTrigger(int id) => m_bools[id] = false;
+
+		public void SetLayerWeight(int layerIndex, float weight) => m_weights[layerIndex] = weight;
+		public float GetLayerWeight(int layerIndex) => m_weights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_ikPos[(int)goal] = goalPosition;
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_ikWeight[(int)goal] = value;
+		public Vector3 GetIKPosition(AvatarIKGoal goal) => m_ikPos[(int)goal];
+		public float GetIKPositionWeight(AvatarIKGoal goal) => m_ikWeight[(int)goal];
+
+		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_states.TryGetValue(layerIndex, out AnimatorStateInfo s) ? s : default;
+		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
+		public bool IsInTransition(int layerIndex) => false;
+
+		public T[] GetBehaviours<T>() where T : StateMachineBehaviour
+		{
+			List<T> r = new List<T>();
+			foreach (StateMachineBehaviour b in behaviours) if (b is T t) r.Add(t);
+			return r.ToArray();
+		}
+
+		// A state name may be a full path ("Layer.State"); its tag is taken to be its short name.
+		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		{
+			int dot = stateName.LastIndexOf('.');
+			Enter(StringToHash(dot < 0 ? stateName : stateName.Substring(dot + 1)), StringToHash(stateName), layer, normalizedTime);
+		}
+
+		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, stateNameHash, layer, normalizedTime);
+
+		public void CrossFade(string stateName, float transitionDuration, int layer = -1) => Play(stateName, layer);
+		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1) => Play(stateNameHash, layer);
+
+		// Leaves the layer's current state and enters the new one, calling the behaviours as the engine would.
+		void Enter(int shortHash, int fullHash, int layer, float normalizedTime)
+		{
+			if (layer < 0) layer = 0;
+			bool had = m_states.TryGetValue(layer, out AnimatorStateInfo old);
+			float t = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
+			AnimatorStateInfo s = new AnimatorStateInfo { shortNameHash = shortHash, fullPathHash = fullHash, tagHash = shortHash, length = stateLength, m_speed = speed, m_start = Time.time - t * stateLength / (speed == 0f ? 1f : speed) };
+			m_states[layer] = s;
+			foreach (StateMachineBehaviour b in behaviours.ToArray())
+			{
+				if (had) b.OnStateExit(this, old, layer);
+				b.OnStateEnter(this, s, layer);
+			}
+		}
+	}
+}
