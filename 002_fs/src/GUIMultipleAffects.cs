@@ -48,7 +48,7 @@ public class GUIMultipleAffects : MonoBehaviour
 
 #endregion
 	
-	[ContextMenu("Execute")]
+	[UnityEngine.ContextMenu("Execute")]
 	public void AffectThings(){
 		// Order matters: open/close runs first, so widgets just activated also get their collider,
 		// colour and opacity set in the same call.

@@ -27,7 +27,7 @@ namespace fs
             base.Start();
         }
 
-        [ContextMenu("Spawn")]
+        [UnityEngine.ContextMenu("Spawn")]
         void Spawn()
         {
             Spawn(Value.invalid);

@@ -1,4 +1,5 @@
 using UnityEngine;
+using alrato;
 using System.Collections;
 
 namespace fs

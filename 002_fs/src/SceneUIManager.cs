@@ -1,4 +1,5 @@
 using UnityEngine;
+using alrato;
 
 using System.Collections;
 using System.Collections.Generic;
@@ -101,7 +102,7 @@ namespace fs
 				               "Some UI functions will not work!");
 			else
 			{
-				GameObject mainMenu = UITools.AddChild(gameObject, m_pMainMenuPrefab);
+				GameObject mainMenu = UITools.AddChild(gameObject, m_pMainMenuPrefab, true);
 				m_pMainMenu = mainMenu.GetComponent<MainMenuManager>();
 				if (m_pMainMenu == null)
 				{
@@ -368,7 +369,7 @@ namespace fs
 			// With LUCH open, the hotkey simulates a click on the panel tab; when closed, the
 			// requested panel replaces the last panel on its side.
 			if(m_pLUCH.isOpened) UICamera.Notify(p.tab.gameObject, "OnClick", null);
-			else if(p.side == UICollectionPanel.Side.Left)
+			else if(p.side == PanelSide.Left)
 				OnLUCHButton(panelName, UILUCHPanel.lastRightPanelName);
 			else
 				OnLUCHButton(UILUCHPanel.lastLeftPanelName, panelName);
@@ -753,7 +754,7 @@ namespace fs
 		/* Public properties */
 #region Public properties
 		// Access
-		public override int type { get { return (int) CoreModule.UI; } }
+		public override int type { get { return Types.MANAGER_UI; } }
 		
 		public static SceneUIManager instance { get { return s_instance; } }
 

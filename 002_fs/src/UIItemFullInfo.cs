@@ -329,7 +329,7 @@ namespace fs
             }
         }
 
-        public override int objectType { get { return (int)LinkedObjectTypes.ItemInfoFull; } }
+        public override int objectType { get { return Types.UI_COMPONENT; } }
         /// <summary>
         /// Zero when neither an item nor a recipe is set.
         /// </summary>

@@ -45,7 +45,7 @@ namespace fs
         [SerializeField]
         private UILabel				m_pLabelQuantity		= null;
 
-        public override int objectType { get { return (int)LinkedObjectTypes.ItemInfoFull; } }
+        public override int objectType { get { return Types.UI_COMPONENT; } }
 
         public ItemInfo itemInfo
         {

@@ -35,7 +35,7 @@ public abstract class UIPopupWindow : UIWindow {
         base.Close();
     }
 
-    public static int CloseAll(bool notImportantOnly = false)
+    public static int CloseAll(bool notImportantOnly = false, bool forceImmediate = false)
     {
         int count = 0;
         // Iterates backwards because Close removes entries. The bounds check covers a Close that

@@ -14,6 +14,8 @@ namespace fs
             Confirm
         };
  
+        public delegate void BoolParamDelegate(WindowMenuPopup source, bool state);
+
         public WindowType m_windowType;
 
         public UILabel m_text;

@@ -1,4 +1,5 @@
 using UnityEngine;
+using fs;
 using System.Collections;
 
 namespace alrato
@@ -336,7 +337,7 @@ namespace alrato
 		
 		public override int type
 		{
-			get { return (int)UITypes.MAIN_MENU; }
+			get { return Types.MANAGER_MENU; }
 		}
 		
 		public static MainMenuManager instance { get {return s_instance;} }

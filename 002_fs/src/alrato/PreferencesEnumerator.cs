@@ -1,4 +1,5 @@
 using UnityEngine;
+using fs;
 using System;
 using System.Collections.Generic;
 

@@ -2,6 +2,7 @@
 
 using System.Collections.Generic;
 using UnityEngine;
+using fs;
 
 #endregion
 
@@ -20,25 +21,25 @@ namespace alrato
 		/// </summary>
 		public static Dictionary<int, string> m_qualityTypeNames = new Dictionary<int, string>
 		{
-			{ (int)QualityType.DISABLED, "option.disabled" },
-			{ (int)QualityType.VERY_LOW, "option.very_low" },
-			{ (int)QualityType.LOW, "option.low" },
-			{ (int)QualityType.MEDIUM, "option.medium" },
-			{ (int)QualityType.HIGH, "option.high" },
-			{ (int)QualityType.VERY_HIGH, "option.very_high" },
-			{ (int)QualityType.MAXIMUM, "option.maximum" },
+			{ (int)QualityType.Disabled, "option.disabled" },
+			{ (int)QualityType.VeryLow, "option.very_low" },
+			{ (int)QualityType.Low, "option.low" },
+			{ (int)QualityType.Medium, "option.medium" },
+			{ (int)QualityType.High, "option.high" },
+			{ (int)QualityType.VeryHigh, "option.very_high" },
+			{ (int)QualityType.Maximum, "option.maximum" },
 		};
 
 		/// <summary>
 		/// Localization keys for anti-aliasing modes, indexed by the integer value of
-		/// QualityValues.AA.
+		/// AntiAliasingType.
 		/// </summary>
 		public static Dictionary<int, string> m_AATypeNames = new Dictionary<int, string>
 		{
-			{ (int)QualityValues.AA.NoAA, "option.disabled" },
-			{ (int)QualityValues.AA.MSAA2, "option.msaa2" },
-			{ (int)QualityValues.AA.MSAA4, "option.msaa4" },
-			{ (int)QualityValues.AA.MSAA8, "option.msaa8" },
+			{ (int)AntiAliasingType.NoAA, "option.disabled" },
+			{ (int)AntiAliasingType.MSAA2, "option.msaa2" },
+			{ (int)AntiAliasingType.MSAA4, "option.msaa4" },
+			{ (int)AntiAliasingType.MSAA8, "option.msaa8" },
 		};
 
 		/// <summary>
@@ -46,9 +47,9 @@ namespace alrato
 		/// </summary>
 		public static Dictionary<int, string> m_VSyncTypeNames = new Dictionary<int, string>
 		{
-			{ (int)VSyncType.Disable, "option.disabled" },
-			{ (int)VSyncType.EveryVBlank, "option.every_frame" },
-			{ (int)VSyncType.Every_2_VBlanks, "option.every_2nd_frame" },
+			{ (int)VSyncType.Disabled, "option.disabled" },
+			{ (int)VSyncType.EveryFrame, "option.every_frame" },
+			{ (int)VSyncType.EverySecondFrame, "option.every_2nd_frame" },
 		};
 
 		#region Data

@@ -1,0 +1,10 @@
+namespace fs
+{
+	/// <summary>
+	/// Signals of the MiniMapManager.
+	/// </summary>
+	public enum MMEvents
+	{
+		MapUpdated,
+	}
+}
