@@ -144,6 +144,11 @@ namespace fs
 				m_pFloor = null;
 		}
 
+		public string GetFullName()
+		{
+			return Tools.GetFullName(transform);
+		}
+
 		public string GetObjectFilter()
 		{
 			return ObjectTools.GetObjectFilter(this);

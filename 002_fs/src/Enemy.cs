@@ -899,7 +899,7 @@ namespace fs
             }
         }
 
-        public override int type { get { return EntityType.Enemy; } }
+        public override int type { get { return Types.ENTITY_ENEMY; } }
         public EnemyData enemyData { get { return entityData as EnemyData; } }
         public EnemyInfo enemyInfo { get { return enemyData.enemyInfo; } }
     }
