@@ -40,7 +40,7 @@ namespace UnityEngine
 		readonly Vector3[] m_ikPos = new Vector3[4];
 		readonly float[] m_ikWeight = new float[4];
 		// The state machine behaviours that the controller asset would hold; the host adds them.
-		public readonly List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
+		public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		// Clip length given to a played state (the clips themselves are not loaded).
 		public float stateLength = 1f;
 		public float speed { get; set; } = 1f;

@@ -38,13 +38,10 @@ namespace UnityEngine
 
 	public partial class Collider : Component
 	{
-		internal static readonly List<Collider> s_all = new List<Collider>();
-		public Collider() { s_all.Add(this); }
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
 		public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
-		internal bool live => this != null && enabled && gameObject.activeInHierarchy;
 
 		protected virtual Bounds localBox => new Bounds(Vector3.zero, Vector3.zero);
 
@@ -229,7 +226,7 @@ namespace UnityEngine
 			h.distance = maxDistance;
 			foreach (Collider mine in GetComponentsInChildren<Collider>())
 			{
-				if (!mine.live || mine.isTrigger) continue;
+				if (!mine.enabled || mine.isTrigger) continue;
 				Bounds b = mine.bounds;
 				foreach (Collider c in Physics.Live(-1))
 				{
@@ -265,8 +262,7 @@ namespace UnityEngine
 		// Enabled colliders of active objects whose layer is in the mask.
 		internal static List<Collider> Live(int layerMask)
 		{
-			Collider.s_all.RemoveAll(c => c == null);
-			return Collider.s_all.FindAll(c => c.live && (layerMask & (1 << c.gameObject.layer)) != 0);
+			return new List<Collider>(Object.FindObjectsOfType<Collider>()).FindAll(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 		}
 
 		// Moves a box of the given half extents from origin along direction; a hit nearer than hit.distance is kept in hit.

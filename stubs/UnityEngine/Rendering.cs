@@ -13,9 +13,6 @@ namespace UnityEngine
 
 	public partial class Camera : Behaviour
 	{
-		static readonly List<Camera> s_all = new List<Camera>();
-		public Camera() { s_all.Add(this); }
-
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public float farClipPlane { get; set; } = 1000f;
@@ -27,14 +24,7 @@ namespace UnityEngine
 		public float depth { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
-		public static Camera[] allCameras
-		{
-			get
-			{
-				s_all.RemoveAll(c => c == null);
-				return s_all.FindAll(c => c.isActiveAndEnabled).ToArray();
-			}
-		}
+		public static Camera[] allCameras => System.Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled);
 
 		// The first enabled camera tagged MainCamera, else the first enabled camera.
 		public static Camera main
