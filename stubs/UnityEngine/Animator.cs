@@ -12,7 +12,6 @@ namespace UnityEngine
 		public int fullPathHash { get; internal set; }
 		public int tagHash { get; internal set; }
 		public float length { get; internal set; }
-		public float speed => m_speed;
 		// Time since the state was entered, in clip lengths.
 		public float normalizedTime => length > 0f ? (Time.time - m_start) * m_speed / length : 0f;
 		public bool IsName(string name) { int h = Animator.StringToHash(name); return h == shortNameHash || h == fullPathHash; }
@@ -58,8 +57,6 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) => m_floats[StringToHash(name)] = value;
 		public void SetFloat(int id, float value) => m_floats[id] = value;
-		public void SetFloat(int id, float value, float dampTime, float deltaTime) => m_floats[id] = value;
-		public float GetFloat(string name) => GetFloat(StringToHash(name));
 		public float GetFloat(int id) => m_floats.TryGetValue(id, out float v) ? v : 0f;
 		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
 		public void SetInteger(int id, int value) => m_ints[id] = value;
@@ -67,17 +64,11 @@ namespace UnityEngine
 		public void SetBool(string name, bool value) => m_bools[StringToHash(name)] = value;
 		public void SetBool(int id, bool value) => m_bools[id] = value;
 		public bool GetBool(int id) => m_bools.TryGetValue(id, out bool v) && v;
-		public void SetTrigger(string name) => m_bools[StringToHash(name)] = true;
 		public void SetTrigger(int id) => m_bools[id] = true;
-		public void ResetTrigger(string name) => m_bools[StringToHash(name)] = false;
-		public void ResetTrigger(int id) => m_bools[id] = false;
 
 		public void SetLayerWeight(int layerIndex, float weight) => m_weights[layerIndex] = weight;
-		public float GetLayerWeight(int layerIndex) => m_weights.TryGetValue(layerIndex, out float w) ? w : layerIndex == 0 ? 1f : 0f;
 		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_ikPos[(int)goal] = goalPosition;
 		public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_ikWeight[(int)goal] = value;
-		public Vector3 GetIKPosition(AvatarIKGoal goal) => m_ikPos[(int)goal];
-		public float GetIKPositionWeight(AvatarIKGoal goal) => m_ikWeight[(int)goal];
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_states.TryGetValue(layerIndex, out AnimatorStateInfo s) ? s : default;
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
@@ -98,9 +89,6 @@ namespace UnityEngine
 		}
 
 		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, stateNameHash, layer, normalizedTime);
-
-		public void CrossFade(string stateName, float transitionDuration, int layer = -1) => Play(stateName, layer);
-		public void CrossFade(int stateNameHash, float transitionDuration, int layer = -1) => Play(stateNameHash, layer);
 
 		// Leaves the layer's current state and enters the new one, calling the behaviours as the engine would.
 		void Enter(int shortHash, int fullHash, int layer, float normalizedTime)

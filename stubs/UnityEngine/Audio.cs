@@ -7,12 +7,11 @@ namespace UnityEngine
 	public partial class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; }
 		public int frequency { get; private set; }
 		public float length => frequency > 0 ? (float)samples / frequency : 0f;
 
 		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream)
-			=> new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency };
+			=> new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
 	}
 
 	public partial class AudioListener : Behaviour
@@ -37,8 +36,6 @@ namespace UnityEngine
 		public bool mute { get; set; }
 		public bool playOnAwake { get; set; } = true;
 		public int priority { get; set; } = 128;
-		public float spatialBlend { get; set; }
-		public float minDistance { get; set; } = 1f;
 		public float maxDistance { get; set; } = 500f;
 		public AudioRolloffMode rolloffMode { get; set; }
 

@@ -15,25 +15,17 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public partial class Collision
 	{
 		public Vector3 relativeVelocity;
-		public Collider collider;
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
 	}
 
 	public partial class ControllerColliderHit
 	{
 		public Collider collider;
-		public CharacterController controller;
-		public Vector3 moveDirection, point, normal;
-		public float moveLength;
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
+		public Vector3 moveDirection;
 	}
 
 	public partial class Collider : Component
@@ -41,7 +33,6 @@ namespace UnityEngine
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
-		public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
 
 		protected virtual Bounds localBox => new Bounds(Vector3.zero, Vector3.zero);
 
@@ -122,16 +113,11 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
-		public float skinWidth { get; set; } = 0.08f;
-		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 		protected override Bounds localBox => Capsule(center, radius, height, 1);
 
 		// Moves axis by axis (y, x, z), stopping at the bounds of the solid colliders in the way.
 		public CollisionFlags Move(Vector3 motion)
 		{
-			Vector3 start = transform.position;
 			CollisionFlags f = CollisionFlags.None;
 			if (enabled)
 				for (int a = 0; a < 3; a++)
@@ -160,10 +146,6 @@ namespace UnityEngine
 					step[axis] = allowed;
 					transform.position += step;
 				}
-			isGrounded = (f & CollisionFlags.Below) != 0;
-			collisionFlags = f;
-			float dt = Time.deltaTime;
-			velocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
 			return f;
 		}
 	}
@@ -174,7 +156,6 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool detectCollisions { get; set; } = true;
@@ -330,9 +311,6 @@ namespace UnityEngine
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-			=> Raycast(start, end - start, (end - start).magnitude, layerMask);
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
 			=> Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);

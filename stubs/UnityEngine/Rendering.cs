@@ -15,13 +15,11 @@ namespace UnityEngine
 	{
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
 		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public int cullingMask { get; set; } = -1;
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-		public float depth { get; set; }
 		public RenderTexture targetTexture { get; set; }
 
 		public static Camera[] allCameras => System.Array.FindAll(FindObjectsOfType<Camera>(), c => c.enabled);
@@ -77,19 +75,12 @@ namespace UnityEngine
 			return transform.position + transform.rotation * d;
 		}
 
-		public Vector3 ViewportToWorldPoint(Vector3 position)
-		{
-			Rect p = pixelRect;
-			return ScreenToWorldPoint(new Vector3(p.x + position.x * p.width, p.y + position.y * p.height, position.z));
-		}
-
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			Vector3 o = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane));
 			return new Ray(o, orthographic ? transform.forward : o - transform.position);
 		}
 
-		public void Render() { }
 		public void RenderDontRestore() { }
 	}
 
@@ -124,10 +115,9 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> m_props;
 		public Shader shader { get; set; }
-		public int renderQueue { get; set; } = -1;
 
 		public Material(Shader shader) { this.shader = shader; m_props = new Dictionary<string, object>(); name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; renderQueue = source.renderQueue; m_props = new Dictionary<string, object>(source.m_props); name = source.name; }
+		public Material(Material source) { shader = source.shader; m_props = new Dictionary<string, object>(source.m_props); name = source.name; }
 
 		T Get<T>(string n, T def) => m_props.TryGetValue(n, out object v) ? (T)v : def;
 		public Color GetColor(string name) => Get(name, default(Color));
@@ -147,15 +137,12 @@ namespace UnityEngine
 	public partial class Renderer : Component
 	{
 		Material[] m_mats = new Material[0];
-		bool m_own;
+		[System.NonSerialized] bool m_own;
 		public bool enabled { get; set; } = true;
 		public bool receiveShadows { get; set; } = true;
 		public Rendering.ShadowCastingMode shadowCastingMode { get; set; } = Rendering.ShadowCastingMode.On;
 
-		public Material[] sharedMaterials { get => (Material[])m_mats.Clone(); set { m_mats = value ?? new Material[0]; m_own = false; } }
-		public Material sharedMaterial { get => m_mats.Length > 0 ? m_mats[0] : null; set => sharedMaterials = new[] { value }; }
-
-		// As in the engine, the first read of material(s) gives this renderer its own copies.
+		// As in the engine, the first read of material(s) gives this renderer its own copies of the shared ones (a copy made by Instantiate shares them again).
 		void Own()
 		{
 			if (m_own) return;
@@ -164,7 +151,7 @@ namespace UnityEngine
 		}
 
 		public Material[] materials { get { Own(); return (Material[])m_mats.Clone(); } set { m_mats = value ?? new Material[0]; m_own = true; } }
-		public Material material { get { Own(); return sharedMaterial; } set { sharedMaterial = value; m_own = true; } }
+		public Material material { get { Own(); return m_mats.Length > 0 ? m_mats[0] : null; } set { m_mats = new[] { value }; m_own = true; } }
 	}
 
 	public partial class MeshRenderer : Renderer { }
@@ -177,7 +164,6 @@ namespace UnityEngine
 		public int positionCount { get => m_points.Length; set => System.Array.Resize(ref m_points, value); }
 		public void SetVertexCount(int count) => positionCount = count;
 		public void SetPosition(int index, Vector3 position) => m_points[index] = position;
-		public Vector3 GetPosition(int index) => m_points[index];
 		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
 	}
 
@@ -229,7 +215,6 @@ namespace UnityEngine
 		bool m_playing;
 		public bool loop { get; set; }
 		public float duration { get; set; }
-		public AudioClip audioClip { get; set; }
 		public bool isPlaying => m_playing && (loop || Time.time - m_at < duration);
 		public void Play() { if (!isPlaying) m_at = Time.time; m_playing = true; }
 		public void Stop() => m_playing = false;

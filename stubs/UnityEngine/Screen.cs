@@ -8,7 +8,6 @@ namespace UnityEngine
 	public struct Resolution
 	{
 		public int width, height, refreshRate;
-		public override string ToString() => width + " x " + height + " @ " + refreshRate + "Hz";
 	}
 
 	public static partial class Screen
@@ -17,7 +16,6 @@ namespace UnityEngine
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
-		public static float dpi => 96f;
 
 		// The display's modes, smallest first.
 		public static Resolution[] resolutions
@@ -45,7 +43,6 @@ namespace UnityEngine
 	public static partial class QualitySettings
 	{
 		static int s_level = 5;
-		public static readonly string[] names = { "Fastest", "Fast", "Simple", "Good", "Beautiful", "Fantastic" };
 		public static AnisotropicFiltering anisotropicFiltering = AnisotropicFiltering.ForceEnable;
 		public static int antiAliasing = 2;
 		public static BlendWeights blendWeights = BlendWeights.FourBones;
@@ -59,6 +56,6 @@ namespace UnityEngine
 		public static int vSyncCount = 1;
 
 		public static int GetQualityLevel() => s_level;
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_level = Mathf.Clamp(index, 0, names.Length - 1);
+		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_level = Mathf.Clamp(index, 0, 5);
 	}
 }
