@@ -331,8 +331,8 @@ namespace fs {
             Tools.CreateLink(this, CoreManager.instance);
 
             // Connect to signals
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.SignalType.Pause, this, this.OnPause);
-            Tools.ConnectSignal(CoreManager.instance, (int)CoreManager.SignalType.Resume, this, this.OnResume);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Pause, this, this.OnPause);
+            Tools.ConnectSignal(CoreManager.instance, (int)CoreSignal.Resume, this, this.OnResume);
         }
         /// <summary> This function is called before the first frame update. </summary>
         protected override void Start () {
@@ -1021,7 +1021,7 @@ namespace fs {
         public static float dayTime => s_instance == null ? 0.0f : s_instance.m_time;
         public static float sunIntensity => (s_instance == null || s_instance.m_sun == null) ? 0.0f : s_instance.m_sun.intensity;
         public static float phase => s_instance == null ? 0.0f : s_instance.m_phase;
-        public override int type => (int)ManagerType.WEATHER;
+        public override int type => Types.MANAGER_WEATHER;
 
         #endregion
     }
