@@ -57,6 +57,8 @@ namespace UnityEngine
 
 		public void SetFloat(string name, float value) => m_floats[StringToHash(name)] = value;
 		public void SetFloat(int id, float value) => m_floats[id] = value;
+		// Eases the parameter toward the value: about two thirds of the way after dampTime.
+		public void SetFloat(int id, float value, float dampTime, float deltaTime) => m_floats[id] = dampTime > 0f ? Mathf.Lerp(GetFloat(id), value, deltaTime / (dampTime + deltaTime)) : value;
 		public float GetFloat(int id) => m_floats.TryGetValue(id, out float v) ? v : 0f;
 		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
 		public void SetInteger(int id, int value) => m_ints[id] = value;
