@@ -26,8 +26,8 @@ namespace UnityEngine
 
 	public partial class AudioSource : Behaviour
 	{
-		float m_time, m_at;
-		bool m_playing, m_paused;
+		[System.NonSerialized] float m_time, m_at;
+		[System.NonSerialized] bool m_playing, m_paused;
 		AudioClip m_clip;
 
 		public float volume { get; set; } = 1f;

@@ -242,7 +242,7 @@ namespace UnityEngine
 	// Particles are counted, not simulated: emissionRate per second for as long as the system emits, each living startLifetime.
 	public partial class ParticleSystem : Component
 	{
-		float m_play = float.NaN, m_stop = float.NaN, m_clear = float.NegativeInfinity;
+		[System.NonSerialized] float m_play = float.NaN, m_stop = float.NaN, m_clear = float.NegativeInfinity;
 		public float duration { get; set; } = 5f;
 		public bool loop { get; set; } = true;
 		public float startLifetime { get; set; } = 5f;
