@@ -15,36 +15,24 @@ namespace UnityEngine
 		public float distance;
 		public Collider collider;
 		public Transform transform => collider != null ? collider.transform : null;
-		public Rigidbody rigidbody => collider != null ? collider.attachedRigidbody : null;
 	}
 
 	public partial class Collision
 	{
 		public Vector3 relativeVelocity;
-		public Collider collider;
-		public GameObject gameObject => collider != null ? collider.gameObject : null;
 	}
 
 	public partial class ControllerColliderHit
 	{
 		public Collider collider;
-		public CharacterController controller;
-		public Vector3 moveDirection, point, normal;
-		public float moveLength;
-		public GameObject gameObject => collider.gameObject;
-		public Transform transform => collider.transform;
-		public Rigidbody rigidbody => collider.attachedRigidbody;
+		public Vector3 moveDirection;
 	}
 
 	public partial class Collider : Component
 	{
-		internal static readonly List<Collider> s_all = new List<Collider>();
-		public Collider() { s_all.Add(this); }
 		public bool enabled { get; set; } = true;
 		public bool isTrigger { get; set; }
 		public PhysicMaterial sharedMaterial { get; set; }
-		public PhysicMaterial material { get => sharedMaterial; set => sharedMaterial = value; }
-		internal bool live => this != null && enabled && gameObject.activeInHierarchy;
 
 		protected virtual Bounds localBox => new Bounds(Vector3.zero, Vector3.zero);
 
@@ -125,16 +113,11 @@ namespace UnityEngine
 		public Vector3 center { get; set; }
 		public float radius { get; set; } = 0.5f;
 		public float height { get; set; } = 2f;
-		public float skinWidth { get; set; } = 0.08f;
-		public bool isGrounded { get; private set; }
-		public Vector3 velocity { get; private set; }
-		public CollisionFlags collisionFlags { get; private set; }
 		protected override Bounds localBox => Capsule(center, radius, height, 1);
 
 		// Moves axis by axis (y, x, z), stopping at the bounds of the solid colliders in the way.
 		public CollisionFlags Move(Vector3 motion)
 		{
-			Vector3 start = transform.position;
 			CollisionFlags f = CollisionFlags.None;
 			if (enabled)
 				for (int a = 0; a < 3; a++)
@@ -163,10 +146,6 @@ namespace UnityEngine
 					step[axis] = allowed;
 					transform.position += step;
 				}
-			isGrounded = (f & CollisionFlags.Below) != 0;
-			collisionFlags = f;
-			float dt = Time.deltaTime;
-			velocity = dt > 0f ? (transform.position - start) / dt : Vector3.zero;
 			return f;
 		}
 	}
@@ -177,7 +156,6 @@ namespace UnityEngine
 		public Vector3 angularVelocity { get; set; }
 		public float mass { get; set; } = 1f;
 		public float drag { get; set; }
-		public float angularDrag { get; set; } = 0.05f;
 		public bool isKinematic { get; set; }
 		public bool useGravity { get; set; } = true;
 		public bool detectCollisions { get; set; } = true;
@@ -229,7 +207,7 @@ namespace UnityEngine
 			h.distance = maxDistance;
 			foreach (Collider mine in GetComponentsInChildren<Collider>())
 			{
-				if (!mine.live || mine.isTrigger) continue;
+				if (!mine.enabled || mine.isTrigger) continue;
 				Bounds b = mine.bounds;
 				foreach (Collider c in Physics.Live(-1))
 				{
@@ -265,8 +243,7 @@ namespace UnityEngine
 		// Enabled colliders of active objects whose layer is in the mask.
 		internal static List<Collider> Live(int layerMask)
 		{
-			Collider.s_all.RemoveAll(c => c == null);
-			return Collider.s_all.FindAll(c => c.live && (layerMask & (1 << c.gameObject.layer)) != 0);
+			return new List<Collider>(Object.FindObjectsOfType<Collider>()).FindAll(c => c.enabled && (layerMask & (1 << c.gameObject.layer)) != 0);
 		}
 
 		// Moves a box of the given half extents from origin along direction; a hit nearer than hit.distance is kept in hit.
@@ -334,9 +311,6 @@ namespace UnityEngine
 
 		public static RaycastHit[] RaycastAll(Ray ray, float maxDistance = Mathf.Infinity, int layerMask = DefaultRaycastLayers)
 			=> RaycastAll(ray.origin, ray.direction, maxDistance, layerMask);
-
-		public static bool Linecast(Vector3 start, Vector3 end, int layerMask = DefaultRaycastLayers)
-			=> Raycast(start, end - start, (end - start).magnitude, layerMask);
 
 		public static bool Linecast(Vector3 start, Vector3 end, out RaycastHit hitInfo, int layerMask = DefaultRaycastLayers)
 			=> Raycast(start, end - start, out hitInfo, (end - start).magnitude, layerMask);
