@@ -149,9 +149,10 @@ namespace fs {
 					baseEntityData.CreateOnDespawnData(),
 					position,
 					rotation,
+					parameters: null,
 					floor: floor,
-					spawnChangeScale: spawnChangeScale,
-					spawnScale: spawnScale
+					changeScale: spawnChangeScale,
+					scale: spawnScale
 					);
 
 				// Return at once; the entity must not process aura hits after it despawns.
@@ -501,7 +502,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.CAMPFIRE;
+				return Types.PROPS_CAMPFIRE;
 			}
 		}
 

@@ -201,7 +201,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
 		// Offset according to type
 		switch (killedAI.type) {
-		case AI.AIType.sPerson:
+		case Types.ENTITY_ENEMY:
 			n = 1 << (int)AITypeOffset.Hybrid;
 
 			// subType 5 kills are counted for life. The third one (count > 2) unlocks
@@ -241,7 +241,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 				}
 			}
 			break;
-		case AI.AIType.sAnimal:
+		case Types.ENTITY_ANIMAL:
 			n = 1 << (int)AITypeOffset.Animal;
 
 			// Distinct type
@@ -264,7 +264,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 
 		// Distinct kind
 		if ((m_pKilledEnemiesTypes & n) == 0) {
-			// Any AIType other than sPerson or sAnimal counts as NPC.
+			// Any type other than enemy (hybrid) or animal counts as NPC.
 			m_pKilledEnemiesTypes |= n;
 		}
 	}
@@ -459,7 +459,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 				// Check difficulty done
 				int diffAchievement;
 				// Any difficulty other than EASY counts as THROUGH_HELL.
-				if (Game.difficulty == Game.Difficulty.EASY) {
+				if (Game.difficulty == Difficulty.Easy) {
 					diffAchievement = (int)Achievement.EASY_WALK;
 
 					// Check doesn't count: Easy and nobody died
@@ -511,7 +511,7 @@ public class SteamStatsAndAchievements : MonoBehaviour
 			case FSClientGameState.fsSignal_PlayerDead:
 				// Only a death on Easy marks the run, so deaths on other difficulties leave
 				// DOESNT_COUNT possible there.
-				if (m_pWasDeadLastGame == 0 && Game.difficulty == Game.Difficulty.EASY) {
+				if (m_pWasDeadLastGame == 0 && Game.difficulty == Difficulty.Easy) {
 					m_pWasDeadLastGame = 1;
 				}
 				// BEAST_NUMBER unlocks at the 666th lifetime death (> 665).

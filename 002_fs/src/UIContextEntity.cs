@@ -26,13 +26,13 @@ namespace fs
 			// nothing.
 			switch (entity.type)
 			{
-			case EntityType.Furniture:
+			case Types.ENTITY_PROPS:
 				switch (entity.subType)
 				{
-				case FurnitureSubType.Bed:
+				case Types.PROPS_RESTING_PLACE:
 					break;
 					
-				case FurnitureSubType.Campfire:
+				case Types.PROPS_CAMPFIRE:
 					Campfire campfire = m_pActiveEntity as Campfire;
 					if (campfire != null)
 					{
@@ -43,21 +43,15 @@ namespace fs
 					}
 					break;
 					
-				case FurnitureSubType.Container:
-					break;
-					
-				case FurnitureSubType.Seat:
+				case Types.PROPS_CONTAINER:
 					break;
 				}
 				break;
 				
-			case EntityType.Container:
+			case Types.ENTITY_BASE:
 				switch (entity.subType)
 				{
-				case ContainerSubType.Closet:
-					break;
-					
-				case ContainerSubType.Door:
+				case Types.BASE_DOOR:
 					Door door = m_pActiveEntity as Door;
 					if (door != null)
 					{
