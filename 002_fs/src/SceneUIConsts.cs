@@ -12,10 +12,15 @@ namespace fs
 		public static readonly Color C_YELLOW = Color.yellow;
 		public static readonly Color C_RED = Color.red;
 
+		public struct Offset
+		{
+			public int left, bottom, right, top;
+		}
+
 		/// <summary>
 		/// Pixel offsets of the selector's edges from the selected list item's edges; all zero, so
 		/// the selector covers the item exactly.
 		/// </summary>
-		public static readonly RectOffset ITEM_LIST_SELECTOR_OFFSET = new RectOffset(0, 0, 0, 0);
+		public static readonly Offset ITEM_LIST_SELECTOR_OFFSET = new Offset();
 	}
 }
