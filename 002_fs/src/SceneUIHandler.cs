@@ -440,7 +440,7 @@ namespace fs {
             // Broken locks only show a message and never open.
             if (l.lockType == LockType.Broken) {
                 SceneUIManager.ShowMessage(Tr.T("ui.hint.lock_broken"));
-            } else if (l.lockedType == LockedType.None || l.lockType == LockType.None) {
+            } else if (l.lockedType == LockedType.Unlocked || l.lockType == LockType.NoLock) {
                 if (l is Door) {
                     (l as Door).Toggle(Player.instance);
                 } else if (l is Container) {

@@ -78,7 +78,7 @@ namespace fs
                 m_pGrid.UnhideAround(this, false);
             }
 
-            if (state != WorldMapCellState.Hide)
+            if (state != WorldMapCellState.Hidden)
             {
                 // When cell becomes visible, then markers inside are visible aswell
 
@@ -155,7 +155,7 @@ namespace fs
 
         public WorldMapCell cell { get { return m_pCell; } }
 
-        public WorldMapCellState state { get { return (m_pCell == null ? WorldMapCellState.Hide : m_pCell.state); } }
+        public WorldMapCellState state { get { return (m_pCell == null ? WorldMapCellState.Hidden : m_pCell.state); } }
 
         public Vector2i coord { get { return (m_pCell == null ? new Vector2i(-1, -1) : m_pCell.coord); } }
 

@@ -345,7 +345,7 @@ namespace fs
                 return;
 
             // Walks the 3x3 block around the cell, skipping out-of-range coordinates, and lifts
-            // only Closed cells to Half so open cells are never downgraded.
+            // only hidden cells to Half so open cells are never downgraded.
             for(int x = -1; x < 2; x++)
             {
                 for(int y = -1; y < 2; y++)
@@ -353,7 +353,7 @@ namespace fs
                     int tX = uiCell.coord.x + x;
                     int tY = uiCell.coord.y + y;
                     if(tX >= 0 && WorldInfo.MAP_GRID_SIZE_X > tX && tY >= 0 && WorldInfo.MAP_GRID_SIZE_Y > tY 
-                        && m_pCellGrid[tX, tY] != null && m_pCellGrid[tX, tY].state == WorldMapCellState.Closed)
+                        && m_pCellGrid[tX, tY] != null && m_pCellGrid[tX, tY].state == WorldMapCellState.Hidden)
                     {
                         m_pCellGrid[tX, tY].SetState(WorldMapCellState.Half, immediately);
                     }

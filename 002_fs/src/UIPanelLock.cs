@@ -266,7 +266,7 @@ namespace fs
 
                     switch (m_pLockData.keyType)
                     {
-                        case KeyType.Uid:
+                        case KeyType.Code:
                              if (    m_pSlotKey != null
                                   && m_pSlotKey.gameObject.activeSelf)
                                  NGUITools.SetActive(m_pSlotKey.gameObject, false);
@@ -324,7 +324,7 @@ namespace fs
                         // tool leave the slot empty.
                         if (m_pLockData.keyType == KeyType.KeyId)
                             m_pSlotUnlockTool.item = Player.instance.inventory.Find(610035, RottenType.Both);
-                        else if (    m_pLockData.keyType == KeyType.Uid
+                        else if (    m_pLockData.keyType == KeyType.Code
                                   || m_pLockData.keyType == KeyType.ElectronicKeyId)
                             m_pSlotUnlockTool.item = Player.instance.inventory.Find(610036, RottenType.Both);
                         else
@@ -438,7 +438,7 @@ namespace fs
                     }
                     else
                     {
-                        if (m_pLockData.keyType == KeyType.Uid)
+                        if (m_pLockData.keyType == KeyType.Code)
                         {
                             pd.picklockMethod = PicklockMethod.Uid;
                             // The typed text is sent as the code; an empty field is still

@@ -359,7 +359,7 @@ namespace fs
             if (r == null)
                 return;
 
-            if (r.sex != DialogRecord.Sex.ESX_ANY)
+            if (r.sex != Sex.None)
                 if (Player.instance == null || Player.instance.playerData.sex != r.sex)
                     return;
 
