@@ -119,7 +119,7 @@ namespace fs
             }
 
             // Sounds
-            if (doorInfo.doorType == (int)DoorType.Hinged) {
+            if (doorInfo.doorType == Types.DOOR_HINGED) {
                 if (materialType == MaterialType.Wood)
                     m_pActivationSound = InfoManager.GetDoorAudioInfo("wood_hinged");
                 else
@@ -170,7 +170,7 @@ namespace fs
                     {
                         // Manual picking of a KeyId lock succeeds when the supplied uid matches
                         // the world value stored under lockUid.
-                        if (keyType == KeyType.KeyId && data.picklockMethod == PicklockMethod.ManualPicklock)
+                        if (keyType == KeyType.KeyId && data.picklockMethod == PicklockMethod.Uid)
                         {
                             WorldData worldData = WorldData.instance;
                             if (worldData != null) {
@@ -447,7 +447,7 @@ namespace fs
 
         public override int subType
         {
-            get { return (int)EntityType.Door; }
+            get { return Types.BASE_DOOR; }
         }
 
         public override bool canHighlight

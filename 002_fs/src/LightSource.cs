@@ -146,9 +146,10 @@ namespace fs {
 					baseEntityData.CreateOnDespawnData(),
 					position,
 					rotation,
+					parameters: null,
 					floor: floor,
-					spawnChangeScale: spawnChangeScale,
-					spawnScale: spawnScale
+					changeScale: spawnChangeScale,
+					scale: spawnScale
 					);
 
 				ObjectTools.DespawnBaseEntity(this);
@@ -289,7 +290,7 @@ namespace fs {
 
 		public override int subType {
 			get {
-				return (int)PropsSubType.LIGHT_SOURCE;
+				return Types.PROPS_LIGHT_SOURCE;
 			}
 		}
 
