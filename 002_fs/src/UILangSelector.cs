@@ -1,4 +1,5 @@
 using UnityEngine;
+using alrato;
 using System.Collections;
 using System.Collections.Generic;
 
