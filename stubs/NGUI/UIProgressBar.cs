@@ -32,6 +32,9 @@ public class UIProgressBar : UIWidgetContainer
 		}
 	}
 
+	/// Reports the starting value once, as NGUI does.
+	protected void Start() { Notify(); }
+
 	protected void Notify()
 	{
 		if (!NGUITools.GetActive(this)) return;

@@ -23,6 +23,7 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (horizontalScrollBar != null) horizontalScrollBar.onChange.Add(new EventDelegate(OnScrollBar));
 		if (verticalScrollBar != null) verticalScrollBar.onChange.Add(new EventDelegate(OnScrollBar));
+		UpdateScrollbars();
 	}
 
 	/// A scroll bar moved: the content follows it through its range.
