@@ -10,9 +10,23 @@ public static class NGUITools
 
 	public static void SetActive(GameObject go, bool state) { SetActive(go, state, true); }
 
+	/// In compatibility mode, activating an object whose children are all inactive activates
+	/// them too, all the way down.
 	public static void SetActive(GameObject go, bool state, bool compatibilityMode)
 	{
-		if (go != null) go.SetActive(state);
+		if (go == null) return;
+		if (state) Activate(go.transform, compatibilityMode);
+		else go.SetActive(false);
+	}
+
+	static void Activate(Transform t, bool compatibilityMode)
+	{
+		t.gameObject.SetActive(true);
+		if (!compatibilityMode) return;
+		for (int i = 0; i < t.childCount; ++i)
+			if (t.GetChild(i).gameObject.activeSelf) return;
+		for (int i = 0; i < t.childCount; ++i)
+			Activate(t.GetChild(i), true);
 	}
 
 	/// A new empty child, on the parent's layer.
