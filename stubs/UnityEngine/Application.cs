@@ -50,7 +50,7 @@ namespace UnityEngine
 		static void Write(LogType type, object message, string trace = "")
 		{
 			string text = message?.ToString() ?? "Null";
-			Console.WriteLine(type == LogType.Log ? text : type + ": " + text);
+			Console.WriteLine(type == LogType.Log ? text : type + ": " + text + (type == LogType.Exception ? "\n" + trace : ""));
 			Application.Logged(text, trace, type);
 		}
 		public static void Log(object message) => Write(LogType.Log, message);
@@ -86,7 +86,8 @@ namespace UnityEngine
 			var dir = Path.GetDirectoryName(Path.Combine(EngineHost.resourcesPath, path));
 			if (!Directory.Exists(dir)) return null;
 			var stem = Path.GetFileName(path);
-			foreach (var f in Directory.GetFiles(dir).Where(f => Path.GetFileNameWithoutExtension(f) == stem && !f.EndsWith(".meta")).OrderBy(f => f, StringComparer.Ordinal))
+			foreach (var f in Directory.GetFiles(dir).Where(f => string.Equals(Path.GetFileNameWithoutExtension(f), stem, StringComparison.OrdinalIgnoreCase) && !f.EndsWith(".meta"))
+				.OrderBy(f => Path.GetFileNameWithoutExtension(f) != stem).ThenBy(f => f, StringComparer.Ordinal))
 			{
 				var o = FromFile(f, type);
 				if (o != null) { o.name = stem; return s_cache[key] = o; }
@@ -110,8 +111,9 @@ namespace UnityEngine
 					}
 				return tex;
 			}
-			// Other assets (sounds, materials) are blank placeholders of the asked type; prefabs and scenes are not written.
-			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !s_text.Contains(ext) && !s_images.Contains(ext))
+			// Other assets (sounds, shaders) are blank placeholders of the asked type; prefabs and scenes are not written.
+			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(Texture).IsAssignableFrom(type)
+				&& type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				return (Object)Activator.CreateInstance(type, true);
 			return null;
 		}
@@ -133,13 +135,15 @@ namespace UnityEngine
 
 	public static partial class Time
 	{
-		public static float time { get; internal set; }
+		// Sums are kept in double so that whole numbers of steps land on exact times.
+		internal static double s_time, s_unscaled, s_fixed, s_level;
+		public static float time => (float)s_time;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime { get; internal set; }
+		public static float unscaledTime => (float)s_unscaled;
 		public static float unscaledDeltaTime { get; internal set; }
-		public static float realtimeSinceStartup { get; internal set; }
-		public static float fixedTime { get; internal set; }
-		public static float timeSinceLevelLoad { get; internal set; }
+		public static float realtimeSinceStartup => (float)s_unscaled;
+		public static float fixedTime => (float)s_fixed;
+		public static float timeSinceLevelLoad => (float)s_level;
 		public static float smoothDeltaTime => deltaTime;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;

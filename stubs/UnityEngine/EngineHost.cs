@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		internal static readonly List<GameObject> s_objects = new List<GameObject>();
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
-		internal static readonly List<(Object obj, float at)> s_pendingDestroy = new List<(Object, float)>();
+		internal static readonly List<(Object obj, double at)> s_pendingDestroy = new List<(Object, double)>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		internal static readonly List<Invocation> s_invokes = new List<Invocation>();
 		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysPrev = new HashSet<KeyCode>();
@@ -22,13 +22,14 @@ namespace UnityEngine
 		internal static int s_phase;
 		static float s_fixedAccumulator;
 		static bool s_quitSent;
-		internal class Invocation { public MonoBehaviour owner; public string method; public float at, rate; }
+		internal class Invocation { public MonoBehaviour owner; public string method; public double at; public float rate; }
 
 		public static bool quitRequested { get; internal set; }
 		public static Vector3 mousePosition { get; set; }
 		public static string[] joystickNames { get; set; } = new string[0];
-		public static string persistentDataPath { get; set; } = PathFrom("FS_PERSISTENT_DATA_PATH", "persistent");
-		public static string dataPath { get; set; } = PathFrom("FS_DATA_PATH", "data");
+		static string s_persistent, s_data;
+		public static string persistentDataPath { get => s_persistent ?? PathFrom("FS_PERSISTENT_DATA_PATH", "persistent"); set => s_persistent = value; }
+		public static string dataPath { get => s_data ?? PathFrom("FS_DATA_PATH", "data"); set => s_data = value; }
 		public static string resourcesPath { get; set; } = Path.Combine(AppContext.BaseDirectory, "Resources");
 		static string PathFrom(string env, string sub) => Environment.GetEnvironmentVariable(env) is string s && s != "" ? s : Path.Combine(Path.GetTempPath(), "fs-unity", sub);
 
@@ -44,10 +45,9 @@ namespace UnityEngine
 			Time.frameCount++;
 			Time.unscaledDeltaTime = step;
 			Time.deltaTime = step * Time.timeScale;
-			Time.time += Time.deltaTime;
-			Time.timeSinceLevelLoad += Time.deltaTime;
-			Time.unscaledTime += step;
-			Time.realtimeSinceStartup += step;
+			Time.s_time += Time.deltaTime;
+			Time.s_level += Time.deltaTime;
+			Time.s_unscaled += step;
 			s_phase = 0;
 			CallStarts();
 			s_fixedAccumulator += Time.deltaTime;
@@ -55,7 +55,7 @@ namespace UnityEngine
 			while (s_fixedAccumulator >= step * 0.9999f && step > 0)
 			{
 				s_fixedAccumulator -= step;
-				Time.fixedTime += step;
+				Time.s_fixed += step;
 				Time.deltaTime = step;
 				s_phase = 1;
 				Each("FixedUpdate");
@@ -67,7 +67,7 @@ namespace UnityEngine
 			Each("Update");
 			foreach (var i in s_invokes.ToArray())
 			{
-				if (i.at > Time.time || !s_invokes.Contains(i)) continue;
+				if (i.at > Time.s_time + 1e-6 || !s_invokes.Contains(i)) continue;
 				if (i.rate >= 0) i.at += Math.Max(i.rate, 1e-5f); else s_invokes.Remove(i);
 				if (i.owner && i.owner.gameObject.activeInHierarchy) Call(i.owner, i.method); else if (!i.owner) s_invokes.Remove(i);
 			}
@@ -77,7 +77,7 @@ namespace UnityEngine
 			s_phase = 4;
 			Resume(4);
 			foreach (var d in s_pendingDestroy.ToArray())
-				if (d.at <= Time.time) { s_pendingDestroy.Remove(d); DestroyNow(d.obj); }
+				if (d.at <= Time.s_time + 1e-6) { s_pendingDestroy.Remove(d); DestroyNow(d.obj); }
 			foreach (var op in s_levelLoads.ToArray()) { s_levelLoads.Remove(op); LoadLevelNow(op); }
 			s_keysPrev.Clear(); s_keysPrev.UnionWith(s_keys);
 			s_buttonsPrev.Clear(); s_buttonsPrev.UnionWith(s_buttons);
@@ -89,13 +89,14 @@ namespace UnityEngine
 			foreach (var go in s_objects.ToArray()) if (go.transform.parent is null) DestroyNow(go);
 			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_levelLoads.Clear();
 			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
-			mousePosition = Vector3.zero;
+			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
-			Time.time = Time.deltaTime = Time.unscaledTime = Time.unscaledDeltaTime = Time.realtimeSinceStartup = Time.fixedTime = Time.timeSinceLevelLoad = 0;
+			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.s_level = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; s_fixedAccumulator = 0;
 			Application.s_levels.RemoveRange(1, Application.s_levels.Count - 1);
 			Application.loadedLevel = 0;
 			Resources.s_cache.Clear();
+			Random.seed = 0;
 		}
 
 		static void CallStarts()
@@ -302,9 +303,15 @@ namespace UnityEngine
 						yield return f;
 		}
 
-		static void CopyFields(object src, object dst, Dictionary<object, object> map)
+		// Values the engine's serializer keeps are copied (references into the copied hierarchy remapped); others keep the copy's own value.
+		static readonly object s_skip = new object();
+		static void CopyFields(object src, object dst, Dictionary<object, object> map, int depth = 0)
 		{
-			foreach (var f in Fields(src.GetType())) f.SetValue(dst, CopyValue(f.GetValue(src), map, 0));
+			foreach (var f in Fields(src.GetType()))
+			{
+				var v = CopyValue(f.GetValue(src), map, depth);
+				if (v != s_skip) f.SetValue(dst, v);
+			}
 		}
 
 		static object CloneObject(object src, Dictionary<object, object> map)
@@ -316,28 +323,28 @@ namespace UnityEngine
 
 		static object CopyValue(object v, Dictionary<object, object> map, int depth)
 		{
-			if (v is null || v is string || v.GetType().IsPrimitive || v.GetType().IsEnum || v is Delegate) return v;
+			if (v is null || v is string || v.GetType().IsValueType) return v;
 			if (v is Object o) return map.TryGetValue(o, out var m) ? m : v;
+			var type = v.GetType();
 			if (v is Array a)
 			{
-				var n = Array.CreateInstance(a.GetType().GetElementType(), a.Length);
-				for (int i = 0; i < a.Length; i++) n.SetValue(CopyValue(a.GetValue(i), map, depth + 1), i);
+				var n = Array.CreateInstance(type.GetElementType(), a.Length);
+				for (int i = 0; i < a.Length; i++) { var e = CopyValue(a.GetValue(i), map, depth + 1); n.SetValue(e == s_skip ? null : e, i); }
 				return n;
 			}
-			var type = v.GetType();
 			if (type.IsGenericType && type.GetGenericTypeDefinition() == typeof(List<>))
 			{
 				var n = (IList)Activator.CreateInstance(type);
-				foreach (var e in (IList)v) n.Add(CopyValue(e, map, depth + 1));
+				foreach (var e in (IList)v) { var c = CopyValue(e, map, depth + 1); n.Add(c == s_skip ? null : c); }
 				return n;
 			}
-			if (depth < 7 && type.IsDefined(typeof(SerializableAttribute), false) && !type.IsValueType && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (depth < 7 && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 			{
 				var n = Activator.CreateInstance(type, true);
-				foreach (var f in Fields(type)) f.SetValue(n, CopyValue(f.GetValue(v), map, depth + 1));
+				CopyFields(v, n, map, depth + 1);
 				return n;
 			}
-			return v;
+			return s_skip;
 		}
 		#endregion
 
@@ -347,7 +354,7 @@ namespace UnityEngine
 			foreach (var go in s_objects.ToArray())
 				if (go.transform.parent is null && !go.m_kept) DestroyNow(go);
 			Application.loadedLevel = op.m_level;
-			Time.timeSinceLevelLoad = 0;
+			Time.s_level = 0;
 			op.m_done = true;
 			foreach (var b in s_behaviours.ToArray()) if (b) Call(b, "OnLevelWasLoaded", op.m_level);
 		}
@@ -381,7 +388,7 @@ namespace UnityEngine
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal int m_frame, m_phase;
-		internal float m_until;
+		internal double m_until;
 		internal bool m_done;
 		internal Coroutine() { }
 
@@ -394,7 +401,7 @@ namespace UnityEngine
 				case WaitForFixedUpdate _: return phase == 1 && (later || m_phase < 1);
 				case Coroutine c: return phase == 2 && c.m_done;
 				case AsyncOperation a: return phase == 2 && a.isDone;
-				default: return phase == 2 && later && Time.time >= m_until;
+				default: return phase == 2 && later && Time.s_time >= m_until;
 			}
 		}
 
@@ -410,12 +417,17 @@ namespace UnityEngine
 				if (!more)
 				{
 					if (m_stack.Count > 0) m_stack.Pop();
-					if (m_stack.Count == 0) { m_done = true; EngineHost.s_coroutines.Remove(this); }
+					if (m_stack.Count == 0)
+					{
+						m_done = true;
+						EngineHost.s_coroutines.Remove(this);
+						foreach (var x in EngineHost.s_coroutines.ToArray()) if (x.m_wait == this && !x.m_done) x.Step();
+					}
 					continue;
 				}
 				var cur = top.Current;
 				if (cur is IEnumerator e2) { m_stack.Push(e2); continue; }
-				m_until = cur is WaitForSeconds w ? Time.time + w.m_seconds : 0;
+				m_until = cur is WaitForSeconds w ? Time.s_time + w.m_seconds - 1e-6 : 0;
 				m_wait = cur; m_frame = Time.frameCount; m_phase = EngineHost.s_phase;
 				if (cur is Coroutine c && c.m_done) continue;
 				return;
