@@ -112,12 +112,13 @@ namespace Steamworks
 			return true;
 		}
 
-		public static bool GetStat(string pchName, out int pData) => s_intStats.TryGetValue(pchName, out pData) || true;
-		public static bool GetStat(string pchName, out float pData) => s_floatStats.TryGetValue(pchName, out pData) || true;
+		// No stats schema is held here: every name is a stat or an achievement, unset until set.
+		public static bool GetStat(string pchName, out int pData) { s_intStats.TryGetValue(pchName, out pData); return true; }
+		public static bool GetStat(string pchName, out float pData) { s_floatStats.TryGetValue(pchName, out pData); return true; }
 		public static bool SetStat(string pchName, int nData) { s_intStats[pchName] = nData; return true; }
 		public static bool SetStat(string pchName, float fData) { s_floatStats[pchName] = fData; return true; }
 
-		public static bool GetAchievement(string pchName, out bool pbAchieved) => s_achievements.TryGetValue(pchName, out pbAchieved) || true;
+		public static bool GetAchievement(string pchName, out bool pbAchieved) { s_achievements.TryGetValue(pchName, out pbAchieved); return true; }
 
 		public static bool SetAchievement(string pchName)
 		{
