@@ -267,6 +267,11 @@ namespace fs
 			return v < 0f ? 0f : v;
 		}
 
+		public static Vector3 ClampNoneZero(Vector3 v)
+		{
+			return new Vector3(ClampNoneZero(v.x), ClampNoneZero(v.y), ClampNoneZero(v.z));
+		}
+
 		/// <summary>
 		/// Brings the angle into -180..180, then clamps it.
 		/// </summary>

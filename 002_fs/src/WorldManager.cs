@@ -38,13 +38,13 @@ namespace fs
         public void OnCreateTemporaryFixed(WorldMapElementData edata)
         {
             if (edata != null)
-                EmitSignal(ON_CREATE_TEMPORARY_FIXED, edata);
+                EmitSignal(ON_CREATE_TEMPORARY_FIXED, new Value(edata));
         }
         //------------------------------------------------------------------------------------
         public void OnDestroyTemporaryFixed(WorldMapElementData edata)
         {
             if (edata != null)
-                EmitSignal(ON_DESTROY_TEMPORARY_FIXED, edata);
+                EmitSignal(ON_DESTROY_TEMPORARY_FIXED, new Value(edata));
         }
         //------------------------------------------------------------------------------------
         public override int type { get { return 6; } }
