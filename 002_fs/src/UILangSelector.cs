@@ -2,6 +2,7 @@ using UnityEngine;
 using alrato;
 using System.Collections;
 using System.Collections.Generic;
+using alrato;
 
 namespace fs
 {
