@@ -30,6 +30,7 @@ namespace fs
 		public string uid
 		{
 			get { return m_uid; }
+			set { m_uid = value; }
 		}
 	}
 }
