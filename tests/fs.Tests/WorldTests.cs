@@ -53,7 +53,10 @@ namespace fs.Tests
 			Assert.False(tree.visible);
 
 			// The scene runs UpdateLogic on its resource sources; game time comes from the weather.
+			// The sun is an inspector field of the weather in the scene.
 			WeatherManager weather = new GameObject("weather").AddComponent<WeatherManager>();
+			weather.m_sun = new GameObject("sun").AddComponent<Light>();
+			EngineHost.RunFrame();
 			ValueDictionary time = new ValueDictionary();
 			time["game_time"] = 10f;
 			weather.Deserialize(time);
