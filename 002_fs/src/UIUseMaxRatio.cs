@@ -37,7 +37,7 @@ namespace fs
                 UIManager.instance.ResolutionChanged -= OnResolutionChanged;
         }
 
-        [ContextMenu("Execute")]
+        [UnityEngine.ContextMenu("Execute")]
         private void OnResolutionChanged()
         {
             if (m_pWidget == null)
