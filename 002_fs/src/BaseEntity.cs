@@ -27,6 +27,7 @@ namespace fs
 		protected BuildingFloor m_pFloor;
 		protected bool m_pVisible = true;
 		protected bool m_pEnable = true;
+		private bool m_pEmbedded;
 
 		private ValueDictionary m_pProperties = new ValueDictionary();
 
@@ -45,7 +46,10 @@ namespace fs
 			base.Start();
 
 			if (m_pBaseEntityData == null && m_id >= 0)
+			{
+				m_pEmbedded = true;
 				Spawn(ObjectTools.CreateBaseEntityData(m_id));
+			}
 		}
 		#endregion
 
@@ -227,7 +231,10 @@ namespace fs
 			set { base.spawnerUid = value; if (m_pBaseEntityData != null) m_pBaseEntityData.spawnerUid = value; }
 		}
 
-		public int embeddedId { get { return m_id; } }
+		/// <summary>
+		/// The info id of an entity placed in the scene by hand, -1 for a spawned one.
+		/// </summary>
+		public int embeddedId { get { return m_pEmbedded ? m_id : -1; } }
 
 		public BuildingFloor floor { get { return m_pFloor; } }
 		public Building building { get { return m_pFloor != null ? m_pFloor.building : null; } }
