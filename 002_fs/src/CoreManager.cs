@@ -23,14 +23,10 @@ namespace fs
 		{
 			base.Awake();
 			s_instance = this;
-			s_lastRealTime = Time.realtimeSinceStartup;
 		}
 
 		private void Update()
 		{
-			float now = Time.realtimeSinceStartup;
-			s_realDeltaTime = now - s_lastRealTime;
-			s_lastRealTime = now;
 			s_logicTime += logicDeltaTime;
 		}
 
@@ -92,7 +88,7 @@ namespace fs
 		/// <summary>
 		/// Time of the last frame, running on while paused.
 		/// </summary>
-		public static float realDeltaTime { get { return s_instance != null ? s_realDeltaTime : Time.deltaTime; } }
+		public static float realDeltaTime { get { return Time.unscaledDeltaTime; } }
 
 		public static float logicTimeScale
 		{
@@ -112,8 +108,6 @@ namespace fs
 		private static bool s_isPaused;
 		private static float s_logicTimeScale = 1f;
 		private static float s_logicTime;
-		private static float s_realDeltaTime;
-		private static float s_lastRealTime;
 
 		#endregion
 	}

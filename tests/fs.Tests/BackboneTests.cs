@@ -11,8 +11,16 @@ namespace fs.Tests
 	{
 		private readonly string m_dir = Path.Combine(Path.GetTempPath(), "fs_backbone_" + Guid.NewGuid().ToString("N"));
 
+		public BackboneTests()
+		{
+			EngineHost.Reset();
+			EngineHost.persistentDataPath = m_dir;
+		}
+
 		public void Dispose()
 		{
+			CoreManager.Resume();
+			EngineHost.Reset();
 			if (Directory.Exists(m_dir))
 				Directory.Delete(m_dir, true);
 		}
@@ -70,9 +78,10 @@ namespace fs.Tests
 		public void SaveAndLoadKeepASaveShapedDictionary()
 		{
 			ValueDictionary data = SaveShaped();
-			string file = Path.Combine(m_dir, "settings.txt");
+			string file = Tools.SettingsFile();
 
 			Assert.True(JSON.Save(file, data));
+			Assert.StartsWith(m_dir, Path.GetFullPath(file));
 			AssertSameSave(data, JSON.Load(file));
 		}
 
@@ -80,7 +89,7 @@ namespace fs.Tests
 		public void SecureSaveLoadsOnlyWithItsPassword()
 		{
 			ValueDictionary data = SaveShaped();
-			string file = Path.Combine(m_dir, "world", "scene.dat");
+			string file = Tools.GetProfilePath("profile") + "world/scene.dat";
 
 			Assert.True(JSON.SaveSecure(file, data, Tools.FILE_SAVE_KEY));
 			Assert.DoesNotContain("player_position", File.ReadAllText(file));
@@ -92,36 +101,47 @@ namespace fs.Tests
 
 		public sealed class Listener : CoreObject
 		{
-			public int heard;
+			public int pauses;
+			public int resumes;
 
-			public Value OnSignal(CoreObject sender, int type, params Value[] data)
+			public Value OnCorePause(CoreObject sender, int type, params Value[] data)
 			{
-				heard += (int)data[0];
+				pauses++;
+				return true;
+			}
+
+			public Value OnCoreResume(CoreObject sender, int type, params Value[] data)
+			{
+				resumes++;
 				return true;
 			}
 		}
 
 		[Fact]
-		public void SignalsReachALinkedObjectUntilTheLinkIsReleased()
+		public void CoreSignalsReachALinkedObjectUntilTheLinkIsReleased()
 		{
 			CoreManager core = new GameObject("core").AddComponent<CoreManager>();
 			Listener listener = new GameObject("listener").AddComponent<Listener>();
 
 			Tools.CreateLink(core, listener);
 			Assert.True(core.IsLinked(listener) && listener.IsLinked(core));
-			Assert.True(Tools.ConnectSignal(core, (int)CoreSignal.Pause, listener, listener.OnSignal));
+			Assert.True(Tools.ConnectSignal(core, (int)CoreSignal.Pause, listener, listener.OnCorePause));
+			Assert.True(Tools.ConnectSignal(core, (int)CoreSignal.Resume, listener, listener.OnCoreResume));
 
-			Assert.True((bool)core.EmitSignal((int)CoreSignal.Pause, 2));
-			core.EmitSignal((int)CoreSignal.Resume, 5);
-			Assert.Equal(2, listener.heard);
+			EngineHost.RunFrame();
+			CoreManager.Pause();
+			Assert.True(CoreManager.isPaused);
+			Assert.Equal(0f, CoreManager.deltaTime);
+			CoreManager.Resume();
+			Assert.Equal(1, listener.pauses);
+			Assert.Equal(1, listener.resumes);
 
 			listener.ReleaseLink(core);
 			Assert.False(core.IsLinked(listener) || listener.IsLinked(core));
-			Assert.False(core.EmitSignal((int)CoreSignal.Pause, 2).isValid);
-			Assert.Equal(2, listener.heard);
-
-			UnityEngine.Object.DestroyImmediate(core.gameObject);
-			UnityEngine.Object.DestroyImmediate(listener.gameObject);
+			CoreManager.Pause();
+			CoreManager.Resume();
+			Assert.Equal(1, listener.pauses);
+			Assert.Equal(1, listener.resumes);
 		}
 	}
 }
