@@ -345,7 +345,7 @@ namespace fs
                 return;
 
             // Walks the 3x3 block around the cell, skipping out-of-range coordinates, and lifts
-            // only Closed cells to Half so open cells are never downgraded.
+            // only hidden cells to Half so open cells are never downgraded.
             for(int x = -1; x < 2; x++)
             {
                 for(int y = -1; y < 2; y++)
