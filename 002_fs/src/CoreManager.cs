@@ -25,6 +25,20 @@ namespace fs
 			s_instance = this;
 		}
 
+		/// <summary>
+		/// Once every manager of the scene is awake, the saved settings (or the defaults) are read
+		/// and applied, the language with them.
+		/// </summary>
+		protected override void Start()
+		{
+			base.Start();
+			Settings.Load();
+			Control.Apply();
+			Video.Apply();
+			Audio.Apply();
+			Game.Apply();
+		}
+
 		private void Update()
 		{
 			s_logicTime += logicDeltaTime;

@@ -30,10 +30,13 @@ namespace fs
 		}
 
 		/// <summary>
-		/// Tells the UI (and through it the texts) that the game settings changed.
+		/// Loads the chosen language (once InfoManager has read the language tables) and tells
+		/// the UI, and through it the texts, that the game settings changed.
 		/// </summary>
 		public static void Apply()
 		{
+			if (InfoManager.instance != null && InfoManager.availableLanguages.Count > 0)
+				Tr.Load();
 			if (UIManager.instance != null)
 				UIManager.instance.OnApplySettings(SettingsType.Game, Game.instance.Serialize());
 		}
