@@ -84,7 +84,7 @@ namespace fs
 
 		public override int type {
 			get {
-				return TYPE_PATH;
+				return Types.MANAGER_PATH;
 			}
 		}
 		

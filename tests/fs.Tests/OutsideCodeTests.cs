@@ -34,11 +34,9 @@ namespace fs.Tests
 					if (z < 2) WorldGraph.AddConnection(nodes[x, z], nodes[x, z + 1], 1000);
 				}
 
-			// The middle node is made unwalkable as PathManager.UpdatePathArea does it.
-			AstarPath.active.UpdateGraphs(new GraphUpdateObject(new Bounds(new Vector3(2, 0, 2), new Vector3(0.5f, 1, 0.5f))) {
-				modifyWalkability = true,
-				setWalkability = false,
-			});
+			// The middle node is made unwalkable; the update is applied before the next search.
+			PathManager pathManager = new GameObject("path").AddComponent<PathManager>();
+			Assert.True(pathManager.UpdatePathArea(new UpdatePathData(new Bounds(new Vector3(2, 0, 2), new Vector3(0.5f, 1, 0.5f)), false)));
 
 			Path found = null;
 			ABPath p = ABPath.Construct(new Vector3(1, 0, 2), new Vector3(3, 0, 2), null);
