@@ -47,16 +47,23 @@ namespace TriangleNet.Meshing
 					ring.Reverse();
 				(hole ? holes : outers).Add(ring);
 			}
-			// Each hole goes to the smallest outer contour holding all its corners (islands sit in holes).
+			// Each hole goes to the outer contour holding most of its corners, the smallest one on a tie
+			// (islands sit in holes); clipped corners may stick out of it by a rounding.
 			var owned = new List<List<int>>[outers.Count];
 			for (int i = 0; i < outers.Count; i++)
 				owned[i] = new List<List<int>>();
 			foreach (var h in holes)
 			{
-				int best = -1;
+				int best = -1, bestIn = 0;
 				for (int i = 0; i < outers.Count; i++)
-					if (h.TrueForAll(v => Inside(outers[i], V(v))) && (best < 0 || Area(outers[i]) < Area(outers[best])))
+				{
+					int count = h.FindAll(v => Inside(outers[i], V(v))).Count;
+					if (count > bestIn || (count == bestIn && count > 0 && Area(outers[i]) < Area(outers[best])))
+					{
 						best = i;
+						bestIn = count;
+					}
+				}
 				if (best >= 0)
 					owned[best].Add(h);
 			}
@@ -191,11 +198,14 @@ namespace TriangleNet.Meshing
 			return false;
 		}
 
+		/// <summary>
+		/// Clips clean ears first; when none is left, an ear whose cut crosses a rounding overlap of
+		/// the contour, and then any convex corner, so that near-degenerate input is still covered.
+		/// </summary>
 		void ClipEars(List<int> poly)
 		{
-			int guard = poly.Count * poly.Count + 8;
-			int i = 0;
-			while (poly.Count > 2 && guard-- > 0)
+			int stage = 0, tried = 0;
+			for (int i = 0; poly.Count > 2;)
 			{
 				int n = poly.Count;
 				i %= n;
@@ -205,19 +215,28 @@ namespace TriangleNet.Meshing
 				{
 					// A flat or folded-back corner covers no area.
 					poly.RemoveAt(i);
+					tried = 0;
 					continue;
 				}
-				if (turn > 0 && IsEar(poly, p, c, q))
+				if (turn > 0 && (stage == 2 || IsEar(poly, p, c, q, stage == 0)))
 				{
 					m_mesh.Triangles.Add(new Triangle { P0 = p, P1 = c, P2 = q });
 					poly.RemoveAt(i);
+					tried = stage = 0;
 					continue;
 				}
 				i++;
+				if (++tried >= n)
+				{
+					if (stage == 2)
+						break;
+					stage++;
+					tried = 0;
+				}
 			}
 		}
 
-		bool IsEar(List<int> poly, int p, int c, int q)
+		bool IsEar(List<int> poly, int p, int c, int q, bool strict)
 		{
 			Vertex a = V(p), b = V(c), d = V(q);
 			foreach (int o in poly)
@@ -228,7 +247,8 @@ namespace TriangleNet.Meshing
 				if (Cross(a, b, v) >= 0 && Cross(b, d, v) >= 0 && Cross(d, a, v) >= 0)
 					return false;
 			}
-			return true;
+			// Where the contour touches itself, the cut p-q must also stay inside.
+			return !strict || (!Blocked(a, d, poly) && Inside(poly, new Vertex((a.x + d.x) / 2, (a.y + d.y) / 2)));
 		}
 	}
 }
