@@ -29,7 +29,17 @@ namespace Pathfinding
 
 		public ushort PathID { get; private set; }
 
-		internal void Begin() { PathID++; m_open.Clear(); }
+		internal void Begin()
+		{
+			// When the id wraps, data left from an old search would look current: it is cleared.
+			if (++PathID == 0)
+			{
+				foreach (var pn in m_nodes.Values)
+					pn.pathID = 0;
+				PathID = 1;
+			}
+			m_open.Clear();
+		}
 
 		public PathNode GetPathNode(GraphNode node)
 		{
