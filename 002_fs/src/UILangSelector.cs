@@ -1,6 +1,8 @@
 using UnityEngine;
+using alrato;
 using System.Collections;
 using System.Collections.Generic;
+using alrato;
 
 namespace fs
 {
