@@ -11,8 +11,11 @@ namespace fs.Tests
 		{
 			// InfoManager.Awake quits at the licence check (no Steam library here); the tables are
 			// read by Init, which runs behind that check, so the test calls it as Awake would.
-			InfoManager im = new GameObject("info").AddComponent<InfoManager>();
-			typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(im, null);
+			if (InfoManager.instance == null)
+			{
+				InfoManager im = new GameObject("info").AddComponent<InfoManager>();
+				typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(im, null);
+			}
 			Game.language = "en";
 			Tr.Load();
 
