@@ -277,7 +277,7 @@ namespace UnityEngine
 			foreach (var c in src.m_components)
 			{
 				if (c is Transform) continue;
-				var n = (Component)Activator.CreateInstance(c.GetType(), true);
+				var n = (Component)Create(c.GetType());
 				n.m_gameObject = go;
 				go.m_components.Add(n);
 				if (n is MonoBehaviour b) s_behaviours.Add(b);
@@ -291,6 +291,36 @@ namespace UnityEngine
 				go.transform.m_children.Add(cg.transform);
 			}
 			return go;
+		}
+
+		// As after the engine's deserialization, a script's serialized fields hold no null string, list, array or serializable class.
+		internal static object Create(Type type)
+		{
+			var o = Activator.CreateInstance(type, true);
+			Fill(o, 0);
+			return o;
+		}
+
+		static bool IsSerializable(Type t) => t.IsClass && !t.IsAbstract && !typeof(Object).IsAssignableFrom(t) && t.IsDefined(typeof(SerializableAttribute), false)
+			&& t.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null;
+
+		static void Fill(object o, int depth)
+		{
+			if (depth > 6 || o.GetType().Assembly == typeof(Object).Assembly) return;
+			foreach (var f in Fields(o.GetType()))
+			{
+				var t = f.FieldType;
+				var v = f.GetValue(o);
+				if (v is null)
+				{
+					if (t == typeof(string)) v = "";
+					else if (t.IsArray) v = Array.CreateInstance(t.GetElementType(), 0);
+					else if (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>) || IsSerializable(t)) v = Activator.CreateInstance(t, true);
+					else continue;
+					f.SetValue(o, v);
+				}
+				if (IsSerializable(v.GetType())) Fill(v, depth + 1);
+			}
 		}
 
 		// Game scripts copy their public and [SerializeField] fields; the engine's own components copy all their fields.
@@ -316,7 +346,7 @@ namespace UnityEngine
 
 		static object CloneObject(object src, Dictionary<object, object> map)
 		{
-			var dst = Activator.CreateInstance(src.GetType(), true);
+			var dst = Create(src.GetType());
 			CopyFields(src, dst, map ?? new Dictionary<object, object>(ReferenceEqualityComparer.Instance));
 			return dst;
 		}
@@ -338,7 +368,7 @@ namespace UnityEngine
 				foreach (var e in (IList)v) { var c = CopyValue(e, map, depth + 1); n.Add(c == s_skip ? null : c); }
 				return n;
 			}
-			if (depth < 7 && type.IsDefined(typeof(SerializableAttribute), false) && type.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
+			if (depth < 7 && IsSerializable(type))
 			{
 				var n = Activator.CreateInstance(type, true);
 				CopyFields(v, n, map, depth + 1);

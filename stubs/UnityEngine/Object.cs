@@ -93,7 +93,7 @@ namespace UnityEngine
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
 					if (t != null && GetComponent(t) is null && !t.IsAbstract) AddComponent(t);
-			var c = (Component)Activator.CreateInstance(type, true);
+			var c = (Component)EngineHost.Create(type);
 			c.m_gameObject = this;
 			m_components.Add(c);
 			if (c is MonoBehaviour b) EngineHost.s_behaviours.Add(b);
@@ -228,7 +228,7 @@ namespace UnityEngine
 	{
 		public static ScriptableObject CreateInstance(Type type)
 		{
-			var o = (ScriptableObject)Activator.CreateInstance(type, true);
+			var o = (ScriptableObject)EngineHost.Create(type);
 			EngineHost.Call(o, "Awake"); EngineHost.Call(o, "OnEnable");
 			return o;
 		}
