@@ -1,21 +1,17 @@
-using System.Reflection;
-using UnityEngine;
 using Xunit;
 
 namespace fs.Tests
 {
-	public class DataTests
+	public class DataTests : GameTest
 	{
 		[Fact]
 		public void GameDataLoadsAndTranslates()
 		{
-			// InfoManager.Awake quits at the licence check (no Steam library here); the tables are
-			// read by Init, which runs behind that check, so the test calls it as Awake would.
-			if (InfoManager.instance == null)
-			{
-				InfoManager im = new GameObject("info").AddComponent<InfoManager>();
-				typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(im, null);
-			}
+			LoadGameData();
+			// Switching language last to English makes Tr.Load read the files into this InfoManager.
+			Game.language = "de";
+			Tr.Load();
+			Assert.Equal("Schaden", Tr.T("string.damage"));
 			Game.language = "en";
 			Tr.Load();
 
