@@ -194,14 +194,14 @@ namespace fs
 
 		/// <summary>
 		/// The data is restored when it is created (ObjectTools.CreateBaseEntityData); here only the
-		/// saved pose is put back.
+		/// saved pose is put back. A player's save keeps its placement (a dictionary) under "position".
 		/// </summary>
 		public virtual bool Deserialize(Value value)
 		{
 			if (!value.isValid)
 				return false;
 
-			if (value.Contains("position"))
+			if (value.Contains("position") && value["position"].type == Value.TYPE_VECTOR3)
 				position = value["position"].ToVector3();
 			if (value.Contains("rotation"))
 				rotation = Quaternion.Euler(value["rotation"].ToVector3());

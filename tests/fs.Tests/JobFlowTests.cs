@@ -57,6 +57,9 @@ namespace fs.Tests
 			root.SetActive(false);
 			root.AddComponent<CoreManager>();
 			root.AddComponent<InputManager>();
+			root.AddComponent<VideoManager>();
+			root.AddComponent<AudioReverbFilter>();
+			root.AddComponent<AudioManager>();
 			UIManager ui = root.AddComponent<UIManager>();
 			Set(ui, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
 			Set(ui, "m_pLoadingScreen", new GameObject("loading").AddComponent<UILoadingScreen>());
@@ -79,6 +82,94 @@ namespace fs.Tests
 			return menu;
 		}
 
+		private static GameObject Prefab(string name, params System.Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			foreach (System.Type t in components)
+				go.AddComponent(t);
+			return go;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		/// <summary>
+		/// The prefabs a world load instantiates: core/_Scene, _Weather, _Camera, the minimap and
+		/// the players at their info's path.
+		/// </summary>
+		private static void SetWorldPrefabs()
+		{
+			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
+			EngineHost.SetPrefab(Consts.P_SCENE, Prefab("_Scene", typeof(SceneManager), typeof(NoiseManager), typeof(FootStepManager)));
+			GameObject weather = Prefab("_Weather");
+			WeatherManager wm = weather.AddComponent<WeatherManager>();
+			wm.m_sun = Child(weather, "sun").AddComponent<Light>();
+			wm.m_snowSystem = Child(weather, "snow").AddComponent<ParticleSystem>();
+			wm.m_windSystem = Child(weather, "wind").transform;
+			wm.m_windLightSource = weather.AddComponent<AudioSource>();
+			wm.m_windMediumSource = weather.AddComponent<AudioSource>();
+			wm.m_windHighSource = weather.AddComponent<AudioSource>();
+			EngineHost.SetPrefab(Consts.P_WEATHER, weather);
+
+			GameObject cam = Prefab("_Camera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(FrostEffect), typeof(HearingEffect),
+				typeof(UnityStandardAssets.ImageEffects.Antialiasing), typeof(HeightDepthOfField), typeof(UnityStandardAssets.ImageEffects.ScreenSpaceAmbientObscurance), typeof(BloodVignetteEffect));
+			cam.tag = "MainCamera";
+			PlayerCamera pc = cam.AddComponent<PlayerCamera>();
+			pc.m_hearingCamera = Child(cam, "hearing").AddComponent<Camera>();
+			pc.m_frostEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			EngineHost.SetPrefab(Consts.P_CAMERA, cam);
+
+			foreach (int id in new[] { 101000, 102000, 103000 })
+			{
+				GameObject go = Prefab("player", typeof(Rigidbody), typeof(FogOfWar), typeof(Animator), typeof(LineRenderer), typeof(Highlightable));
+				go.tag = "Player";
+				CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+				capsule.height = 2f;
+				capsule.center = Vector3.up;
+				Player p = go.AddComponent<Player>();
+				p.m_footStepsAudioSource = go.AddComponent<AudioSource>();
+				p.m_baseAudioSource = go.AddComponent<AudioSource>();
+				p.m_actionAudioSource = go.AddComponent<AudioSource>();
+				p.m_boundsCollider = Child(go, "bounds").AddComponent<BoxCollider>();
+				p.m_boundsCrouchCollider = Child(go, "bounds_crouch").AddComponent<BoxCollider>();
+				p.m_handsPivots.Add(Child(go, "hand_l").transform);
+				p.m_handsPivots.Add(Child(go, "hand_r").transform);
+				p.m_flashligthPivot = Child(go, "flashlight").transform;
+				p.m_upperBody = Child(go, "spine").transform;
+				p.m_fallDetector = Child(go, "fall_detector").AddComponent<FallDetector>();
+				EngineHost.SetPrefab(InfoManager.GetChrInfo(id).prefab, go);
+			}
+		}
+
+		private string m_level;
+
+		/// <summary>
+		/// Runs frames; each world level, once loaded, gets what its scene file holds: an entry
+		/// area with a spawn point for each of its entry points, and the scene's UI.
+		/// </summary>
+		private void RunWorld(System.Func<bool> done, int max = 1000)
+		{
+			for (int i = 0; i < max && !done(); i++)
+			{
+				EngineHost.RunFrame();
+				if (Application.loadedLevelName == m_level || Tools.GetSceneType() != SceneType.World)
+					continue;
+				m_level = Application.loadedLevelName;
+				foreach (EntryPointInfo ep in InfoManager.worldInfo.scenes[m_level].entryPoints)
+				{
+					EntryArea area = new GameObject(ep.uid).AddComponent<EntryArea>();
+					area.SetUid(ep.uid, ep.outEntry);
+					area.m_spawnPoints.Add(new SpawnItem(Child(area.gameObject, "spawn").AddComponent<Spawn>()));
+				}
+			}
+			Assert.True(done());
+		}
+
 		[Fact]
 		public void Job3_NewGameAsChosenCharacter()
 		{
@@ -93,6 +184,20 @@ namespace fs.Tests
 			Assert.True(PlayerProfile.Exists(PROFILE));
 			PlayerProfile saved = PlayerProfile.Load(PROFILE, Value.invalid);
 			Assert.Equal(102000, saved.player.id);
+		}
+
+		[Fact]
+		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		{
+			StartProgram();
+			SetWorldPrefabs();
+			Game.skipIntro = true;
+			MainMenuManager menu = CreateMenu();
+			menu.SelectPlayerIngvar();
+			menu.StartNewGame();
+			RunWorld(() => Application.loadedLevelName == "location_001_0" && !LoadManager.instance.isLoading);
+			Assert.Empty(m_errors);
+			Assert.Equal(101000, Player.instance.playerData.id);
 		}
 	}
 }
