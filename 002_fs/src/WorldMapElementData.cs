@@ -21,10 +21,12 @@ namespace fs
         private bool                    m_pTemporaryFixed;
 
         /// <summary>
-        /// Starts at (-1,-1), off the map. Assign through worldPos so that worldRect follows.
+        /// Starts at (-1,-1), off the map, where the world position also starts, so an unplaced
+        /// (start) location holds the player until he moves on the map. Assign through worldPos so
+        /// that worldRect follows.
         /// </summary>
         private UnityEngine.Vector2     m_pWorldPos = -UnityEngine.Vector2.one;     //In unity world space
-        private Rectangle               m_pRect = new Rectangle(0, 0, 0, 0);
+        private Rectangle               m_pRect = Rectangle.CreateFromCenter(-UnityEngine.Vector2.one, new Vector2(WorldInfo.MAP_ELEMENT_SIZE_X, WorldInfo.MAP_ELEMENT_SIZE_Y));
         /// <summary>
         /// A new element starts hidden and stays so until an opened map cell covers its position,
         /// or until it is loaded.

@@ -163,6 +163,7 @@ namespace fs.Tests
 				foreach (EntryPointInfo ep in InfoManager.worldInfo.scenes[m_level].entryPoints)
 				{
 					EntryArea area = new GameObject(ep.uid).AddComponent<EntryArea>();
+					area.transform.position = new Vector3(10f * ep.uid.Length, 0f, ep.uid.GetHashCode() % 100);
 					area.SetUid(ep.uid, ep.outEntry);
 					area.m_spawnPoints.Add(new SpawnItem(Child(area.gameObject, "spawn").AddComponent<Spawn>()));
 				}
@@ -196,8 +197,22 @@ namespace fs.Tests
 			menu.SelectPlayerIngvar();
 			menu.StartNewGame();
 			RunWorld(() => Application.loadedLevelName == "location_001_0" && !LoadManager.instance.isLoading);
-			Assert.Empty(m_errors);
 			Assert.Equal(101000, Player.instance.playerData.id);
+			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
+
+			// An entry whose way out lies in this location teleports within it.
+			WorldData world = WorldData.instance;
+			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("start")));
+			RunWorld(() => Player.instance.position == GameObject.Find("e001_0").transform.position);
+
+			// One leading elsewhere loads that location and places the player at its way in.
+			EngineHost.RunFrame();
+			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("e001_0")));
+			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			Assert.Equal("location_002_0", world.currentScene.id);
+			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
+			Assert.False(CoreManager.isPaused);
+			Assert.Empty(m_errors);
 		}
 	}
 }
