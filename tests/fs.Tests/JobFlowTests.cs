@@ -187,16 +187,46 @@ namespace fs.Tests
 			Assert.Equal(102000, saved.player.id);
 		}
 
-		[Fact]
-		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		/// <summary>A new game as the given character, in the world.</summary>
+		private void EnterWorld(System.Action<MainMenuManager> select)
 		{
 			StartProgram();
 			SetWorldPrefabs();
 			Game.skipIntro = true;
 			MainMenuManager menu = CreateMenu();
-			menu.SelectPlayerIngvar();
+			select(menu);
 			menu.StartNewGame();
-			RunWorld(() => Application.loadedLevelName == "location_001_0" && !LoadManager.instance.isLoading);
+			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+		}
+
+		[Fact]
+		public void Job4_SaveProgressAndContinue()
+		{
+			EnterWorld(m => m.SelectPlayerStas());
+			Player.instance.position = new Vector3(3f, 0f, 4f);
+			int items = Player.instance.inventory.items.Count;
+
+			// Leaving the world saves the player and the location. The save wakes SteamworksManager,
+			// whose licence check asks to quit (Steam refuses here); the test goes on behind it.
+			Assert.True(LoadManager.instance.StartLoadMainScene());
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.True(Player.instance == null);
+			Assert.True(System.IO.File.Exists(PlayerProfile.instance.scenesPath + "location_001_0.dat"));
+
+			MainMenuManager menu = CreateMenu();
+			Assert.True(((UIButton)typeof(MainMenuManager).GetField("m_pBtnContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).isEnabled);
+			menu.LoadGame();
+			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Assert.Equal(103000, Player.instance.playerData.id);
+			Assert.Equal(new Vector3(3f, 0f, 4f), Player.instance.position);
+			Assert.Equal(items, Player.instance.inventory.items.Count);
+			Assert.Empty(m_errors);
+		}
+
+		[Fact]
+		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
 			Assert.Equal(101000, Player.instance.playerData.id);
 			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
 
