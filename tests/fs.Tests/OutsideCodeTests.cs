@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 
 using Pathfinding;
@@ -7,13 +6,8 @@ using Xunit;
 
 namespace fs.Tests
 {
-	public class OutsideCodeTests : IDisposable
+	public class OutsideCodeTests : GameTest
 	{
-		public void Dispose()
-		{
-			EngineHost.Reset();
-		}
-
 		[Fact]
 		public void PathGoesAroundABlockedNode()
 		{
