@@ -43,8 +43,11 @@ namespace PathologicalGames
 		readonly Dictionary<Transform, PrefabPool> m_pools = new Dictionary<Transform, PrefabPool>();
 		readonly Dictionary<Transform, PrefabPool> m_spawned = new Dictionary<Transform, PrefabPool>();
 
+		/// <summary>A missing prefab (null, as a missing asset is) gives nothing to pool or spawn.</summary>
 		public void CreatePrefabPool(PrefabPool prefabPool)
 		{
+			if (prefabPool.prefab == null)
+				return;
 			prefabs[prefabPool.prefab.name] = prefabPool.prefab;
 			m_pools[prefabPool.prefab] = prefabPool;
 			for (int i = 0; i < prefabPool.preloadAmount; i++)
@@ -65,6 +68,8 @@ namespace PathologicalGames
 
 		public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot)
 		{
+			if (prefab == null)
+				return null;
 			if (!m_pools.TryGetValue(prefab, out var pp))
 				CreatePrefabPool(pp = new PrefabPool(prefab) { preloadAmount = 0 });
 			Transform inst;
