@@ -43,6 +43,12 @@ namespace PathologicalGames
 		readonly Dictionary<Transform, PrefabPool> m_pools = new Dictionary<Transform, PrefabPool>();
 		readonly Dictionary<Transform, PrefabPool> m_spawned = new Dictionary<Transform, PrefabPool>();
 
+		void OnDestroy()
+		{
+			if (PoolManager.Pools.TryGetValue(poolName, out var pool) && ReferenceEquals(pool, this))
+				PoolManager.Pools.Remove(poolName);
+		}
+
 		/// <summary>A missing prefab (null, as a missing asset is) gives nothing to pool or spawn.</summary>
 		public void CreatePrefabPool(PrefabPool prefabPool)
 		{
