@@ -44,6 +44,7 @@ namespace Steamworks
 		/// <summary>Steam is absent here, so it never signs the user in.</summary>
 		public static bool Init() => false;
 
+		/// <summary>No Steam client is here to relaunch the game; the app id is kept for SteamUtils.</summary>
 		public static bool RestartAppIfNecessary(AppId_t appId) { SteamUtils.s_appId = appId; return false; }
 
 		public static void RunCallbacks()
