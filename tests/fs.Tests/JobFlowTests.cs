@@ -105,7 +105,26 @@ namespace fs.Tests
 		private static void SetWorldPrefabs()
 		{
 			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
-			EngineHost.SetPrefab(Consts.P_SCENE, Prefab("_Scene", typeof(SceneManager), typeof(NoiseManager), typeof(FootStepManager)));
+			// The scene's UI: its object manager, LUCH, hint window and the in-game main menu.
+			GameObject scene = Prefab("_Scene", typeof(SceneManager), typeof(NoiseManager), typeof(FootStepManager));
+			GameObject ui = Child(scene, "ui");
+			UIObjectManager om = ui.AddComponent<UIObjectManager>();
+			Set(om, "m_pUIRoot", ui.AddComponent<UIRoot>());
+			ui.AddComponent<UIPanel>();
+			GameObject menu = Prefab("menu");
+			GameObject confirm = Child(menu, "confirm");
+			Child(confirm, "02_OkButton").AddComponent<UIButton>();
+			confirm.AddComponent<WindowMenuPopup>().m_windowType = WindowMenuPopup.WindowType.Confirm;
+			MainMenuManager mm = menu.AddComponent<MainMenuManager>();
+			Set(mm, "m_pConfirmPrefab", confirm.GetComponent<WindowMenuPopup>());
+			Set(mm, "m_pBtnResume", Child(menu, "resume").AddComponent<UIButton>());
+			EngineHost.SetPrefab("ui/main_menu", menu);
+			SceneUIManager sui = ui.AddComponent<SceneUIManager>();
+			Set(sui, "m_pUIObjManager", om);
+			Set(sui, "m_pLUCH", Child(ui, "luch").AddComponent<UILUCH>());
+			Set(sui, "m_pHintWindow", Child(ui, "hint").AddComponent<WindowHint>());
+			Set(sui, "m_pMainMenuPrefab", menu);
+			EngineHost.SetPrefab(Consts.P_SCENE, scene);
 			GameObject weather = Prefab("_Weather");
 			WeatherManager wm = weather.AddComponent<WeatherManager>();
 			wm.m_sun = Child(weather, "sun").AddComponent<Light>();
@@ -220,6 +239,33 @@ namespace fs.Tests
 			Assert.Equal(103000, Player.instance.playerData.id);
 			Assert.Equal(new Vector3(3f, 0f, 4f), Player.instance.position);
 			Assert.Equal(items, Player.instance.inventory.items.Count);
+			Assert.Empty(m_errors);
+		}
+
+		[Fact]
+		public void Job6_PauseResumeAndLeaveToTheMainMenu()
+		{
+			EnterWorld(m => m.SelectPlayerMaria());
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.Escape, true);
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.Escape, false);
+			MainMenuManager menu = MainMenuManager.instance;
+			Assert.True(menu.gameObject.activeSelf);
+			Assert.True(CoreManager.isPaused);
+
+			UICamera.Notify(menu.transform.Find("resume").gameObject, "OnClick", null);
+			Assert.False(menu.gameObject.activeSelf);
+			Assert.False(CoreManager.isPaused);
+
+			SceneUIManager.instance.ShowMainMenu();
+			menu.ShowLeaveGameConfirm();
+			WindowMenuPopup confirm = (WindowMenuPopup)typeof(MainMenuManager).GetField("m_pConfirmPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+			Assert.True(confirm.isOpened);
+			UICamera.Notify(confirm.transform.Find("02_OkButton").gameObject, "OnClick", null);
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.True(Player.instance == null && SceneManager.instance == null);
+			Assert.True(PlayerProfile.Exists(PROFILE));
 			Assert.Empty(m_errors);
 		}
 
