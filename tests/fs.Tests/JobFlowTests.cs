@@ -63,6 +63,15 @@ namespace fs.Tests
 			UIManager ui = root.AddComponent<UIManager>();
 			Set(ui, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
 			Set(ui, "m_pLoadingScreen", new GameObject("loading").AddComponent<UILoadingScreen>());
+			GameObject uiRoot = Child(root, "ui");
+			Set(uiRoot.AddComponent<UIObjectManager>(), "m_pUIRoot", uiRoot.AddComponent<UIRoot>());
+			uiRoot.AddComponent<UIPanel>();
+			GameObject over = Child(uiRoot, "game_over");
+			over.AddComponent<UIWidget>();
+			WindowGameOver win = over.AddComponent<WindowGameOver>();
+			Set(win, "m_pBtnLoad", Child(over, "load").AddComponent<UIButton>());
+			Set(win, "m_pBtnGameOver", Child(over, "give_up").AddComponent<UIButton>());
+			Set(ui, "m_pGameOverWin", win);
 			root.AddComponent<LoadManager>();
 			root.AddComponent<UIHandler>();
 			root.AddComponent<QuestManager>();
@@ -165,8 +174,6 @@ namespace fs.Tests
 			}
 		}
 
-		private string m_level;
-
 		/// <summary>
 		/// Runs frames; each world level, once loaded, gets what its scene file holds: an entry
 		/// area with a spawn point for each of its entry points, and the scene's UI.
@@ -176,10 +183,9 @@ namespace fs.Tests
 			for (int i = 0; i < max && !done(); i++)
 			{
 				EngineHost.RunFrame();
-				if (Application.loadedLevelName == m_level || Tools.GetSceneType() != SceneType.World)
+				if (Tools.GetSceneType() != SceneType.World || Object.FindObjectOfType<EntryArea>() != null)
 					continue;
-				m_level = Application.loadedLevelName;
-				foreach (EntryPointInfo ep in InfoManager.worldInfo.scenes[m_level].entryPoints)
+				foreach (EntryPointInfo ep in InfoManager.worldInfo.scenes[Application.loadedLevelName].entryPoints)
 				{
 					EntryArea area = new GameObject(ep.uid).AddComponent<EntryArea>();
 					area.transform.position = new Vector3(10f * ep.uid.Length, 0f, ep.uid.GetHashCode() % 100);
@@ -266,6 +272,38 @@ namespace fs.Tests
 			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.True(Player.instance == null && SceneManager.instance == null);
 			Assert.True(PlayerProfile.Exists(PROFILE));
+			Assert.Empty(m_errors);
+		}
+
+		private void Die()
+		{
+			HitData hit = new HitData();
+			hit.type = HitType.Direct;
+			hit.damageData.damage = 1000f;
+			Player.instance.OnHit(hit);
+			RunWorld(() => Player.instance.isDead);
+		}
+
+		[Fact]
+		public void Job7_DeathAndGameOver()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
+			WindowGameOver over = UIManager.gameOverWindow;
+			Die();
+			RunWorld(() => over.isOpened);
+			Assert.Null(PlayerProfile.instance);
+
+			// Load the last save: the world again with a living player.
+			UICamera.Notify(over.transform.Find("load").gameObject, "OnClick", null);
+			RunWorld(() => Player.instance != null && !LoadManager.instance.isLoading);
+			Assert.False(Player.instance.isDead);
+
+			// Give up: the save is gone and the main menu loads.
+			Die();
+			RunWorld(() => over.isOpened);
+			UICamera.Notify(over.transform.Find("give_up").gameObject, "OnClick", null);
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.False(PlayerProfile.Exists(PROFILE));
 			Assert.Empty(m_errors);
 		}
 
