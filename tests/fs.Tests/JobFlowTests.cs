@@ -239,7 +239,7 @@ namespace fs.Tests
 			Assert.True(System.IO.File.Exists(PlayerProfile.instance.scenesPath + "location_001_0.dat"));
 
 			MainMenuManager menu = CreateMenu();
-			Assert.True(((UIButton)typeof(MainMenuManager).GetField("m_pBtnContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).isEnabled);
+			Assert.True(ContinueEnabled(menu));
 			menu.LoadGame();
 			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 			Assert.Equal(103000, Player.instance.playerData.id);
@@ -304,6 +304,42 @@ namespace fs.Tests
 			UICamera.Notify(over.transform.Find("give_up").gameObject, "OnClick", null);
 			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.False(PlayerProfile.Exists(PROFILE));
+			Assert.Empty(m_errors);
+		}
+
+		private static bool ContinueEnabled(MainMenuManager menu)
+		{
+			return ((UIButton)typeof(MainMenuManager).GetField("m_pBtnContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).isEnabled;
+		}
+
+		[Fact]
+		public void OnHardADeathRemovesTheSaveAndReturnsToTheMenu()
+		{
+			EnterWorld(m => { Game.difficulty = Difficulty.Hard; m.SelectPlayerMaria(); });
+			Die();
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.False(UIManager.gameOverWindow.isOpened);
+			Assert.False(PlayerProfile.Exists(PROFILE));
+			Assert.False(ContinueEnabled(CreateMenu()));
+		}
+
+		[Fact]
+		public void ADamagedOrOlderSaveIsRemovedAndCannotBeContinued()
+		{
+			StartProgram();
+			string dir = Tools.GetProfilePath(PROFILE);
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(dir + "game_data.dat", "damaged");
+			MainMenuManager menu = CreateMenu();
+			Assert.False(ContinueEnabled(menu));
+			Assert.False(System.IO.Directory.Exists(dir));
+
+			ValueDictionary old = new ValueDictionary();
+			old["version"] = PlayerGameData.VERSION - 1;
+			JSON.SaveSecure(dir + "game_data.dat", old, "SAVE_DATA_PASSWORD_PLACEHOLDER");
+			menu.LoadGame();
+			Assert.False(System.IO.Directory.Exists(dir));
+			Assert.Null(PlayerProfile.instance);
 			Assert.Empty(m_errors);
 		}
 
