@@ -134,6 +134,9 @@ namespace fs.Tests
 			Set(sui, "m_pHintWindow", Child(ui, "hint").AddComponent<WindowHint>());
 			Set(sui, "m_pMainMenuPrefab", menu);
 			EngineHost.SetPrefab(Consts.P_SCENE, scene);
+			GameObject popup = Prefab("confirm", typeof(UIWidget));
+			Set(popup.AddComponent<PopupConfirm>(), "m_pBtnOk", Child(popup, "ok").AddComponent<UIButton>());
+			EngineHost.SetPrefab("ui/windows/popup/confirm", popup);
 			GameObject weather = Prefab("_Weather");
 			WeatherManager wm = weather.AddComponent<WeatherManager>();
 			wm.m_sun = Child(weather, "sun").AddComponent<Light>();
@@ -343,6 +346,12 @@ namespace fs.Tests
 			Assert.Empty(m_errors);
 		}
 
+		private static void TakeEntry(string uid)
+		{
+			GameObject.Find(uid).SendMessage("OnTriggerEnter", Player.instance.GetComponent<Collider>());
+			UICamera.Notify(Object.FindObjectOfType<PopupConfirm>().transform.Find("ok").gameObject, "OnClick", null);
+		}
+
 		[Fact]
 		public void Job5_EnterTheWorldAndMoveBetweenLocations()
 		{
@@ -350,15 +359,14 @@ namespace fs.Tests
 			Assert.Equal(101000, Player.instance.playerData.id);
 			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
 
-			// An entry whose way out lies in this location teleports within it.
-			WorldData world = WorldData.instance;
-			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("start")));
+			// The player walks into an entry and confirms: a way out in this location teleports
+			// within it, one leading elsewhere loads that location.
+			TakeEntry("start");
 			RunWorld(() => Player.instance.position == GameObject.Find("e001_0").transform.position);
-
-			// One leading elsewhere loads that location and places the player at its way in.
 			EngineHost.RunFrame();
-			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("e001_0")));
+			TakeEntry("e001_0");
 			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			WorldData world = WorldData.instance;
 			Assert.Equal("location_002_0", world.currentScene.id);
 			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
 			Assert.False(CoreManager.isPaused);
