@@ -483,9 +483,11 @@ namespace fs
             m_pCurrentWorldLocation = mapElem;
             m_pCurrentScene.Load(mapElem.id);
 
-            // Temporary scenes are never marked as visited or unhidden.
+            // Temporary scenes are never marked as visited or unhidden. Other locations put the
+            // world position at their place, so a location reached through an entry stays current.
             if (m_pCurrentScene.sceneType != WorldMapElementType.Temporary && m_pCurrentWorldLocation != null)
             {
+                m_pCurrentWorldPosition = mapElem.worldPos;
                 m_pCurrentWorldLocation.visited = true;
                 m_pCurrentWorldLocation.hidden = false;
             }

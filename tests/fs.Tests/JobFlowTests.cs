@@ -353,6 +353,22 @@ namespace fs.Tests
 		}
 
 		[Fact]
+		public void ContinueReturnsToTheLocationLeftThroughAnEntry()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
+			TakeEntry("e001_0");
+			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			Player.instance.position = new Vector3(1f, 0f, 2f);
+			LoadManager.instance.StartLoadMainScene();
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			CreateMenu().LoadGame();
+			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Assert.Equal("location_002_0", Application.loadedLevelName);
+			Assert.Equal(new Vector3(1f, 0f, 2f), Player.instance.position);
+			Assert.Empty(m_errors);
+		}
+
+		[Fact]
 		public void Job5_EnterTheWorldAndMoveBetweenLocations()
 		{
 			EnterWorld(m => m.SelectPlayerIngvar());
