@@ -359,12 +359,14 @@ namespace fs.Tests
 			TakeEntry("e001_0");
 			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
 			Player.instance.position = new Vector3(1f, 0f, 2f);
+			SceneData.instance.SetEventTrigger("bridge", true, 5f);
 			LoadManager.instance.StartLoadMainScene();
 			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			CreateMenu().LoadGame();
 			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 			Assert.Equal("location_002_0", Application.loadedLevelName);
 			Assert.Equal(new Vector3(1f, 0f, 2f), Player.instance.position);
+			Assert.True(SceneData.instance.EventTriggerIsActivated("bridge"));
 			Assert.Empty(m_errors);
 		}
 
