@@ -166,6 +166,7 @@ namespace fs
 
         bool Init()
         {
+            Consts.Init();
             InitLanguages();
             InitAudioItems();
             InitObjectsInfo();

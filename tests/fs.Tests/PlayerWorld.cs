@@ -1,0 +1,86 @@
+using UnityEngine;
+
+namespace fs.Tests
+{
+	/// <summary>
+	/// The engine's part for the character jobs: the objects a world scene holds (the managers of
+	/// core/_Scene, core/_Weather and core/_Camera, the minimap prefab SceneManager instantiates, a
+	/// floor) and the player prefab at its info's path, which the game's own Player.Spawn
+	/// instantiates.
+	/// </summary>
+	public static class PlayerWorld
+	{
+		public static Player Create(int chrId = 101000)
+		{
+			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
+			new GameObject("_Core").AddComponent<CoreManager>();
+
+			GameObject scene = new GameObject("_Scene");
+			scene.AddComponent<SceneManager>();
+			scene.AddComponent<NoiseManager>();
+			scene.AddComponent<FootStepManager>();
+
+			new GameObject("_Weather").AddComponent<WeatherManager>().m_sun = new GameObject("sun").AddComponent<Light>();
+
+			GameObject cam = new GameObject("_Camera") { tag = "MainCamera" };
+			cam.AddComponent<Camera>();
+			cam.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+			cam.AddComponent<FrostEffect>();
+			cam.AddComponent<HearingEffect>();
+			cam.SetActive(false);
+			PlayerCamera pc = cam.AddComponent<PlayerCamera>();
+			pc.m_hearingCamera = new GameObject("hearing").AddComponent<Camera>();
+			pc.m_frostEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			cam.SetActive(true);
+
+			// The floor under the player: the fall detector's trigger meets it as the engine would.
+			GameObject floor = new GameObject("floor") { layer = LayerMask.NameToLayer("Terrain") };
+			floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
+			floor.transform.position = new Vector3(0f, -0.5f, 0f);
+
+			// The scene's managers start before the player is spawned into it.
+			EngineHost.RunFrame();
+			PlayerData data = ObjectTools.CreateBaseEntityData(chrId) as PlayerData;
+			EngineHost.SetPrefab(data.baseEntityInfo.prefab, PlayerPrefab());
+			Player player = Player.Spawn(data, Vector3.zero, Quaternion.identity);
+			player.GetComponentInChildren<FallDetector>().SendMessage("OnTriggerEnter", floor.GetComponent<Collider>());
+			return player;
+		}
+
+		/// <summary>
+		/// The player prefab: body, colliders, animator, audio, hands and the fall detector.
+		/// </summary>
+		static GameObject PlayerPrefab()
+		{
+			GameObject go = new GameObject("player") { tag = "Player" };
+			go.SetActive(false);
+			go.AddComponent<Rigidbody>();
+			CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+			capsule.height = 2f;
+			capsule.center = Vector3.up;
+			go.AddComponent<FogOfWar>();
+			go.AddComponent<Animator>();
+			go.AddComponent<LineRenderer>();
+			go.AddComponent<Highlightable>();
+			Player p = go.AddComponent<Player>();
+			p.m_footStepsAudioSource = go.AddComponent<AudioSource>();
+			p.m_baseAudioSource = go.AddComponent<AudioSource>();
+			p.m_actionAudioSource = go.AddComponent<AudioSource>();
+			p.m_boundsCollider = Child(go, "bounds").AddComponent<BoxCollider>();
+			p.m_boundsCrouchCollider = Child(go, "bounds_crouch").AddComponent<BoxCollider>();
+			p.m_handsPivots.Add(Child(go, "hand_l").transform);
+			p.m_handsPivots.Add(Child(go, "hand_r").transform);
+			p.m_flashligthPivot = Child(go, "flashlight").transform;
+			p.m_upperBody = Child(go, "spine").transform;
+			p.m_fallDetector = Child(go, "fall_detector").AddComponent<FallDetector>();
+			return go;
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+	}
+}
