@@ -13,7 +13,9 @@ namespace fs.Tests
 		public static Player Create(int chrId = 101000)
 		{
 			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
-			new GameObject("_Core").AddComponent<CoreManager>();
+			GameObject core = new GameObject("_Core");
+			core.AddComponent<InputManager>();
+			core.AddComponent<CoreManager>();
 
 			GameObject scene = new GameObject("_Scene");
 			scene.AddComponent<SceneManager>();
@@ -59,7 +61,8 @@ namespace fs.Tests
 			capsule.height = 2f;
 			capsule.center = Vector3.up;
 			go.AddComponent<FogOfWar>();
-			go.AddComponent<Animator>();
+			// The animator controller's state machine behaviour tells the player of its states.
+			go.AddComponent<Animator>().behaviours.Add(ScriptableObject.CreateInstance<AnimStateMachineBahaviour>());
 			go.AddComponent<LineRenderer>();
 			go.AddComponent<Highlightable>();
 			Player p = go.AddComponent<Player>();
