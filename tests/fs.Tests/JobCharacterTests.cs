@@ -1,3 +1,4 @@
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -9,6 +10,81 @@ namespace fs.Tests
 		{
 			for (int i = 0; i < n; i++)
 				EngineHost.RunFrame();
+		}
+
+		/// <summary>Sets an inspector field, as the scene or prefab would hold it.</summary>
+		static void Set(object o, string field, object value)
+		{
+			for (System.Type t = o.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
+				if (f != null) { f.SetValue(o, value); return; }
+			}
+			throw new System.MissingFieldException(field);
+		}
+
+		static T Add<T>(GameObject parent, string name) where T : Component
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go.AddComponent<T>();
+		}
+
+		/// <summary>
+		/// The scene's UI root with the LUCH holding the skills panel (left) and the info panel
+		/// (right), their tabs, and the skill row prefab.
+		/// </summary>
+		static UIPanelSkills SkillsUI()
+		{
+			GameObject ui = new GameObject("_UI");
+			ui.SetActive(false);
+			UIObjectManager manager = ui.AddComponent<UIObjectManager>();
+			Set(manager, "m_pUIRoot", ui.AddComponent<UIRoot>());
+			ui.AddComponent<UIPanel>();
+			SceneUIManager sceneUI = ui.AddComponent<SceneUIManager>();
+			Set(sceneUI, "m_pUIObjManager", manager);
+			Set(sceneUI, "m_pWindowDetector", Add<WindowDetector>(ui, "window_detector"));
+			Set(sceneUI, "m_pHintWindow", Add<WindowHint>(ui, "hint"));
+
+			GameObject prefabs = new GameObject("prefabs");
+			prefabs.SetActive(false);
+			UISkill row = Add<UISkill>(prefabs, "skill");
+			Set(row, "m_pLblTitle", Add<UILabel>(row.gameObject, "title"));
+			Set(row, "m_pBtnMinus", Add<UIButton>(row.gameObject, "minus"));
+			Set(row, "m_pBtnPlus", Add<UIButton>(row.gameObject, "plus"));
+			UIWidget marks = Add<UIWidget>(row.gameObject, "marks");
+			marks.width = 100;
+			Set(row, "m_pMarksContainer", marks);
+			Set(row, "m_pPrefabLvlMark", Add<UISprite>(prefabs, "mark"));
+			Set(row, "m_pLblCost", Add<UILabel>(row.gameObject, "cost"));
+
+			UILUCH luch = Add<UILUCH>(ui, "luch");
+			Set(luch, "m_pBtnOnOff", Add<UISprite>(luch.gameObject, "on_off").gameObject.AddComponent<UIButton>().GetComponent<UISprite>());
+			UIPanelSkills skills = Add<UIPanelSkills>(luch.gameObject, "skills");
+			UIScrollView scroll = Add<UIScrollView>(skills.gameObject, "scroll");
+			scroll.gameObject.AddComponent<UIPanel>();
+			Set(skills, "m_pScrollView", scroll);
+			Set(skills, "m_pListContainer", Add<UIWidget>(scroll.gameObject, "list"));
+			Set(skills, "m_pPrefabSkill", row);
+			Set(skills, "m_pBtnConfirm", Add<UIButton>(skills.gameObject, "confirm"));
+			foreach (string label in new[] { "m_pLblConfirm", "m_pLblAntrazidol", "m_pLblAntrazidolAmount", "m_pLblAttrName", "m_pLblAttrDescr" })
+				Set(skills, label, Add<UILabel>(skills.gameObject, label));
+			UIPanelInfo info = Add<UIPanelInfo>(luch.gameObject, "info");
+			foreach (UILUCHPanel panel in new UILUCHPanel[] { skills, info })
+			{
+				UIPanelTab tab = Add<UIPanelTab>(ui, panel.panelName + "_tab");
+				Set(tab, "m_pButton", tab.GetComponent<UIButton>());
+				Set(panel, "m_pTab", tab);
+			}
+			Set(luch, "m_pInitPanels", new UILUCHPanel[] { skills, info });
+			Set(sceneUI, "m_pLUCH", luch);
+			ui.SetActive(true);
+			return skills;
+		}
+
+		static void Click(GameObject button)
+		{
+			UICamera.Notify(button, "OnClick", null);
 		}
 
 		static InventoryItem Give(Player player, int id, int quantity = 1)
@@ -164,6 +240,44 @@ namespace fs.Tests
 			// A used-up stack leaves the inventory; what is not usable is refused.
 			Assert.Null(player.inventory.Find(603001));
 			Assert.False(player.UseItem(Give(player, 610004)));
+		}
+
+		[Fact]
+		public void AntrazidolRaisesSkills()
+		{
+			LoadGameData();
+			PlayerWorld.CreateScene();
+			UIPanelSkills panel = SkillsUI();
+			Player player = PlayerWorld.SpawnPlayer();
+			InventoryItem antrazidol = Give(player, 609002, 3);
+
+			// K opens the LUCH on the skills panel, which lists a row per skill.
+			EngineHost.SetKey(KeyCode.K, true);
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.K, false);
+			Assert.True(panel.isVisible);
+			Assert.Equal(3, panel.antrazidol);
+			UISkill endurance = System.Array.Find(panel.GetComponentsInChildren<UISkill>(), r => r.info.id == "endurance");
+
+			// Endurance 1: level 2 costs 1, level 3 costs 2; undoing the last gives its 2 back.
+			GameObject plus = endurance.transform.Find("plus").gameObject;
+			Click(plus);
+			Click(plus);
+			Assert.Equal(0, panel.antrazidol);
+			Assert.False(plus.GetComponent<UIButton>().isEnabled);
+			Click(endurance.transform.Find("minus").gameObject);
+			Assert.Equal(2, panel.antrazidol);
+			Assert.Equal(1, player.enduranceSkill);
+
+			Click(panel.transform.Find("confirm").gameObject);
+			Assert.Equal(2, player.enduranceSkill);
+			Assert.Equal(2, antrazidol.quantity);
+			Assert.Equal(120f, player.playerData.maxStamina, 3);
+
+			// Closing the LUCH resumes the game.
+			SceneUIManager.instance.CloseLuch();
+			Frames(60);
+			Assert.False(CoreManager.isPaused);
 		}
 	}
 }

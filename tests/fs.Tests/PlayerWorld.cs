@@ -12,6 +12,12 @@ namespace fs.Tests
 	{
 		public static Player Create(int chrId = 101000)
 		{
+			CreateScene();
+			return SpawnPlayer(chrId);
+		}
+
+		public static void CreateScene()
+		{
 			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
 			GameObject core = new GameObject("_Core");
 			core.AddComponent<InputManager>();
@@ -22,7 +28,12 @@ namespace fs.Tests
 			scene.AddComponent<NoiseManager>();
 			scene.AddComponent<FootStepManager>();
 
-			new GameObject("_Weather").AddComponent<WeatherManager>().m_sun = new GameObject("sun").AddComponent<Light>();
+			WeatherManager weather = new GameObject("_Weather").AddComponent<WeatherManager>();
+			weather.m_sun = new GameObject("sun").AddComponent<Light>();
+			weather.m_snowSystem = weather.gameObject.AddComponent<ParticleSystem>();
+			weather.m_windLightSource = weather.gameObject.AddComponent<AudioSource>();
+			weather.m_windMediumSource = weather.gameObject.AddComponent<AudioSource>();
+			weather.m_windHighSource = weather.gameObject.AddComponent<AudioSource>();
 
 			GameObject cam = new GameObject("_Camera") { tag = "MainCamera" };
 			cam.AddComponent<Camera>();
@@ -35,17 +46,28 @@ namespace fs.Tests
 			pc.m_frostEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			cam.SetActive(true);
 
+			// A world load ends resumed (SceneManager.OnLoadSceneCompleted); this scene is built
+			// without the loader, and the pause of an earlier test outlives EngineHost.Reset.
+			CoreManager.Resume();
+
 			// The floor under the player: the fall detector's trigger meets it as the engine would.
 			GameObject floor = new GameObject("floor") { layer = LayerMask.NameToLayer("Terrain") };
 			floor.AddComponent<BoxCollider>().size = new Vector3(100f, 1f, 100f);
 			floor.transform.position = new Vector3(0f, -0.5f, 0f);
 
-			// The scene's managers start before the player is spawned into it.
+		}
+
+		/// <summary>
+		/// The scene's managers start before the player is spawned into it (as the world load
+		/// does it, a frame later).
+		/// </summary>
+		public static Player SpawnPlayer(int chrId = 101000)
+		{
 			EngineHost.RunFrame();
 			PlayerData data = ObjectTools.CreateBaseEntityData(chrId) as PlayerData;
 			EngineHost.SetPrefab(data.baseEntityInfo.prefab, PlayerPrefab());
 			Player player = Player.Spawn(data, Vector3.zero, Quaternion.identity);
-			player.GetComponentInChildren<FallDetector>().SendMessage("OnTriggerEnter", floor.GetComponent<Collider>());
+			player.GetComponentInChildren<FallDetector>().SendMessage("OnTriggerEnter", GameObject.Find("floor").GetComponent<Collider>());
 			return player;
 		}
 
