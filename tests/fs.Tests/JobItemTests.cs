@@ -32,6 +32,19 @@ namespace fs.Tests
 			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
+		// InfoManager.Awake asked to quit at the licence check, so RunFrames would stop at once.
+		static void Frames(int n)
+		{
+			for (int i = 0; i < n; i++) EngineHost.RunFrame();
+		}
+
+		static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.parent = parent.transform;
+			return go;
+		}
+
 		GameObject Asset(string path, params Type[] components)
 		{
 			if (m_assets == null) { m_assets = new GameObject("assets"); m_assets.SetActive(false); }
@@ -91,6 +104,32 @@ namespace fs.Tests
 			return player;
 		}
 
+		/// <summary>
+		/// The amount dialog of the scene's UI: a slider and OK / Cancel buttons set in its inspector.
+		/// </summary>
+		static AmountSelector AmountDialog(out UISlider slider, out UIButton ok)
+		{
+			GameObject go = new GameObject("amount");
+			go.SetActive(false);
+			slider = Child(go, "slider").AddComponent<UISlider>();
+			UIIntSlider intSlider = slider.gameObject.AddComponent<UIIntSlider>();
+			Set(intSlider, "m_pSlider", slider);
+			ok = Child(go, "ok").AddComponent<UIButton>();
+			AmountSelector selector = go.AddComponent<AmountSelector>();
+			Set(selector, "m_pSlider", intSlider);
+			Set(selector, "m_pBtnOk", ok);
+			Set(selector, "m_pBtnCancel", Child(go, "cancel").AddComponent<UIButton>());
+			go.SetActive(true);
+			return selector;
+		}
+
+		InventoryItem Give(Player player, int id, int quantity = 1)
+		{
+			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(id));
+			data.quantity = quantity;
+			return player.inventory.AddImmediately(data);
+		}
+
 		Item Lay(int id, int quantity, Vector3 at)
 		{
 			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(id));
@@ -107,6 +146,64 @@ namespace fs.Tests
 			EngineHost.RunFrame();
 			Assert.Equal(3, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
 			Assert.True(wood == null);
+
+			// 30 firewood weigh more than the player may carry (25): the amount dialog asks how many.
+			AmountSelector selector = AmountDialog(out UISlider slider, out UIButton ok);
+			wood = Lay(610004, 30, new Vector3(1f, 0f, 0f));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(wood, false));
+			Assert.True(selector.isOpened);
+			Assert.False(ok.isEnabled);
+			slider.value = 10f / 29f;
+			Assert.Equal(11, selector.selectedAmount);
+			Assert.True(ok.isEnabled);
+			UICamera.Notify(ok.gameObject, "OnClick", null);
+			EngineHost.RunFrame();
+			Assert.False(selector.isOpened);
+			Assert.Equal(14, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+			Assert.Equal(19, wood.inventoryItem.quantity);
+		}
+	
+		[Fact]
+		public void DropsBreaksDownRechargesAndFoodRots()
+		{
+			Player player = World();
+			// The ground the dropped item lands on.
+			BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
+			ground.size = new Vector3(100f, 1f, 100f);
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+
+			InventoryItem wood = Give(player, 610004, 5);
+			Assert.True(player.DropItem(Inventory.Subtract(wood, 2)));
+			Assert.Equal(3, wood.quantity);
+			Item dropped = null;
+			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
+				if (i.inventoryItem != null && i.inventoryItem.id == 610004) dropped = i;
+			Assert.NotNull(dropped);
+			Assert.Equal(2, dropped.inventoryItem.quantity);
+			Assert.Equal(0f, dropped.position.y, 3);
+			Assert.True((dropped.position - player.position).magnitude <= 1.25f);
+
+			InventoryItem backpack = Give(player, 607001);
+			Assert.True(ItemTools.BreakItem(backpack, 1, out List<InventoryItem> parts));
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(607001)));
+			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+
+			InventoryItem flashlight = Give(player, 602001);
+			flashlight.data.Recharge(-1f);
+			Give(player, 610001, 2);
+			Assert.True(Inventory.Recharge(flashlight, 1).success);
+			Assert.Equal(1f, flashlight.data.energyResource);
+			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610001)).quantity);
+
+			// Canned meat keeps 240 hours of game time; the player's update checks for rot.
+			InventoryItem meat = Give(player, 603101, 2);
+			Frames(8);
+			Assert.False(meat.data.isRotten);
+			ValueDictionary time = new ValueDictionary();
+			time["game_time"] = 241f;
+			WeatherManager.instance.Deserialize(time);
+			Frames(8);
+			Assert.True(meat.data.isRotten);
 		}
 	}
 }
