@@ -15,8 +15,23 @@ namespace fs.Tests
 	{
 		readonly ITestOutputHelper m_out;
 		readonly System.IO.StringWriter m_log = new System.IO.StringWriter();
-		public JobItemTests(ITestOutputHelper o) { m_out = o; Console.SetOut(m_log); }
-		public override void Dispose() { m_out.WriteLine(m_log.ToString()); base.Dispose(); }
+		readonly List<string> m_faults = new List<string>();
+		readonly Application.LogCallback m_onLog;
+
+		public JobItemTests(ITestOutputHelper o)
+		{
+			m_out = o;
+			Console.SetOut(m_log);
+			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_faults.Add(c + "\n" + st); };
+			Application.logMessageReceived += m_onLog;
+		}
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= m_onLog;
+			m_out.WriteLine(m_log.ToString());
+			base.Dispose();
+		}
 
 		// Prefabs are assets, not scene objects: they sit under an inactive holder, so they never wake,
 		// and Resources.Load hands them out by path as the engine would.
@@ -68,17 +83,26 @@ namespace fs.Tests
 			foreach (string item in new[] { "firewood", "bottle", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
-			Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody));
+			Child(Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody)), "light").AddComponent<Light>();
 			Asset("props/campfire", typeof(Campfire), typeof(BoxCollider));
 
+			// The managers of the pre_load scene that stay for the game.
+			new GameObject("input").AddComponent<InputManager>();
+			new GameObject("video").AddComponent<VideoManager>();
+			new GameObject("audio", typeof(AudioReverbFilter), typeof(AudioManager));
 			new GameObject("core").AddComponent<CoreManager>();
 			new GameObject("scene").AddComponent<SceneManager>();
 			new GameObject("ui").AddComponent<SceneUIHandler>();
-			WeatherManager weather = new GameObject("weather").AddComponent<WeatherManager>();
-			weather.m_sun = new GameObject("sun").AddComponent<Light>();
+			GameObject w = new GameObject("weather");
+			w.SetActive(false);
+			w.AddComponent<WeatherManager>().m_sun = new GameObject("sun").AddComponent<Light>();
+			w.SetActive(true);
 			GameObject cam = new GameObject("camera");
 			cam.SetActive(false);
 			cam.AddComponent<Camera>();
+			cam.AddComponent<Antialiasing>();
+			cam.AddComponent<HeightDepthOfField>();
+			cam.AddComponent<ScreenSpaceAmbientObscurance>();
 			cam.AddComponent<VignetteAndChromaticAberration>();
 			cam.AddComponent<FrostEffect>();
 			cam.AddComponent<BloodVignetteEffect>();
@@ -95,6 +119,7 @@ namespace fs.Tests
 			var hands = new List<Transform>();
 			for (int i = 0; i < 4; i++) { hands.Add(new GameObject("hand" + i).transform); hands[i].parent = go.transform; }
 			player.m_handsPivots = hands;
+			player.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
 			go.AddComponent<Animator>();
 			go.AddComponent<Highlightable>();
 			new GameObject("fall").AddComponent<FallDetector>().transform.parent = go.transform;
@@ -161,6 +186,7 @@ namespace fs.Tests
 			Assert.False(selector.isOpened);
 			Assert.Equal(14, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
 			Assert.Equal(19, wood.inventoryItem.quantity);
+			Assert.Empty(m_faults);
 		}
 	
 		[Fact]
@@ -192,7 +218,7 @@ namespace fs.Tests
 			flashlight.data.Recharge(-1f);
 			Give(player, 610001, 2);
 			Assert.True(Inventory.Recharge(flashlight, 1).success);
-			Assert.Equal(1f, flashlight.data.energyResource);
+			Assert.Equal(1f, flashlight.data.energyResource, 3);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610001)).quantity);
 
 			// Canned meat keeps 240 hours of game time; the player's update checks for rot.
@@ -204,6 +230,45 @@ namespace fs.Tests
 			WeatherManager.instance.Deserialize(time);
 			Frames(8);
 			Assert.True(meat.data.isRotten);
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void FlashlightTogglesOnAPressAndRechargesOnAHold()
+		{
+			Player player = World();
+			InventoryItem flashlight = Give(player, 602001);
+			Give(player, 610001, 1);
+			Assert.True(player.EquipSlot(player.gadget1Slot, flashlight));
+			FlashlightItem held = player.flashlight.item as FlashlightItem;
+			Assert.NotNull(held);
+
+			// A short press of the flashlight key switches it on; the charge then runs down.
+			EngineHost.SetKey(KeyCode.F, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.F, false);
+			Frames(2);
+			Assert.True(held.isActivated);
+			Assert.True(held.m_light.enabled);
+			Frames(10);
+			Assert.True(flashlight.data.energyResource < 1f);
+
+			// Held for a second, the key recharges it from a battery.
+			EngineHost.SetKey(KeyCode.F, true);
+			Frames(60);
+			EngineHost.SetKey(KeyCode.F, false);
+			Frames(2);
+			Assert.Equal(1f, flashlight.data.energyResource, 3);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610001)));
+			Assert.True(held.isActivated);
+
+			EngineHost.SetKey(KeyCode.F, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.F, false);
+			Frames(2);
+			Assert.False(held.isActivated);
+			Assert.False(held.m_light.enabled);
+			Assert.Empty(m_faults);
 		}
 	}
 }
