@@ -23,6 +23,7 @@ namespace fs
 		{
 			base.Awake();
 			s_instance = this;
+			Consts.Init();
 		}
 
 		/// <summary>

@@ -63,7 +63,7 @@ namespace fs.Tests
 		GameObject Asset(string path, params Type[] components)
 		{
 			if (m_assets == null) { m_assets = new GameObject("assets"); m_assets.SetActive(false); }
-			GameObject go = new GameObject(path);
+			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
 			go.transform.parent = m_assets.transform;
 			foreach (Type t in components) go.AddComponent(t);
 			var cache = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
@@ -80,11 +80,19 @@ namespace fs.Tests
 		{
 			LoadGameData();
 			Asset("core/minimap");
-			foreach (string item in new[] { "firewood", "bottle", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
+			foreach (string item in new[] { "firewood", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
+			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Child(Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody)), "light").AddComponent<Light>();
 			Asset("props/campfire", typeof(Campfire), typeof(BoxCollider));
+			// The pools' prefabs: bullets, effects and the base sound.
+			Asset("bullets/bullet", typeof(BulletGunPowder));
+			Asset("bullets/clot", typeof(BulletClot));
+			Asset("effects/impact", typeof(Impact));
+			GameObject muzzle = Asset("effects/muzzle", typeof(Muzzle));
+			muzzle.GetComponent<Muzzle>().m_flashSource = Child(muzzle, "flash").AddComponent<Light>();
+			Asset("audio/base_sound_prefab", typeof(AudioSource), typeof(AudioObject));
 
 			// The managers of the pre_load scene that stay for the game.
 			new GameObject("input").AddComponent<InputManager>();
@@ -92,6 +100,11 @@ namespace fs.Tests
 			new GameObject("audio", typeof(AudioReverbFilter), typeof(AudioManager));
 			new GameObject("core").AddComponent<CoreManager>();
 			new GameObject("scene").AddComponent<SceneManager>();
+			new GameObject("noise").AddComponent<NoiseManager>();
+			GameObject pools = new GameObject("pools");
+			pools.SetActive(false);
+			pools.AddComponent<PoolManager>().m_tempStorage = Child(pools, "temp").transform;
+			pools.SetActive(true);
 			new GameObject("ui").AddComponent<SceneUIHandler>();
 			GameObject w = new GameObject("weather");
 			w.SetActive(false);
@@ -121,10 +134,17 @@ namespace fs.Tests
 			player.m_handsPivots = hands;
 			player.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
 			go.AddComponent<Animator>();
+			go.AddComponent<LineRenderer>();
 			go.AddComponent<Highlightable>();
-			new GameObject("fall").AddComponent<FallDetector>().transform.parent = go.transform;
+			FallDetector fall = Child(go, "fall").AddComponent<FallDetector>();
 			go.SetActive(true);
 			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
+
+			// The ground the player stands on; the engine tells the fall detector it touches it.
+			BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
+			ground.size = new Vector3(100f, 1f, 100f);
+			ground.transform.position = new Vector3(0f, -0.5f, 0f);
+			fall.gameObject.SendMessage("OnTriggerEnter", ground);
 			EngineHost.RunFrame();
 			return player;
 		}
@@ -193,11 +213,6 @@ namespace fs.Tests
 		public void DropsBreaksDownRechargesAndFoodRots()
 		{
 			Player player = World();
-			// The ground the dropped item lands on.
-			BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
-			ground.size = new Vector3(100f, 1f, 100f);
-			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-
 			InventoryItem wood = Give(player, 610004, 5);
 			Assert.True(player.DropItem(Inventory.Subtract(wood, 2)));
 			Assert.Equal(3, wood.quantity);
@@ -268,6 +283,45 @@ namespace fs.Tests
 			Frames(2);
 			Assert.False(held.isActivated);
 			Assert.False(held.m_light.enabled);
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void ThrowsABottleThatBreaksOnImpact()
+		{
+			Player player = World();
+			InventoryItem bottles = Give(player, 601004, 3);
+			Assert.True(player.EquipSlot(player.weapon1Slot, bottles));
+
+			// Key 1 takes the bottle in hand; the equip clip calls its events.
+			EngineHost.SetKey(KeyCode.Alpha1, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.Alpha1, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			Frames(2);
+			Assert.Same(player.weapon1Slot, player.activeWeapon);
+
+			// Fire pressed aims, released throws at the cursor; the throw clip calls OnAttack.
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.7f, Screen.height * 0.5f, 0f);
+			EngineHost.SetMouseButton(0, true);
+			Frames(5);
+			EngineHost.SetMouseButton(0, false);
+			Frames(2);
+			player.gameObject.SendMessage("OnAttack", 1);
+			Assert.Equal(2, bottles.quantity);
+			Item thrown = null;
+			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
+				if (i.isThrown) thrown = i;
+			Assert.NotNull(thrown);
+
+			// The engine reports the hit; hard enough, the bottle breaks.
+			thrown.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, -1f, 0f) });
+			Frames(1);
+			Assert.False(thrown == null);
+			thrown.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, -5f, 0f) });
+			Frames(1);
+			Assert.True(thrown == null);
 			Assert.Empty(m_faults);
 		}
 	}
