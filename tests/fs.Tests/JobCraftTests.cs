@@ -38,9 +38,18 @@ namespace fs.Tests
 		/// <summary>An object of the scene or a prefab, built under a parent (inactive until the scene starts).</summary>
 		private static T Add<T>(Transform parent, string name) where T : Component
 		{
-			GameObject go = new GameObject(name);
+			GameObject go = parent == null ? Root(name) : new GameObject(name);
 			go.transform.parent = parent;
 			return go.AddComponent<T>();
+		}
+
+		/// <summary>The curves and gradients a component shows in the editor are never null in a saved scene.</summary>
+		private static T Curves<T>(T c)
+		{
+			foreach (FieldInfo f in typeof(T).GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+				if ((f.FieldType == typeof(AnimationCurve) || f.FieldType == typeof(Gradient)) && f.GetValue(c) == null)
+					f.SetValue(c, System.Activator.CreateInstance(f.FieldType));
+			return c;
 		}
 
 		private static GameObject Root(string name)
@@ -56,15 +65,24 @@ namespace fs.Tests
 			return Set(tab, "m_pButton", tab.GetComponent<UIButton>());
 		}
 
+		private static T Child<T>(Component root, string name) where T : Component
+		{
+			foreach (T c in root.GetComponentsInChildren<T>(true))
+				if (c.name == name)
+					return c;
+			return null;
+		}
+
 		private static void Click(Component c)
 		{
 			UICamera.Notify(c.gameObject, "OnClick", null);
 		}
 
 		/// <summary>
-		/// The scene's UI: the manager and the LUCH screen with the inventory and the given right panel.
+		/// The scene's UI: the manager, the LUCH screen (the inventory and the given right panel) and the
+		/// interaction side panel (the player's inventory list and the given top panel).
 		/// </summary>
-		private static T SceneUI<T>(GameObject panels, T rightPanel) where T : UILUCHPanel
+		private static void SceneUI(UILUCHPanel rightPanel, UIIPTopPanel topPanel)
 		{
 			GameObject ui = Root("ui");
 			UIRoot root = ui.AddComponent<UIRoot>();
@@ -76,23 +94,70 @@ namespace fs.Tests
 			onOff.gameObject.AddComponent<UIButton>();
 			UIPanelInventory inventory = Add<UIPanelInventory>(luch.transform, "inventory");
 			Set(inventory, "m_pTab", Tab(inventory.transform));
-			Set(rightPanel, "m_pTab", Tab(rightPanel.transform));
-			panels.transform.parent = luch.transform;
 			Set(luch, "m_pBtnOnOff", onOff);
-			Set(luch, "m_pInitPanels", new UILUCHPanel[] { inventory, rightPanel });
+			Set(luch, "m_pInitPanels", rightPanel == null ? new UILUCHPanel[] { inventory } : new UILUCHPanel[] { inventory, rightPanel });
+			if (rightPanel != null)
+			{
+				Set(rightPanel, "m_pTab", Tab(rightPanel.transform));
+				rightPanel.transform.parent = luch.transform;
+				rightPanel.gameObject.SetActive(true);
+			}
+
+			UIInteractionPanel side = Add<UIWidget>(ui.transform, "interaction").gameObject.AddComponent<UIInteractionPanel>();
+			UIWidget top = Add<UIWidget>(side.transform, "top");
+			if (topPanel != null)
+			{
+				topPanel.transform.parent = top.transform;
+				topPanel.gameObject.SetActive(true);
+			}
+			UIIPPlayerInventory playerInventory = Add<UIIPPlayerInventory>(side.transform, "player_inventory");
+			UISlotInventory slot = Add<UISlotInventory>(playerInventory.transform, "slot");
+			GameObject prefabs = Root("prefabs");
+			UIDragableItem row = Add<UIDragableItem>(prefabs.transform, "row");
+			row.gameObject.AddComponent<UIWidget>();
+			Set(row, "m_pLabel", row.gameObject.AddComponent<UILabel>());
+			Set(slot, "m_pScrollView", slot.gameObject.AddComponent<UIScrollView>());
+			Set(slot, "m_pItemsGrid", Add<UIGrid>(slot.transform, "grid"));
+			Set(slot, "m_pPrefabItem", row);
+			Set(slot, "m_pParentWindow", playerInventory);
+			Set(playerInventory, "m_pInventorySlot", slot);
+			Set(side, "m_pTopPanelsContainer", top);
+			Set(side, "m_pPlayerInventoryWindow", playerInventory);
+			Set(side, "m_pBtnExit", Add<UIButton>(side.transform, "exit"));
 
 			SceneUIManager manager = Set(ui.AddComponent<SceneUIManager>(), "m_pUIObjManager", objManager);
 			Set(manager, "m_pLUCH", luch);
-			panels.SetActive(true);
+			Set(manager, "m_pInteractionPanel", side);
 			ui.SetActive(true);
-			return rightPanel;
 		}
 
-		/// <summary>The player as its prefab holds it, given the chosen character's data.</summary>
+		/// <summary>
+		/// The game scene's managers, and the player as its prefab holds it, given the chosen character's data.
+		/// </summary>
 		private static Player SpawnPlayer()
 		{
+			new GameObject("core").AddComponent<CoreManager>();
+			new GameObject("ui_manager").AddComponent<UIManager>();
+			EngineHost.SetPrefab("core/minimap", Root("minimap"));
+			new GameObject("scene").AddComponent<SceneManager>();
+			WeatherManager weather = Curves(Root("weather").AddComponent<WeatherManager>());
+			weather.m_sun = Add<Light>(weather.transform, "sun");
+			weather.m_windLightSource = Add<AudioSource>(weather.transform, "wind_light");
+			weather.m_windMediumSource = Add<AudioSource>(weather.transform, "wind_medium");
+			weather.m_windHighSource = Add<AudioSource>(weather.transform, "wind_high");
+			GameObject camera = Root("camera");
+			camera.AddComponent<Camera>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+			camera.AddComponent<FrostEffect>();
+			camera.AddComponent<BloodVignetteEffect>();
+			camera.AddComponent<HearingEffect>();
+			Set(Curves(camera.AddComponent<PlayerCamera>()), "m_hearingCamera", Add<Camera>(camera.transform, "hearing"));
+			camera.SetActive(true);
+			weather.gameObject.SetActive(true);
 			Player player = Root("player").AddComponent<Player>();
 			player.gameObject.AddComponent<Animator>();
+			player.gameObject.AddComponent<Highlightable>();
+			Add<FallDetector>(player.transform, "fall_detector");
 			player.gameObject.SetActive(true);
 			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
 			return player;
@@ -103,6 +168,55 @@ namespace fs.Tests
 			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
 			data.quantity = quantity;
 			return player.inventory.Add(data);
+		}
+
+		private static Button Btn(Transform parent, string name)
+		{
+			Button b = Add<Button>(parent, name);
+			Set(b, "m_pButton", b.gameObject.AddComponent<UIButton>());
+			return Set(b, "m_pLabel", b.gameObject.AddComponent<UILabel>());
+		}
+
+		/// <summary>The workbench panel as the interaction panel's prefab holds it.</summary>
+		private static UIPanelWorkbench WorkbenchPanel()
+		{
+			UIPanelWorkbench panel = Add<UIPanelWorkbench>(null, "workbench");
+			Button repairTab = Btn(panel.transform, "repair_tab");
+			repairTab.gameObject.AddComponent<UIToggle>();
+			Button upgradeTab = Btn(panel.transform, "upgrade_tab");
+			upgradeTab.gameObject.AddComponent<UIToggle>();
+			Set(panel, "m_pToggleBtnRepair", repairTab);
+			Set(panel, "m_pToggleBtnUpgrade", upgradeTab);
+			UIDragableItem slot = Add<UIDragableItem>(panel.transform, "slot");
+			Set(panel, "m_pItemSlot", slot);
+			GameObject repair = Add<UIWidget>(panel.transform, "repair").gameObject;
+			GameObject upgrade = Add<UIWidget>(panel.transform, "upgrade").gameObject;
+			Set(panel, "m_pBlockRepair", repair);
+			Set(panel, "m_pBlockUpgrade", upgrade);
+			Set(panel, "m_pBtnRepair", Btn(repair.transform, "repair"));
+			Set(panel, "m_pSVUpgrades", upgrade.AddComponent<UIScrollView>());
+			Set(panel, "m_pGridUpgrades", Add<UIGrid>(upgrade.transform, "upgrades"));
+			Set(panel, "m_pBtnUpgrade", Btn(upgrade.transform, "upgrade"));
+			UIItemUpgradeData upgradePrefab = Add<UIItemUpgradeData>(Root("prefabs").transform, "upgrade");
+			Set(upgradePrefab, "m_pPanel", panel);
+			Set(upgradePrefab, "m_pToggle", upgradePrefab.gameObject.AddComponent<UIToggle>());
+			Set(upgradePrefab, "m_pLabel", upgradePrefab.gameObject.AddComponent<UILabel>());
+			Set(panel, "m_pPrefabBtnUpgrade", upgradePrefab);
+			return panel;
+		}
+
+		/// <summary>A workbench of the scene, and the player's item chosen in the workbench panel's inventory list.</summary>
+		private static UIPanelWorkbench OpenWorkbench(Player player, InventoryItem item)
+		{
+			Workbench workbench = Root("workbench").AddComponent<Workbench>();
+			workbench.gameObject.SetActive(true);
+			workbench.Spawn(ObjectTools.CreateBaseEntityData(809001));
+			UIInteractionPanel.instance.Open("Workbench", workbench);
+			EngineHost.RunFrame();
+			foreach (UIDragableItem row in UIInteractionPanel.instance.panelInventory.inventorySlot.GetComponentsInChildren<UIDragableItem>())
+				if (row.item == item)
+					UICamera.Notify(row.gameObject, "OnPress", true);
+			return UIInteractionPanel.activeTopPanel as UIPanelWorkbench;
 		}
 
 		#endregion
@@ -125,8 +239,7 @@ namespace fs.Tests
 			UIIngredient ingredientPrefab = Add<UIIngredient>(prefabs.transform, "ingredient");
 			Set(ingredientPrefab, "m_pLblItemName", ingredientPrefab.gameObject.AddComponent<UILabel>());
 
-			GameObject panels = Root("panels");
-			UIPanelCrafting crafting = Add<UIPanelCrafting>(panels.transform, "crafting");
+			UIPanelCrafting crafting = Add<UIPanelCrafting>(null, "crafting");
 			Set(crafting, "m_pScrollView", crafting.gameObject.AddComponent<UIScrollView>());
 			Set(crafting, "m_pUITable", Add<UITable>(crafting.transform, "table"));
 			Set(crafting, "m_pCategoryPrefab", categoryPrefab);
@@ -142,7 +255,7 @@ namespace fs.Tests
 			Set(crafting, "m_pBtnMax", Add<UIButton>(crafting.transform, "max"));
 			UIButton create = Add<UIButton>(crafting.transform, "create");
 			Set(crafting, "m_pBtnCreate", create);
-			SceneUI(panels, crafting);
+			SceneUI(crafting, null);
 
 			Player player = SpawnPlayer();
 			Give(player, 610004, 5);
@@ -156,9 +269,28 @@ namespace fs.Tests
 			Assert.Equal(2, amount.current);
 			Click(create);
 
-			Assert.Empty(m_log);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(603301)).quantity);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+		}
+
+		[Fact]
+		public void RepairsAWornItemAtTheWorkbench()
+		{
+			LoadGameData();
+			UIPanelWorkbench panel = WorkbenchPanel();
+			SceneUI(null, panel);
+			Player player = SpawnPlayer();
+			InventoryItem axe = Give(player, 601002, 1);
+			axe.data.resource = 40;
+			Give(player, 610005, 2);
+
+			Assert.Same(panel, OpenWorkbench(player, axe));
+			Click(Child<Button>(panel, "repair").button);
+			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+			Assert.Equal(axe.maxResource, axe.resource);
+			Assert.InRange(axe.maxResource, 90, 99);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
 }
