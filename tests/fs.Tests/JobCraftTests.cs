@@ -292,5 +292,27 @@ namespace fs.Tests
 			Assert.InRange(axe.maxResource, 90, 99);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
+
+		[Fact]
+		public void UpgradesArmourAtTheWorkbench()
+		{
+			LoadGameData();
+			UIPanelWorkbench panel = WorkbenchPanel();
+			SceneUI(null, panel);
+			Player player = SpawnPlayer();
+			InventoryItem jacket = Give(player, 605001, 1);
+			Give(player, 610005, 2);
+
+			OpenWorkbench(player, jacket);
+			Click(Child<Button>(panel, "upgrade_tab"));
+			EngineHost.RunFrame();
+			Click(Child<UIItemUpgradeData>(panel, "defence"));
+			Click(Child<Button>(panel, "upgrade").button);
+
+			Assert.Equal(0.15f, ((ArmorItemData)jacket.data).defence);
+			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+			Assert.False(jacket.data.isUpgradable);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
 	}
 }
