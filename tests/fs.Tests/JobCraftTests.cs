@@ -89,6 +89,7 @@ namespace fs.Tests
 			ui.AddComponent<UIPanel>();
 			UIObjectManager objManager = Set(ui.AddComponent<UIObjectManager>(), "m_pUIRoot", root);
 
+			Add<VirtualCursor>(ui.transform, "cursor");
 			UILUCH luch = Add<UILUCH>(ui.transform, "luch");
 			UISprite onOff = Add<UISprite>(luch.transform, "on_off");
 			onOff.gameObject.AddComponent<UIButton>();
@@ -149,7 +150,7 @@ namespace fs.Tests
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
 			camera.AddComponent<FrostEffect>();
-			camera.AddComponent<BloodVignetteEffect>();
+			Curves(camera.AddComponent<BloodVignetteEffect>());
 			camera.AddComponent<HearingEffect>();
 			Set(Curves(camera.AddComponent<PlayerCamera>()), "m_hearingCamera", Add<Camera>(camera.transform, "hearing"));
 			camera.SetActive(true);
@@ -217,6 +218,39 @@ namespace fs.Tests
 				if (row.item == item)
 					UICamera.Notify(row.gameObject, "OnPress", true);
 			return UIInteractionPanel.activeTopPanel as UIPanelWorkbench;
+		}
+
+		/// <summary>The campfire panel as the interaction panel's prefab holds it.</summary>
+		private static UIPanelCampfire CampfirePanel()
+		{
+			UIPanelCampfire panel = Add<UIPanelCampfire>(null, "campfire");
+			foreach (string slot in new[] { "raw", "pot", "container", "cooked" })
+			{
+				UISlotItem s = Add<UISlotItem>(panel.transform, slot);
+				Set(s, "m_pItem", Add<UIDragableItem>(s.transform, "item"));
+				Set(s, "m_pParentWindow", panel);
+				Set(panel, "m_p" + char.ToUpper(slot[0]) + slot.Substring(1) + "Slot", s);
+			}
+			foreach (string button in new[] { "Charge", "Take", "Toggle" })
+				Set(panel, "m_pBtn" + button, Add<UIButton>(panel.transform, button.ToLower()));
+			return panel;
+		}
+
+		/// <summary>A campfire of the scene as its prefab holds it: fire and smoke, light and sound.</summary>
+		private static Campfire SpawnCampfire(Vector3 position)
+		{
+			Campfire campfire = Curves(Root("campfire").AddComponent<Campfire>());
+			campfire.gameObject.AddComponent<AudioSource>();
+			campfire.gameObject.AddComponent<Highlightable>();
+			campfire.m_fireSystem = Add<ParticleSystem>(campfire.transform, "fire");
+			campfire.m_fireSystem.gameObject.AddComponent<Renderer>();
+			campfire.m_smokeSystem = Add<ParticleSystem>(campfire.transform, "smoke");
+			campfire.m_smokeSystem.gameObject.AddComponent<Renderer>();
+			campfire.m_light = Add<Light>(campfire.transform, "light");
+			campfire.transform.position = position;
+			campfire.gameObject.SetActive(true);
+			campfire.Spawn(ObjectTools.CreateBaseEntityData(802001));
+			return campfire;
 		}
 
 		#endregion
@@ -313,6 +347,41 @@ namespace fs.Tests
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
 			Assert.False(jacket.data.isUpgradable);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void LightsFuelsAndCooksAtACampfireAndWarmsThePlayer()
+		{
+			LoadGameData();
+			UIPanelCampfire panel = CampfirePanel();
+			SceneUI(null, panel);
+			Player player = SpawnPlayer();
+			Give(player, 610004, 2);
+			InventoryItem fish = Give(player, 603102, 1);
+			Campfire campfire = SpawnCampfire(player.position + Vector3.forward);
+			UIInteractionPanel.instance.Open("Campfire", campfire);
+			EngineHost.RunFrame();
+
+			// One firewood fuels the fire, the other kindles it.
+			Click(Child<UIButton>(panel, "charge"));
+			Click(Child<UIButton>(panel, "toggle"));
+			Assert.True(campfire.isActivated);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
+
+			// Dropping the fish on the raw slot ends in the campfire's EquipSlot (drag and drop is job 17).
+			Assert.True(campfire.EquipSlot(campfire.inSlot, fish));
+			// The player stands in the fire's warmth volume; half an hour of cooking in 10-second steps.
+			campfire.OnVolumeTriggerEnter(player.GetComponent<Collider>());
+			Time.fixedDeltaTime = 10f;
+			for (int i = 0; i < 200; i++)
+				EngineHost.RunFrame();
+			Time.fixedDeltaTime = 0.02f;
+			EngineHost.RunFrame();
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			Assert.NotNull(campfire.outSlot.inventoryItem);
+			Click(Child<UIButton>(panel, "take"));
+			Assert.Equal(603103, player.inventory.Find(InfoManager.GetItemInfo(603103)).id);
+			Assert.True((float)player.playerData.Serialize()["player"]["condition"]["otb"] > 0f);
 		}
 	}
 }
