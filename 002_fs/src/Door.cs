@@ -168,9 +168,9 @@ namespace fs
                     }
                 case LockType.Key:
                     {
-                        // Manual picking of a KeyId lock succeeds when the supplied uid matches
-                        // the world value stored under lockUid.
-                        if (keyType == KeyType.KeyId && data.picklockMethod == PicklockMethod.Uid)
+                        // A code lock opens when the typed code matches the world value stored
+                        // under lockUid.
+                        if (keyType == KeyType.Code && data.picklockMethod == PicklockMethod.Uid)
                         {
                             WorldData worldData = WorldData.instance;
                             if (worldData != null) {
@@ -209,10 +209,10 @@ namespace fs
                                 break;
                             }
 
-                            if (keyType == KeyType.KeyId || keyType == KeyType.ElectronicKeyId)
+                            if (keyType == KeyType.Code || keyType == KeyType.ElectronicKeyId)
                             {
-                                // Keyed locks spend a resource of the item, other locks spend one
-                                // from the stack.
+                                // Code and electronic locks spend a resource of the electronic
+                                // pick, key locks one lock pick from the stack.
                                 if (data.item.id == 610036 && data.item.DecreaseResource(1)) {
                                     lockedType = LockedType.Unlocked;
                                     return true;

@@ -149,8 +149,8 @@ namespace fs
                 return;
             }
 
-            // Opening the same target again acts as a toggle and closes the panel.
-            if (m_pTarget == target)
+            // Opening the same panel for the same target again acts as a toggle and closes it.
+            if (m_pTarget == target && m_pActiveTopPanel != null && m_pActiveTopPanel.panelName == windowType)
             {
                 Close();
                 return;

@@ -62,24 +62,80 @@ namespace fs.Tests
 		}
 
 		/// <summary>A door of the scene: its prefab's collider, spawned from the scene file's entry.</summary>
-		private static T SpawnDoor<T>(int lockType, int keyType, int lockId) where T : Door
+		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1) where T : Door
 		{
 			GameObject go = new GameObject("door");
 			go.SetActive(false);
-			go.transform.position = new Vector3(0f, 0f, 1.5f);
+			go.transform.position = new Vector3(x, 0f, 1.5f);
 			go.AddComponent<BoxCollider>();
 			go.AddComponent<Rigidbody>();
 			T door = go.AddComponent<T>();
 			go.SetActive(true);
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(901001).Serialize().ToDictionary();
 			ValueDictionary d = entry["door"].ToDictionary();
-			d["range"] = 90f;
+			d["range"] = range;
 			d["lock_type"] = lockType;
 			d["key_type"] = keyType;
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
 			door.Spawn(ObjectTools.CreateBaseEntityData(901001, entry));
 			return door;
+		}
+
+		/// <summary>
+		/// The scene's UI: the manager and the interaction side panel with the lock and loot panels
+		/// as the scene's prefab holds them.
+		/// </summary>
+		private static UIInteractionPanel SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot)
+		{
+			GameObject ui = new GameObject("ui");
+			ui.SetActive(false);
+			UIRoot root = ui.AddComponent<UIRoot>();
+			ui.AddComponent<UIPanel>();
+			SceneUIManager manager = ui.AddComponent<SceneUIManager>();
+			Set(manager, "m_pUIObjManager", Set(ui.AddComponent<UIObjectManager>(), "m_pUIRoot", root));
+
+			UIInteractionPanel panel = Add<UIWidget>(ui.transform, "interaction").gameObject.AddComponent<UIInteractionPanel>();
+			Set(panel, "m_pBtnExit", Add<UIButton>(panel.transform, "exit"));
+			UIWidget top = Add<UIWidget>(panel.transform, "top");
+			Set(panel, "m_pTopPanelsContainer", top);
+
+			lockPanel = Add<UIPanelLock>(top.transform, "lock");
+			Set(lockPanel, "m_pSliderLatch", Add<UISlider>(lockPanel.transform, "latch"));
+			UIDragableItem key = Add<UIDragableItem>(lockPanel.transform, "key");
+			Set(key, "m_pLabel", key.gameObject.AddComponent<UILabel>());
+			Set(lockPanel, "m_pSlotKey", key);
+			Set(lockPanel, "m_pPanelCode", Add<UIWidget>(lockPanel.transform, "code"));
+			Set(lockPanel, "m_pLabelEnterField", Add<UILabel>(lockPanel.transform, "field"));
+			UIWidget numKeys = Add<UIWidget>(lockPanel.transform, "num_keys");
+			for (int i = 0; i < 10; i++)
+				Add<UIButton>(numKeys.transform, i.ToString());
+			Set(lockPanel, "m_pPanelNumKeys", numKeys);
+			Set(lockPanel, "m_pBtnEnter", Add<UIButton>(lockPanel.transform, "enter"));
+			Set(lockPanel, "m_pBtnReset", Add<UIButton>(lockPanel.transform, "reset"));
+			Set(lockPanel, "m_pBtnPickLock", Add<UIButton>(lockPanel.transform, "pick"));
+			UIDragableItem tool = Add<UIDragableItem>(lockPanel.transform, "tool");
+			Set(tool, "m_pLabel", tool.gameObject.AddComponent<UILabel>());
+			Set(lockPanel, "m_pSlotUnlockTool", tool);
+
+			loot = Add<UIPanelLoot>(top.transform, "loot");
+			Set(loot, "m_pBtnTakeAll", Add<UIButton>(loot.transform, "take_all"));
+			Set(manager, "m_pInteractionPanel", panel);
+			ui.SetActive(true);
+			return panel;
+		}
+
+		/// <summary>The player's use of its aim target, as its hover action signals a press (or a hold).</summary>
+		private static void Use(Player player, BaseEntity target, bool hold)
+		{
+			player.EmitSignal(Player.ON_CHANGE_USE_TARGET, new Value(target), hold);
+		}
+
+		private static void Click(string name, Component panel)
+		{
+			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>(true))
+				if (b.name == name)
+					UICamera.Notify(b.gameObject, "OnClick", null);
 		}
 
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
@@ -134,8 +190,7 @@ namespace fs.Tests
 		{
 			LoadGameData();
 			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			SpawnPlayer();
-			HingedDoor door = SpawnDoor<HingedDoor>(0, 0, -1);
+			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
 
 			handler.ProcessUseEntity(door, false);
 			Assert.Equal(DoorStatus.Opening, door.status);
@@ -148,6 +203,17 @@ namespace fs.Tests
 			Assert.Equal(DoorStatus.Closed, door.status);
 			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
 
+			// A sliding door moves its range along its forward axis.
+			SlidingDoor sliding = SpawnDoor<SlidingDoor>(5f, 1.2f);
+			sliding.Toggle();
+			Frames(400);
+			Assert.Equal(DoorStatus.Opened, sliding.status);
+			Assert.Equal(2.7f, sliding.position.z, 2);
+			sliding.Toggle();
+			Frames(400);
+			Assert.Equal(DoorStatus.Closed, sliding.status);
+			Assert.Equal(1.5f, sliding.position.z, 2);
+
 			// Two blows of 60 break the door of 100 health; a broken door no longer opens.
 			for (int i = 0; i < 2; i++)
 			{
@@ -158,7 +224,57 @@ namespace fs.Tests
 			}
 			Assert.True(door.isBroken);
 			Assert.False(door.canUse);
-			Assert.False(door.Toggle(Player.instance));
+			Assert.False(door.Toggle());
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void UnlocksWithLatchKeyCodeAndLockPick()
+		{
+			LoadGameData();
+			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = SpawnPlayer();
+
+			// A crate behind a latch: sliding it open unlocks the crate and shows its loot.
+			Container crate = Spawn<Container>(801001);
+			crate.containerData.lockType = LockType.Simple;
+			crate.containerData.lockedType = LockedType.Locked;
+			Use(player, crate, false);
+			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
+			lockPanel.GetComponentInChildren<UISlider>().value = 1f;
+			Assert.Equal(LockedType.Unlocked, crate.lockedType);
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+
+			// A door with a key lock: the key in the inventory fills the key slot; Enter turns it.
+			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
+			Use(player, door, true);
+			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Locked, door.lockedType);
+			Give(player, 610040, 1);
+			lockPanel.UpdateSlotsInfo();
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, door.lockedType);
+
+			// A crate with a code: the digits typed on the keys, then Enter.
+			Container safe = Spawn<Container>(801001);
+			safe.containerData.lockType = LockType.Key;
+			safe.containerData.keyType = KeyType.Code;
+			safe.containerData.lockedType = LockedType.Locked;
+			safe.containerData.lockUid = "042";
+			Use(player, safe, false);
+			Click("0", lockPanel); Click("4", lockPanel); Click("2", lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, safe.lockedType);
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+
+			// A door with a key lock picked with a lock pick, which is used up.
+			HingedDoor back = SpawnDoor<HingedDoor>(3f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
+			Give(player, 610035, 2);
+			Use(player, back, true);
+			Click("pick", lockPanel);
+			Assert.Equal(LockedType.Unlocked, back.lockedType);
+			Assert.Equal(1, Count(player.inventory, 610035));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
