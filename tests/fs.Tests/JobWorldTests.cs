@@ -277,5 +277,29 @@ namespace fs.Tests
 			Assert.Equal(1, Count(player.inventory, 610035));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
+	
+		[Fact]
+		public void LootsAllOfACratesRandomInventory()
+		{
+			LoadGameData();
+			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = SpawnPlayer();
+
+			// The spawner rolls the crate's inventory from its base scheme: food, bandages, and ammo
+			// half of the time.
+			Container crate = Spawn<Container>(801001);
+			crate.RandomInventory(null, true);
+			Assert.InRange(Count(crate.inventory, 603101), 2, 4);
+			Assert.Equal(1, Count(crate.inventory, 603001));
+			int food = Count(player.inventory, 603101), ammo = Count(crate.inventory, 604001);
+
+			Use(player, crate, false);
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			Click("take_all", loot);
+			Assert.Empty(crate.inventory.items);
+			Assert.Equal(1, Count(player.inventory, 603001));
+			Assert.Equal(ammo, Count(player.inventory, 604001));
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
 	}
 }
