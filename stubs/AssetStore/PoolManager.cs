@@ -43,8 +43,17 @@ namespace PathologicalGames
 		readonly Dictionary<Transform, PrefabPool> m_pools = new Dictionary<Transform, PrefabPool>();
 		readonly Dictionary<Transform, PrefabPool> m_spawned = new Dictionary<Transform, PrefabPool>();
 
+		void OnDestroy()
+		{
+			if (PoolManager.Pools.TryGetValue(poolName, out var pool) && ReferenceEquals(pool, this))
+				PoolManager.Pools.Remove(poolName);
+		}
+
+		/// <summary>A missing prefab (null, as a missing asset is) gives nothing to pool or spawn.</summary>
 		public void CreatePrefabPool(PrefabPool prefabPool)
 		{
+			if (prefabPool.prefab == null)
+				return;
 			prefabs[prefabPool.prefab.name] = prefabPool.prefab;
 			m_pools[prefabPool.prefab] = prefabPool;
 			for (int i = 0; i < prefabPool.preloadAmount; i++)
@@ -65,6 +74,8 @@ namespace PathologicalGames
 
 		public Transform Spawn(Transform prefab, Vector3 pos, Quaternion rot)
 		{
+			if (prefab == null)
+				return null;
 			if (!m_pools.TryGetValue(prefab, out var pp))
 				CreatePrefabPool(pp = new PrefabPool(prefab) { preloadAmount = 0 });
 			Transform inst;
