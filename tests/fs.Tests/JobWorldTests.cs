@@ -301,5 +301,47 @@ namespace fs.Tests
 			Assert.Equal(ammo, Count(player.inventory, 604001));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
+	
+		[Fact]
+		public void PlaysARadioAndKindlesARechargedTorch()
+		{
+			LoadGameData();
+			new GameObject("noise").AddComponent<NoiseManager>();
+			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+			Player player = SpawnPlayer();
+
+			// A radio set placed from the inventory plays on the set's charge; a press switches it.
+			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
+			GameObject go = new GameObject("radio");
+			go.AddComponent<AudioSource>();
+			Radio radio = go.AddComponent<Radio>();
+			radio.Spawn(set.CreateOnUseData());
+			Assert.Equal(15f, radio.noiseDistance);
+			handler.ProcessUseEntity(radio, false);
+			Assert.False(radio.isActivated);
+			Assert.Equal(0f, radio.noiseDistance);
+			handler.ProcessUseEntity(radio, false);
+			Assert.True(radio.isActivated);
+
+			// A burnt-out torch of the scene takes firewood, then kindles.
+			go = new GameObject("torch");
+			go.SetActive(false);
+			go.AddComponent<AudioSource>();
+			LightSource torch = go.AddComponent<LightSource>();
+			torch.m_light = new GameObject("light").AddComponent<Light>();
+			go.SetActive(true);
+			ValueDictionary entry = ObjectTools.CreateBaseEntityData(808001).Serialize().ToDictionary();
+			entry["light_source"].ToDictionary()["resource"] = 0f;
+			torch.Spawn(ObjectTools.CreateBaseEntityData(808001, entry));
+			Assert.False(torch.canUse);
+			InventoryItem wood = Give(player, 610004, 2);
+			Assert.True(torch.Recharge(wood, 1));
+			Assert.Equal(1, Count(player.inventory, 610004));
+			handler.ProcessUseEntity(torch, false);
+			Assert.True(torch.isActivated);
+			handler.ProcessUseEntity(torch, false);
+			Assert.False(torch.isActivated);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
 	}
 }
