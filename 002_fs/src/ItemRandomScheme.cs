@@ -57,12 +57,11 @@ public sealed class ItemRandomScheme : List<Pair<ItemRandomElement, float>>
                 }
                 break;
 
-            // This mode draws Count times with replacement, so an element can be rolled more than
-            // once or never.
+            // Every element is rolled once against its chance.
             case RandomSelectType.All:
                 for (int i = 0; i < Count; ++i)
                 {
-                    pair = this[Random.Range(0, Count)];
+                    pair = this[i];
                     if (pair.second >= 1 || (pair.second < 1 && Probability.Occurrence(pair.second)))
                     {
                         list = pair.first.Randomize();
