@@ -138,7 +138,7 @@ namespace fs
             }
             else
             {
-                quest.Finish();
+                QuestManager.instance.FinishQuest(quest.id);
             }
 
             return true;
