@@ -257,20 +257,21 @@ namespace fs {
 		}
 
 		/// <summary>
-		/// Collects every stat into one DamageData and applies it in a single ReceiveDamage call.
-		/// An unknown stat name returns false before any change.
+		/// Collects every stat into one DamageData and applies it in a single ReceiveDamage call;
+		/// health is added after it. An unknown stat name returns false before any change.
 		/// </summary>
 		public static bool AddStats(Player toPlayer, Dictionary<string, float> stats) {
 			if(toPlayer == null || stats == null || stats.Count == 0) {
 				return false;
 			}
 			DamageData dd = new DamageData();
+			float health = 0f;
 			foreach (KeyValuePair<string, float> pair in stats) {
 				switch(pair.Key) {
 					case "health":
-						// Values are negated because they go through damage: add_stat health 10
-						// sets damage to -10, which raises health.
-						dd.damage = -pair.Value;
+						// Not through damage, which ReceiveDamage clamps to zero when negative; the
+						// other stats go through it negated: add_stat hunger 0.2 raises hunger by 0.2.
+						health = pair.Value;
 						break;
 					case "bleeding":
 						dd.bleeding = -pair.Value;
@@ -302,6 +303,7 @@ namespace fs {
 				}
 			}
 			toPlayer.playerData.ReceiveDamage(dd);
+			toPlayer.playerData.health += health;
 			return true;
 		}
 
