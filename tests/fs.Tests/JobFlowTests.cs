@@ -1,0 +1,368 @@
+using System.Collections.Generic;
+using System.Reflection;
+using alrato;
+using UnityEngine;
+using Xunit;
+
+namespace fs.Tests
+{
+	public class JobFlowTests : GameTest
+	{
+		private const string PROFILE = PlayerProfile.C_DEFAULT_PROFILE_ID;
+		private readonly List<string> m_errors = new List<string>();
+
+		public JobFlowTests()
+		{
+			Application.logMessageReceived += OnLog;
+		}
+
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= OnLog;
+			PlayerProfile.Deactivate();
+			base.Dispose();
+		}
+
+		private void OnLog(string text, string trace, LogType type)
+		{
+			if (type == LogType.Exception)
+				m_errors.Add(text + "\n" + trace);
+		}
+
+		private static void Set(object target, string field, object value)
+		{
+			for (System.Type t = target.GetType(); t != null; t = t.BaseType)
+			{
+				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
+				if (f != null) { f.SetValue(target, value); return; }
+			}
+			throw new System.MissingFieldException(field);
+		}
+
+		private static void RunUntil(System.Func<bool> done, int max = 1000)
+		{
+			for (int i = 0; i < max && !done(); i++)
+				EngineHost.RunFrame();
+			Assert.True(done());
+		}
+
+		/// <summary>
+		/// The pre_load scene: its managers, kept across level loads as the scene keeps them.
+		/// LoadManager.Start loads the main scene.
+		/// </summary>
+		private void StartProgram()
+		{
+			LoadGameData();
+			GameObject root = new GameObject("pre_load");
+			root.SetActive(false);
+			root.AddComponent<CoreManager>();
+			root.AddComponent<InputManager>();
+			root.AddComponent<VideoManager>();
+			root.AddComponent<AudioReverbFilter>();
+			root.AddComponent<AudioManager>();
+			UIManager ui = root.AddComponent<UIManager>();
+			Set(ui, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
+			Set(ui, "m_pLoadingScreen", new GameObject("loading").AddComponent<UILoadingScreen>());
+			GameObject uiRoot = Child(root, "ui");
+			Set(uiRoot.AddComponent<UIObjectManager>(), "m_pUIRoot", uiRoot.AddComponent<UIRoot>());
+			uiRoot.AddComponent<UIPanel>();
+			GameObject over = Child(uiRoot, "game_over");
+			over.AddComponent<UIWidget>();
+			WindowGameOver win = over.AddComponent<WindowGameOver>();
+			Set(win, "m_pBtnLoad", Child(over, "load").AddComponent<UIButton>());
+			Set(win, "m_pBtnGameOver", Child(over, "give_up").AddComponent<UIButton>());
+			Set(ui, "m_pGameOverWin", win);
+			root.AddComponent<LoadManager>();
+			root.AddComponent<UIHandler>();
+			root.AddComponent<QuestManager>();
+			Object.DontDestroyOnLoad(root);
+			root.SetActive(true);
+			RunUntil(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+		}
+
+		/// <summary>The main scene's menu with its Continue button.</summary>
+		private MainMenuManager CreateMenu()
+		{
+			GameObject go = new GameObject("menu");
+			go.SetActive(false);
+			MainMenuManager menu = go.AddComponent<MainMenuManager>();
+			Set(menu, "m_pBtnContinue", new GameObject("continue").AddComponent<UIButton>());
+			go.SetActive(true);
+			return menu;
+		}
+
+		private static GameObject Prefab(string name, params System.Type[] components)
+		{
+			GameObject go = new GameObject(name);
+			go.SetActive(false);
+			foreach (System.Type t in components)
+				go.AddComponent(t);
+			return go;
+		}
+
+		private static GameObject Child(GameObject parent, string name)
+		{
+			GameObject go = new GameObject(name);
+			go.transform.SetParent(parent.transform, false);
+			return go;
+		}
+
+		/// <summary>
+		/// The prefabs a world load instantiates: core/_Scene, _Weather, _Camera, the minimap and
+		/// the players at their info's path.
+		/// </summary>
+		private static void SetWorldPrefabs()
+		{
+			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
+			// The scene's UI: its object manager, LUCH, hint window and the in-game main menu.
+			GameObject scene = Prefab("_Scene", typeof(SceneManager), typeof(NoiseManager), typeof(FootStepManager));
+			GameObject ui = Child(scene, "ui");
+			UIObjectManager om = ui.AddComponent<UIObjectManager>();
+			Set(om, "m_pUIRoot", ui.AddComponent<UIRoot>());
+			ui.AddComponent<UIPanel>();
+			GameObject menu = Prefab("menu");
+			GameObject confirm = Child(menu, "confirm");
+			Child(confirm, "02_OkButton").AddComponent<UIButton>();
+			confirm.AddComponent<WindowMenuPopup>().m_windowType = WindowMenuPopup.WindowType.Confirm;
+			MainMenuManager mm = menu.AddComponent<MainMenuManager>();
+			Set(mm, "m_pConfirmPrefab", confirm.GetComponent<WindowMenuPopup>());
+			Set(mm, "m_pBtnResume", Child(menu, "resume").AddComponent<UIButton>());
+			EngineHost.SetPrefab("ui/main_menu", menu);
+			SceneUIManager sui = ui.AddComponent<SceneUIManager>();
+			Set(sui, "m_pUIObjManager", om);
+			Set(sui, "m_pLUCH", Child(ui, "luch").AddComponent<UILUCH>());
+			Set(sui, "m_pHintWindow", Child(ui, "hint").AddComponent<WindowHint>());
+			Set(sui, "m_pMainMenuPrefab", menu);
+			EngineHost.SetPrefab(Consts.P_SCENE, scene);
+			GameObject weather = Prefab("_Weather");
+			WeatherManager wm = weather.AddComponent<WeatherManager>();
+			wm.m_sun = Child(weather, "sun").AddComponent<Light>();
+			wm.m_snowSystem = Child(weather, "snow").AddComponent<ParticleSystem>();
+			wm.m_windSystem = Child(weather, "wind").transform;
+			wm.m_windLightSource = weather.AddComponent<AudioSource>();
+			wm.m_windMediumSource = weather.AddComponent<AudioSource>();
+			wm.m_windHighSource = weather.AddComponent<AudioSource>();
+			EngineHost.SetPrefab(Consts.P_WEATHER, weather);
+
+			GameObject cam = Prefab("_Camera", typeof(Camera), typeof(UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration), typeof(FrostEffect), typeof(HearingEffect),
+				typeof(UnityStandardAssets.ImageEffects.Antialiasing), typeof(HeightDepthOfField), typeof(UnityStandardAssets.ImageEffects.ScreenSpaceAmbientObscurance), typeof(BloodVignetteEffect));
+			cam.tag = "MainCamera";
+			PlayerCamera pc = cam.AddComponent<PlayerCamera>();
+			pc.m_hearingCamera = Child(cam, "hearing").AddComponent<Camera>();
+			pc.m_frostEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
+			EngineHost.SetPrefab(Consts.P_CAMERA, cam);
+
+			foreach (int id in new[] { 101000, 102000, 103000 })
+			{
+				GameObject go = Prefab("player", typeof(Rigidbody), typeof(FogOfWar), typeof(Animator), typeof(LineRenderer), typeof(Highlightable));
+				go.tag = "Player";
+				CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
+				capsule.height = 2f;
+				capsule.center = Vector3.up;
+				Player p = go.AddComponent<Player>();
+				p.m_footStepsAudioSource = go.AddComponent<AudioSource>();
+				p.m_baseAudioSource = go.AddComponent<AudioSource>();
+				p.m_actionAudioSource = go.AddComponent<AudioSource>();
+				p.m_boundsCollider = Child(go, "bounds").AddComponent<BoxCollider>();
+				p.m_boundsCrouchCollider = Child(go, "bounds_crouch").AddComponent<BoxCollider>();
+				p.m_handsPivots.Add(Child(go, "hand_l").transform);
+				p.m_handsPivots.Add(Child(go, "hand_r").transform);
+				p.m_flashligthPivot = Child(go, "flashlight").transform;
+				p.m_upperBody = Child(go, "spine").transform;
+				p.m_fallDetector = Child(go, "fall_detector").AddComponent<FallDetector>();
+				EngineHost.SetPrefab(InfoManager.GetChrInfo(id).prefab, go);
+			}
+		}
+
+		/// <summary>
+		/// Runs frames; each world level, once loaded, gets what its scene file holds: an entry
+		/// area with a spawn point for each of its entry points, and the scene's UI.
+		/// </summary>
+		private void RunWorld(System.Func<bool> done, int max = 1000)
+		{
+			for (int i = 0; i < max && !done(); i++)
+			{
+				EngineHost.RunFrame();
+				if (Tools.GetSceneType() != SceneType.World || Object.FindObjectOfType<EntryArea>() != null)
+					continue;
+				foreach (EntryPointInfo ep in InfoManager.worldInfo.scenes[Application.loadedLevelName].entryPoints)
+				{
+					EntryArea area = new GameObject(ep.uid).AddComponent<EntryArea>();
+					area.transform.position = new Vector3(10f * ep.uid.Length, 0f, ep.uid.GetHashCode() % 100);
+					area.SetUid(ep.uid, ep.outEntry);
+					area.m_spawnPoints.Add(new SpawnItem(Child(area.gameObject, "spawn").AddComponent<Spawn>()));
+				}
+			}
+			Assert.True(done());
+		}
+
+		[Fact]
+		public void Job3_NewGameAsChosenCharacter()
+		{
+			StartProgram();
+			MainMenuManager menu = CreateMenu();
+			menu.SelectPlayerMaria();
+			menu.StartNewGame();
+			RunUntil(() => Application.loadedLevelName == "location_000_0" && !LoadManager.instance.isLoading);
+
+			Assert.Empty(m_errors);
+			Assert.Equal(102000, PlayerProfile.instance.player.id);
+			Assert.True(PlayerProfile.Exists(PROFILE));
+			PlayerProfile saved = PlayerProfile.Load(PROFILE, Value.invalid);
+			Assert.Equal(102000, saved.player.id);
+		}
+
+		/// <summary>A new game as the given character, in the world.</summary>
+		private void EnterWorld(System.Action<MainMenuManager> select)
+		{
+			StartProgram();
+			SetWorldPrefabs();
+			Game.skipIntro = true;
+			MainMenuManager menu = CreateMenu();
+			select(menu);
+			menu.StartNewGame();
+			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+		}
+
+		[Fact]
+		public void Job4_SaveProgressAndContinue()
+		{
+			EnterWorld(m => m.SelectPlayerStas());
+			Player.instance.position = new Vector3(3f, 0f, 4f);
+			int items = Player.instance.inventory.items.Count;
+
+			// Leaving the world saves the player and the location. The save wakes SteamworksManager,
+			// whose licence check asks to quit (Steam refuses here); the test goes on behind it.
+			Assert.True(LoadManager.instance.StartLoadMainScene());
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.True(Player.instance == null);
+			Assert.True(System.IO.File.Exists(PlayerProfile.instance.scenesPath + "location_001_0.dat"));
+
+			MainMenuManager menu = CreateMenu();
+			Assert.True(ContinueEnabled(menu));
+			menu.LoadGame();
+			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Assert.Equal(103000, Player.instance.playerData.id);
+			Assert.Equal(new Vector3(3f, 0f, 4f), Player.instance.position);
+			Assert.Equal(items, Player.instance.inventory.items.Count);
+			Assert.Empty(m_errors);
+		}
+
+		[Fact]
+		public void Job6_PauseResumeAndLeaveToTheMainMenu()
+		{
+			EnterWorld(m => m.SelectPlayerMaria());
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.Escape, true);
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.Escape, false);
+			MainMenuManager menu = MainMenuManager.instance;
+			Assert.True(menu.gameObject.activeSelf);
+			Assert.True(CoreManager.isPaused);
+
+			UICamera.Notify(menu.transform.Find("resume").gameObject, "OnClick", null);
+			Assert.False(menu.gameObject.activeSelf);
+			Assert.False(CoreManager.isPaused);
+
+			SceneUIManager.instance.ShowMainMenu();
+			menu.ShowLeaveGameConfirm();
+			WindowMenuPopup confirm = (WindowMenuPopup)typeof(MainMenuManager).GetField("m_pConfirmPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+			Assert.True(confirm.isOpened);
+			UICamera.Notify(confirm.transform.Find("02_OkButton").gameObject, "OnClick", null);
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.True(Player.instance == null && SceneManager.instance == null);
+			Assert.True(PlayerProfile.Exists(PROFILE));
+			Assert.Empty(m_errors);
+		}
+
+		private void Die()
+		{
+			HitData hit = new HitData();
+			hit.type = HitType.Direct;
+			hit.damageData.damage = 1000f;
+			Player.instance.OnHit(hit);
+			RunWorld(() => Player.instance.isDead);
+		}
+
+		[Fact]
+		public void Job7_DeathAndGameOver()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
+			WindowGameOver over = UIManager.gameOverWindow;
+			Die();
+			RunWorld(() => over.isOpened);
+			Assert.Null(PlayerProfile.instance);
+
+			// Load the last save: the world again with a living player.
+			UICamera.Notify(over.transform.Find("load").gameObject, "OnClick", null);
+			RunWorld(() => Player.instance != null && !LoadManager.instance.isLoading);
+			Assert.False(Player.instance.isDead);
+
+			// Give up: the save is gone and the main menu loads.
+			Die();
+			RunWorld(() => over.isOpened);
+			UICamera.Notify(over.transform.Find("give_up").gameObject, "OnClick", null);
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.False(PlayerProfile.Exists(PROFILE));
+			Assert.Empty(m_errors);
+		}
+
+		private static bool ContinueEnabled(MainMenuManager menu)
+		{
+			return ((UIButton)typeof(MainMenuManager).GetField("m_pBtnContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).isEnabled;
+		}
+
+		[Fact]
+		public void OnHardADeathRemovesTheSaveAndReturnsToTheMenu()
+		{
+			EnterWorld(m => { Game.difficulty = Difficulty.Hard; m.SelectPlayerMaria(); });
+			Die();
+			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Assert.False(UIManager.gameOverWindow.isOpened);
+			Assert.False(PlayerProfile.Exists(PROFILE));
+			Assert.False(ContinueEnabled(CreateMenu()));
+		}
+
+		[Fact]
+		public void ADamagedOrOlderSaveIsRemovedAndCannotBeContinued()
+		{
+			StartProgram();
+			string dir = Tools.GetProfilePath(PROFILE);
+			System.IO.Directory.CreateDirectory(dir);
+			System.IO.File.WriteAllText(dir + "game_data.dat", "damaged");
+			MainMenuManager menu = CreateMenu();
+			Assert.False(ContinueEnabled(menu));
+			Assert.False(System.IO.Directory.Exists(dir));
+
+			ValueDictionary old = new ValueDictionary();
+			old["version"] = PlayerGameData.VERSION - 1;
+			JSON.SaveSecure(dir + "game_data.dat", old, "SAVE_DATA_PASSWORD_PLACEHOLDER");
+			menu.LoadGame();
+			Assert.False(System.IO.Directory.Exists(dir));
+			Assert.Null(PlayerProfile.instance);
+			Assert.Empty(m_errors);
+		}
+
+		[Fact]
+		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
+			Assert.Equal(101000, Player.instance.playerData.id);
+			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
+
+			// An entry whose way out lies in this location teleports within it.
+			WorldData world = WorldData.instance;
+			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("start")));
+			RunWorld(() => Player.instance.position == GameObject.Find("e001_0").transform.position);
+
+			// One leading elsewhere loads that location and places the player at its way in.
+			EngineHost.RunFrame();
+			Assert.True(SceneManager.instance.ActivateSceneEntryPoint(world.GetEntryPoint("e001_0")));
+			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			Assert.Equal("location_002_0", world.currentScene.id);
+			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
+			Assert.False(CoreManager.isPaused);
+			Assert.Empty(m_errors);
+		}
+	}
+}
