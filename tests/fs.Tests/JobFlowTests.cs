@@ -39,18 +39,16 @@ namespace fs.Tests
 			throw new System.MissingFieldException(field);
 		}
 
-		private static void RunUntil(System.Func<bool> done, int max = 1000)
+		private static T Get<T>(object target, string field)
 		{
-			for (int i = 0; i < max && !done(); i++)
-				EngineHost.RunFrame();
-			Assert.True(done());
+			return (T)target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic).GetValue(target);
 		}
 
 		/// <summary>
 		/// The pre_load scene: its managers, kept across level loads as the scene keeps them.
 		/// LoadManager.Start loads the main scene.
 		/// </summary>
-		private void StartProgram()
+		private static void StartProgram()
 		{
 			LoadGameData();
 			GameObject root = new GameObject("pre_load");
@@ -77,11 +75,11 @@ namespace fs.Tests
 			root.AddComponent<QuestManager>();
 			Object.DontDestroyOnLoad(root);
 			root.SetActive(true);
-			RunUntil(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 		}
 
 		/// <summary>The main scene's menu with its Continue button.</summary>
-		private MainMenuManager CreateMenu()
+		private static MainMenuManager CreateMenu()
 		{
 			GameObject go = new GameObject("menu");
 			go.SetActive(false);
@@ -179,9 +177,9 @@ namespace fs.Tests
 
 		/// <summary>
 		/// Runs frames; each world level, once loaded, gets what its scene file holds: an entry
-		/// area with a spawn point for each of its entry points, and the scene's UI.
+		/// area with a spawn point for each of its entry points.
 		/// </summary>
-		private void RunWorld(System.Func<bool> done, int max = 1000)
+		private static void Run(System.Func<bool> done, int max = 1000)
 		{
 			for (int i = 0; i < max && !done(); i++)
 			{
@@ -206,7 +204,7 @@ namespace fs.Tests
 			MainMenuManager menu = CreateMenu();
 			menu.SelectPlayerMaria();
 			menu.StartNewGame();
-			RunUntil(() => Application.loadedLevelName == "location_000_0" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "location_000_0" && !LoadManager.instance.isLoading);
 
 			Assert.Empty(m_errors);
 			Assert.Equal(102000, PlayerProfile.instance.player.id);
@@ -216,7 +214,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A new game as the given character, in the world.</summary>
-		private void EnterWorld(System.Action<MainMenuManager> select)
+		private static void EnterWorld(System.Action<MainMenuManager> select)
 		{
 			StartProgram();
 			SetWorldPrefabs();
@@ -224,7 +222,7 @@ namespace fs.Tests
 			MainMenuManager menu = CreateMenu();
 			select(menu);
 			menu.StartNewGame();
-			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Run(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 		}
 
 		[Fact]
@@ -234,20 +232,47 @@ namespace fs.Tests
 			Player.instance.position = new Vector3(3f, 0f, 4f);
 			int items = Player.instance.inventory.items.Count;
 
-			// Leaving the world saves the player and the location. The save wakes SteamworksManager,
-			// whose licence check asks to quit (Steam refuses here); the test goes on behind it.
+			// Leaving the world saves the player and the location. The save (and a death) wakes
+			// SteamworksManager, whose licence check asks to quit as Steam refuses here; the tests
+			// go on behind it.
 			Assert.True(LoadManager.instance.StartLoadMainScene());
-			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.True(Player.instance == null);
 			Assert.True(System.IO.File.Exists(PlayerProfile.instance.scenesPath + "location_001_0.dat"));
 
 			MainMenuManager menu = CreateMenu();
 			Assert.True(ContinueEnabled(menu));
 			menu.LoadGame();
-			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Run(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 			Assert.Equal(103000, Player.instance.playerData.id);
 			Assert.Equal(new Vector3(3f, 0f, 4f), Player.instance.position);
 			Assert.Equal(items, Player.instance.inventory.items.Count);
+			Assert.Empty(m_errors);
+		}
+
+		private static void TakeEntry(string uid)
+		{
+			GameObject.Find(uid).SendMessage("OnTriggerEnter", Player.instance.GetComponent<Collider>());
+			UICamera.Notify(Object.FindObjectOfType<PopupConfirm>().transform.Find("ok").gameObject, "OnClick", null);
+		}
+
+		[Fact]
+		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		{
+			EnterWorld(m => m.SelectPlayerIngvar());
+			Assert.Equal(101000, Player.instance.playerData.id);
+			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
+
+			// The player walks into an entry and confirms: a way out in this location teleports
+			// within it, one leading elsewhere loads that location.
+			TakeEntry("start");
+			Run(() => Player.instance.position == GameObject.Find("e001_0").transform.position);
+			EngineHost.RunFrame();
+			TakeEntry("e001_0");
+			Run(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			Assert.Equal("location_002_0", WorldData.instance.currentScene.id);
+			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
+			Assert.False(CoreManager.isPaused);
 			Assert.Empty(m_errors);
 		}
 
@@ -269,22 +294,22 @@ namespace fs.Tests
 
 			SceneUIManager.instance.ShowMainMenu();
 			menu.ShowLeaveGameConfirm();
-			WindowMenuPopup confirm = (WindowMenuPopup)typeof(MainMenuManager).GetField("m_pConfirmPrefab", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu);
+			WindowMenuPopup confirm = Get<WindowMenuPopup>(menu, "m_pConfirmPrefab");
 			Assert.True(confirm.isOpened);
 			UICamera.Notify(confirm.transform.Find("02_OkButton").gameObject, "OnClick", null);
-			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.True(Player.instance == null && SceneManager.instance == null);
 			Assert.True(PlayerProfile.Exists(PROFILE));
 			Assert.Empty(m_errors);
 		}
 
-		private void Die()
+		private static void Die()
 		{
 			HitData hit = new HitData();
 			hit.type = HitType.Direct;
 			hit.damageData.damage = 1000f;
 			Player.instance.OnHit(hit);
-			RunWorld(() => Player.instance.isDead);
+			Run(() => Player.instance.isDead);
 		}
 
 		[Fact]
@@ -293,26 +318,26 @@ namespace fs.Tests
 			EnterWorld(m => m.SelectPlayerIngvar());
 			WindowGameOver over = UIManager.gameOverWindow;
 			Die();
-			RunWorld(() => over.isOpened);
+			Run(() => over.isOpened);
 			Assert.Null(PlayerProfile.instance);
 
 			// Load the last save: the world again with a living player.
 			UICamera.Notify(over.transform.Find("load").gameObject, "OnClick", null);
-			RunWorld(() => Player.instance != null && !LoadManager.instance.isLoading);
+			Run(() => Player.instance != null && !LoadManager.instance.isLoading);
 			Assert.False(Player.instance.isDead);
 
 			// Give up: the save is gone and the main menu loads.
 			Die();
-			RunWorld(() => over.isOpened);
+			Run(() => over.isOpened);
 			UICamera.Notify(over.transform.Find("give_up").gameObject, "OnClick", null);
-			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.False(PlayerProfile.Exists(PROFILE));
 			Assert.Empty(m_errors);
 		}
 
 		private static bool ContinueEnabled(MainMenuManager menu)
 		{
-			return ((UIButton)typeof(MainMenuManager).GetField("m_pBtnContinue", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(menu)).isEnabled;
+			return Get<UIButton>(menu, "m_pBtnContinue").isEnabled;
 		}
 
 		[Fact]
@@ -320,7 +345,7 @@ namespace fs.Tests
 		{
 			EnterWorld(m => { Game.difficulty = Difficulty.Hard; m.SelectPlayerMaria(); });
 			Die();
-			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.False(UIManager.gameOverWindow.isOpened);
 			Assert.False(PlayerProfile.Exists(PROFILE));
 			Assert.False(ContinueEnabled(CreateMenu()));
@@ -346,49 +371,23 @@ namespace fs.Tests
 			Assert.Empty(m_errors);
 		}
 
-		private static void TakeEntry(string uid)
-		{
-			GameObject.Find(uid).SendMessage("OnTriggerEnter", Player.instance.GetComponent<Collider>());
-			UICamera.Notify(Object.FindObjectOfType<PopupConfirm>().transform.Find("ok").gameObject, "OnClick", null);
-		}
-
 		[Fact]
 		public void ContinueReturnsToTheLocationLeftThroughAnEntry()
 		{
 			EnterWorld(m => m.SelectPlayerIngvar());
 			TakeEntry("e001_0");
-			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
 			Player.instance.position = new Vector3(1f, 0f, 2f);
 			SceneData.instance.SetEventTrigger("bridge", true, 5f);
 			LoadManager.instance.StartLoadMainScene();
-			RunWorld(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
+			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			CreateMenu().LoadGame();
-			RunWorld(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
+			Run(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 			Assert.Equal("location_002_0", Application.loadedLevelName);
 			Assert.Equal(new Vector3(1f, 0f, 2f), Player.instance.position);
 			Assert.True(SceneData.instance.EventTriggerIsActivated("bridge"));
 			Assert.Empty(m_errors);
 		}
 
-		[Fact]
-		public void Job5_EnterTheWorldAndMoveBetweenLocations()
-		{
-			EnterWorld(m => m.SelectPlayerIngvar());
-			Assert.Equal(101000, Player.instance.playerData.id);
-			Assert.Equal(GameObject.Find("start").transform.position, Player.instance.position);
-
-			// The player walks into an entry and confirms: a way out in this location teleports
-			// within it, one leading elsewhere loads that location.
-			TakeEntry("start");
-			RunWorld(() => Player.instance.position == GameObject.Find("e001_0").transform.position);
-			EngineHost.RunFrame();
-			TakeEntry("e001_0");
-			RunWorld(() => Application.loadedLevelName == "location_002_0" && !LoadManager.instance.isLoading);
-			WorldData world = WorldData.instance;
-			Assert.Equal("location_002_0", world.currentScene.id);
-			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
-			Assert.False(CoreManager.isPaused);
-			Assert.Empty(m_errors);
-		}
 	}
 }
