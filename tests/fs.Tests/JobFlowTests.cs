@@ -20,6 +20,8 @@ namespace fs.Tests
 		{
 			Application.logMessageReceived -= OnLog;
 			PlayerProfile.Deactivate();
+			Game.difficulty = Difficulty.Easy;
+			Game.skipIntro = false;
 			base.Dispose();
 		}
 
