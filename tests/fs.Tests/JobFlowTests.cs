@@ -52,7 +52,7 @@ namespace fs.Tests
 		/// </summary>
 		private static void StartProgram()
 		{
-			LoadGameData();
+			Object.DontDestroyOnLoad(LoadGameData());
 			GameObject root = new GameObject("pre_load");
 			root.SetActive(false);
 			root.AddComponent<CoreManager>();
@@ -233,6 +233,9 @@ namespace fs.Tests
 			EnterWorld(m => m.SelectPlayerStas());
 			Player.instance.position = new Vector3(3f, 0f, 4f);
 			int items = Player.instance.inventory.items.Count;
+			Run(() => WeatherManager.gameTime > 0f);
+			float time = WeatherManager.gameTime;
+			Player.instance.playerData.health = 40f;
 
 			// Leaving the world saves the player and the location. The save (and a death) wakes
 			// SteamworksManager, whose licence check asks to quit as Steam refuses here; the tests
@@ -249,6 +252,8 @@ namespace fs.Tests
 			Assert.Equal(103000, Player.instance.playerData.id);
 			Assert.Equal(new Vector3(3f, 0f, 4f), Player.instance.position);
 			Assert.Equal(items, Player.instance.inventory.items.Count);
+			Assert.Equal(time, WeatherManager.gameTime, 2);
+			Assert.Equal(40f, Player.instance.playerData.health, 1);
 			Assert.Empty(m_errors);
 		}
 
