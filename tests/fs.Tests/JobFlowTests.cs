@@ -351,6 +351,8 @@ namespace fs.Tests
 		public void OnHardADeathRemovesTheSaveAndReturnsToTheMenu()
 		{
 			EnterWorld(m => { Game.difficulty = Difficulty.Hard; m.SelectPlayerMaria(); });
+			// A Hard game starts with the short list of items.
+			Assert.Equal(3, Player.instance.inventory.items.Count);
 			Die();
 			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.False(UIManager.gameOverWindow.isOpened);
