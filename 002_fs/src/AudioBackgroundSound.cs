@@ -226,7 +226,8 @@ public class AudioBackgroundSound : CoreObject
     }
 
     public bool Pause() {
-        if (isValid == false || m_pIsPlaying == false || m_pIsPaused) {
+        // The clip playing has left the list, so an emptied list (last clip) still pauses.
+        if (m_pIsPlaying == false || m_pIsPaused) {
             return false;
         }
 
@@ -240,7 +241,7 @@ public class AudioBackgroundSound : CoreObject
     }
 
     public bool Resume() {
-        if (isValid == false || m_pIsPlaying == false || m_pIsPaused == false) {
+        if (m_pIsPlaying == false || m_pIsPaused == false) {
             return false;
         }
 

@@ -99,6 +99,12 @@ namespace UnityEngine
 					}
 				return tex;
 			}
+			if (ext == ".wav" && type.IsAssignableFrom(typeof(AudioClip)))
+			{
+				// A plain PCM header: channels at 22, rate at 24, block size at 32, data size at 40.
+				var b = File.ReadAllBytes(file);
+				return AudioClip.Create("", BitConverter.ToInt32(b, 40) / Math.Max(1, (int)BitConverter.ToInt16(b, 32)), BitConverter.ToInt16(b, 22), BitConverter.ToInt32(b, 24), false);
+			}
 			// Other assets (sounds, shaders) are blank placeholders of the asked type; prefabs and scenes are not written.
 			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(Texture).IsAssignableFrom(type)
 				&& type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)

@@ -50,7 +50,7 @@ namespace fs.Tests
 		/// The pre_load scene: its managers, kept across level loads as the scene keeps them.
 		/// LoadManager.Start loads the main scene.
 		/// </summary>
-		private static void StartProgram()
+		internal static void StartProgram()
 		{
 			Object.DontDestroyOnLoad(LoadGameData());
 			GameObject root = new GameObject("pre_load");
@@ -181,7 +181,7 @@ namespace fs.Tests
 		/// Runs frames; each world level, once loaded, gets what its scene file holds: an entry
 		/// area with a spawn point for each of its entry points.
 		/// </summary>
-		private static void Run(System.Func<bool> done, int max = 1000)
+		internal static void Run(System.Func<bool> done, int max = 1000)
 		{
 			for (int i = 0; i < max && !done(); i++)
 			{
@@ -216,7 +216,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A new game as the given character, in the world.</summary>
-		private static void EnterWorld(System.Action<MainMenuManager> select)
+		internal static void EnterWorld(System.Action<MainMenuManager> select)
 		{
 			StartProgram();
 			SetWorldPrefabs();
