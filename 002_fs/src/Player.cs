@@ -4118,7 +4118,8 @@ namespace fs
                 return !isInActionSequence && animActionType == C_ACT_NONE && !isRunning && !isShootingNow;
             }
         }
-        public bool canAttack { get { return canAnimAttack && (Control.isJoystick ? SceneUIManager.inGame : !SceneUIManager.isMouseOverWindow); } }
+        // Fire and the placing confirm share a button: while an object is being placed, the press places it.
+        public bool canAttack { get { return canAnimAttack && !isInUseObject && (Control.isJoystick ? SceneUIManager.inGame : !SceneUIManager.isMouseOverWindow); } }
 
         #region AnimationParameter Update
         /// <summary>

@@ -85,7 +85,16 @@ namespace fs.Tests
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Child(Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody)), "light").AddComponent<Light>();
-			Asset("props/campfire", typeof(Campfire), typeof(BoxCollider));
+			GameObject fire = Asset("props/campfire", typeof(AudioSource), typeof(Campfire), typeof(BoxCollider));
+			Campfire campfire = fire.GetComponent<Campfire>();
+			campfire.m_phantomMaterial = new Material(Shader.Find("Standard"));
+			campfire.m_light = Child(fire, "light").AddComponent<Light>();
+			campfire.m_fireSystem = Child(fire, "fire").AddComponent<ParticleSystem>();
+			campfire.m_smokeSystem = Child(fire, "smoke").AddComponent<ParticleSystem>();
+			campfire.m_fireSystem.gameObject.AddComponent<MeshRenderer>();
+			campfire.m_smokeSystem.gameObject.AddComponent<MeshRenderer>();
+			campfire.m_lightYPosition = campfire.m_lightRange = campfire.m_lightIntensity = campfire.m_lightShadowStrength = new AnimationCurve();
+			campfire.m_lightColor = new Gradient();
 			// The pools' prefabs: bullets, effects and the base sound.
 			Asset("bullets/bullet", typeof(BulletGunPowder));
 			Asset("bullets/clot", typeof(BulletClot));
@@ -322,6 +331,41 @@ namespace fs.Tests
 			thrown.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, -5f, 0f) });
 			Frames(1);
 			Assert.True(thrown == null);
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void PlacesACampfireFromItsKit()
+		{
+			Player player = World();
+			InventoryItem kit = Give(player, 603301, 2);
+			InventoryItem wood = Give(player, 610004, 2);
+
+			// Setting the kit up shows the campfire as a phantom that follows the cursor.
+			Assert.True(player.UseItem(kit));
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0f);
+			Frames(3);
+			Campfire phantom = null;
+			foreach (Campfire c in UnityEngine.Object.FindObjectsOfType<Campfire>())
+				phantom = c;
+			Assert.NotNull(phantom);
+			Assert.True(phantom.isPhantom);
+
+			// The confirm button places it on the ground, lit, and takes one kit.
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(1);
+			Campfire placed = null;
+			foreach (Campfire c in UnityEngine.Object.FindObjectsOfType<Campfire>())
+				if (!c.isPhantom) placed = c;
+			Assert.NotNull(placed);
+			Assert.True(placed.isActivated);
+			Assert.Equal(0f, placed.position.y, 3);
+			Assert.True((placed.position - player.position).magnitude <= 3.01f);
+			Assert.Equal(1, kit.quantity);
+			Assert.Equal(1, wood.quantity);
+			Assert.True(phantom == null);
 			Assert.Empty(m_faults);
 		}
 	}
