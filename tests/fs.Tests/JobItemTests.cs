@@ -29,6 +29,8 @@ namespace fs.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= m_onLog;
+			// The LUCH screen pauses the game; the pause is static and outlives the test's world.
+			CoreManager.Resume();
 			m_out.WriteLine(m_log.ToString());
 			base.Dispose();
 		}
@@ -76,7 +78,7 @@ namespace fs.Tests
 		/// <summary>
 		/// The world scene's managers and the player, as the scene and the player's prefab hold them.
 		/// </summary>
-		Player World()
+		Player World(Action sceneUI = null)
 		{
 			LoadGameData();
 			Asset("core/minimap");
@@ -114,10 +116,15 @@ namespace fs.Tests
 			pools.SetActive(false);
 			pools.AddComponent<PoolManager>().m_tempStorage = Child(pools, "temp").transform;
 			pools.SetActive(true);
-			new GameObject("ui").AddComponent<SceneUIHandler>();
+			if (sceneUI != null) sceneUI();
+			else new GameObject("ui").AddComponent<SceneUIHandler>();
 			GameObject w = new GameObject("weather");
 			w.SetActive(false);
-			w.AddComponent<WeatherManager>().m_sun = new GameObject("sun").AddComponent<Light>();
+			WeatherManager weather = w.AddComponent<WeatherManager>();
+			weather.m_sun = new GameObject("sun").AddComponent<Light>();
+			weather.m_windLightSource = Add<AudioSource>(w, "wind_light");
+			weather.m_windMediumSource = Add<AudioSource>(w, "wind_medium");
+			weather.m_windHighSource = Add<AudioSource>(w, "wind_high");
 			w.SetActive(true);
 			GameObject cam = new GameObject("camera");
 			cam.SetActive(false);
@@ -182,6 +189,75 @@ namespace fs.Tests
 			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(id));
 			data.quantity = quantity;
 			return player.inventory.AddImmediately(data);
+		}
+
+		static T Add<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
+		static UISlotItem EquipmentSlot(UIEntityWindow window, int supportedType)
+		{
+			UISlotItem slot = Add<UISlotItem>(window.gameObject, "slot" + supportedType);
+			slot.gameObject.AddComponent<BoxCollider>();
+			UIDragableItem shown = Add<UIDragableItem>(slot.gameObject, "item");
+			Set(shown, "m_pLabel", shown.gameObject.AddComponent<UILabel>());
+			Set(slot, "m_pItem", shown);
+			Set(slot, "m_pParentWindow", window);
+			bool[] types = new bool[14];
+			types[supportedType] = true;
+			Set(slot, "m_pSupportedItemTypes", types);
+			return slot;
+		}
+
+		/// <summary>
+		/// The scene's UI with the LUCH screen: the inventory list on the left, the equipment on the
+		/// right, as the scene's inspector sets them.
+		/// </summary>
+		UIPanelInfo InventoryScreen(out UIPanelInventory inventory)
+		{
+			GameObject ui = new GameObject("ui");
+			ui.SetActive(false);
+			UIRoot root = ui.AddComponent<UIRoot>();
+			ui.AddComponent<UIPanel>();
+			UIObjectManager objManager = ui.AddComponent<UIObjectManager>();
+			Set(objManager, "m_pUIRoot", root);
+			UILUCH luch = Add<UILUCH>(ui, "luch");
+			UISprite onOff = Add<UISprite>(luch.gameObject, "on_off");
+			onOff.gameObject.AddComponent<UIButton>();
+			Set(luch, "m_pBtnOnOff", onOff);
+
+			inventory = Add<UIPanelInventory>(luch.gameObject, "inventory");
+			UISlotInventory list = Add<UISlotInventory>(inventory.gameObject, "list");
+			list.gameObject.AddComponent<BoxCollider>();
+			Set(list, "m_pParentWindow", inventory);
+			Set(list, "m_pScrollView", list.gameObject.AddComponent<UIScrollView>());
+			Set(list, "m_pItemsGrid", Add<UIGrid>(list.gameObject, "grid"));
+			UIDragableItem row = Asset("ui/inventory_row", typeof(UIDragableItem), typeof(BoxCollider)).GetComponent<UIDragableItem>();
+			Set(row, "m_pLabel", row.gameObject.AddComponent<UILabel>());
+			Set(list, "m_pPrefabItem", row);
+			Set(inventory, "m_pItemsSlot", list);
+			Set(inventory, "m_pSelectedItemInfo", Add<UIItemFullInfo>(inventory.gameObject, "selected"));
+
+			UIPanelInfo info = Add<UIPanelInfo>(luch.gameObject, "info");
+			Set(info, "m_pSlotWeaponPrimary", EquipmentSlot(info, 1));
+			Set(info, "m_pSlotBody", EquipmentSlot(info, 5));
+			foreach (UILUCHPanel panel in new UILUCHPanel[] { inventory, info })
+			{
+				UIPanelTab tab = Add<UIPanelTab>(panel.gameObject, "tab");
+				Set(tab, "m_pButton", tab.GetComponent<UIButton>());
+				Set(panel, "m_pTab", tab);
+			}
+			Set(luch, "m_pInitPanels", new UILUCHPanel[] { inventory, info });
+
+			SceneUIManager manager = ui.AddComponent<SceneUIManager>();
+			Set(manager, "m_pUIObjManager", objManager);
+			Set(manager, "m_pLUCH", luch);
+			Set(manager, "m_pDragIcon", Add<UITexture>(ui, "drag_icon"));
+			Set(manager, "m_pWindowDetector", Add<WindowDetector>(ui, "window_detector"));
+			Set(manager, "m_pHintWindow", Add<WindowHint>(ui, "hint"));
+			ui.SetActive(true);
+			return info;
 		}
 
 		Item Lay(int id, int quantity, Vector3 at)
@@ -367,6 +443,49 @@ namespace fs.Tests
 			Assert.Equal(1, wood.quantity);
 			Assert.True(phantom == null);
 			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void EquipsByDragAndDropAndFromTheContextMenu()
+		{
+			UIPanelInfo equipment = null;
+			UIPanelInventory inventory = null;
+			Player player = World(() => equipment = InventoryScreen(out inventory));
+			InventoryItem axe = Give(player, 601002);
+			InventoryItem jacket = Give(player, 605001);
+			SceneUIManager.instance.OpenLuch("Inventory", "Info");
+			Frames(1);
+
+			// The axe is dragged from the inventory list onto the primary weapon slot.
+			UIDragableItem dragged = null;
+			foreach (UIDragableItem d in inventory.GetComponentsInChildren<UIDragableItem>())
+				if (d.item == axe) dragged = d;
+			UISlotItem weaponSlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotWeaponPrimary", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
+			dragged.gameObject.SendMessage("OnPress", true);
+			UICamera.hoveredObject = weaponSlot.gameObject;
+			dragged.gameObject.SendMessage("OnDragEnd");
+			Assert.Same(axe, player.weapon1Slot.inventoryItem);
+			Assert.Same(axe, weaponSlot.item);
+
+			// The jacket is put on from its context menu, then taken off from the slot's menu.
+			foreach (UIDragableItem d in inventory.GetComponentsInChildren<UIDragableItem>())
+				if (d.item == jacket) dragged = d;
+			Invoke(new UIContextDragable(dragged), Tr.T("ui.action.equip"));
+			Assert.Same(jacket, player.armorBodySlot.inventoryItem);
+			UISlotItem bodySlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotBody", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
+			Assert.Same(jacket, bodySlot.item);
+			Invoke(new UIContextDragable(bodySlot.GetComponentInChildren<UIDragableItem>()), Tr.T("ui.action.unequip"));
+			Assert.Null(player.armorBodySlot.inventoryItem);
+			Assert.False(jacket.isEquiped);
+			Assert.Same(player.inventory, jacket.inventory);
+			Assert.Empty(m_faults);
+		}
+
+		static void Invoke(UIContext menu, string label)
+		{
+			foreach (UIContext.Action a in menu.actions)
+				if (a.labelText == label) { a.callback(); return; }
+			throw new InvalidOperationException("no action " + label);
 		}
 	}
 }
