@@ -82,7 +82,7 @@ namespace fs.Tests
 		{
 			LoadGameData();
 			Asset("core/minimap");
-			foreach (string item in new[] { "firewood", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
+			foreach (string item in new[] { "firewood", "sleeping_bag", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
@@ -97,6 +97,8 @@ namespace fs.Tests
 			campfire.m_smokeSystem.gameObject.AddComponent<MeshRenderer>();
 			campfire.m_lightYPosition = campfire.m_lightRange = campfire.m_lightIntensity = campfire.m_lightShadowStrength = new AnimationCurve();
 			campfire.m_lightColor = new Gradient();
+			GameObject bag = Asset("props/sleeping_bag", typeof(PortableRestingPlace), typeof(BoxCollider));
+			bag.GetComponent<PortableRestingPlace>().m_phantomMaterial = new Material(Shader.Find("Standard"));
 			// The pools' prefabs: bullets, effects and the base sound.
 			Asset("bullets/bullet", typeof(BulletGunPowder));
 			Asset("bullets/clot", typeof(BulletClot));
@@ -486,6 +488,54 @@ namespace fs.Tests
 			foreach (UIContext.Action a in menu.actions)
 				if (a.labelText == label) { a.callback(); return; }
 			throw new InvalidOperationException("no action " + label);
+		}
+	
+		static T Find<T>(Predicate<T> match) where T : UnityEngine.Object
+		{
+			foreach (T o in UnityEngine.Object.FindObjectsOfType<T>())
+				if (match(o)) return o;
+			return null;
+		}
+
+		void Click()
+		{
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(1);
+		}
+
+		[Fact]
+		public void ABlockedSpotRefusesPlacingAndAPlacedBagPacksBackUp()
+		{
+			Player player = World();
+			InventoryItem bag = Give(player, 603501);
+			Assert.True(player.UseItem(bag));
+
+			// A rock where the cursor points: the phantom stays, nothing is placed or spent.
+			BoxCollider rock = new GameObject("rock").AddComponent<BoxCollider>();
+			rock.gameObject.layer = Consts.L_OBSTACLE;
+			rock.transform.position = new Vector3(1.8f, 0.5f, 0f);
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0f);
+			Frames(2);
+			Click();
+			Assert.NotNull(Find<PortableRestingPlace>(p => p.isPhantom));
+			Assert.Null(Find<PortableRestingPlace>(p => !p.isPhantom));
+			Assert.Equal(1, bag.quantity);
+
+			UnityEngine.Object.Destroy(rock.gameObject);
+			Frames(2);
+			Click();
+			PortableRestingPlace placed = Find<PortableRestingPlace>(p => !p.isPhantom);
+			Assert.NotNull(placed);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(603501)));
+
+			// Held use on the placed bag packs it back into the inventory.
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(placed, true));
+			Frames(1);
+			Assert.True(placed == null);
+			Assert.NotNull(player.inventory.Find(InfoManager.GetItemInfo(603501)));
+			Assert.Empty(m_faults);
 		}
 	}
 }
