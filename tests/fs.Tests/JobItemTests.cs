@@ -4,7 +4,6 @@ using System.Reflection;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace fs.Tests
 {
@@ -13,15 +12,11 @@ namespace fs.Tests
 	/// </summary>
 	public class JobItemTests : GameTest
 	{
-		readonly ITestOutputHelper m_out;
-		readonly System.IO.StringWriter m_log = new System.IO.StringWriter();
 		readonly List<string> m_faults = new List<string>();
 		readonly Application.LogCallback m_onLog;
 
-		public JobItemTests(ITestOutputHelper o)
+		public JobItemTests()
 		{
-			m_out = o;
-			Console.SetOut(m_log);
 			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_faults.Add(c + "\n" + st); };
 			Application.logMessageReceived += m_onLog;
 		}
@@ -31,7 +26,6 @@ namespace fs.Tests
 			Application.logMessageReceived -= m_onLog;
 			// The LUCH screen pauses the game; the pause is static and outlives the test's world.
 			CoreManager.Resume();
-			m_out.WriteLine(m_log.ToString());
 			base.Dispose();
 		}
 
@@ -340,7 +334,6 @@ namespace fs.Tests
 		{
 			Player player = World();
 			InventoryItem flashlight = Give(player, 602001);
-			Give(player, 610001, 1);
 			Assert.True(player.EquipSlot(player.gadget1Slot, flashlight));
 			FlashlightItem held = player.flashlight.item as FlashlightItem;
 			Assert.NotNull(held);
@@ -355,13 +348,20 @@ namespace fs.Tests
 			Frames(10);
 			Assert.True(flashlight.data.energyResource < 1f);
 
-			// Held for a second, the key recharges it from a battery.
+			// Held for a second, the key recharges it from a battery: none, nothing happens; then one.
+			float left = flashlight.data.energyResource;
+			EngineHost.SetKey(KeyCode.F, true);
+			Frames(60);
+			EngineHost.SetKey(KeyCode.F, false);
+			Frames(1);
+			Assert.True(flashlight.data.energyResource < left);
+			InventoryItem batteries = Give(player, 610001, 2);
 			EngineHost.SetKey(KeyCode.F, true);
 			Frames(60);
 			EngineHost.SetKey(KeyCode.F, false);
 			Frames(2);
 			Assert.Equal(1f, flashlight.data.energyResource, 3);
-			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610001)));
+			Assert.Equal(1, batteries.quantity);
 			Assert.True(held.isActivated);
 
 			EngineHost.SetKey(KeyCode.F, true);
@@ -535,6 +535,70 @@ namespace fs.Tests
 			Frames(1);
 			Assert.True(placed == null);
 			Assert.NotNull(player.inventory.Find(InfoManager.GetItemInfo(603501)));
+			Assert.Empty(m_faults);
+		}
+	
+		void TakeInHand(Player player, KeyCode key)
+		{
+			EngineHost.SetKey(key, true);
+			Frames(1);
+			EngineHost.SetKey(key, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			Frames(1);
+		}
+
+		[Fact]
+		public void DroppingTheAxeInHandAndThrowingTheLastBottleEmptyTheirSlots()
+		{
+			Player player = World();
+			InventoryItem bottle = Give(player, 601004);
+			InventoryItem axe = Give(player, 601002);
+			player.EquipSlot(player.weapon1Slot, bottle);
+			player.EquipSlot(player.weapon2Slot, axe);
+
+			TakeInHand(player, KeyCode.Alpha2);
+			Assert.Same(player.weapon2Slot, player.activeWeapon);
+			Item held = player.weapon2Slot.item;
+			Assert.True(player.DropItem(axe));
+			Frames(1);
+			Assert.Null(player.weapon2Slot.inventoryItem);
+			Assert.Null(player.activeWeapon);
+			Assert.True(held == null);
+			Assert.False(Find<Item>(i => i.inventoryItem != null && i.inventoryItem.id == 601002).isEquiped);
+
+			TakeInHand(player, KeyCode.Alpha1);
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.7f, Screen.height * 0.5f, 0f);
+			Click();
+			player.gameObject.SendMessage("OnAttack", 1);
+			Frames(1);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(601004)));
+			Assert.Null(player.weapon1Slot.inventoryItem);
+			Assert.Null(player.activeWeapon);
+			Assert.NotNull(Find<Item>(i => i.isThrown));
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void AnItemTooHeavyToCarryStaysOnTheGround()
+		{
+			Player player = World();
+			InventoryItem wood = Give(player, 610004, 24);
+
+			// 24 kg carried of 25: a 1.2 kg jacket is too much and cannot be split.
+			Item jacket = Lay(605001, 1, new Vector3(1f, 0f, 0f));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(jacket, false));
+			Frames(1);
+			Assert.False(jacket == null);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(605001)));
+
+			// One more kilogram of wood reaches the limit exactly and is taken.
+			Item log = Lay(610004, 1, new Vector3(1f, 0f, 0f));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(log, false));
+			Frames(1);
+			Assert.True(log == null);
+			Assert.Equal(25, wood.quantity);
+			Assert.False(player.inventory.isOverload);
 			Assert.Empty(m_faults);
 		}
 	}
