@@ -29,10 +29,6 @@ namespace fs.Tests
 			base.Dispose();
 		}
 
-		// Prefabs are assets, not scene objects: they sit under an inactive holder, so they never wake,
-		// and Resources.Load hands them out by path as the engine would.
-		GameObject m_assets;
-
 		static void Set(object target, string field, object value)
 		{
 			for (Type t = target.GetType(); t != null; t = t.BaseType)
@@ -56,16 +52,14 @@ namespace fs.Tests
 			return go;
 		}
 
-		GameObject Asset(string path, params Type[] components)
+		/// <summary>
+		/// A prefab at its resource path: kept inactive by the engine, so it never wakes itself.
+		/// </summary>
+		static GameObject Asset(string path, params Type[] components)
 		{
-			if (m_assets == null) { m_assets = new GameObject("assets"); m_assets.SetActive(false); }
 			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-			go.transform.parent = m_assets.transform;
+			EngineHost.SetPrefab(path, go);
 			foreach (Type t in components) go.AddComponent(t);
-			var cache = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			cache["UnityEngine.Object:" + path] = go;
-			cache["UnityEngine.GameObject:" + path] = go;
-			cache["UnityEngine.Transform:" + path] = go.transform;
 			return go;
 		}
 
@@ -75,7 +69,7 @@ namespace fs.Tests
 		Player World(Action sceneUI = null)
 		{
 			LoadGameData();
-			Asset("core/minimap");
+			Asset(Consts.P_MINIMAP);
 			foreach (string item in new[] { "firewood", "sleeping_bag", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
@@ -138,25 +132,21 @@ namespace fs.Tests
 			cam.SetActive(true);
 			EngineHost.RunFrame();
 
-			GameObject go = new GameObject("player");
-			go.SetActive(false);
-			Player player = go.AddComponent<Player>();
-			var hands = new List<Transform>();
-			for (int i = 0; i < 4; i++) { hands.Add(new GameObject("hand" + i).transform); hands[i].parent = go.transform; }
-			player.m_handsPivots = hands;
-			player.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
-			go.AddComponent<Animator>();
-			go.AddComponent<LineRenderer>();
-			go.AddComponent<Highlightable>();
-			FallDetector fall = Child(go, "fall").AddComponent<FallDetector>();
-			go.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
+			// The player's prefab at its info's path, spawned by the game.
+			PlayerData data = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			GameObject go = Asset(data.baseEntityInfo.prefab, typeof(Player), typeof(Animator), typeof(LineRenderer), typeof(Highlightable));
+			Player prefab = go.GetComponent<Player>();
+			for (int i = 0; i < 4; i++)
+				prefab.m_handsPivots.Add(Child(go, "hand" + i).transform);
+			prefab.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
+			Child(go, "fall").AddComponent<FallDetector>();
+			Player player = Player.Spawn(data, Vector3.zero, Quaternion.identity);
 
 			// The ground the player stands on; the engine tells the fall detector it touches it.
 			BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
 			ground.size = new Vector3(100f, 1f, 100f);
 			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-			fall.gameObject.SendMessage("OnTriggerEnter", ground);
+			player.GetComponentInChildren<FallDetector>().SendMessage("OnTriggerEnter", ground);
 			EngineHost.RunFrame();
 			return player;
 		}
