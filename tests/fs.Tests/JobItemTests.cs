@@ -279,7 +279,7 @@ namespace fs.Tests
 			Assert.Equal(19, wood.inventoryItem.quantity);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void DropsBreaksDownRechargesAndFoodRots()
 		{
@@ -287,9 +287,7 @@ namespace fs.Tests
 			InventoryItem wood = Give(player, 610004, 5);
 			Assert.True(player.DropItem(Inventory.Subtract(wood, 2)));
 			Assert.Equal(3, wood.quantity);
-			Item dropped = null;
-			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
-				if (i.inventoryItem != null && i.inventoryItem.id == 610004) dropped = i;
+			Item dropped = Find<Item>(i => i.inventoryItem != null && i.inventoryItem.id == 610004);
 			Assert.NotNull(dropped);
 			Assert.Equal(2, dropped.inventoryItem.quantity);
 			Assert.Equal(0f, dropped.position.y, 3);
@@ -318,7 +316,7 @@ namespace fs.Tests
 			Assert.True(meat.data.isRotten);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void FlashlightTogglesOnAPressAndRechargesOnAHold()
 		{
@@ -362,7 +360,7 @@ namespace fs.Tests
 			Assert.False(held.m_light.enabled);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void ThrowsABottleThatBreaksOnImpact()
 		{
@@ -387,9 +385,7 @@ namespace fs.Tests
 			Frames(2);
 			player.gameObject.SendMessage("OnAttack", 1);
 			Assert.Equal(2, bottles.quantity);
-			Item thrown = null;
-			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
-				if (i.isThrown) thrown = i;
+			Item thrown = Find<Item>(i => i.isThrown);
 			Assert.NotNull(thrown);
 
 			// The engine reports the hit; hard enough, the bottle breaks.
@@ -401,7 +397,7 @@ namespace fs.Tests
 			Assert.True(thrown == null);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void PlacesACampfireFromItsKit()
 		{
@@ -413,9 +409,7 @@ namespace fs.Tests
 			Assert.True(player.UseItem(kit));
 			EngineHost.mousePosition = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0f);
 			Frames(3);
-			Campfire phantom = null;
-			foreach (Campfire c in UnityEngine.Object.FindObjectsOfType<Campfire>())
-				phantom = c;
+			Campfire phantom = Find<Campfire>(c => true);
 			Assert.NotNull(phantom);
 			Assert.True(phantom.isPhantom);
 
@@ -424,9 +418,7 @@ namespace fs.Tests
 			Frames(1);
 			EngineHost.SetMouseButton(0, false);
 			Frames(1);
-			Campfire placed = null;
-			foreach (Campfire c in UnityEngine.Object.FindObjectsOfType<Campfire>())
-				if (!c.isPhantom) placed = c;
+			Campfire placed = Find<Campfire>(c => !c.isPhantom);
 			Assert.NotNull(placed);
 			Assert.True(placed.isActivated);
 			Assert.Equal(0f, placed.position.y, 3);
@@ -436,7 +428,7 @@ namespace fs.Tests
 			Assert.True(phantom == null);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void EquipsByDragAndDropAndFromTheContextMenu()
 		{
@@ -449,9 +441,7 @@ namespace fs.Tests
 			Frames(1);
 
 			// The axe is dragged from the inventory list onto the primary weapon slot.
-			UIDragableItem dragged = null;
-			foreach (UIDragableItem d in inventory.GetComponentsInChildren<UIDragableItem>())
-				if (d.item == axe) dragged = d;
+			UIDragableItem dragged = Find<UIDragableItem>(d => d.item == axe);
 			UISlotItem weaponSlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotWeaponPrimary", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
 			dragged.gameObject.SendMessage("OnPress", true);
 			UICamera.hoveredObject = weaponSlot.gameObject;
@@ -460,9 +450,7 @@ namespace fs.Tests
 			Assert.Same(axe, weaponSlot.item);
 
 			// The jacket is put on from its context menu, then taken off from the slot's menu.
-			foreach (UIDragableItem d in inventory.GetComponentsInChildren<UIDragableItem>())
-				if (d.item == jacket) dragged = d;
-			Invoke(new UIContextDragable(dragged), Tr.T("ui.action.equip"));
+			Invoke(new UIContextDragable(Find<UIDragableItem>(d => d.item == jacket && !d.item.isEquiped)), Tr.T("ui.action.equip"));
 			Assert.Same(jacket, player.armorBodySlot.inventoryItem);
 			UISlotItem bodySlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotBody", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
 			Assert.Same(jacket, bodySlot.item);
@@ -479,7 +467,7 @@ namespace fs.Tests
 				if (a.labelText == label) { a.callback(); return; }
 			throw new InvalidOperationException("no action " + label);
 		}
-	
+
 		static T Find<T>(Predicate<T> match) where T : UnityEngine.Object
 		{
 			foreach (T o in UnityEngine.Object.FindObjectsOfType<T>())
@@ -527,7 +515,7 @@ namespace fs.Tests
 			Assert.NotNull(player.inventory.Find(InfoManager.GetItemInfo(603501)));
 			Assert.Empty(m_faults);
 		}
-	
+
 		void TakeInHand(Player player, KeyCode key)
 		{
 			EngineHost.SetKey(key, true);
@@ -568,7 +556,7 @@ namespace fs.Tests
 			Assert.NotNull(Find<Item>(i => i.isThrown));
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void AnItemTooHeavyToCarryStaysOnTheGround()
 		{
