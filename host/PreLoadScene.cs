@@ -51,8 +51,8 @@ namespace host
 			WindowGameOver gameOver = Add<UIWidget>(objects.gameObject, "GameOver").gameObject.AddComponent<WindowGameOver>();
 			Set(gameOver, "m_pLblLoad", Add<UILabel>(gameOver.gameObject, "LoadLabel"));
 			Set(gameOver, "m_pLblGameOver", Add<UILabel>(gameOver.gameObject, "GameOverLabel"));
-			Set(gameOver, "m_pBtnLoad", Add<UIButton>(gameOver.gameObject, "Load"));
-			Set(gameOver, "m_pBtnGameOver", Add<UIButton>(gameOver.gameObject, "GiveUp"));
+			Set(gameOver, "m_pBtnLoad", Add<UIButton>(gameOver.gameObject, "load"));
+			Set(gameOver, "m_pBtnGameOver", Add<UIButton>(gameOver.gameObject, "give_up"));
 
 			GamepadHint hint = Add<GamepadHint>(root, "GamepadHint");
 			Set(hint, "m_pLabel", Add<UILabel>(hint.gameObject, "Label"));
@@ -67,6 +67,8 @@ namespace host
 			Set(ui, "m_pUICamera", camera);
 			Set(ui, "m_pGamepadHint", hint);
 
+			// The scene's managers live on through the levels the game loads.
+			Object.DontDestroyOnLoad(managers);
 			managers.SetActive(true);
 			return managers;
 		}

@@ -47,36 +47,14 @@ namespace fs.Tests
 		}
 
 		/// <summary>
-		/// The pre_load scene: its managers, kept across level loads as the scene keeps them.
-		/// LoadManager.Start loads the main scene.
+		/// The pre_load scene as the start builds it, with the quest manager the story needs;
+		/// the tables are read behind the licence check. LoadManager.Start loads the main scene.
 		/// </summary>
 		private static void StartProgram()
 		{
-			Object.DontDestroyOnLoad(LoadGameData());
-			GameObject root = new GameObject("pre_load");
-			root.SetActive(false);
-			root.AddComponent<CoreManager>();
-			root.AddComponent<InputManager>();
-			root.AddComponent<VideoManager>();
-			root.AddComponent<AudioReverbFilter>();
-			root.AddComponent<AudioManager>();
-			UIManager ui = root.AddComponent<UIManager>();
-			Set(ui, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
-			Set(ui, "m_pLoadingScreen", new GameObject("loading").AddComponent<UILoadingScreen>());
-			GameObject uiRoot = Child(root, "ui");
-			Set(uiRoot.AddComponent<UIObjectManager>(), "m_pUIRoot", uiRoot.AddComponent<UIRoot>());
-			uiRoot.AddComponent<UIPanel>();
-			GameObject over = Child(uiRoot, "game_over");
-			over.AddComponent<UIWidget>();
-			WindowGameOver win = over.AddComponent<WindowGameOver>();
-			Set(win, "m_pBtnLoad", Child(over, "load").AddComponent<UIButton>());
-			Set(win, "m_pBtnGameOver", Child(over, "give_up").AddComponent<UIButton>());
-			Set(ui, "m_pGameOverWin", win);
-			root.AddComponent<LoadManager>();
-			root.AddComponent<UIHandler>();
+			GameObject root = host.PreLoadScene.Create();
+			LoadGameData();
 			root.AddComponent<QuestManager>();
-			Object.DontDestroyOnLoad(root);
-			root.SetActive(true);
 			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 		}
 
