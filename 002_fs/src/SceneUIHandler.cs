@@ -187,7 +187,7 @@ namespace fs {
                         if (added) {
                             // The slot is cleared only when the whole equipped amount was moved.
                             // After a partial move the remainder stays equipped.
-                            if (sourceItemSlot.item.quantity == itemQuantity) {
+                            if (!isPartial) {
                                 sourceSlot.ownerEntity.EquipSlot(sourceItemSlot.inventorySlot, null);
                             }
                         } else {

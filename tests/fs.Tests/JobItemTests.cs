@@ -70,7 +70,7 @@ namespace fs.Tests
 		{
 			LoadGameData();
 			Asset(Consts.P_MINIMAP);
-			foreach (string item in new[] { "firewood", "sleeping_bag", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
+			foreach (string item in new[] { "firewood", "sleeping_bag", "raw_fish", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
@@ -196,6 +196,19 @@ namespace fs.Tests
 			return slot;
 		}
 
+		static UISlotInventory InventoryList(UIEntityWindow window)
+		{
+			UISlotInventory list = Add<UISlotInventory>(window.gameObject, "list");
+			list.gameObject.AddComponent<BoxCollider>();
+			Set(list, "m_pParentWindow", window);
+			Set(list, "m_pScrollView", list.gameObject.AddComponent<UIScrollView>());
+			Set(list, "m_pItemsGrid", Add<UIGrid>(list.gameObject, "grid"));
+			UIDragableItem row = Asset("ui/inventory_row", typeof(UIDragableItem), typeof(BoxCollider)).GetComponent<UIDragableItem>();
+			Set(row, "m_pLabel", row.gameObject.AddComponent<UILabel>());
+			Set(list, "m_pPrefabItem", row);
+			return list;
+		}
+
 		/// <summary>
 		/// The scene's UI with the LUCH screen: the inventory list on the left, the equipment on the
 		/// right, as the scene's inspector sets them.
@@ -214,15 +227,7 @@ namespace fs.Tests
 			Set(luch, "m_pBtnOnOff", onOff);
 
 			inventory = Add<UIPanelInventory>(luch.gameObject, "inventory");
-			UISlotInventory list = Add<UISlotInventory>(inventory.gameObject, "list");
-			list.gameObject.AddComponent<BoxCollider>();
-			Set(list, "m_pParentWindow", inventory);
-			Set(list, "m_pScrollView", list.gameObject.AddComponent<UIScrollView>());
-			Set(list, "m_pItemsGrid", Add<UIGrid>(list.gameObject, "grid"));
-			UIDragableItem row = Asset("ui/inventory_row", typeof(UIDragableItem), typeof(BoxCollider)).GetComponent<UIDragableItem>();
-			Set(row, "m_pLabel", row.gameObject.AddComponent<UILabel>());
-			Set(list, "m_pPrefabItem", row);
-			Set(inventory, "m_pItemsSlot", list);
+			Set(inventory, "m_pItemsSlot", InventoryList(inventory));
 			Set(inventory, "m_pSelectedItemInfo", Add<UIItemFullInfo>(inventory.gameObject, "selected"));
 
 			UIPanelInfo info = Add<UIPanelInfo>(luch.gameObject, "info");
@@ -577,6 +582,46 @@ namespace fs.Tests
 			Assert.True(log == null);
 			Assert.Equal(25, wood.quantity);
 			Assert.False(player.inventory.isOverload);
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void TakingHalfTheFishOffTheFireLeavesTheRestCooking()
+		{
+			AmountSelector selector = null;
+			UISlider slider = null;
+			UIButton ok = null;
+			Player player = World(() => { InventoryScreen(out _); selector = AmountDialog(out slider, out ok); });
+			Campfire campfire = (Campfire)ObjectTools.SpawnBaseEntity(802001, new Vector3(2f, 0f, 0f), Quaternion.identity, null, false, Vector3.one);
+			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(603102));
+			data.quantity = 4;
+			Assert.True(campfire.EquipSlot(campfire.inSlot, new InventoryItem(data)));
+
+			// The campfire's panel beside the player's inventory, as the interaction panel shows them.
+			GameObject side = new GameObject("side");
+			side.SetActive(false);
+			UIPanelCampfire panel = Add<UIPanelCampfire>(side, "campfire");
+			UISlotItem raw = EquipmentSlot(panel, 3);
+			Set(panel, "m_pRawSlot", raw);
+			UIIPPlayerInventory mine = Add<UIIPPlayerInventory>(side, "player");
+			UISlotInventory list = InventoryList(mine);
+			Set(mine, "m_pInventorySlot", list);
+			side.SetActive(true);
+			panel.Open(campfire);
+			mine.Open(player);
+			Frames(1);
+
+			// Two of the four fish are dragged off the fire into the player's inventory.
+			UIDragableItem fish = raw.GetComponentInChildren<UIDragableItem>();
+			fish.gameObject.SendMessage("OnPress", true);
+			UICamera.hoveredObject = list.gameObject;
+			fish.gameObject.SendMessage("OnDragEnd");
+			Assert.True(selector.isOpened);
+			slider.value = 1f / 3f;
+			UICamera.Notify(ok.gameObject, "OnClick", null);
+			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(603102)).quantity);
+			Assert.NotNull(campfire.inSlot.inventoryItem);
+			Assert.Equal(2, campfire.inSlot.inventoryItem.quantity);
 			Assert.Empty(m_faults);
 		}
 	}
