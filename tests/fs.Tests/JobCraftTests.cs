@@ -79,6 +79,19 @@ namespace fs.Tests
 		}
 
 		/// <summary>
+		/// The program's first scene (its managers stay), with the game's data read behind the licence
+		/// check; the game's scene is built once it has loaded the main scene.
+		/// </summary>
+		private static void PreLoad()
+		{
+			GameObject managers = host.PreLoadScene.Create();
+			typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(managers.GetComponentInChildren<InfoManager>(), null);
+			for (int i = 0; i < 400 && (Application.loadedLevelName != "main" || LoadManager.instance.isLoading); i++)
+				EngineHost.RunFrame();
+			Assert.Equal("main", Application.loadedLevelName);
+		}
+
+		/// <summary>
 		/// The scene's UI: the manager, the LUCH screen (the inventory and the given right panel) and the
 		/// interaction side panel (the player's inventory list and the given top panel).
 		/// </summary>
@@ -137,8 +150,6 @@ namespace fs.Tests
 		/// </summary>
 		private static Player SpawnPlayer()
 		{
-			new GameObject("core").AddComponent<CoreManager>();
-			new GameObject("ui_manager").AddComponent<UIManager>();
 			EngineHost.SetPrefab("core/minimap", Root("minimap"));
 			new GameObject("scene").AddComponent<SceneManager>();
 			WeatherManager weather = Curves(Root("weather").AddComponent<WeatherManager>());
@@ -149,6 +160,9 @@ namespace fs.Tests
 			GameObject camera = Root("camera");
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.Antialiasing>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientObscurance>();
+			camera.AddComponent<HeightDepthOfField>();
 			camera.AddComponent<FrostEffect>();
 			Curves(camera.AddComponent<BloodVignetteEffect>());
 			camera.AddComponent<HearingEffect>();
@@ -258,7 +272,7 @@ namespace fs.Tests
 		[Fact]
 		public void CraftsTheChosenAmountOfARecipe()
 		{
-			LoadGameData();
+			PreLoad();
 			GameObject prefabs = Root("prefabs");
 			UIRecipe recipePrefab = Add<UIRecipe>(prefabs.transform, "recipe");
 			Set(recipePrefab, "m_pLabelName", recipePrefab.gameObject.AddComponent<UILabel>());
@@ -311,7 +325,7 @@ namespace fs.Tests
 		[Fact]
 		public void RepairsAWornItemAtTheWorkbench()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelWorkbench panel = WorkbenchPanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
@@ -330,7 +344,7 @@ namespace fs.Tests
 		[Fact]
 		public void UpgradesArmourAtTheWorkbench()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelWorkbench panel = WorkbenchPanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
@@ -352,7 +366,7 @@ namespace fs.Tests
 		[Fact]
 		public void LightsFuelsAndCooksAtACampfireAndWarmsThePlayer()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelCampfire panel = CampfirePanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
