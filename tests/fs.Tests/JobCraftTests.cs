@@ -85,6 +85,8 @@ namespace fs.Tests
 		private static void PreLoad()
 		{
 			GameObject managers = host.PreLoadScene.Create();
+			// The program's managers stay for the whole run, in the game's scenes too.
+			Object.DontDestroyOnLoad(managers);
 			typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(managers.GetComponentInChildren<InfoManager>(), null);
 			for (int i = 0; i < 400 && (Application.loadedLevelName != "main" || LoadManager.instance.isLoading); i++)
 				EngineHost.RunFrame();
@@ -95,7 +97,7 @@ namespace fs.Tests
 		/// The scene's UI: the manager, the LUCH screen (the inventory and the given right panel) and the
 		/// interaction side panel (the player's inventory list and the given top panel).
 		/// </summary>
-		private static void SceneUI(UILUCHPanel rightPanel, UIIPTopPanel topPanel)
+		private static void SceneUI(UILUCHPanel rightPanel, UIIPTopPanel topPanel, UIWindow popup = null)
 		{
 			GameObject ui = Root("ui");
 			UIRoot root = ui.AddComponent<UIRoot>();
@@ -138,6 +140,12 @@ namespace fs.Tests
 			Set(side, "m_pTopPanelsContainer", top);
 			Set(side, "m_pPlayerInventoryWindow", playerInventory);
 			Set(side, "m_pBtnExit", Add<UIButton>(side.transform, "exit"));
+
+			if (popup != null)
+			{
+				popup.transform.parent = ui.transform;
+				popup.gameObject.SetActive(true);
+			}
 
 			SceneUIManager manager = Set(ui.AddComponent<SceneUIManager>(), "m_pUIObjManager", objManager);
 			Set(manager, "m_pLUCH", luch);
@@ -396,6 +404,42 @@ namespace fs.Tests
 			Click(Child<UIButton>(panel, "take"));
 			Assert.Equal(603103, player.inventory.Find(InfoManager.GetItemInfo(603103)).id);
 			Assert.True((float)player.playerData.Serialize()["player"]["condition"]["otb"] > 0f);
+		}
+
+		[Fact]
+		public void RestsInABedForTheChosenHours()
+		{
+			PreLoad();
+			PopupRest popup = Add<PopupRest>(null, "rest");
+			UIFloatSlider hours = Add<UIFloatSlider>(popup.transform, "hours");
+			Set(hours, "m_pSlider", hours.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", hours);
+			UIButton rest = Add<UIButton>(popup.transform, "rest");
+			Set(popup, "m_pBtnRest", rest);
+			Set(popup, "m_pBtnCancel", Add<UIButton>(popup.transform, "cancel"));
+			SceneUI(null, null, popup);
+			Player player = SpawnPlayer();
+			RestingPlace bed = Root("bed").AddComponent<RestingPlace>();
+			bed.transform.position = player.position + Vector3.forward;
+			bed.gameObject.SetActive(true);
+			bed.Spawn(ObjectTools.CreateBaseEntityData(805001));
+			EngineHost.RunFrame();
+
+			// Using the bed opens the popup; six hours (its default) are chosen.
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(bed, false));
+			Assert.True(popup.isOpened);
+			float logicTime = CoreManager.logicTime;
+			Click(rest);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isResting);
+			for (int i = 0; i < 1000 && SceneManager.instance.isResting; i++)
+				EngineHost.RunFrame();
+
+			Assert.False(SceneManager.instance.isResting);
+			Assert.Equal(1f, CoreManager.logicTimeScale);
+			// Three seconds of rest at the resting pace pass as hours of the game's logic time.
+			Assert.InRange(CoreManager.logicTime - logicTime, 250f, 350f);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
 }
