@@ -275,6 +275,43 @@ namespace fs.Tests
 			return campfire;
 		}
 
+		/// <summary>
+		/// A new game (job 3) in its start location (job 5): the profile steps of MainMenuManager's new
+		/// game, its activation, and the scene the world load puts the player in.
+		/// </summary>
+		private static void EnterStartLocation()
+		{
+			PlayerProfile profile = PlayerProfile.Create(Value.invalid, "craft");
+			ValueDictionary data = new ValueDictionary();
+			data["player"] = new ValueDictionary();
+			data["world"] = new ValueDictionary();
+			data["game"] = new ValueDictionary();
+			profile.CreateGameData(data);
+			PlayerProfile.Activate(profile);
+			WorldData world = WorldData.instance;
+			Assert.True(world.LoadScene(world.GetMapElement(world.GetEntryPoint(InfoManager.worldInfo.storyModeStartLocation.uid).scene)));
+		}
+
+		/// <summary>
+		/// The prefabs of the cabin's construction site (its spawner makes the cabin where the site
+		/// stood) and of the cabin.
+		/// </summary>
+		private static void ConstructionPrefabs()
+		{
+			UnderConstructionObject site = Root("cabin_site").AddComponent<UnderConstructionObject>();
+			site.gameObject.AddComponent<BoxCollider>();
+			site.gameObject.AddComponent<Highlightable>();
+			site.m_phantomMaterial = new Material((Shader)null);
+			site.m_spawner = Add<ObjectSpawner>(site.transform, "spawner");
+			site.m_spawner.gameObject.AddComponent<Spawn>();
+			site.m_spawner.m_items.Add(new ObjectSpawner.ObjectItem { id = 904007 });
+			EngineHost.SetPrefab("constructions/cabin_site", site.gameObject);
+			GameObject cabin = Root("cabin");
+			cabin.AddComponent<BoxCollider>();
+			cabin.AddComponent<BuildingConstructionObject>();
+			EngineHost.SetPrefab("constructions/cabin", cabin);
+		}
+
 		#endregion
 
 		[Fact]
@@ -439,6 +476,90 @@ namespace fs.Tests
 			Assert.Equal(1f, CoreManager.logicTimeScale);
 			// Three seconds of rest at the resting pace pass as hours of the game's logic time.
 			Assert.InRange(CoreManager.logicTime - logicTime, 250f, 350f);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void ChoosesTheCabinAndHoldsItsSiteToPlace()
+		{
+			PreLoad();
+			UIPanelBuilding building = Add<UIPanelBuilding>(null, "building");
+			GameObject prefabs = Root("prefabs");
+			UIBuildCategory category = Add<UIButton>(prefabs.transform, "category").gameObject.AddComponent<UIBuildCategory>();
+			UIBuilding row = Add<UIButton>(prefabs.transform, "building").gameObject.AddComponent<UIBuilding>();
+			Set(row, "m_pButton", row.GetComponent<UIButton>());
+			Set(row, "m_pLabelName", row.gameObject.AddComponent<UILabel>());
+			UIBuildIngredient ingredient = Add<UIBuildIngredient>(prefabs.transform, "ingredient");
+			Set(ingredient, "m_pLabelItemAmount", ingredient.gameObject.AddComponent<UILabel>());
+			Set(building, "m_pGridCategories", Add<UIGrid>(building.transform, "categories"));
+			Set(building, "m_pPrefabCategory", category);
+			Set(building, "m_pScrollView", building.gameObject.AddComponent<UIScrollView>());
+			Set(building, "m_pBuildingsList", Add<UIGrid>(building.transform, "buildings"));
+			Set(building, "m_pPrefabBuilding", row);
+			Set(building, "m_pBuildingIcon", Add<UITexture>(building.transform, "icon"));
+			Set(building, "m_pIngredientsTable", Add<UITable>(building.transform, "ingredients"));
+			Set(building, "m_pPrefabIngredient", ingredient);
+			UIButton build = Add<UIButton>(building.transform, "build");
+			Set(building, "m_pBuildButton", build);
+			SceneUI(building, null);
+			ConstructionPrefabs();
+			Player player = SpawnPlayer();
+			EnterStartLocation();
+			Give(player, 610004, 1);
+			SceneUIManager.instance.OpenLuch("Inventory", "Building");
+
+			// The only category and its cabin are chosen; one of its two firewood is at hand.
+			Assert.Equal(1, UIBuilding.selected.constructionInfo.id);
+			Assert.Equal("1/2", building.GetComponentInChildren<UIBuildIngredient>().GetComponent<UILabel>().text);
+			Click(build);
+
+			Assert.False(UILUCH.instance.isOpened);
+			UnderConstructionObject phantom = player.GetComponentInChildren<UnderConstructionObject>();
+			Assert.Equal(903001, phantom.id);
+			Assert.True(phantom.isPhantom);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void BuildsUpASiteIntoTheCabinOrCancelsIt()
+		{
+			PreLoad();
+			SceneUI(null, null);
+			ConstructionPrefabs();
+			Player player = SpawnPlayer();
+			EnterStartLocation();
+			Give(player, 610004, 1);
+			ConstructionInfo cabin = InfoManager.GetConstruction(1);
+
+			// A placed site: the player's placing spawns and activates it.
+			UnderConstructionObject site = ObjectTools.SpawnBaseEntity(cabin.objectInfo, new Vector3(5f, 0f, 0f), Quaternion.identity) as UnderConstructionObject;
+			Assert.True(site.Activate(true));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(site, true));
+			Assert.Equal(0.5f, site.progress);
+			Give(player, 610004, 1);
+			SceneUIHandler.instance.ProcessUseEntity(site, true);
+			EngineHost.RunFrame();
+
+			Assert.True(site == null);
+			BuildingConstructionObject built = Object.FindObjectOfType<BuildingConstructionObject>();
+			Assert.Equal(904007, built.id);
+			Assert.Equal(new Vector3(5f, 0f, 0f), built.position);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
+
+			// A second site, half built, then cancelled: its firewood is dropped where it stood.
+			GameObject firewood = Root("firewood");
+			firewood.AddComponent<BoxCollider>();
+			firewood.AddComponent<MiscItem>();
+			EngineHost.SetPrefab("items/firewood", firewood);
+			Give(player, 610004, 1);
+			site = ObjectTools.SpawnBaseEntity(cabin.objectInfo, new Vector3(-5f, 0f, 0f), Quaternion.identity) as UnderConstructionObject;
+			site.Activate(true);
+			SceneUIHandler.instance.ProcessUseEntity(site, true);
+			Assert.True(site.CancelBuilding());
+			Assert.Empty(site.usedConstructionResources);
+			Item dropped = Object.FindObjectOfType<Item>();
+			Assert.Equal(610004, dropped.id);
+			Assert.InRange(Vector3.Distance(dropped.position, site.position), 0f, 2f);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
