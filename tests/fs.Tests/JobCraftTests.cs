@@ -188,9 +188,7 @@ namespace fs.Tests
 
 		private static InventoryItem Give(Player player, int id, int quantity)
 		{
-			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
-			data.quantity = quantity;
-			return player.inventory.Add(data);
+			return Give(player.inventory, id, quantity);
 		}
 
 		private static Button Btn(Transform parent, string name)
@@ -440,6 +438,8 @@ namespace fs.Tests
 			Assert.NotNull(campfire.outSlot.inventoryItem);
 			Click(Child<UIButton>(panel, "take"));
 			Assert.Equal(603103, player.inventory.Find(InfoManager.GetItemInfo(603103)).id);
+			Assert.Null(campfire.outSlot.inventoryItem);
+			Assert.Null(campfire.inventory.Find(InfoManager.GetItemInfo(603103)));
 			Assert.True((float)player.playerData.Serialize()["player"]["condition"]["otb"] > 0f);
 		}
 
@@ -506,14 +506,18 @@ namespace fs.Tests
 			Player player = SpawnPlayer();
 			EnterStartLocation();
 			Give(player, 610004, 1);
+			EngineHost.RunFrame();
 			SceneUIManager.instance.OpenLuch("Inventory", "Building");
+			Assert.True(CoreManager.isPaused);
 
 			// The only category and its cabin are chosen; one of its two firewood is at hand.
 			Assert.Equal(1, UIBuilding.selected.constructionInfo.id);
 			Assert.Equal("1/2", building.GetComponentInChildren<UIBuildIngredient>().GetComponent<UILabel>().text);
 			Click(build);
 
+			// The screen closes and the game goes on, so the player can place the site.
 			Assert.False(UILUCH.instance.isOpened);
+			Assert.False(CoreManager.isPaused);
 			UnderConstructionObject phantom = player.GetComponentInChildren<UnderConstructionObject>();
 			Assert.Equal(903001, phantom.id);
 			Assert.True(phantom.isPhantom);
@@ -561,6 +565,98 @@ namespace fs.Tests
 			Assert.Equal(610004, dropped.id);
 			Assert.InRange(Vector3.Distance(dropped.position, site.position), 0f, 2f);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		private static InventoryItem Give(Inventory inventory, int id, int quantity)
+		{
+			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
+			data.quantity = quantity;
+			return inventory.Add(data);
+		}
+
+		[Fact]
+		public void CraftingRefusesWhatTheResourcesDoNotCoverAndSpendsNothing()
+		{
+			LoadGameData();
+			PlayerData player = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			CraftingRecipe kit = InfoManager.GetCraftingRecipe(1);
+			CraftingData data;
+			player.GetCraftingData(kit, out data);
+			Assert.False(data.isCraftable);
+
+			Give(player.inventory, 610004, 3);
+			player.GetCraftingData(kit, out data);
+			Assert.True(data.isCraftable);
+			List<ItemResource> used;
+			List<InventoryItem> crafted;
+			Assert.False(ItemTools.CraftItem(player.inventory, data, 2, out used, out crafted));
+			Assert.Empty(crafted);
+			Assert.Equal(3, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(603301)));
+		}
+
+		[Fact]
+		public void RepairAndUpgradeRefuseWithoutCostAndAnUpgradeOutlivesASave()
+		{
+			LoadGameData();
+			Inventory inventory = (ObjectTools.CreateBaseEntityData(101000) as PlayerData).inventory;
+			InventoryItem axe = Give(inventory, 601002, 1);
+			Assert.False(ItemTools.RepairItem(axe, inventory, 1));
+			axe.data.resource = 50;
+			Assert.False(ItemTools.RepairItem(axe, inventory, 1));
+			Assert.Equal(50, axe.resource);
+
+			Give(inventory, 610005, 2);
+			ArmorItemData jacket = ObjectTools.CreateBaseEntityData(605001) as ArmorItemData;
+			Assert.False(ItemTools.UpgradeItem(inventory.Add(jacket), "defence", inventory, 0));
+			Assert.Equal(2, inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+			Assert.Equal(0.1f, jacket.defence);
+
+			Assert.True(jacket.Upgrade("defence", inventory, 10));
+			ArmorItemData loaded = ObjectTools.CreateBaseEntityData(605001, jacket.Serialize()) as ArmorItemData;
+			Assert.Equal(0.15f, loaded.defence);
+			Assert.False(loaded.isUpgradable);
+			Assert.False(loaded.Upgrade("defence", inventory, 10));
+			Assert.Equal(1, inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+		}
+
+		[Fact]
+		public void ASitesProgressOutlivesASaveAndItTakesOnlyWhatIsMissing()
+		{
+			LoadGameData();
+			Inventory inventory = (ObjectTools.CreateBaseEntityData(101000) as PlayerData).inventory;
+			UnderConstructionObjectData site = ObjectTools.CreateBaseEntityData(903001) as UnderConstructionObjectData;
+			Assert.False(site.BuildIteration(3, inventory).success);
+
+			Give(inventory, 610004, 1);
+			Assert.True(site.BuildIteration(3, inventory).success);
+			UnderConstructionObjectData loaded = ObjectTools.CreateBaseEntityData(903001, site.Serialize()) as UnderConstructionObjectData;
+			Assert.Equal(0.5f, loaded.progress);
+
+			Give(inventory, 610004, 3);
+			Assert.True(loaded.BuildIteration(3, inventory).constructed);
+			Assert.Equal(2, inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+		}
+
+		[Fact]
+		public void ACampfireNeedsKindlingAndKeepsItsFireAndFoodInASave()
+		{
+			LoadGameData();
+			CampfireData fire = ObjectTools.CreateBaseEntityData(802001) as CampfireData;
+			PlayerData player = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			Assert.False(fire.Activate(true, player));
+			Assert.False(fire.isActivated);
+
+			Give(player.inventory, 610004, 1);
+			Assert.True(fire.Activate(true, player));
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
+			InventoryItem fish = Give(fire.inventory, 603102, 2);
+			fire.inSlot.Equip(fish);
+
+			CampfireData loaded = ObjectTools.CreateBaseEntityData(802001, fire.Serialize()) as CampfireData;
+			Assert.True(loaded.isActivated);
+			Assert.Equal(1, loaded.inventory.count);
+			Assert.Equal(fish.uid, loaded.inventory.Find(InfoManager.GetItemInfo(603102)).uid);
 		}
 	}
 }
