@@ -461,11 +461,13 @@ namespace fs.Tests
 			bed.gameObject.SetActive(true);
 			bed.Spawn(ObjectTools.CreateBaseEntityData(805001));
 			EngineHost.RunFrame();
+			// The world load sets the weather's clock going (LoadManager; this scene is built without it).
+			WeatherManager.instance.Prepare();
 
 			// Using the bed opens the popup; six hours (its default) are chosen.
 			Assert.True(SceneUIHandler.instance.ProcessUseEntity(bed, false));
 			Assert.True(popup.isOpened);
-			float logicTime = CoreManager.logicTime;
+			float gameTime = WeatherManager.gameTime;
 			Click(rest);
 			Assert.False(popup.isOpened);
 			Assert.True(SceneManager.instance.isResting);
@@ -474,8 +476,8 @@ namespace fs.Tests
 
 			Assert.False(SceneManager.instance.isResting);
 			Assert.Equal(1f, CoreManager.logicTimeScale);
-			// Three seconds of rest at the resting pace pass as hours of the game's logic time.
-			Assert.InRange(CoreManager.logicTime - logicTime, 250f, 350f);
+			// The game's clock (in days) went on by the six hours.
+			Assert.InRange(WeatherManager.gameTime - gameTime, 0.25f, 0.26f);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 
