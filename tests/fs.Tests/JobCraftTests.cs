@@ -177,13 +177,14 @@ namespace fs.Tests
 			Set(Curves(camera.AddComponent<PlayerCamera>()), "m_hearingCamera", Add<Camera>(camera.transform, "hearing"));
 			camera.SetActive(true);
 			weather.gameObject.SetActive(true);
-			Player player = Root("player").AddComponent<Player>();
-			player.gameObject.AddComponent<Animator>();
-			player.gameObject.AddComponent<Highlightable>();
-			Add<FallDetector>(player.transform, "fall_detector");
-			player.gameObject.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			return player;
+			GameObject prefab = Root("player");
+			prefab.AddComponent<Player>();
+			prefab.AddComponent<Animator>();
+			prefab.AddComponent<Highlightable>();
+			Add<FallDetector>(prefab.transform, "fall_detector");
+			PlayerData data = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			EngineHost.SetPrefab(data.baseEntityInfo.prefab, prefab);
+			return Player.Spawn(data, Vector3.zero, Quaternion.identity);
 		}
 
 		private static InventoryItem Give(Player player, int id, int quantity)
@@ -227,7 +228,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A workbench of the scene, and the player's item chosen in the workbench panel's inventory list.</summary>
-		private static UIPanelWorkbench OpenWorkbench(Player player, InventoryItem item)
+		private static UIPanelWorkbench OpenWorkbench(InventoryItem item)
 		{
 			Workbench workbench = Root("workbench").AddComponent<Workbench>();
 			workbench.gameObject.SetActive(true);
@@ -376,7 +377,7 @@ namespace fs.Tests
 			axe.data.resource = 40;
 			Give(player, 610005, 2);
 
-			Assert.Same(panel, OpenWorkbench(player, axe));
+			Assert.Same(panel, OpenWorkbench(axe));
 			Click(Child<Button>(panel, "repair").button);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
 			Assert.Equal(axe.maxResource, axe.resource);
@@ -394,7 +395,7 @@ namespace fs.Tests
 			InventoryItem jacket = Give(player, 605001, 1);
 			Give(player, 610005, 2);
 
-			OpenWorkbench(player, jacket);
+			OpenWorkbench(jacket);
 			Click(Child<Button>(panel, "upgrade_tab"));
 			EngineHost.RunFrame();
 			Click(Child<UIItemUpgradeData>(panel, "defence"));
