@@ -237,6 +237,13 @@ namespace fs.Tests
 			Assert.Equal(70f, data.health, 3);
 			Assert.Equal(0.9f, data.bleeding, 3);
 
+			// A spoiled can, as saved, feeds less and poisons.
+			Value saved = ObjectTools.CreateBaseEntityData(603101).Serialize();
+			saved["item"].ToDictionary()["is_rotten"] = true;
+			Assert.True(player.UseItem(player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(603101, saved) as ItemData)));
+			Assert.Equal(0.9f, data.hunger, 3);
+			Assert.Equal(0.8f, data.poisoning, 3);
+
 			// A used-up stack leaves the inventory; what is not usable is refused.
 			Assert.Null(player.inventory.Find(603001));
 			Assert.False(player.UseItem(Give(player, 610004)));
@@ -278,6 +285,53 @@ namespace fs.Tests
 			SceneUIManager.instance.CloseLuch();
 			Frames(60);
 			Assert.False(CoreManager.isPaused);
+		}
+
+		/// <summary>A lit campfire prefab with its heat volume, near the player.</summary>
+		static Campfire Fire(Player player, Vector3 at)
+		{
+			GameObject go = new GameObject("campfire");
+			go.SetActive(false);
+			go.AddComponent<AudioSource>();
+			go.AddComponent<BoxCollider>();
+			Campfire fire = go.AddComponent<Campfire>();
+			fire.m_light = Add<Light>(go, "light");
+			fire.m_fireSystem = Add<ParticleSystem>(go, "fire");
+			fire.m_smokeSystem = Add<ParticleSystem>(go, "smoke");
+			TriggerBridge volume = Add<TriggerBridge>(go, "volume");
+			go.transform.position = at;
+			go.SetActive(true);
+			fire.Spawn(ObjectTools.CreateBaseEntityData(802001));
+			Give(player, 610004);
+			Assert.True(fire.Activate(new ActivationData(ActivationType.Activation, player)));
+			volume.SendMessage("OnTriggerEnter", player.collider);
+			return fire;
+		}
+
+		[Fact]
+		public void FiresWarmWithoutStackingAndCoolOffWhenLeft()
+		{
+			LoadGameData();
+			Player player = PlayerWorld.Create();
+			PlayerData data = player.playerData;
+
+			// Heat is 10 within 2 m of a fire, none beyond 4 m: 3 m from the centre gives 5.
+			Fire(player, player.center + new Vector3(0f, 0f, 3f));
+			Frames(4);
+			Assert.Equal(-5f + 5f, data.surroundTemperature, 2);
+
+			// A second, weaker fire adds nothing.
+			Fire(player, player.center + new Vector3(3.5f, 0f, 0f));
+			Frames(4);
+			Assert.Equal(0f, data.surroundTemperature, 2);
+
+			// Out of both volumes the warmth fades over 3 s of game logic, then is gone.
+			foreach (TriggerBridge v in Object.FindObjectsOfType<TriggerBridge>())
+				v.SendMessage("OnTriggerExit", player.collider);
+			Frames(75);
+			Assert.InRange(data.surroundTemperature, -5f, -0.1f);
+			Frames(100);
+			Assert.Equal(-5f, data.surroundTemperature);
 		}
 	}
 }
