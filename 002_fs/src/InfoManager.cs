@@ -166,7 +166,6 @@ namespace fs
 
         bool Init()
         {
-            Consts.Init();
             InitLanguages();
             InitAudioItems();
             InitObjectsInfo();

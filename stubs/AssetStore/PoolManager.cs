@@ -93,13 +93,6 @@ namespace PathologicalGames
 			return inst;
 		}
 
-		/// <summary>A destroyed pool leaves the registry, as the asset's does.</summary>
-		void OnDestroy()
-		{
-			if (PoolManager.Pools.TryGetValue(poolName, out var pool) && pool == this)
-				PoolManager.Pools.Remove(poolName);
-		}
-
 		public void Despawn(Transform instance)
 		{
 			if (!m_spawned.Remove(instance, out var pp))
