@@ -6,6 +6,22 @@ namespace fs.Tests
 {
 	public class JobCharacterTests : GameTest
 	{
+		readonly System.Collections.Generic.List<string> m_exceptions = new System.Collections.Generic.List<string>();
+		readonly Application.LogCallback m_onLog;
+
+		public JobCharacterTests()
+		{
+			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_exceptions.Add(c + "\n" + st); };
+			Application.logMessageReceived += m_onLog;
+		}
+
+		/// <summary>No frame of the job ends in an exception.</summary>
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= m_onLog;
+			base.Dispose();
+			Assert.Empty(m_exceptions);
+		}
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
@@ -149,6 +165,11 @@ namespace fs.Tests
 			Frames(2);
 			Assert.True(player.isDead);
 			Assert.True(died);
+			// A blow over 40 plays the torso-hit death; most of the way through it the ragdoll
+			// takes over from the animator.
+			Assert.Equal(Animator.StringToHash("Death_Melee_Torso_Hit_Front"), player.m_animator.GetCurrentAnimatorStateInfo(6).shortNameHash);
+			Frames(45);
+			Assert.False(player.m_animator.enabled);
 			// A further hit on the dead is ignored.
 			player.OnHit(new HitData { damageData = new DamageData { damage = 10f } });
 			Assert.True(data.isDead);
@@ -331,6 +352,39 @@ namespace fs.Tests
 			Frames(75);
 			Assert.InRange(data.surroundTemperature, -5f, -0.1f);
 			Frames(100);
+			Assert.Equal(-5f, data.surroundTemperature);
+		}
+
+		[Fact]
+		public void ABuildingShelters()
+		{
+			LoadGameData();
+			Player player = PlayerWorld.Create();
+			PlayerData data = player.playerData;
+
+			// A building with one floor whose area keeps 4 degrees of the cold out.
+			GameObject house = new GameObject("house");
+			house.SetActive(false);
+			BuildingFloor floor = Add<BuildingFloor>(house, "floor");
+			floor.m_level = 0;
+			BuildingFloorArea area = Add<BuildingFloorArea>(floor.gameObject, "area");
+			area.gameObject.AddComponent<BoxCollider>().size = new Vector3(8f, 3f, 8f);
+			area.m_relatedObject = floor;
+			area.m_temperatureBonus = 4f;
+			floor.m_areas.Add(area);
+			house.AddComponent<Building>().m_floors.Add(new Building.Floor { floor = floor });
+			house.SetActive(true);
+			Frames(2);
+
+			// Walking in, the area's trigger meets the player.
+			area.SendMessage("OnTriggerEnter", player.collider);
+			Frames(2);
+			Assert.Equal(floor, player.floor);
+			Assert.Equal(-5f + 4f, data.surroundTemperature);
+
+			area.SendMessage("OnTriggerExit", player.collider);
+			Frames(2);
+			Assert.Null(player.floor);
 			Assert.Equal(-5f, data.surroundTemperature);
 		}
 	}

@@ -19,8 +19,12 @@ namespace fs.Tests
 		public static void CreateScene()
 		{
 			EngineHost.SetPrefab(Consts.P_MINIMAP, new GameObject("minimap"));
+			// The managers of the first scene that stay for the world.
 			GameObject core = new GameObject("_Core");
 			core.AddComponent<InputManager>();
+			core.AddComponent<VideoManager>();
+			core.AddComponent<AudioReverbFilter>();
+			core.AddComponent<AudioManager>();
 			core.AddComponent<CoreManager>();
 
 			GameObject scene = new GameObject("_Scene");
@@ -28,21 +32,28 @@ namespace fs.Tests
 			scene.AddComponent<NoiseManager>();
 			scene.AddComponent<FootStepManager>();
 
-			WeatherManager weather = new GameObject("_Weather").AddComponent<WeatherManager>();
-			weather.m_sun = new GameObject("sun").AddComponent<Light>();
-			weather.m_snowSystem = weather.gameObject.AddComponent<ParticleSystem>();
-			weather.m_windLightSource = weather.gameObject.AddComponent<AudioSource>();
-			weather.m_windMediumSource = weather.gameObject.AddComponent<AudioSource>();
-			weather.m_windHighSource = weather.gameObject.AddComponent<AudioSource>();
+			GameObject weatherObject = new GameObject("_Weather");
+			weatherObject.SetActive(false);
+			WeatherManager weather = weatherObject.AddComponent<WeatherManager>();
+			weather.m_sun = Child(weatherObject, "sun").AddComponent<Light>();
+			weather.m_snowSystem = weatherObject.AddComponent<ParticleSystem>();
+			weather.m_windLightSource = weatherObject.AddComponent<AudioSource>();
+			weather.m_windMediumSource = weatherObject.AddComponent<AudioSource>();
+			weather.m_windHighSource = weatherObject.AddComponent<AudioSource>();
+			weatherObject.SetActive(true);
 
 			GameObject cam = new GameObject("_Camera") { tag = "MainCamera" };
+			cam.SetActive(false);
 			cam.AddComponent<Camera>();
+			cam.AddComponent<UnityStandardAssets.ImageEffects.Antialiasing>();
+			cam.AddComponent<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientObscurance>();
 			cam.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+			cam.AddComponent<HeightDepthOfField>();
 			cam.AddComponent<FrostEffect>();
 			cam.AddComponent<HearingEffect>();
-			cam.SetActive(false);
+			cam.AddComponent<BloodVignetteEffect>();
 			PlayerCamera pc = cam.AddComponent<PlayerCamera>();
-			pc.m_hearingCamera = new GameObject("hearing").AddComponent<Camera>();
+			pc.m_hearingCamera = Child(cam, "hearing").AddComponent<Camera>();
 			pc.m_frostEffectCurve = AnimationCurve.Linear(0f, 0f, 1f, 1f);
 			cam.SetActive(true);
 
