@@ -70,6 +70,7 @@ namespace UnityEngine
 		{
 			string key = type.FullName + ":" + path;
 			if (s_cache.TryGetValue(key, out var hit) && hit) return hit;
+			if (EngineHost.s_prefabs.TryGetValue(path, out var pf)) return type.IsAssignableFrom(typeof(GameObject)) ? pf : typeof(Component).IsAssignableFrom(type) ? pf.GetComponent(type) : null;
 			var dir = Path.GetDirectoryName(Path.Combine(EngineHost.resourcesPath, path));
 			if (!Directory.Exists(dir)) return null;
 			var stem = Path.GetFileName(path);

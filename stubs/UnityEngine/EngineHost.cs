@@ -19,6 +19,7 @@ namespace UnityEngine
 		internal static readonly HashSet<string> s_buttons = new HashSet<string>(), s_buttonsPrev = new HashSet<string>();
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		internal static readonly List<AsyncOperation> s_levelLoads = new List<AsyncOperation>();
+		internal static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
 		internal static int s_phase;
 		static float s_fixedAccumulator;
 		static bool s_quitSent;
@@ -37,6 +38,9 @@ namespace UnityEngine
 		public static void SetButton(string name, bool down) { if (down) s_buttons.Add(name); else s_buttons.Remove(name); }
 		public static void SetAxis(string name, float value) => s_axes[name] = value;
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
+
+		// Puts a prefab into the assets at a Resources path; it leaves the scene (build it inactive to keep its Awake from running), its copies are active.
+		public static void SetPrefab(string path, GameObject prefab) { prefab.SetActive(false); prefab.m_kept = true; s_prefabs[path] = prefab; }
 
 		public static void RunFrames(int n) { for (int i = 0; i < n && !quitRequested; i++) RunFrame(); }
 		public static void RunFrame()
@@ -86,7 +90,7 @@ namespace UnityEngine
 		public static void Reset()
 		{
 			foreach (var go in s_objects.ToArray()) if (go.transform.parent is null) DestroyNow(go);
-			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_levelLoads.Clear();
+			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_levelLoads.Clear(); s_prefabs.Clear();
 			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
 			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
@@ -256,6 +260,7 @@ namespace UnityEngine
 			var map = new Dictionary<object, object>(ReferenceEqualityComparer.Instance);
 			var root = CloneTree(go, map);
 			root.name = go.name + "(Clone)";
+			if (s_prefabs.ContainsValue(go)) root.m_active = true;
 			foreach (var pair in map.ToArray())
 				if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, map);
 			var t = root.transform;
