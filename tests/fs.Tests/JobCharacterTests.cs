@@ -387,5 +387,22 @@ namespace fs.Tests
 			Assert.Null(player.floor);
 			Assert.Equal(-5f, data.surroundTemperature);
 		}
+
+		[Fact]
+		public void OnHardBlowsHitHarderAndLessIsCarried()
+		{
+			LoadGameData();
+			PlayerWorld.CreateScene();
+			EngineHost.RunFrame();
+			// The game is started on Hard; the player keeps the difficulty it was made with.
+			Game.difficulty = Difficulty.Hard;
+			Player player = PlayerWorld.SpawnPlayer();
+			Game.difficulty = Difficulty.Easy;
+			PlayerData data = player.playerData;
+
+			player.OnHit(new HitData { type = HitType.Direct, damageData = new DamageData { damage = 20f } });
+			Assert.Equal(100f - 26f, data.health, 3);
+			Assert.Equal(25000 / 2, data.carriedWeight);
+		}
 	}
 }
