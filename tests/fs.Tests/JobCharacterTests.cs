@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,7 +7,7 @@ namespace fs.Tests
 {
 	public class JobCharacterTests : GameTest
 	{
-		readonly System.Collections.Generic.List<string> m_exceptions = new System.Collections.Generic.List<string>();
+		readonly List<string> m_exceptions = new List<string>();
 		readonly Application.LogCallback m_onLog;
 
 		public JobCharacterTests()
@@ -22,6 +23,7 @@ namespace fs.Tests
 			base.Dispose();
 			Assert.Empty(m_exceptions);
 		}
+
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
@@ -123,8 +125,8 @@ namespace fs.Tests
 			Assert.InRange((1f - data.dehydration) / (1f - data.hunger), 1.9f, 2.1f);
 			Assert.True(data.fatigue < 1f);
 
-			// The weather is colder than -5, so the surroundings count -5 and the body cools.
-			Assert.True(WeatherManager.temperature <= -5f || data.surroundTemperature == -5f);
+			// Outdoors the surroundings count no warmer than -5, and the body cools.
+			Assert.Equal(Mathf.Min(WeatherManager.temperature, -5f), data.surroundTemperature);
 			Assert.True(data.temperatureMultiplier < 0f);
 			Assert.True(data.temperature < 1f);
 
@@ -204,7 +206,8 @@ namespace fs.Tests
 			player.SendMessage("OnFootStep", 1);
 			Assert.NotNull(player.m_footStepsAudioSource.clip);
 
-			// Stopping and crouching quietens the steps; a jump costs 5 stamina.
+			// Slowing down and crouching quietens the steps (the controller leaves Sprint for
+			// Crouch); a jump costs 5 stamina.
 			EngineHost.SetKey(KeyCode.LeftShift, false);
 			animator.Play("Crouch", 1);
 			player.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 1f);
