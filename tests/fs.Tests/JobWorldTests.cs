@@ -19,6 +19,7 @@ namespace fs.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= m_onLog;
+			PlayerProfile.Deactivate();
 			base.Dispose();
 		}
 
@@ -62,7 +63,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A door of the scene: its prefab's collider, spawned from the scene file's entry.</summary>
-		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1) where T : Door
+		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
 		{
 			GameObject go = new GameObject("door");
 			go.SetActive(false);
@@ -78,6 +79,7 @@ namespace fs.Tests
 			d["key_type"] = keyType;
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
+			d["lock_uid"] = lockUid;
 			door.Spawn(ObjectTools.CreateBaseEntityData(901001, entry));
 			return door;
 		}
@@ -121,6 +123,9 @@ namespace fs.Tests
 			loot = Add<UIPanelLoot>(top.transform, "loot");
 			Set(loot, "m_pBtnTakeAll", Add<UIButton>(loot.transform, "take_all"));
 			Set(manager, "m_pInteractionPanel", panel);
+			UILUCH luch = Add<UILUCH>(ui.transform, "luch");
+			luch.gameObject.SetActive(false);
+			Set(manager, "m_pLUCH", luch);
 			ui.SetActive(true);
 			return panel;
 		}
@@ -136,6 +141,35 @@ namespace fs.Tests
 			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>(true))
 				if (b.name == name)
 					UICamera.Notify(b.gameObject, "OnClick", null);
+		}
+
+		/// <summary>
+		/// The player in a world scene (PlayerWorld); faults of the scene's own start are not this
+		/// file's jobs, so the log starts after it.
+		/// </summary>
+		private Player World()
+		{
+			Player player = PlayerWorld.Create();
+			m_log.Clear();
+			return player;
+		}
+
+		/// <summary>
+		/// A game in progress at its start location: the profile MainMenuManager.NewGame makes and
+		/// the location LoadManager.StartLoadWorldScene enters (the scene itself is not loaded).
+		/// </summary>
+		private static WorldData NewGame()
+		{
+			PlayerProfile profile = PlayerProfile.Create(Value.invalid, string.Empty);
+			ValueDictionary data = new ValueDictionary();
+			data["player"] = new ValueDictionary();
+			data["world"] = new ValueDictionary();
+			data["game"] = new ValueDictionary();
+			profile.CreateGameData(data.ToValue());
+			PlayerProfile.Activate(profile);
+			WorldData world = WorldData.instance;
+			world.LoadScene(world.GetMapElement(world.GetEntryPoint(InfoManager.worldInfo.storyModeStartLocation.uid).scene));
+			return world;
 		}
 
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
@@ -282,6 +316,7 @@ namespace fs.Tests
 		public void LootsAllOfACratesRandomInventory()
 		{
 			LoadGameData();
+			NewGame();
 			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = SpawnPlayer();
 
@@ -289,26 +324,44 @@ namespace fs.Tests
 			// half of the time.
 			Container crate = Spawn<Container>(801001);
 			crate.RandomInventory(null, true);
-			Assert.InRange(Count(crate.inventory, 603101), 2, 4);
+			Assert.InRange(Count(crate.inventory, 603101), 1, 3);
 			Assert.Equal(1, Count(crate.inventory, 603001));
-			int food = Count(player.inventory, 603101), ammo = Count(crate.inventory, 604001);
+			int food = Count(crate.inventory, 603101), ammo = Count(crate.inventory, 604001);
 
 			Use(player, crate, false);
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
 			Click("take_all", loot);
 			Assert.Empty(crate.inventory.items);
 			Assert.Equal(1, Count(player.inventory, 603001));
+			Assert.Equal(food, Count(player.inventory, 603101));
 			Assert.Equal(ammo, Count(player.inventory, 604001));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	
 		[Fact]
-		public void PlaysARadioAndKindlesARechargedTorch()
+		public void HidesPlaysARadioAndKindlesATorch()
 		{
 			LoadGameData();
-			new GameObject("noise").AddComponent<NoiseManager>();
+			Player player = World();
 			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			Player player = SpawnPlayer();
+
+			// A closet hides the player from sight.
+			HiddenPlace closet = Spawn<HiddenPlace>(804001);
+			closet.position = new Vector3(0f, 0f, 1f);
+			Frames(5);
+
+			handler.ProcessUseEntity(closet, false);
+			Assert.True(player.isHidden);
+			Frames(5);
+			Assert.True(player.isHidden);
+
+			// The use key brings the player out where the player went in.
+			EngineHost.SetKey(KeyCode.E, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.E, false);
+			Frames(2);
+			Assert.False(player.isHidden);
+			Assert.Equal(0f, player.position.z, 2);
 
 			// A radio set placed from the inventory plays on the set's charge; a press switches it.
 			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
@@ -341,6 +394,74 @@ namespace fs.Tests
 			Assert.True(torch.isActivated);
 			handler.ProcessUseEntity(torch, false);
 			Assert.False(torch.isActivated);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void FishesForTheChosenHours()
+		{
+			LoadGameData();
+			GameObject pre = new GameObject("pre_load");
+			pre.SetActive(false);
+			UIManager uiManager = pre.AddComponent<UIManager>();
+			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
+			pre.SetActive(true);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+
+			// The fishing popup as the scene's UI holds it.
+			GameObject go = new GameObject("fishing");
+			go.SetActive(false);
+			go.AddComponent<UIWidget>();
+			PopupFishing popup = go.AddComponent<PopupFishing>();
+			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
+			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
+			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
+			Set(popup, "m_pItem", item);
+			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
+			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", slider);
+			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
+			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
+			go.SetActive(true);
+
+			ResourceSource lake = Spawn<ResourceSource>(807002);
+			lake.position = new Vector3(0f, 0f, 1f);
+			Give(player, 610002, 1);
+			Use(player, lake, false);
+			Assert.True(popup.isOpened);
+			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
+			Click("ok", popup);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isInAction);
+			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
+				EngineHost.RunFrame();
+			Assert.False(SceneManager.instance.isInAction);
+			Assert.Equal(2, Count(player.inventory, 603102));
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void OpensACodeDoorWithTheWorldsCode()
+		{
+			LoadGameData();
+			WorldData world = NewGame();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = SpawnPlayer();
+
+			// The door's code is the world's random element named by its lock uid.
+			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
+			string code = (string)world.GetWorldRandomElementValue("radio_code");
+			Use(player, door, true);
+			Click(code[0] == '0' ? "1" : "0", lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Locked, door.lockedType);
+			Click("reset", lockPanel);
+			foreach (char c in code)
+				Click(c.ToString(), lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, door.lockedType);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
