@@ -172,6 +172,45 @@ namespace fs.Tests
 			return world;
 		}
 
+		/// <summary>
+		/// A world object as its prefab holds it: a body and an aim trigger for the player's cursor.
+		/// </summary>
+		private static T Aimable<T>(int id, Vector3 position) where T : Entity
+		{
+			GameObject go = new GameObject(id.ToString()) { layer = LayerMask.NameToLayer("Entity") };
+			go.SetActive(false);
+			go.transform.position = position;
+			BoxCollider body = go.AddComponent<BoxCollider>();
+			body.center = Vector3.up;
+			body.size = new Vector3(0.5f, 2f, 0.5f);
+			T e = go.AddComponent<T>();
+			GameObject aim = new GameObject("aim") { layer = LayerMask.NameToLayer("Aim") };
+			aim.transform.SetParent(go.transform, false);
+			BoxCollider box = aim.AddComponent<BoxCollider>();
+			box.center = body.center;
+			box.size = body.size;
+			aim.AddComponent<AimTrigger>().m_relatedObject = e;
+			go.SetActive(true);
+			e.Spawn(ObjectTools.CreateBaseEntityData(id));
+			return e;
+		}
+
+		/// <summary>The cursor on an object, a frame for the player to aim at it.</summary>
+		private static void PointAt(Entity e)
+		{
+			EngineHost.mousePosition = PlayerCamera.instance.camera.WorldToScreenPoint(e.center);
+			Frames(2);
+		}
+
+		/// <summary>The use key held for more than a second (a long use) and released.</summary>
+		private static void HoldUse()
+		{
+			EngineHost.SetKey(KeyCode.E, true);
+			Frames(60);
+			EngineHost.SetKey(KeyCode.E, false);
+			Frames(1);
+		}
+
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
 		private static void Frames(int n)
 		{
@@ -194,31 +233,6 @@ namespace fs.Tests
 
 		#endregion
 
-		[Fact]
-		public void GathersByHandAndDigsSnowWithASpade()
-		{
-			LoadGameData();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			Player player = SpawnPlayer();
-
-			// Brushwood is gathered by hand on the held use: three in stock, each unit with one more
-			// for Ingvar's gathering skill.
-			ResourceSource brushwood = Spawn<ResourceSource>(807004);
-			for (int i = 0; i < 4; i++)
-				handler.ProcessUseEntity(brushwood, true);
-			Assert.Equal(6, Count(player.inventory, 610004));
-			Assert.False(brushwood.canUse);
-
-			// The snowdrift needs a spade in the inventory.
-			ResourceSource snow = Spawn<ResourceSource>(807003);
-			handler.ProcessUseEntity(snow, true);
-			Assert.Equal(0, Count(player.inventory, 603239));
-			Give(player, 610003, 1);
-			handler.ProcessUseEntity(snow, true);
-			Assert.Equal(2, Count(player.inventory, 603239));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-	
 		[Fact]
 		public void OpensClosesAndBreaksADoor()
 		{
@@ -462,6 +476,63 @@ namespace fs.Tests
 				Click(c.ToString(), lockPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Unlocked, door.lockedType);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void GathersByHandChopsWoodAndDigsSnow()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+			GameObject axe = new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
+			EngineHost.SetPrefab("items/axe", axe);
+			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
+			GameObject pools = new GameObject("pools");
+			pools.SetActive(false);
+			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
+			pools.SetActive(true);
+
+			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
+			// for Ingvar's gathering skill.
+			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
+			PointAt(brushwood);
+			Assert.Same(brushwood, player.aimTarget);
+			for (int i = 0; i < 3; i++)
+				HoldUse();
+			Assert.Equal(6, Count(player.inventory, 610004));
+			Assert.False(brushwood.canUse);
+			ObjectTools.DespawnBaseEntity(brushwood);
+
+			// The snowdrift needs a spade in the inventory.
+			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
+			PointAt(snow);
+			HoldUse();
+			Assert.Equal(0, Count(player.inventory, 603239));
+			Give(player, 610003, 1);
+			HoldUse();
+			Assert.Equal(2, Count(player.inventory, 603239));
+			ObjectTools.DespawnBaseEntity(snow);
+
+			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
+			InventoryItem item = Give(player, 601002, 1);
+			Assert.True(player.EquipSlot(player.weapon1Slot, item));
+			EngineHost.SetKey(KeyCode.Alpha1, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.Alpha1, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
+			PointAt(tree);
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			player.gameObject.SendMessage("OnAttack", 1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(2);
+			Assert.Equal(8, Count(player.inventory, 610004));
+			Assert.Equal(4, tree.resourceQuantity);
+			Assert.Equal(99, item.resource);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
