@@ -126,6 +126,7 @@ namespace fs.Tests
 			UILUCH luch = Add<UILUCH>(ui.transform, "luch");
 			luch.gameObject.SetActive(false);
 			Set(manager, "m_pLUCH", luch);
+			Add<VirtualCursor>(ui.transform, "cursor");
 			ui.SetActive(true);
 			return panel;
 		}
@@ -175,9 +176,14 @@ namespace fs.Tests
 		/// <summary>
 		/// A world object as its prefab holds it: a body and an aim trigger for the player's cursor.
 		/// </summary>
-		private static T Aimable<T>(int id, Vector3 position) where T : Entity
+		private static T Aimable<T>(int id, Vector3 position, System.Action<T> prefab = null) where T : Entity
 		{
-			GameObject go = new GameObject(id.ToString()) { layer = LayerMask.NameToLayer("Entity") };
+			return Aimable(ObjectTools.CreateBaseEntityData(id), position, prefab);
+		}
+
+		private static T Aimable<T>(BaseEntityData data, Vector3 position, System.Action<T> prefab = null) where T : Entity
+		{
+			GameObject go = new GameObject(data.baseEntityInfo.name) { layer = LayerMask.NameToLayer("Entity") };
 			go.SetActive(false);
 			go.transform.position = position;
 			BoxCollider body = go.AddComponent<BoxCollider>();
@@ -190,8 +196,10 @@ namespace fs.Tests
 			box.center = body.center;
 			box.size = body.size;
 			aim.AddComponent<AimTrigger>().m_relatedObject = e;
+			if (prefab != null)
+				prefab(e);
 			go.SetActive(true);
-			e.Spawn(ObjectTools.CreateBaseEntityData(id));
+			e.Spawn(data);
 			return e;
 		}
 
@@ -200,6 +208,15 @@ namespace fs.Tests
 		{
 			EngineHost.mousePosition = PlayerCamera.instance.camera.WorldToScreenPoint(e.center);
 			Frames(2);
+		}
+
+		/// <summary>The use key pressed and released (a short use).</summary>
+		private static void PressUse()
+		{
+			EngineHost.SetKey(KeyCode.E, true);
+			Frames(1);
+			EngineHost.SetKey(KeyCode.E, false);
+			Frames(1);
 		}
 
 		/// <summary>The use key held for more than a second (a long use) and released.</summary>
@@ -356,61 +373,58 @@ namespace fs.Tests
 		public void HidesPlaysARadioAndKindlesATorch()
 		{
 			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
-			// A closet hides the player from sight.
-			HiddenPlace closet = Spawn<HiddenPlace>(804001);
-			closet.position = new Vector3(0f, 0f, 1f);
-			Frames(5);
-
-			handler.ProcessUseEntity(closet, false);
+			// A closet hides the player; the use key brings the player out where the player went in.
+			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
+			PointAt(closet);
+			PressUse();
 			Assert.True(player.isHidden);
 			Frames(5);
 			Assert.True(player.isHidden);
-
-			// The use key brings the player out where the player went in.
-			EngineHost.SetKey(KeyCode.E, true);
-			Frames(2);
-			EngineHost.SetKey(KeyCode.E, false);
-			Frames(2);
+			PressUse();
 			Assert.False(player.isHidden);
 			Assert.Equal(0f, player.position.z, 2);
+			ObjectTools.DespawnBaseEntity(closet);
 
 			// A radio set placed from the inventory plays on the set's charge; a press switches it.
 			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
-			GameObject go = new GameObject("radio");
-			go.AddComponent<AudioSource>();
-			Radio radio = go.AddComponent<Radio>();
-			radio.Spawn(set.CreateOnUseData());
+			Radio radio = Aimable<Radio>(set.CreateOnUseData(), new Vector3(0f, 0f, 1f), r => r.gameObject.AddComponent<AudioSource>());
 			Assert.Equal(15f, radio.noiseDistance);
-			handler.ProcessUseEntity(radio, false);
+			PointAt(radio);
+			PressUse();
 			Assert.False(radio.isActivated);
 			Assert.Equal(0f, radio.noiseDistance);
-			handler.ProcessUseEntity(radio, false);
+			PressUse();
 			Assert.True(radio.isActivated);
+			ObjectTools.DespawnBaseEntity(radio);
 
-			// A burnt-out torch of the scene takes firewood, then kindles.
-			go = new GameObject("torch");
-			go.SetActive(false);
-			go.AddComponent<AudioSource>();
-			LightSource torch = go.AddComponent<LightSource>();
-			torch.m_light = new GameObject("light").AddComponent<Light>();
-			go.SetActive(true);
+			// A burnt-out torch of the scene takes firewood, then kindles and burns.
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(808001).Serialize().ToDictionary();
 			entry["light_source"].ToDictionary()["resource"] = 0f;
-			torch.Spawn(ObjectTools.CreateBaseEntityData(808001, entry));
+			LightSource torch = Aimable<LightSource>(ObjectTools.CreateBaseEntityData(808001, entry), new Vector3(0f, 0f, 1f), t =>
+			{
+				t.gameObject.AddComponent<AudioSource>();
+				t.m_light = new GameObject("light").AddComponent<Light>();
+				t.m_lightYPosition = t.m_lightRange = t.m_lightIntensity = t.m_lightShadowStrength = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+				t.m_lightColor = new Gradient();
+			});
 			Assert.False(torch.canUse);
 			InventoryItem wood = Give(player, 610004, 2);
 			Assert.True(torch.Recharge(wood, 1));
 			Assert.Equal(1, Count(player.inventory, 610004));
-			handler.ProcessUseEntity(torch, false);
+			PointAt(torch);
+			PressUse();
 			Assert.True(torch.isActivated);
-			handler.ProcessUseEntity(torch, false);
+			Frames(5);
+			Assert.True(torch.m_light.enabled);
+			PressUse();
 			Assert.False(torch.isActivated);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
 		[Fact]
 		public void FishesForTheChosenHours()
 		{
