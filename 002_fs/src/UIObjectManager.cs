@@ -221,7 +221,7 @@ namespace fs
 
             // When the modal is later hidden, OnUIObjVisibilityChange hands modality back to a
             // modal ancestor or clears it.
-            ConnectSignal(UIObject.ON_VISIBILITY_CHANGE, uio, OnUIObjVisibilityChange);
+            uio.ConnectSignal(UIObject.ON_VISIBILITY_CHANGE, this, OnUIObjVisibilityChange);
             m_pModalBlocker.transform.parent = uio.panel.transform;
 
             if (!m_pModalBlocker.gameObject.activeSelf)
@@ -388,7 +388,7 @@ namespace fs
         Value OnUIObjVisibilityChange(CoreObject sender, int signal, params Value[] data)
         {
             // Anything other than exactly one data value is ignored.
-            if (sender == null || !(sender is UIObject) || signal == UIObject.ON_VISIBILITY_CHANGE || data.Length != 1)
+            if (sender == null || !(sender is UIObject) || signal != UIObject.ON_VISIBILITY_CHANGE || data.Length != 1)
                 return false;
 
             bool state = data[0].ToBool();
@@ -397,7 +397,7 @@ namespace fs
                 return false;
 
             UIObject uio = (sender as UIObject);
-            DisconnectSignal(UIObject.ON_VISIBILITY_CHANGE, uio);
+            uio.DisconnectSignal(UIObject.ON_VISIBILITY_CHANGE, this);
 
             uio = uio.parent;
             while (uio != null)

@@ -124,20 +124,22 @@ namespace fs
             if (m_pOpened)
                 return;
 
-            base.Open();
-
+            // Modal before base.Open shows the window: isModal cannot change on a visible window.
             ShowModal();
+
+            base.Open();
 
             UIManager.gamepadHint.Show(Tr.T("control.hint_dialog"));
         }
 
         /// <summary>
-        /// Links are dropped and state cleared before base.Close so a later StartDialog begins from
-        /// nothing.
+        /// The links StartDialog made are dropped and state cleared before base.Close so a later
+        /// StartDialog begins from nothing; the window's own links (UI and input managers) stay.
         /// </summary>
         public override void Close()
         {
-            DestroyLinks();
+            ReleaseLink(m_pCurrentNPC);
+            ReleaseLink(Player.instance);
 
             m_pCurrentNPC = null;
             m_pCurrentDialog = null;
