@@ -198,8 +198,6 @@ namespace fs
 			FinishAttack();
 
 			m_pAction			= ActionType.Idle;
-			// The last action time is set to 0 here, not to its starting value of -100.
-			m_pLastActionTime	= 0f;
 		}
 
 		protected void	FinishAttack()

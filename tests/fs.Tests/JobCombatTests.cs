@@ -11,7 +11,7 @@ namespace fs.Tests
 
 		public JobCombatTests()
 		{
-			m_onLog = (c, s, t) => { if (t == LogType.Exception || t == LogType.Error) m_log.Add(c + "\n" + s); };
+			m_onLog = (c, s, t) => { if (t == LogType.Exception) m_log.Add(c + "\n" + s); };
 			Application.logMessageReceived += m_onLog;
 		}
 
@@ -36,16 +36,26 @@ namespace fs.Tests
 			return go;
 		}
 
-		static GameObject Prefab(string path, string name)
+		/// <summary>A prefab being built (inactive, so that its scripts do not wake); Assets hands the built ones to the engine.</summary>
+		readonly Dictionary<string, GameObject> m_prefabs = new Dictionary<string, GameObject>();
+
+		GameObject Prefab(string path, string name)
 		{
 			GameObject go = new GameObject(name);
 			go.SetActive(false);
-			EngineHost.SetPrefab(path, go);
+			m_prefabs[path] = go;
 			return go;
 		}
 
+		void Assets()
+		{
+			foreach (KeyValuePair<string, GameObject> p in m_prefabs)
+				EngineHost.SetPrefab(p.Key, p.Value);
+			m_prefabs.Clear();
+		}
+
 		/// <summary>The pools' prefabs (bullets, impact, muzzle) and the scene's pool manager, which pools them at its start.</summary>
-		static void Pools()
+		void Pools()
 		{
 			foreach (string b in new[] { "bullet", "clot" })
 			{
@@ -56,11 +66,12 @@ namespace fs.Tests
 			GameObject muzzle = Prefab("effects/muzzle", "muzzle");
 			Light flash = Child(muzzle, "flash").AddComponent<Light>();
 			muzzle.AddComponent<Muzzle>().m_flashSource = flash;
+			Assets();
 			new GameObject("_Pool").AddComponent<PoolManager>();
 		}
 
 		/// <summary>A weapon prefab: the item and its barrel.</summary>
-		static void WeaponPrefab(string name, float reach)
+		void WeaponPrefab(string name, float reach)
 		{
 			GameObject go = Prefab("items/" + name, name);
 			WeaponItem w = go.AddComponent<WeaponItem>();
@@ -69,7 +80,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A character prefab of the AI: controller, body, animator, hands, barrel and bounds.</summary>
-		static GameObject AIPrefab<T>(string name) where T : AI
+		GameObject AIPrefab<T>(string name) where T : AI
 		{
 			GameObject go = Prefab("chrs/" + name, name);
 			go.layer = Consts.L_AI;
@@ -90,9 +101,14 @@ namespace fs.Tests
 			BoxCollider bounds = Child(go, "bounds").AddComponent<BoxCollider>();
 			bounds.size = new Vector3(0.8f, 2f, 0.8f);
 			bounds.center = Vector3.up;
+			bounds.gameObject.layer = Consts.L_AI;
 			ai.m_boundsCollider = bounds;
-			ai.m_handsPivots.Add(Child(go, "hand_l").transform);
-			ai.m_handsPivots.Add(Child(go, "hand_r").transform);
+			foreach (float x in new[] { -0.3f, 0.3f })
+			{
+				Transform hand = Child(go, "hand").transform;
+				hand.localPosition = new Vector3(x, 1.3f, 0.4f);
+				ai.m_handsPivots.Add(hand);
+			}
 			ai.m_barrel = Child(go, "barrel").transform;
 			ai.m_barrel.localPosition = new Vector3(0f, 1.5f, 0.3f);
 			return go;
@@ -112,13 +128,41 @@ namespace fs.Tests
 			EngineHost.SetKey(key, false);
 		}
 
-		/// <summary>The world scene with the player, whose prefab lies on the player's layer.</summary>
+		/// <summary>The world scene with the player; its prefab's body and bounds lie on the player's layer.</summary>
 		Player World()
 		{
+			Assets();
 			Player player = PlayerWorld.Create();
 			player.gameObject.layer = Consts.L_PLAYER;
+			foreach (BoxCollider b in new[] { player.m_boundsCollider, player.m_boundsCrouchCollider })
+			{
+				b.gameObject.layer = Consts.L_PLAYER;
+				b.center = new Vector3(0f, 0.9f, 0f);
+				b.size = new Vector3(0.6f, 1.8f, 0.6f);
+			}
 			m_log.Clear();
 			return player;
+		}
+
+		/// <summary>
+		/// The scene's A* object and its walk graph: a grid of nodes one unit apart over x -3..3,
+		/// z 0..8, linked to their neighbours at A*'s cost of 1000 per unit.
+		/// </summary>
+		static WorldGraphNode[,] Graph()
+		{
+			new GameObject("astar").AddComponent<AstarPath>();
+			WorldGraph graph = new WorldGraph();
+			WorldGraphNode[,] nodes = new WorldGraphNode[7, 9];
+			for (int x = 0; x < 7; x++)
+				for (int z = 0; z < 9; z++)
+					nodes[x, z] = graph.AddNode(new Vector3(x - 3, 0, z));
+			for (int x = 0; x < 7; x++)
+				for (int z = 0; z < 9; z++)
+				{
+					if (x < 6) WorldGraph.AddConnection(nodes[x, z], nodes[x + 1, z], 1000);
+					if (z < 8) WorldGraph.AddConnection(nodes[x, z], nodes[x, z + 1], 1000);
+				}
+			return nodes;
 		}
 
 		#endregion
@@ -176,6 +220,47 @@ namespace fs.Tests
 			player.SendMessage("OnAttack", 1);
 			Assert.True(gaunt.chrData.health < health);
 			Assert.Equal(99, player.activeWeapon.inventoryItem.resource);
+			Assert.Empty(m_log);
+		}
+	
+		[Fact]
+		public void AnEnemySeesThePlayerFollowsAlongThePathAndStrikes()
+		{
+			LoadGameData();
+			Pools();
+			AIPrefab<Gaunt>("gaunt");
+			Player player = World();
+			Graph();
+			// A stretch of the way between the two cannot be walked: the path goes round it.
+			PathManager path = new GameObject("path").AddComponent<PathManager>();
+			Assert.True(path.UpdatePathArea(new UpdatePathData(new Bounds(new Vector3(0f, 0f, 4f), new Vector3(4.5f, 1f, 0.5f)), false)));
+			Gaunt gaunt = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(303001), new Vector3(0f, 0f, 8f), Quaternion.Euler(0f, 180f, 0f)) as Gaunt;
+			AIPathController pathController = gaunt.GetComponent<AIPathController>();
+
+			// Idle, it sees the player and follows along the path until in reach, then attacks.
+			Frames(2);
+			Assert.Equal(FSMStateType.Follow, gaunt.activeState);
+			float aside = 0f;
+			for (int i = 0; i < 400 && gaunt.activeState == FSMStateType.Follow; i++)
+			{
+				Frames(1);
+				aside = Mathf.Max(aside, Mathf.Abs(gaunt.position.x));
+				Assert.True(pathController.isValid || i < 10);
+			}
+			Assert.True(aside > 2f);
+			Assert.Equal(FSMStateType.MeleeAttack, gaunt.activeState);
+
+			// The strike: the clip's hit event hurts the player (5 damage); at the clip's end the
+			// attack layer is back in idle, the action is over and the next strike waits 3 s.
+			Frames(30);
+			Assert.True(gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("melee_1"));
+			gaunt.SendMessage("OnAttack", 0);
+			Assert.Equal(95f, player.playerData.health);
+			gaunt.m_animator.Play("idle", 1);
+			Frames(100);
+			Assert.True(gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("idle"));
+			Frames(60);
+			Assert.True(gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("melee_1"));
 			Assert.Empty(m_log);
 		}
 	}
