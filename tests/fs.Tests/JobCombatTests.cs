@@ -263,5 +263,36 @@ namespace fs.Tests
 			Assert.True(gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("melee_1"));
 			Assert.Empty(m_log);
 		}
+	
+		[Fact]
+		public void AShotIsHeardAndTheEnemyComesToSeeWhatItWas()
+		{
+			LoadGameData();
+			Pools();
+			WeaponPrefab("pistol", 0.5f);
+			AIPrefab<Gaunt>("gaunt");
+			Player player = World();
+			// The gaunt looks away, too far to feel the player near; the player aims away from it.
+			Gaunt gaunt = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(303001), new Vector3(0f, 0f, 12f), Quaternion.identity) as Gaunt;
+			EngineHost.mousePosition = PlayerCamera.instance.camera.WorldToScreenPoint(new Vector3(0f, 1f, -5f));
+			Assert.True(player.EquipSlot(player.playerData.weapon1Slot, Give(player, 601001)));
+			Give(player, 604001, 8);
+			Press(KeyCode.Alpha1);
+			player.SendMessage("OnChangeLayer");
+			player.SendMessage("OnChangeLayerEnd");
+			Frames(30);
+			Assert.NotEqual(FSMStateType.SeekNoise, gaunt.activeState);
+			Assert.NotEqual(FSMStateType.Follow, gaunt.activeState);
+
+			// The shot is heard 30 m round: the gaunt goes to seek the noise, and on the way it
+			// sees the player and follows.
+			Press(KeyCode.Mouse0);
+			Assert.Equal(FSMStateType.SeekNoise, gaunt.activeState);
+			float distance = Vector3.Distance(gaunt.position, player.position);
+			Frames(150);
+			Assert.Equal(FSMStateType.Follow, gaunt.activeState);
+			Assert.True(Vector3.Distance(gaunt.position, player.position) < distance - 2f);
+			Assert.Empty(m_log);
+		}
 	}
 }
