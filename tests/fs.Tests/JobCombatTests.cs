@@ -294,5 +294,39 @@ namespace fs.Tests
 			Assert.True(Vector3.Distance(gaunt.position, player.position) < distance - 2f);
 			Assert.Empty(m_log);
 		}
+	
+		[Fact]
+		public void TheScenesSpawnerPutsAnEnemyAtItsPoint()
+		{
+			LoadGameData();
+			AIPrefab<Gaunt>("gaunt");
+			World();
+			// The scene's spawner: one spawn point and the gaunt it holds (its health set by the
+			// spawner), spawned at every load of the scene.
+			GameObject go = new GameObject("spawner");
+			go.SetActive(false);
+			Spawn point = Child(go, "point").AddComponent<Spawn>();
+			point.transform.position = new Vector3(5f, 0f, 6f);
+			ObjectSpawner spawner = go.AddComponent<ObjectSpawner>();
+			spawner.m_spawnPoints.Add(new Spawner.SpawnItem(point));
+			spawner.m_items.Add(new ObjectSpawner.ObjectItem { id = 303001, randomInventory = false, overrideHealth = true, health = 50f });
+			spawner.m_spawnerType = Spawner.SpawnerType.Constantly;
+			go.SetActive(true);
+			Frames(1);
+
+			// The scene's load ends with the spawners' update.
+			SceneManager.instance.UpdatePeriodicallySpawners();
+			Frames(1);
+			Gaunt gaunt = Object.FindObjectOfType<Gaunt>();
+			Assert.NotNull(gaunt);
+			Assert.True(Vector3.Distance(new Vector3(5f, 0f, 6f), gaunt.position) < 0.1f);
+			Assert.Equal(50f, gaunt.chrData.health);
+			Assert.True(gaunt.IsEnemy(Player.instance));
+			Assert.False(gaunt.isSaveable);
+			Assert.Same(gaunt, SceneManager.instance.GetEntitiesBySpawner(spawner.uid, true)[0]);
+			// A spawner that removes itself is gone once it has spawned.
+			Assert.True(spawner == null);
+			Assert.Empty(m_log);
+		}
 	}
 }
