@@ -131,7 +131,7 @@ namespace fs
             if ((Control.isJoystick ? VirtualCursor.lastKey : UICamera.currentTouchID) != -1 || m_pRebindWindow == null || m_pRebindWindow.isOpened)
                 return;
 
-            Control.StartBinding(m_pActionName, m_pPrimary);
+            Control.StartBinding(m_pActionName, !m_pPrimary);
             // Each click switches slots, so repeated clicks alternate between primary and
             // secondary binding.
             m_pPrimary = !m_pPrimary;
