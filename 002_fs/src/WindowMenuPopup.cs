@@ -88,7 +88,6 @@ namespace fs
 
         /// <summary>
         /// Handlers are called once and then removed, so each Open needs a new subscription.
-        /// m_pState is never reset to false, so after one OK every later close also reports true.
         /// </summary>
         public override void Close()
         {
@@ -99,6 +98,7 @@ namespace fs
                 BoolClose(this, m_pState);
                 BoolClose = null;
             }
+            m_pState = false;
         }
 
         #region Properties
