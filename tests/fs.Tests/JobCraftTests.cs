@@ -79,10 +79,25 @@ namespace fs.Tests
 		}
 
 		/// <summary>
+		/// The program's first scene (its managers stay), with the game's data read behind the licence
+		/// check; the game's scene is built once it has loaded the main scene.
+		/// </summary>
+		private static void PreLoad()
+		{
+			GameObject managers = host.PreLoadScene.Create();
+			// The program's managers stay for the whole run, in the game's scenes too.
+			Object.DontDestroyOnLoad(managers);
+			typeof(InfoManager).GetMethod("Init", BindingFlags.Instance | BindingFlags.NonPublic).Invoke(managers.GetComponentInChildren<InfoManager>(), null);
+			for (int i = 0; i < 400 && (Application.loadedLevelName != "main" || LoadManager.instance.isLoading); i++)
+				EngineHost.RunFrame();
+			Assert.Equal("main", Application.loadedLevelName);
+		}
+
+		/// <summary>
 		/// The scene's UI: the manager, the LUCH screen (the inventory and the given right panel) and the
 		/// interaction side panel (the player's inventory list and the given top panel).
 		/// </summary>
-		private static void SceneUI(UILUCHPanel rightPanel, UIIPTopPanel topPanel)
+		private static void SceneUI(UILUCHPanel rightPanel, UIIPTopPanel topPanel, UIWindow popup = null)
 		{
 			GameObject ui = Root("ui");
 			UIRoot root = ui.AddComponent<UIRoot>();
@@ -126,6 +141,12 @@ namespace fs.Tests
 			Set(side, "m_pPlayerInventoryWindow", playerInventory);
 			Set(side, "m_pBtnExit", Add<UIButton>(side.transform, "exit"));
 
+			if (popup != null)
+			{
+				popup.transform.parent = ui.transform;
+				popup.gameObject.SetActive(true);
+			}
+
 			SceneUIManager manager = Set(ui.AddComponent<SceneUIManager>(), "m_pUIObjManager", objManager);
 			Set(manager, "m_pLUCH", luch);
 			Set(manager, "m_pInteractionPanel", side);
@@ -137,8 +158,6 @@ namespace fs.Tests
 		/// </summary>
 		private static Player SpawnPlayer()
 		{
-			new GameObject("core").AddComponent<CoreManager>();
-			new GameObject("ui_manager").AddComponent<UIManager>();
 			EngineHost.SetPrefab("core/minimap", Root("minimap"));
 			new GameObject("scene").AddComponent<SceneManager>();
 			WeatherManager weather = Curves(Root("weather").AddComponent<WeatherManager>());
@@ -149,26 +168,28 @@ namespace fs.Tests
 			GameObject camera = Root("camera");
 			camera.AddComponent<Camera>();
 			camera.AddComponent<UnityStandardAssets.ImageEffects.VignetteAndChromaticAberration>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.Antialiasing>();
+			camera.AddComponent<UnityStandardAssets.ImageEffects.ScreenSpaceAmbientObscurance>();
+			camera.AddComponent<HeightDepthOfField>();
 			camera.AddComponent<FrostEffect>();
 			Curves(camera.AddComponent<BloodVignetteEffect>());
 			camera.AddComponent<HearingEffect>();
 			Set(Curves(camera.AddComponent<PlayerCamera>()), "m_hearingCamera", Add<Camera>(camera.transform, "hearing"));
 			camera.SetActive(true);
 			weather.gameObject.SetActive(true);
-			Player player = Root("player").AddComponent<Player>();
-			player.gameObject.AddComponent<Animator>();
-			player.gameObject.AddComponent<Highlightable>();
-			Add<FallDetector>(player.transform, "fall_detector");
-			player.gameObject.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			return player;
+			GameObject prefab = Root("player");
+			prefab.AddComponent<Player>();
+			prefab.AddComponent<Animator>();
+			prefab.AddComponent<Highlightable>();
+			Add<FallDetector>(prefab.transform, "fall_detector");
+			PlayerData data = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			EngineHost.SetPrefab(data.baseEntityInfo.prefab, prefab);
+			return Player.Spawn(data, Vector3.zero, Quaternion.identity);
 		}
 
 		private static InventoryItem Give(Player player, int id, int quantity)
 		{
-			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
-			data.quantity = quantity;
-			return player.inventory.Add(data);
+			return Give(player.inventory, id, quantity);
 		}
 
 		private static Button Btn(Transform parent, string name)
@@ -207,7 +228,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A workbench of the scene, and the player's item chosen in the workbench panel's inventory list.</summary>
-		private static UIPanelWorkbench OpenWorkbench(Player player, InventoryItem item)
+		private static UIPanelWorkbench OpenWorkbench(InventoryItem item)
 		{
 			Workbench workbench = Root("workbench").AddComponent<Workbench>();
 			workbench.gameObject.SetActive(true);
@@ -253,12 +274,49 @@ namespace fs.Tests
 			return campfire;
 		}
 
+		/// <summary>
+		/// A new game (job 3) in its start location (job 5): the profile steps of MainMenuManager's new
+		/// game, its activation, and the scene the world load puts the player in.
+		/// </summary>
+		private static void EnterStartLocation()
+		{
+			PlayerProfile profile = PlayerProfile.Create(Value.invalid, "craft");
+			ValueDictionary data = new ValueDictionary();
+			data["player"] = new ValueDictionary();
+			data["world"] = new ValueDictionary();
+			data["game"] = new ValueDictionary();
+			profile.CreateGameData(data);
+			PlayerProfile.Activate(profile);
+			WorldData world = WorldData.instance;
+			Assert.True(world.LoadScene(world.GetMapElement(world.GetEntryPoint(InfoManager.worldInfo.storyModeStartLocation.uid).scene)));
+		}
+
+		/// <summary>
+		/// The prefabs of the cabin's construction site (its spawner makes the cabin where the site
+		/// stood) and of the cabin.
+		/// </summary>
+		private static void ConstructionPrefabs()
+		{
+			UnderConstructionObject site = Root("cabin_site").AddComponent<UnderConstructionObject>();
+			site.gameObject.AddComponent<BoxCollider>();
+			site.gameObject.AddComponent<Highlightable>();
+			site.m_phantomMaterial = new Material((Shader)null);
+			site.m_spawner = Add<ObjectSpawner>(site.transform, "spawner");
+			site.m_spawner.gameObject.AddComponent<Spawn>();
+			site.m_spawner.m_items.Add(new ObjectSpawner.ObjectItem { id = 904007 });
+			EngineHost.SetPrefab("constructions/cabin_site", site.gameObject);
+			GameObject cabin = Root("cabin");
+			cabin.AddComponent<BoxCollider>();
+			cabin.AddComponent<BuildingConstructionObject>();
+			EngineHost.SetPrefab("constructions/cabin", cabin);
+		}
+
 		#endregion
 
 		[Fact]
 		public void CraftsTheChosenAmountOfARecipe()
 		{
-			LoadGameData();
+			PreLoad();
 			GameObject prefabs = Root("prefabs");
 			UIRecipe recipePrefab = Add<UIRecipe>(prefabs.transform, "recipe");
 			Set(recipePrefab, "m_pLabelName", recipePrefab.gameObject.AddComponent<UILabel>());
@@ -311,7 +369,7 @@ namespace fs.Tests
 		[Fact]
 		public void RepairsAWornItemAtTheWorkbench()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelWorkbench panel = WorkbenchPanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
@@ -319,7 +377,7 @@ namespace fs.Tests
 			axe.data.resource = 40;
 			Give(player, 610005, 2);
 
-			Assert.Same(panel, OpenWorkbench(player, axe));
+			Assert.Same(panel, OpenWorkbench(axe));
 			Click(Child<Button>(panel, "repair").button);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
 			Assert.Equal(axe.maxResource, axe.resource);
@@ -330,14 +388,14 @@ namespace fs.Tests
 		[Fact]
 		public void UpgradesArmourAtTheWorkbench()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelWorkbench panel = WorkbenchPanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
 			InventoryItem jacket = Give(player, 605001, 1);
 			Give(player, 610005, 2);
 
-			OpenWorkbench(player, jacket);
+			OpenWorkbench(jacket);
 			Click(Child<Button>(panel, "upgrade_tab"));
 			EngineHost.RunFrame();
 			Click(Child<UIItemUpgradeData>(panel, "defence"));
@@ -352,7 +410,7 @@ namespace fs.Tests
 		[Fact]
 		public void LightsFuelsAndCooksAtACampfireAndWarmsThePlayer()
 		{
-			LoadGameData();
+			PreLoad();
 			UIPanelCampfire panel = CampfirePanel();
 			SceneUI(null, panel);
 			Player player = SpawnPlayer();
@@ -381,7 +439,227 @@ namespace fs.Tests
 			Assert.NotNull(campfire.outSlot.inventoryItem);
 			Click(Child<UIButton>(panel, "take"));
 			Assert.Equal(603103, player.inventory.Find(InfoManager.GetItemInfo(603103)).id);
+			Assert.Null(campfire.outSlot.inventoryItem);
+			Assert.Null(campfire.inventory.Find(InfoManager.GetItemInfo(603103)));
 			Assert.True((float)player.playerData.Serialize()["player"]["condition"]["otb"] > 0f);
+		}
+
+		[Fact]
+		public void RestsInABedForTheChosenHours()
+		{
+			PreLoad();
+			PopupRest popup = Add<PopupRest>(null, "rest");
+			UIFloatSlider hours = Add<UIFloatSlider>(popup.transform, "hours");
+			Set(hours, "m_pSlider", hours.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", hours);
+			UIButton rest = Add<UIButton>(popup.transform, "rest");
+			Set(popup, "m_pBtnRest", rest);
+			Set(popup, "m_pBtnCancel", Add<UIButton>(popup.transform, "cancel"));
+			SceneUI(null, null, popup);
+			Player player = SpawnPlayer();
+			RestingPlace bed = Root("bed").AddComponent<RestingPlace>();
+			bed.transform.position = player.position + Vector3.forward;
+			bed.gameObject.SetActive(true);
+			bed.Spawn(ObjectTools.CreateBaseEntityData(805001));
+			EngineHost.RunFrame();
+			// The world load sets the weather's clock going (LoadManager; this scene is built without it).
+			WeatherManager.instance.Prepare();
+
+			// Using the bed opens the popup; six hours (its default) are chosen.
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(bed, false));
+			Assert.True(popup.isOpened);
+			float gameTime = WeatherManager.gameTime;
+			Click(rest);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isResting);
+			for (int i = 0; i < 1000 && SceneManager.instance.isResting; i++)
+				EngineHost.RunFrame();
+
+			Assert.False(SceneManager.instance.isResting);
+			Assert.Equal(1f, CoreManager.logicTimeScale);
+			// The game's clock (in days) went on by the six hours.
+			Assert.InRange(WeatherManager.gameTime - gameTime, 0.25f, 0.26f);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void ChoosesTheCabinAndHoldsItsSiteToPlace()
+		{
+			PreLoad();
+			UIPanelBuilding building = Add<UIPanelBuilding>(null, "building");
+			GameObject prefabs = Root("prefabs");
+			UIBuildCategory category = Add<UIButton>(prefabs.transform, "category").gameObject.AddComponent<UIBuildCategory>();
+			UIBuilding row = Add<UIButton>(prefabs.transform, "building").gameObject.AddComponent<UIBuilding>();
+			Set(row, "m_pButton", row.GetComponent<UIButton>());
+			Set(row, "m_pLabelName", row.gameObject.AddComponent<UILabel>());
+			UIBuildIngredient ingredient = Add<UIBuildIngredient>(prefabs.transform, "ingredient");
+			Set(ingredient, "m_pLabelItemAmount", ingredient.gameObject.AddComponent<UILabel>());
+			Set(building, "m_pGridCategories", Add<UIGrid>(building.transform, "categories"));
+			Set(building, "m_pPrefabCategory", category);
+			Set(building, "m_pScrollView", building.gameObject.AddComponent<UIScrollView>());
+			Set(building, "m_pBuildingsList", Add<UIGrid>(building.transform, "buildings"));
+			Set(building, "m_pPrefabBuilding", row);
+			Set(building, "m_pBuildingIcon", Add<UITexture>(building.transform, "icon"));
+			Set(building, "m_pIngredientsTable", Add<UITable>(building.transform, "ingredients"));
+			Set(building, "m_pPrefabIngredient", ingredient);
+			UIButton build = Add<UIButton>(building.transform, "build");
+			Set(building, "m_pBuildButton", build);
+			SceneUI(building, null);
+			ConstructionPrefabs();
+			Player player = SpawnPlayer();
+			EnterStartLocation();
+			Give(player, 610004, 1);
+			EngineHost.RunFrame();
+			SceneUIManager.instance.OpenLuch("Inventory", "Building");
+			Assert.True(CoreManager.isPaused);
+
+			// The only category and its cabin are chosen; one of its two firewood is at hand.
+			Assert.Equal(1, UIBuilding.selected.constructionInfo.id);
+			Assert.Equal("1/2", building.GetComponentInChildren<UIBuildIngredient>().GetComponent<UILabel>().text);
+			Click(build);
+
+			// The screen closes and the game goes on, so the player can place the site.
+			Assert.False(UILUCH.instance.isOpened);
+			Assert.False(CoreManager.isPaused);
+			UnderConstructionObject phantom = player.GetComponentInChildren<UnderConstructionObject>();
+			Assert.Equal(903001, phantom.id);
+			Assert.True(phantom.isPhantom);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void BuildsUpASiteIntoTheCabinOrCancelsIt()
+		{
+			PreLoad();
+			SceneUI(null, null);
+			ConstructionPrefabs();
+			Player player = SpawnPlayer();
+			EnterStartLocation();
+			Give(player, 610004, 1);
+			ConstructionInfo cabin = InfoManager.GetConstruction(1);
+
+			// A placed site: the player's placing spawns and activates it.
+			UnderConstructionObject site = ObjectTools.SpawnBaseEntity(cabin.objectInfo, new Vector3(5f, 0f, 0f), Quaternion.identity) as UnderConstructionObject;
+			Assert.True(site.Activate(true));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(site, true));
+			Assert.Equal(0.5f, site.progress);
+			Give(player, 610004, 1);
+			SceneUIHandler.instance.ProcessUseEntity(site, true);
+			EngineHost.RunFrame();
+
+			Assert.True(site == null);
+			BuildingConstructionObject built = Object.FindObjectOfType<BuildingConstructionObject>();
+			Assert.Equal(904007, built.id);
+			Assert.Equal(new Vector3(5f, 0f, 0f), built.position);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
+
+			// A second site, half built, then cancelled: its firewood is dropped where it stood.
+			GameObject firewood = Root("firewood");
+			firewood.AddComponent<BoxCollider>();
+			firewood.AddComponent<MiscItem>();
+			EngineHost.SetPrefab("items/firewood", firewood);
+			Give(player, 610004, 1);
+			site = ObjectTools.SpawnBaseEntity(cabin.objectInfo, new Vector3(-5f, 0f, 0f), Quaternion.identity) as UnderConstructionObject;
+			site.Activate(true);
+			SceneUIHandler.instance.ProcessUseEntity(site, true);
+			Assert.True(site.CancelBuilding());
+			Assert.Empty(site.usedConstructionResources);
+			Item dropped = Object.FindObjectOfType<Item>();
+			Assert.Equal(610004, dropped.id);
+			Assert.InRange(Vector3.Distance(dropped.position, site.position), 0f, 2f);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		private static InventoryItem Give(Inventory inventory, int id, int quantity)
+		{
+			ItemData data = ObjectTools.CreateBaseEntityData(id) as ItemData;
+			data.quantity = quantity;
+			return inventory.Add(data);
+		}
+
+		[Fact]
+		public void CraftingRefusesWhatTheResourcesDoNotCoverAndSpendsNothing()
+		{
+			LoadGameData();
+			PlayerData player = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			CraftingRecipe kit = InfoManager.GetCraftingRecipe(1);
+			CraftingData data;
+			player.GetCraftingData(kit, out data);
+			Assert.False(data.isCraftable);
+
+			Give(player.inventory, 610004, 3);
+			player.GetCraftingData(kit, out data);
+			Assert.True(data.isCraftable);
+			List<ItemResource> used;
+			List<InventoryItem> crafted;
+			Assert.False(ItemTools.CraftItem(player.inventory, data, 2, out used, out crafted));
+			Assert.Empty(crafted);
+			Assert.Equal(3, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(603301)));
+		}
+
+		[Fact]
+		public void RepairAndUpgradeRefuseWithoutCostAndAnUpgradeOutlivesASave()
+		{
+			LoadGameData();
+			Inventory inventory = (ObjectTools.CreateBaseEntityData(101000) as PlayerData).inventory;
+			InventoryItem axe = Give(inventory, 601002, 1);
+			Assert.False(ItemTools.RepairItem(axe, inventory, 1));
+			axe.data.resource = 50;
+			Assert.False(ItemTools.RepairItem(axe, inventory, 1));
+			Assert.Equal(50, axe.resource);
+
+			Give(inventory, 610005, 2);
+			ArmorItemData jacket = ObjectTools.CreateBaseEntityData(605001) as ArmorItemData;
+			Assert.False(ItemTools.UpgradeItem(inventory.Add(jacket), "defence", inventory, 0));
+			Assert.Equal(2, inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+			Assert.Equal(0.1f, jacket.defence);
+
+			Assert.True(jacket.Upgrade("defence", inventory, 10));
+			ArmorItemData loaded = ObjectTools.CreateBaseEntityData(605001, jacket.Serialize()) as ArmorItemData;
+			Assert.Equal(0.15f, loaded.defence);
+			Assert.False(loaded.isUpgradable);
+			Assert.False(loaded.Upgrade("defence", inventory, 10));
+			Assert.Equal(1, inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
+		}
+
+		[Fact]
+		public void ASitesProgressOutlivesASaveAndItTakesOnlyWhatIsMissing()
+		{
+			LoadGameData();
+			Inventory inventory = (ObjectTools.CreateBaseEntityData(101000) as PlayerData).inventory;
+			UnderConstructionObjectData site = ObjectTools.CreateBaseEntityData(903001) as UnderConstructionObjectData;
+			Assert.False(site.BuildIteration(3, inventory).success);
+
+			Give(inventory, 610004, 1);
+			Assert.True(site.BuildIteration(3, inventory).success);
+			UnderConstructionObjectData loaded = ObjectTools.CreateBaseEntityData(903001, site.Serialize()) as UnderConstructionObjectData;
+			Assert.Equal(0.5f, loaded.progress);
+
+			Give(inventory, 610004, 3);
+			Assert.True(loaded.BuildIteration(3, inventory).constructed);
+			Assert.Equal(2, inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
+		}
+
+		[Fact]
+		public void ACampfireNeedsKindlingAndKeepsItsFireAndFoodInASave()
+		{
+			LoadGameData();
+			CampfireData fire = ObjectTools.CreateBaseEntityData(802001) as CampfireData;
+			PlayerData player = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			Assert.False(fire.Activate(true, player));
+			Assert.False(fire.isActivated);
+
+			Give(player.inventory, 610004, 1);
+			Assert.True(fire.Activate(true, player));
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
+			InventoryItem fish = Give(fire.inventory, 603102, 2);
+			fire.inSlot.Equip(fish);
+
+			CampfireData loaded = ObjectTools.CreateBaseEntityData(802001, fire.Serialize()) as CampfireData;
+			Assert.True(loaded.isActivated);
+			Assert.Equal(1, loaded.inventory.count);
+			Assert.Equal(fish.uid, loaded.inventory.Find(InfoManager.GetItemInfo(603102)).uid);
 		}
 	}
 }
