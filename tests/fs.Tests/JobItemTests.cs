@@ -4,7 +4,6 @@ using System.Reflection;
 using UnityEngine;
 using UnityStandardAssets.ImageEffects;
 using Xunit;
-using Xunit.Abstractions;
 
 namespace fs.Tests
 {
@@ -13,15 +12,11 @@ namespace fs.Tests
 	/// </summary>
 	public class JobItemTests : GameTest
 	{
-		readonly ITestOutputHelper m_out;
-		readonly System.IO.StringWriter m_log = new System.IO.StringWriter();
 		readonly List<string> m_faults = new List<string>();
 		readonly Application.LogCallback m_onLog;
 
-		public JobItemTests(ITestOutputHelper o)
+		public JobItemTests()
 		{
-			m_out = o;
-			Console.SetOut(m_log);
 			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_faults.Add(c + "\n" + st); };
 			Application.logMessageReceived += m_onLog;
 		}
@@ -29,13 +24,10 @@ namespace fs.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= m_onLog;
-			m_out.WriteLine(m_log.ToString());
+			// The LUCH screen pauses the game; the pause is static and outlives the test's world.
+			CoreManager.Resume();
 			base.Dispose();
 		}
-
-		// Prefabs are assets, not scene objects: they sit under an inactive holder, so they never wake,
-		// and Resources.Load hands them out by path as the engine would.
-		GameObject m_assets;
 
 		static void Set(object target, string field, object value)
 		{
@@ -60,32 +52,41 @@ namespace fs.Tests
 			return go;
 		}
 
-		GameObject Asset(string path, params Type[] components)
+		/// <summary>
+		/// A prefab at its resource path: kept inactive by the engine, so it never wakes itself.
+		/// </summary>
+		static GameObject Asset(string path, params Type[] components)
 		{
-			if (m_assets == null) { m_assets = new GameObject("assets"); m_assets.SetActive(false); }
 			GameObject go = new GameObject(path.Substring(path.LastIndexOf('/') + 1));
-			go.transform.parent = m_assets.transform;
+			EngineHost.SetPrefab(path, go);
 			foreach (Type t in components) go.AddComponent(t);
-			var cache = (Dictionary<string, UnityEngine.Object>)typeof(Resources).GetField("s_cache", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
-			cache["UnityEngine.Object:" + path] = go;
-			cache["UnityEngine.GameObject:" + path] = go;
-			cache["UnityEngine.Transform:" + path] = go.transform;
 			return go;
 		}
 
 		/// <summary>
 		/// The world scene's managers and the player, as the scene and the player's prefab hold them.
 		/// </summary>
-		Player World()
+		Player World(Action sceneUI = null)
 		{
 			LoadGameData();
-			Asset("core/minimap");
-			foreach (string item in new[] { "firewood", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
+			Asset(Consts.P_MINIMAP);
+			foreach (string item in new[] { "firewood", "sleeping_bag", "raw_fish", "canned_meat", "batteries", "backpack", "jacket", "campfire_kit" })
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Child(Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody)), "light").AddComponent<Light>();
-			Asset("props/campfire", typeof(Campfire), typeof(BoxCollider));
+			GameObject fire = Asset("props/campfire", typeof(AudioSource), typeof(Campfire), typeof(BoxCollider));
+			Campfire campfire = fire.GetComponent<Campfire>();
+			campfire.m_phantomMaterial = new Material(Shader.Find("Standard"));
+			campfire.m_light = Child(fire, "light").AddComponent<Light>();
+			campfire.m_fireSystem = Child(fire, "fire").AddComponent<ParticleSystem>();
+			campfire.m_smokeSystem = Child(fire, "smoke").AddComponent<ParticleSystem>();
+			campfire.m_fireSystem.gameObject.AddComponent<MeshRenderer>();
+			campfire.m_smokeSystem.gameObject.AddComponent<MeshRenderer>();
+			campfire.m_lightYPosition = campfire.m_lightRange = campfire.m_lightIntensity = campfire.m_lightShadowStrength = new AnimationCurve();
+			campfire.m_lightColor = new Gradient();
+			GameObject bag = Asset("props/sleeping_bag", typeof(PortableRestingPlace), typeof(BoxCollider));
+			bag.GetComponent<PortableRestingPlace>().m_phantomMaterial = new Material(Shader.Find("Standard"));
 			// The pools' prefabs: bullets, effects and the base sound.
 			Asset("bullets/bullet", typeof(BulletGunPowder));
 			Asset("bullets/clot", typeof(BulletClot));
@@ -105,10 +106,15 @@ namespace fs.Tests
 			pools.SetActive(false);
 			pools.AddComponent<PoolManager>().m_tempStorage = Child(pools, "temp").transform;
 			pools.SetActive(true);
-			new GameObject("ui").AddComponent<SceneUIHandler>();
+			if (sceneUI != null) sceneUI();
+			else new GameObject("ui").AddComponent<SceneUIHandler>();
 			GameObject w = new GameObject("weather");
 			w.SetActive(false);
-			w.AddComponent<WeatherManager>().m_sun = new GameObject("sun").AddComponent<Light>();
+			WeatherManager weather = w.AddComponent<WeatherManager>();
+			weather.m_sun = new GameObject("sun").AddComponent<Light>();
+			weather.m_windLightSource = Add<AudioSource>(w, "wind_light");
+			weather.m_windMediumSource = Add<AudioSource>(w, "wind_medium");
+			weather.m_windHighSource = Add<AudioSource>(w, "wind_high");
 			w.SetActive(true);
 			GameObject cam = new GameObject("camera");
 			cam.SetActive(false);
@@ -126,25 +132,21 @@ namespace fs.Tests
 			cam.SetActive(true);
 			EngineHost.RunFrame();
 
-			GameObject go = new GameObject("player");
-			go.SetActive(false);
-			Player player = go.AddComponent<Player>();
-			var hands = new List<Transform>();
-			for (int i = 0; i < 4; i++) { hands.Add(new GameObject("hand" + i).transform); hands[i].parent = go.transform; }
-			player.m_handsPivots = hands;
-			player.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
-			go.AddComponent<Animator>();
-			go.AddComponent<LineRenderer>();
-			go.AddComponent<Highlightable>();
-			FallDetector fall = Child(go, "fall").AddComponent<FallDetector>();
-			go.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
+			// The player's prefab at its info's path, spawned by the game.
+			PlayerData data = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
+			GameObject go = Asset(data.baseEntityInfo.prefab, typeof(Player), typeof(Animator), typeof(LineRenderer), typeof(Highlightable));
+			Player prefab = go.GetComponent<Player>();
+			for (int i = 0; i < 4; i++)
+				prefab.m_handsPivots.Add(Child(go, "hand" + i).transform);
+			prefab.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
+			Child(go, "fall").AddComponent<FallDetector>();
+			Player player = Player.Spawn(data, Vector3.zero, Quaternion.identity);
 
 			// The ground the player stands on; the engine tells the fall detector it touches it.
 			BoxCollider ground = new GameObject("ground").AddComponent<BoxCollider>();
 			ground.size = new Vector3(100f, 1f, 100f);
 			ground.transform.position = new Vector3(0f, -0.5f, 0f);
-			fall.gameObject.SendMessage("OnTriggerEnter", ground);
+			player.GetComponentInChildren<FallDetector>().SendMessage("OnTriggerEnter", ground);
 			EngineHost.RunFrame();
 			return player;
 		}
@@ -173,6 +175,80 @@ namespace fs.Tests
 			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(id));
 			data.quantity = quantity;
 			return player.inventory.AddImmediately(data);
+		}
+
+		static T Add<T>(GameObject parent, string name) where T : Component
+		{
+			return Child(parent, name).AddComponent<T>();
+		}
+
+		static UISlotItem EquipmentSlot(UIEntityWindow window, int supportedType)
+		{
+			UISlotItem slot = Add<UISlotItem>(window.gameObject, "slot" + supportedType);
+			slot.gameObject.AddComponent<BoxCollider>();
+			UIDragableItem shown = Add<UIDragableItem>(slot.gameObject, "item");
+			Set(shown, "m_pLabel", shown.gameObject.AddComponent<UILabel>());
+			Set(slot, "m_pItem", shown);
+			Set(slot, "m_pParentWindow", window);
+			bool[] types = new bool[14];
+			types[supportedType] = true;
+			Set(slot, "m_pSupportedItemTypes", types);
+			return slot;
+		}
+
+		static UISlotInventory InventoryList(UIEntityWindow window)
+		{
+			UISlotInventory list = Add<UISlotInventory>(window.gameObject, "list");
+			list.gameObject.AddComponent<BoxCollider>();
+			Set(list, "m_pParentWindow", window);
+			Set(list, "m_pScrollView", list.gameObject.AddComponent<UIScrollView>());
+			Set(list, "m_pItemsGrid", Add<UIGrid>(list.gameObject, "grid"));
+			UIDragableItem row = Asset("ui/inventory_row", typeof(UIDragableItem), typeof(BoxCollider)).GetComponent<UIDragableItem>();
+			Set(row, "m_pLabel", row.gameObject.AddComponent<UILabel>());
+			Set(list, "m_pPrefabItem", row);
+			return list;
+		}
+
+		/// <summary>
+		/// The scene's UI with the LUCH screen: the inventory list on the left, the equipment on the
+		/// right, as the scene's inspector sets them.
+		/// </summary>
+		UIPanelInfo InventoryScreen(out UIPanelInventory inventory)
+		{
+			GameObject ui = new GameObject("ui");
+			ui.SetActive(false);
+			UIRoot root = ui.AddComponent<UIRoot>();
+			ui.AddComponent<UIPanel>();
+			UIObjectManager objManager = ui.AddComponent<UIObjectManager>();
+			Set(objManager, "m_pUIRoot", root);
+			UILUCH luch = Add<UILUCH>(ui, "luch");
+			UISprite onOff = Add<UISprite>(luch.gameObject, "on_off");
+			onOff.gameObject.AddComponent<UIButton>();
+			Set(luch, "m_pBtnOnOff", onOff);
+
+			inventory = Add<UIPanelInventory>(luch.gameObject, "inventory");
+			Set(inventory, "m_pItemsSlot", InventoryList(inventory));
+			Set(inventory, "m_pSelectedItemInfo", Add<UIItemFullInfo>(inventory.gameObject, "selected"));
+
+			UIPanelInfo info = Add<UIPanelInfo>(luch.gameObject, "info");
+			Set(info, "m_pSlotWeaponPrimary", EquipmentSlot(info, 1));
+			Set(info, "m_pSlotBody", EquipmentSlot(info, 5));
+			foreach (UILUCHPanel panel in new UILUCHPanel[] { inventory, info })
+			{
+				UIPanelTab tab = Add<UIPanelTab>(panel.gameObject, "tab");
+				Set(tab, "m_pButton", tab.GetComponent<UIButton>());
+				Set(panel, "m_pTab", tab);
+			}
+			Set(luch, "m_pInitPanels", new UILUCHPanel[] { inventory, info });
+
+			SceneUIManager manager = ui.AddComponent<SceneUIManager>();
+			Set(manager, "m_pUIObjManager", objManager);
+			Set(manager, "m_pLUCH", luch);
+			Set(manager, "m_pDragIcon", Add<UITexture>(ui, "drag_icon"));
+			Set(manager, "m_pWindowDetector", Add<WindowDetector>(ui, "window_detector"));
+			Set(manager, "m_pHintWindow", Add<WindowHint>(ui, "hint"));
+			ui.SetActive(true);
+			return info;
 		}
 
 		Item Lay(int id, int quantity, Vector3 at)
@@ -208,7 +284,7 @@ namespace fs.Tests
 			Assert.Equal(19, wood.inventoryItem.quantity);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void DropsBreaksDownRechargesAndFoodRots()
 		{
@@ -216,9 +292,7 @@ namespace fs.Tests
 			InventoryItem wood = Give(player, 610004, 5);
 			Assert.True(player.DropItem(Inventory.Subtract(wood, 2)));
 			Assert.Equal(3, wood.quantity);
-			Item dropped = null;
-			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
-				if (i.inventoryItem != null && i.inventoryItem.id == 610004) dropped = i;
+			Item dropped = Find<Item>(i => i.inventoryItem != null && i.inventoryItem.id == 610004);
 			Assert.NotNull(dropped);
 			Assert.Equal(2, dropped.inventoryItem.quantity);
 			Assert.Equal(0f, dropped.position.y, 3);
@@ -247,13 +321,12 @@ namespace fs.Tests
 			Assert.True(meat.data.isRotten);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void FlashlightTogglesOnAPressAndRechargesOnAHold()
 		{
 			Player player = World();
 			InventoryItem flashlight = Give(player, 602001);
-			Give(player, 610001, 1);
 			Assert.True(player.EquipSlot(player.gadget1Slot, flashlight));
 			FlashlightItem held = player.flashlight.item as FlashlightItem;
 			Assert.NotNull(held);
@@ -268,13 +341,20 @@ namespace fs.Tests
 			Frames(10);
 			Assert.True(flashlight.data.energyResource < 1f);
 
-			// Held for a second, the key recharges it from a battery.
+			// Held for a second, the key recharges it from a battery: none, nothing happens; then one.
+			float left = flashlight.data.energyResource;
+			EngineHost.SetKey(KeyCode.F, true);
+			Frames(60);
+			EngineHost.SetKey(KeyCode.F, false);
+			Frames(1);
+			Assert.True(flashlight.data.energyResource < left);
+			InventoryItem batteries = Give(player, 610001, 2);
 			EngineHost.SetKey(KeyCode.F, true);
 			Frames(60);
 			EngineHost.SetKey(KeyCode.F, false);
 			Frames(2);
 			Assert.Equal(1f, flashlight.data.energyResource, 3);
-			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610001)));
+			Assert.Equal(1, batteries.quantity);
 			Assert.True(held.isActivated);
 
 			EngineHost.SetKey(KeyCode.F, true);
@@ -285,7 +365,7 @@ namespace fs.Tests
 			Assert.False(held.m_light.enabled);
 			Assert.Empty(m_faults);
 		}
-	
+
 		[Fact]
 		public void ThrowsABottleThatBreaksOnImpact()
 		{
@@ -310,9 +390,7 @@ namespace fs.Tests
 			Frames(2);
 			player.gameObject.SendMessage("OnAttack", 1);
 			Assert.Equal(2, bottles.quantity);
-			Item thrown = null;
-			foreach (Item i in UnityEngine.Object.FindObjectsOfType<Item>())
-				if (i.isThrown) thrown = i;
+			Item thrown = Find<Item>(i => i.isThrown);
 			Assert.NotNull(thrown);
 
 			// The engine reports the hit; hard enough, the bottle breaks.
@@ -322,6 +400,228 @@ namespace fs.Tests
 			thrown.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, -5f, 0f) });
 			Frames(1);
 			Assert.True(thrown == null);
+			Assert.Empty(m_faults);
+		}
+
+		[Fact]
+		public void PlacesACampfireFromItsKit()
+		{
+			Player player = World();
+			InventoryItem kit = Give(player, 603301, 2);
+			InventoryItem wood = Give(player, 610004, 2);
+
+			// Setting the kit up shows the campfire as a phantom that follows the cursor.
+			Assert.True(player.UseItem(kit));
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0f);
+			Frames(3);
+			Campfire phantom = Find<Campfire>(c => true);
+			Assert.NotNull(phantom);
+			Assert.True(phantom.isPhantom);
+
+			// The confirm button places it on the ground, lit, and takes one kit.
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(1);
+			Campfire placed = Find<Campfire>(c => !c.isPhantom);
+			Assert.NotNull(placed);
+			Assert.True(placed.isActivated);
+			Assert.Equal(0f, placed.position.y, 3);
+			Assert.True((placed.position - player.position).magnitude <= 3.01f);
+			Assert.Equal(1, kit.quantity);
+			Assert.Equal(1, wood.quantity);
+			Assert.True(phantom == null);
+			Assert.Empty(m_faults);
+		}
+
+		[Fact]
+		public void EquipsByDragAndDropAndFromTheContextMenu()
+		{
+			UIPanelInfo equipment = null;
+			UIPanelInventory inventory = null;
+			Player player = World(() => equipment = InventoryScreen(out inventory));
+			InventoryItem axe = Give(player, 601002);
+			InventoryItem jacket = Give(player, 605001);
+			SceneUIManager.instance.OpenLuch("Inventory", "Info");
+			Frames(1);
+
+			// The axe is dragged from the inventory list onto the primary weapon slot.
+			UIDragableItem dragged = Find<UIDragableItem>(d => d.item == axe);
+			UISlotItem weaponSlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotWeaponPrimary", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
+			dragged.gameObject.SendMessage("OnPress", true);
+			UICamera.hoveredObject = weaponSlot.gameObject;
+			dragged.gameObject.SendMessage("OnDragEnd");
+			Assert.Same(axe, player.weapon1Slot.inventoryItem);
+			Assert.Same(axe, weaponSlot.item);
+
+			// The jacket is put on from its context menu, then taken off from the slot's menu.
+			Invoke(new UIContextDragable(Find<UIDragableItem>(d => d.item == jacket && !d.item.isEquiped)), Tr.T("ui.action.equip"));
+			Assert.Same(jacket, player.armorBodySlot.inventoryItem);
+			UISlotItem bodySlot = (UISlotItem)typeof(UIPanelInfo).GetField("m_pSlotBody", BindingFlags.Instance | BindingFlags.NonPublic).GetValue(equipment);
+			Assert.Same(jacket, bodySlot.item);
+			Invoke(new UIContextDragable(bodySlot.GetComponentInChildren<UIDragableItem>()), Tr.T("ui.action.unequip"));
+			Assert.Null(player.armorBodySlot.inventoryItem);
+			Assert.False(jacket.isEquiped);
+			Assert.Same(player.inventory, jacket.inventory);
+			Assert.Empty(m_faults);
+		}
+
+		static void Invoke(UIContext menu, string label)
+		{
+			foreach (UIContext.Action a in menu.actions)
+				if (a.labelText == label) { a.callback(); return; }
+			throw new InvalidOperationException("no action " + label);
+		}
+
+		static T Find<T>(Predicate<T> match) where T : UnityEngine.Object
+		{
+			foreach (T o in UnityEngine.Object.FindObjectsOfType<T>())
+				if (match(o)) return o;
+			return null;
+		}
+
+		void Click()
+		{
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(1);
+		}
+
+		[Fact]
+		public void ABlockedSpotRefusesPlacingAndAPlacedBagPacksBackUp()
+		{
+			Player player = World();
+			InventoryItem bag = Give(player, 603501);
+			Assert.True(player.UseItem(bag));
+
+			// A rock where the cursor points: the phantom stays, nothing is placed or spent.
+			BoxCollider rock = new GameObject("rock").AddComponent<BoxCollider>();
+			rock.gameObject.layer = Consts.L_OBSTACLE;
+			rock.transform.position = new Vector3(1.8f, 0.5f, 0f);
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.6f, Screen.height * 0.5f, 0f);
+			Frames(2);
+			Click();
+			Assert.NotNull(Find<PortableRestingPlace>(p => p.isPhantom));
+			Assert.Null(Find<PortableRestingPlace>(p => !p.isPhantom));
+			Assert.Equal(1, bag.quantity);
+
+			UnityEngine.Object.Destroy(rock.gameObject);
+			Frames(2);
+			Click();
+			PortableRestingPlace placed = Find<PortableRestingPlace>(p => !p.isPhantom);
+			Assert.NotNull(placed);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(603501)));
+
+			// Held use on the placed bag packs it back into the inventory.
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(placed, true));
+			Frames(1);
+			Assert.True(placed == null);
+			Assert.NotNull(player.inventory.Find(InfoManager.GetItemInfo(603501)));
+			Assert.Empty(m_faults);
+		}
+
+		void TakeInHand(Player player, KeyCode key)
+		{
+			EngineHost.SetKey(key, true);
+			Frames(1);
+			EngineHost.SetKey(key, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			Frames(1);
+		}
+
+		[Fact]
+		public void DroppingTheAxeInHandAndThrowingTheLastBottleEmptyTheirSlots()
+		{
+			Player player = World();
+			InventoryItem bottle = Give(player, 601004);
+			InventoryItem axe = Give(player, 601002);
+			player.EquipSlot(player.weapon1Slot, bottle);
+			player.EquipSlot(player.weapon2Slot, axe);
+
+			TakeInHand(player, KeyCode.Alpha2);
+			Assert.Same(player.weapon2Slot, player.activeWeapon);
+			Item held = player.weapon2Slot.item;
+			Assert.True(player.DropItem(axe));
+			Frames(1);
+			Assert.Null(player.weapon2Slot.inventoryItem);
+			Assert.Null(player.activeWeapon);
+			Assert.True(held == null);
+			Assert.False(Find<Item>(i => i.inventoryItem != null && i.inventoryItem.id == 601002).isEquiped);
+
+			TakeInHand(player, KeyCode.Alpha1);
+			EngineHost.mousePosition = new Vector3(Screen.width * 0.7f, Screen.height * 0.5f, 0f);
+			Click();
+			player.gameObject.SendMessage("OnAttack", 1);
+			Frames(1);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(601004)));
+			Assert.Null(player.weapon1Slot.inventoryItem);
+			Assert.Null(player.activeWeapon);
+			Assert.NotNull(Find<Item>(i => i.isThrown));
+			Assert.Empty(m_faults);
+		}
+
+		[Fact]
+		public void AnItemTooHeavyToCarryStaysOnTheGround()
+		{
+			Player player = World();
+			InventoryItem wood = Give(player, 610004, 24);
+
+			// 24 kg carried of 25: a 1.2 kg jacket is too much and cannot be split.
+			Item jacket = Lay(605001, 1, new Vector3(1f, 0f, 0f));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(jacket, false));
+			Frames(1);
+			Assert.False(jacket == null);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(605001)));
+
+			// One more kilogram of wood reaches the limit exactly and is taken.
+			Item log = Lay(610004, 1, new Vector3(1f, 0f, 0f));
+			Assert.True(SceneUIHandler.instance.ProcessUseEntity(log, false));
+			Frames(1);
+			Assert.True(log == null);
+			Assert.Equal(25, wood.quantity);
+			Assert.False(player.inventory.isOverload);
+			Assert.Empty(m_faults);
+		}
+	
+		[Fact]
+		public void TakingHalfTheFishOffTheFireLeavesTheRestCooking()
+		{
+			AmountSelector selector = null;
+			UISlider slider = null;
+			UIButton ok = null;
+			Player player = World(() => { InventoryScreen(out _); selector = AmountDialog(out slider, out ok); });
+			Campfire campfire = (Campfire)ObjectTools.SpawnBaseEntity(802001, new Vector3(2f, 0f, 0f), Quaternion.identity, null, false, Vector3.one);
+			ItemData data = ItemTools.CreateItemData(InfoManager.GetItemInfo(603102));
+			data.quantity = 4;
+			Assert.True(campfire.EquipSlot(campfire.inSlot, new InventoryItem(data)));
+
+			// The campfire's panel beside the player's inventory, as the interaction panel shows them.
+			GameObject side = new GameObject("side");
+			side.SetActive(false);
+			UIPanelCampfire panel = Add<UIPanelCampfire>(side, "campfire");
+			UISlotItem raw = EquipmentSlot(panel, 3);
+			Set(panel, "m_pRawSlot", raw);
+			UIIPPlayerInventory mine = Add<UIIPPlayerInventory>(side, "player");
+			UISlotInventory list = InventoryList(mine);
+			Set(mine, "m_pInventorySlot", list);
+			side.SetActive(true);
+			panel.Open(campfire);
+			mine.Open(player);
+			Frames(1);
+
+			// Two of the four fish are dragged off the fire into the player's inventory.
+			UIDragableItem fish = raw.GetComponentInChildren<UIDragableItem>();
+			fish.gameObject.SendMessage("OnPress", true);
+			UICamera.hoveredObject = list.gameObject;
+			fish.gameObject.SendMessage("OnDragEnd");
+			Assert.True(selector.isOpened);
+			slider.value = 1f / 3f;
+			UICamera.Notify(ok.gameObject, "OnClick", null);
+			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(603102)).quantity);
+			Assert.NotNull(campfire.inSlot.inventoryItem);
+			Assert.Equal(2, campfire.inSlot.inventoryItem.quantity);
 			Assert.Empty(m_faults);
 		}
 	}
