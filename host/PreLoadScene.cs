@@ -28,7 +28,8 @@ namespace host
 			root.AddComponent<UIRoot>();
 			root.AddComponent<UIPanel>();
 			UICamera camera = Add<UICamera>(root, "Camera");
-			camera.gameObject.AddComponent<Camera>();
+			// NGUI's camera looks at the UI orthographically.
+			camera.gameObject.AddComponent<Camera>().orthographic = true;
 
 			FadeEffect fade = Add<FadeEffect>(root, "FadeEffect");
 			Set(fade, "m_pFadeScreen", Add<UISprite>(fade.gameObject, "Screen"));

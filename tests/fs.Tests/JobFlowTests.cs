@@ -235,7 +235,7 @@ namespace fs.Tests
 			Assert.Empty(m_errors);
 		}
 
-		private static void TakeEntry(string uid)
+		internal static void TakeEntry(string uid)
 		{
 			GameObject.Find(uid).SendMessage("OnTriggerEnter", Player.instance.GetComponent<Collider>());
 			UICamera.Notify(Object.FindObjectOfType<PopupConfirm>().transform.Find("ok").gameObject, "OnClick", null);
