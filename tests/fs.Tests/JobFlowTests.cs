@@ -194,10 +194,11 @@ namespace fs.Tests
 		}
 
 		/// <summary>A new game as the given character, in the world.</summary>
-		internal static void EnterWorld(System.Action<MainMenuManager> select)
+		internal static void EnterWorld(System.Action<MainMenuManager> select, System.Action prefabs = null)
 		{
 			StartProgram();
 			SetWorldPrefabs();
+			prefabs?.Invoke();
 			Game.skipIntro = true;
 			MainMenuManager menu = CreateMenu();
 			select(menu);
