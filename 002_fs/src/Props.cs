@@ -17,5 +17,8 @@ namespace fs
 		public PropsData propsData { get { return entityData as PropsData; } }
 
 		public override int type { get { return Types.ENTITY_PROPS; } }
+		// Props can be aimed at and used unless a kind says otherwise (a container does not).
+		public override bool canHighlight { get { return true; } }
+		public override bool canUse { get { return true; } }
 	}
 }

@@ -42,36 +42,9 @@ namespace fs.Tests
 			return go.AddComponent<T>();
 		}
 
-		/// <summary>The player as its prefab holds it, given the chosen character's data.</summary>
-		private static Player SpawnPlayer()
-		{
-			GameObject go = new GameObject("player");
-			go.SetActive(false);
-			go.AddComponent<Animator>();
-			Player player = go.AddComponent<Player>();
-			go.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			return player;
-		}
-
-		/// <summary>A world object as its prefab holds it, spawned from its data.</summary>
-		private static T Spawn<T>(int id) where T : Entity
-		{
-			T e = new GameObject(id.ToString()).AddComponent<T>();
-			e.Spawn(ObjectTools.CreateBaseEntityData(id));
-			return e;
-		}
-
-		/// <summary>A door of the scene: its prefab's collider, spawned from the scene file's entry.</summary>
+		/// <summary>A door of the scene as its prefab holds it, spawned from the scene file's entry.</summary>
 		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
 		{
-			GameObject go = new GameObject("door");
-			go.SetActive(false);
-			go.transform.position = new Vector3(x, 0f, 1.5f);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<Rigidbody>();
-			T door = go.AddComponent<T>();
-			go.SetActive(true);
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(901001).Serialize().ToDictionary();
 			ValueDictionary d = entry["door"].ToDictionary();
 			d["range"] = range;
@@ -80,8 +53,7 @@ namespace fs.Tests
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
 			d["lock_uid"] = lockUid;
-			door.Spawn(ObjectTools.CreateBaseEntityData(901001, entry));
-			return door;
+			return Aimable<T>(ObjectTools.CreateBaseEntityData(901001, entry), new Vector3(x, 0f, 1.1f), door => door.gameObject.AddComponent<Rigidbody>());
 		}
 
 		/// <summary>
@@ -131,12 +103,6 @@ namespace fs.Tests
 			return panel;
 		}
 
-		/// <summary>The player's use of its aim target, as its hover action signals a press (or a hold).</summary>
-		private static void Use(Player player, BaseEntity target, bool hold)
-		{
-			player.EmitSignal(Player.ON_CHANGE_USE_TARGET, new Value(target), hold);
-		}
-
 		private static void Click(string name, Component panel)
 		{
 			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>(true))
@@ -151,6 +117,10 @@ namespace fs.Tests
 		private Player World()
 		{
 			Player player = PlayerWorld.Create();
+			// The prefab's body is on the player's layer and its hands at the chest.
+			player.gameObject.layer = LayerMask.NameToLayer("Player");
+			foreach (Transform hand in player.m_handsPivots)
+				hand.localPosition = new Vector3(hand.localPosition.x, 1.2f, 0.3f);
 			m_log.Clear();
 			return player;
 		}
@@ -228,6 +198,38 @@ namespace fs.Tests
 			Frames(1);
 		}
 
+		/// <summary>
+		/// The axe (its prefab, and the impact its blows spawn from the scene's pools) equipped and
+		/// taken in hand with its key; the equip clip calls its events.
+		/// </summary>
+		private static InventoryItem TakeAxe(Player player)
+		{
+			EngineHost.SetPrefab("items/axe", new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody)));
+			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
+			GameObject pools = new GameObject("pools");
+			pools.SetActive(false);
+			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
+			pools.SetActive(true);
+			InventoryItem axe = Give(player, 601002, 1);
+			Assert.True(player.EquipSlot(player.weapon1Slot, axe));
+			EngineHost.SetKey(KeyCode.Alpha1, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.Alpha1, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			return axe;
+		}
+
+		/// <summary>A click of the fire button; the swing clip calls OnAttack.</summary>
+		private static void Swing(Player player)
+		{
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			player.gameObject.SendMessage("OnAttack", 1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(30);
+		}
+
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
 		private static void Frames(int n)
 		{
@@ -254,65 +256,72 @@ namespace fs.Tests
 		public void OpensClosesAndBreaksADoor()
 		{
 			LoadGameData();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
-			handler.ProcessUseEntity(door, false);
+			// A press of the use key swings a hinged door its range open, another shut.
+			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
+			PointAt(door);
+			PressUse();
 			Assert.Equal(DoorStatus.Opening, door.status);
 			Frames(60);
 			Assert.Equal(DoorStatus.Opened, door.status);
 			Assert.Equal(90f, door.rotation.eulerAngles.y, 1);
-
-			handler.ProcessUseEntity(door, false);
+			PressUse();
 			Frames(60);
 			Assert.Equal(DoorStatus.Closed, door.status);
 			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
 
-			// A sliding door moves its range along its forward axis.
-			SlidingDoor sliding = SpawnDoor<SlidingDoor>(5f, 1.2f);
-			sliding.Toggle();
-			Frames(400);
-			Assert.Equal(DoorStatus.Opened, sliding.status);
-			Assert.Equal(2.7f, sliding.position.z, 2);
-			sliding.Toggle();
-			Frames(400);
-			Assert.Equal(DoorStatus.Closed, sliding.status);
-			Assert.Equal(1.5f, sliding.position.z, 2);
-
-			// Two blows of 60 break the door of 100 health; a broken door no longer opens.
-			for (int i = 0; i < 2; i++)
-			{
-				HitData hit = new HitData();
-				hit.type = HitType.Direct;
-				hit.damageData.damage = 60f;
-				door.OnHit(hit);
-			}
+			// Four blows of the axe (20, and 8 for Ingvar's strength) break the door of 100 health;
+			// a broken door no longer opens.
+			TakeAxe(player);
+			for (int i = 0; i < 4; i++)
+				Swing(player);
 			Assert.True(door.isBroken);
 			Assert.False(door.canUse);
-			Assert.False(door.Toggle());
+			Assert.False(door.Toggle(player));
+			ObjectTools.DespawnBaseEntity(door);
+
+			// A sliding door moves its range along its forward axis.
+			SlidingDoor sliding = SpawnDoor<SlidingDoor>(0f, 1.2f);
+			PointAt(sliding);
+			PressUse();
+			Frames(400);
+			Assert.Equal(DoorStatus.Opened, sliding.status);
+			Assert.Equal(2.3f, sliding.position.z, 2);
+			sliding.Toggle(player);
+			Frames(400);
+			Assert.Equal(DoorStatus.Closed, sliding.status);
+			Assert.Equal(1.1f, sliding.position.z, 2);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
 		[Fact]
 		public void UnlocksWithLatchKeyCodeAndLockPick()
 		{
 			LoadGameData();
-			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// A crate behind a latch: sliding it open unlocks the crate and shows its loot.
-			Container crate = Spawn<Container>(801001);
+			Container crate = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
 			crate.containerData.lockType = LockType.Simple;
 			crate.containerData.lockedType = LockedType.Locked;
-			Use(player, crate, false);
+			PointAt(crate);
+			PressUse();
 			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
 			lockPanel.GetComponentInChildren<UISlider>().value = 1f;
 			Assert.Equal(LockedType.Unlocked, crate.lockedType);
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			ObjectTools.DespawnBaseEntity(crate);
 
-			// A door with a key lock: the key in the inventory fills the key slot; Enter turns it.
+			// A door with a key lock (held use): the key in the inventory fills the key slot; Enter
+			// turns it.
 			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
-			Use(player, door, true);
+			PointAt(door);
+			HoldUse();
 			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Locked, door.lockedType);
@@ -320,23 +329,27 @@ namespace fs.Tests
 			lockPanel.UpdateSlotsInfo();
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Unlocked, door.lockedType);
+			ObjectTools.DespawnBaseEntity(door);
 
 			// A crate with a code: the digits typed on the keys, then Enter.
-			Container safe = Spawn<Container>(801001);
+			Container safe = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
 			safe.containerData.lockType = LockType.Key;
 			safe.containerData.keyType = KeyType.Code;
 			safe.containerData.lockedType = LockedType.Locked;
 			safe.containerData.lockUid = "042";
-			Use(player, safe, false);
+			PointAt(safe);
+			PressUse();
 			Click("0", lockPanel); Click("4", lockPanel); Click("2", lockPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Unlocked, safe.lockedType);
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			ObjectTools.DespawnBaseEntity(safe);
 
 			// A door with a key lock picked with a lock pick, which is used up.
-			HingedDoor back = SpawnDoor<HingedDoor>(3f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
+			HingedDoor back = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
 			Give(player, 610035, 2);
-			Use(player, back, true);
+			PointAt(back);
+			HoldUse();
 			Click("pick", lockPanel);
 			Assert.Equal(LockedType.Unlocked, back.lockedType);
 			Assert.Equal(1, Count(player.inventory, 610035));
@@ -348,18 +361,20 @@ namespace fs.Tests
 		{
 			LoadGameData();
 			NewGame();
-			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// The spawner rolls the crate's inventory from its base scheme: food, bandages, and ammo
 			// half of the time.
-			Container crate = Spawn<Container>(801001);
+			Container crate = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
 			crate.RandomInventory(null, true);
 			Assert.InRange(Count(crate.inventory, 603101), 1, 3);
 			Assert.Equal(1, Count(crate.inventory, 603001));
 			int food = Count(crate.inventory, 603101), ammo = Count(crate.inventory, 604001);
 
-			Use(player, crate, false);
+			PointAt(crate);
+			PressUse();
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
 			Click("take_all", loot);
 			Assert.Empty(crate.inventory.items);
@@ -454,10 +469,10 @@ namespace fs.Tests
 			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
 			go.SetActive(true);
 
-			ResourceSource lake = Spawn<ResourceSource>(807002);
-			lake.position = new Vector3(0f, 0f, 1f);
+			ResourceSource lake = Aimable<ResourceSource>(807002, new Vector3(0f, 0f, 1f));
 			Give(player, 610002, 1);
-			Use(player, lake, false);
+			PointAt(lake);
+			PressUse();
 			Assert.True(popup.isOpened);
 			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
 			Click("ok", popup);
@@ -476,12 +491,14 @@ namespace fs.Tests
 			LoadGameData();
 			WorldData world = NewGame();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
+			World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// The door's code is the world's random element named by its lock uid.
 			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
 			string code = (string)world.GetWorldRandomElementValue("radio_code");
-			Use(player, door, true);
+			PointAt(door);
+			HoldUse();
 			Click(code[0] == '0' ? "1" : "0", lockPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Locked, door.lockedType);
@@ -500,13 +517,6 @@ namespace fs.Tests
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
 			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			GameObject axe = new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
-			EngineHost.SetPrefab("items/axe", axe);
-			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
-			GameObject pools = new GameObject("pools");
-			pools.SetActive(false);
-			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
-			pools.SetActive(true);
 
 			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
 			// for Ingvar's gathering skill.
@@ -530,20 +540,10 @@ namespace fs.Tests
 			ObjectTools.DespawnBaseEntity(snow);
 
 			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
-			InventoryItem item = Give(player, 601002, 1);
-			Assert.True(player.EquipSlot(player.weapon1Slot, item));
-			EngineHost.SetKey(KeyCode.Alpha1, true);
-			Frames(2);
-			EngineHost.SetKey(KeyCode.Alpha1, false);
-			player.gameObject.SendMessage("OnChangeLayer");
-			player.gameObject.SendMessage("OnChangeLayerEnd");
+			InventoryItem item = TakeAxe(player);
 			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
 			PointAt(tree);
-			EngineHost.SetMouseButton(0, true);
-			Frames(1);
-			player.gameObject.SendMessage("OnAttack", 1);
-			EngineHost.SetMouseButton(0, false);
-			Frames(2);
+			Swing(player);
 			Assert.Equal(8, Count(player.inventory, 610004));
 			Assert.Equal(4, tree.resourceQuantity);
 			Assert.Equal(99, item.resource);
