@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Reflection;
 using UnityEngine;
 using Xunit;
@@ -6,6 +7,23 @@ namespace fs.Tests
 {
 	public class JobCharacterTests : GameTest
 	{
+		readonly List<string> m_exceptions = new List<string>();
+		readonly Application.LogCallback m_onLog;
+
+		public JobCharacterTests()
+		{
+			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_exceptions.Add(c + "\n" + st); };
+			Application.logMessageReceived += m_onLog;
+		}
+
+		/// <summary>No frame of the job ends in an exception.</summary>
+		public override void Dispose()
+		{
+			Application.logMessageReceived -= m_onLog;
+			base.Dispose();
+			Assert.Empty(m_exceptions);
+		}
+
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
@@ -107,8 +125,8 @@ namespace fs.Tests
 			Assert.InRange((1f - data.dehydration) / (1f - data.hunger), 1.9f, 2.1f);
 			Assert.True(data.fatigue < 1f);
 
-			// The weather is colder than -5, so the surroundings count -5 and the body cools.
-			Assert.True(WeatherManager.temperature <= -5f || data.surroundTemperature == -5f);
+			// Outdoors the surroundings count no warmer than -5, and the body cools.
+			Assert.Equal(Mathf.Min(WeatherManager.temperature, -5f), data.surroundTemperature);
 			Assert.True(data.temperatureMultiplier < 0f);
 			Assert.True(data.temperature < 1f);
 
@@ -149,6 +167,11 @@ namespace fs.Tests
 			Frames(2);
 			Assert.True(player.isDead);
 			Assert.True(died);
+			// A blow over 40 plays the torso-hit death; most of the way through it the ragdoll
+			// takes over from the animator.
+			Assert.Equal(Animator.StringToHash("Death_Melee_Torso_Hit_Front"), player.m_animator.GetCurrentAnimatorStateInfo(6).shortNameHash);
+			Frames(45);
+			Assert.False(player.m_animator.enabled);
 			// A further hit on the dead is ignored.
 			player.OnHit(new HitData { damageData = new DamageData { damage = 10f } });
 			Assert.True(data.isDead);
@@ -183,7 +206,8 @@ namespace fs.Tests
 			player.SendMessage("OnFootStep", 1);
 			Assert.NotNull(player.m_footStepsAudioSource.clip);
 
-			// Stopping and crouching quietens the steps; a jump costs 5 stamina.
+			// Slowing down and crouching quietens the steps (the controller leaves Sprint for
+			// Crouch); a jump costs 5 stamina.
 			EngineHost.SetKey(KeyCode.LeftShift, false);
 			animator.Play("Crouch", 1);
 			player.GetComponent<Rigidbody>().velocity = new Vector3(0f, 0f, 1f);
@@ -237,6 +261,13 @@ namespace fs.Tests
 			Assert.Equal(70f, data.health, 3);
 			Assert.Equal(0.9f, data.bleeding, 3);
 
+			// A spoiled can, as saved, feeds less and poisons.
+			Value saved = ObjectTools.CreateBaseEntityData(603101).Serialize();
+			saved["item"].ToDictionary()["is_rotten"] = true;
+			Assert.True(player.UseItem(player.inventory.AddImmediately(ObjectTools.CreateBaseEntityData(603101, saved) as ItemData)));
+			Assert.Equal(0.9f, data.hunger, 3);
+			Assert.Equal(0.8f, data.poisoning, 3);
+
 			// A used-up stack leaves the inventory; what is not usable is refused.
 			Assert.Null(player.inventory.Find(603001));
 			Assert.False(player.UseItem(Give(player, 610004)));
@@ -278,6 +309,103 @@ namespace fs.Tests
 			SceneUIManager.instance.CloseLuch();
 			Frames(60);
 			Assert.False(CoreManager.isPaused);
+		}
+
+		/// <summary>A lit campfire prefab with its heat volume, near the player.</summary>
+		static Campfire Fire(Player player, Vector3 at)
+		{
+			GameObject go = new GameObject("campfire");
+			go.SetActive(false);
+			go.AddComponent<AudioSource>();
+			go.AddComponent<BoxCollider>();
+			Campfire fire = go.AddComponent<Campfire>();
+			fire.m_light = Add<Light>(go, "light");
+			fire.m_fireSystem = Add<ParticleSystem>(go, "fire");
+			fire.m_smokeSystem = Add<ParticleSystem>(go, "smoke");
+			TriggerBridge volume = Add<TriggerBridge>(go, "volume");
+			go.transform.position = at;
+			go.SetActive(true);
+			fire.Spawn(ObjectTools.CreateBaseEntityData(802001));
+			Give(player, 610004);
+			Assert.True(fire.Activate(new ActivationData(ActivationType.Activation, player)));
+			volume.SendMessage("OnTriggerEnter", player.collider);
+			return fire;
+		}
+
+		[Fact]
+		public void FiresWarmWithoutStackingAndCoolOffWhenLeft()
+		{
+			LoadGameData();
+			Player player = PlayerWorld.Create();
+			PlayerData data = player.playerData;
+
+			// Heat is 10 within 2 m of a fire, none beyond 4 m: 3 m from the centre gives 5.
+			Fire(player, player.center + new Vector3(0f, 0f, 3f));
+			Frames(4);
+			Assert.Equal(-5f + 5f, data.surroundTemperature, 2);
+
+			// A second, weaker fire adds nothing.
+			Fire(player, player.center + new Vector3(3.5f, 0f, 0f));
+			Frames(4);
+			Assert.Equal(0f, data.surroundTemperature, 2);
+
+			// Out of both volumes the warmth fades over 3 s of game logic, then is gone.
+			foreach (TriggerBridge v in Object.FindObjectsOfType<TriggerBridge>())
+				v.SendMessage("OnTriggerExit", player.collider);
+			Frames(75);
+			Assert.InRange(data.surroundTemperature, -5f, -0.1f);
+			Frames(100);
+			Assert.Equal(-5f, data.surroundTemperature);
+		}
+
+		[Fact]
+		public void ABuildingShelters()
+		{
+			LoadGameData();
+			Player player = PlayerWorld.Create();
+			PlayerData data = player.playerData;
+
+			// A building with one floor whose area keeps 4 degrees of the cold out.
+			GameObject house = new GameObject("house");
+			house.SetActive(false);
+			BuildingFloor floor = Add<BuildingFloor>(house, "floor");
+			floor.m_level = 0;
+			BuildingFloorArea area = Add<BuildingFloorArea>(floor.gameObject, "area");
+			area.gameObject.AddComponent<BoxCollider>().size = new Vector3(8f, 3f, 8f);
+			area.m_relatedObject = floor;
+			area.m_temperatureBonus = 4f;
+			floor.m_areas.Add(area);
+			house.AddComponent<Building>().m_floors.Add(new Building.Floor { floor = floor });
+			house.SetActive(true);
+			Frames(2);
+
+			// Walking in, the area's trigger meets the player.
+			area.SendMessage("OnTriggerEnter", player.collider);
+			Frames(2);
+			Assert.Equal(floor, player.floor);
+			Assert.Equal(-5f + 4f, data.surroundTemperature);
+
+			area.SendMessage("OnTriggerExit", player.collider);
+			Frames(2);
+			Assert.Null(player.floor);
+			Assert.Equal(-5f, data.surroundTemperature);
+		}
+
+		[Fact]
+		public void OnHardBlowsHitHarderAndLessIsCarried()
+		{
+			LoadGameData();
+			PlayerWorld.CreateScene();
+			EngineHost.RunFrame();
+			// The game is started on Hard; the player keeps the difficulty it was made with.
+			Game.difficulty = Difficulty.Hard;
+			Player player = PlayerWorld.SpawnPlayer();
+			Game.difficulty = Difficulty.Easy;
+			PlayerData data = player.playerData;
+
+			player.OnHit(new HitData { type = HitType.Direct, damageData = new DamageData { damage = 20f } });
+			Assert.Equal(100f - 26f, data.health, 3);
+			Assert.Equal(25000 / 2, data.carriedWeight);
 		}
 	}
 }
