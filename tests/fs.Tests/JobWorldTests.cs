@@ -57,10 +57,10 @@ namespace fs.Tests
 		}
 
 		/// <summary>
-		/// The scene's UI: the manager and the interaction side panel with the lock and loot panels
-		/// as the scene's prefab holds them.
+		/// The scene's UI, built before the player who links to it: the manager and the interaction
+		/// side panel with the lock and loot panels as the scene's prefab holds them.
 		/// </summary>
-		private static UIInteractionPanel SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot)
+		private static void SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot)
 		{
 			GameObject ui = new GameObject("ui");
 			ui.SetActive(false);
@@ -100,7 +100,6 @@ namespace fs.Tests
 			Set(manager, "m_pLUCH", luch);
 			Add<VirtualCursor>(ui.transform, "cursor");
 			ui.SetActive(true);
-			return panel;
 		}
 
 		private static void Click(string name, Component panel)
@@ -111,17 +110,16 @@ namespace fs.Tests
 		}
 
 		/// <summary>
-		/// The player in a world scene (PlayerWorld); faults of the scene's own start are not this
-		/// file's jobs, so the log starts after it.
+		/// The player in a world scene (PlayerWorld), and the scene's use handler.
 		/// </summary>
-		private Player World()
+		private static Player World()
 		{
 			Player player = PlayerWorld.Create();
 			// The prefab's body is on the player's layer and its hands at the chest.
 			player.gameObject.layer = LayerMask.NameToLayer("Player");
 			foreach (Transform hand in player.m_handsPivots)
 				hand.localPosition = new Vector3(hand.localPosition.x, 1.2f, 0.3f);
-			m_log.Clear();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 			return player;
 		}
 
@@ -258,7 +256,6 @@ namespace fs.Tests
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// A press of the use key swings a hinged door its range open, another shut.
 			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
@@ -303,7 +300,6 @@ namespace fs.Tests
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// A crate behind a latch: sliding it open unlocks the crate and shows its loot.
 			Container crate = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
@@ -357,13 +353,12 @@ namespace fs.Tests
 		}
 	
 		[Fact]
-		public void LootsAllOfACratesRandomInventory()
+		public void LootsACrateAndABodyOfTheirRandomInventories()
 		{
 			LoadGameData();
 			NewGame();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// The spawner rolls the crate's inventory from its base scheme: food, bandages, and ammo
 			// half of the time.
@@ -381,6 +376,36 @@ namespace fs.Tests
 			Assert.Equal(1, Count(player.inventory, 603001));
 			Assert.Equal(food, Count(player.inventory, 603101));
 			Assert.Equal(ammo, Count(player.inventory, 604001));
+			ObjectTools.DespawnBaseEntity(crate);
+
+			// A gaunt (its prefab: controller, body, animator, hands) killed with three blows of the
+			// axe; its body holds what its scheme rolls as it dies.
+			Gaunt gaunt = Aimable<Gaunt>(303001, new Vector3(0f, 0f, 1f), g =>
+			{
+				CharacterController cc = g.gameObject.AddComponent<CharacterController>();
+				cc.height = 2f;
+				cc.center = Vector3.up;
+				g.gameObject.AddComponent<Rigidbody>();
+				g.gameObject.AddComponent<CapsuleCollider>();
+				g.gameObject.AddComponent<Animator>();
+				g.gameObject.AddComponent<AudioSource>();
+				g.gameObject.AddComponent<AIPathController>();
+				g.m_rootRenderer = Add<MeshRenderer>(g.transform, "body");
+				g.m_rootRenderer.material = new Material(Shader.Find("Bumped Diffuse"));
+				g.m_handsPivots.Add(g.transform);
+				g.m_handsPivots.Add(g.transform);
+			});
+			TakeAxe(player);
+			PointAt(gaunt);
+			for (int i = 0; i < 3; i++)
+				Swing(player);
+			Assert.True(gaunt.isDead);
+			Assert.NotEmpty(gaunt.inventory.items);
+			PointAt(gaunt);
+			PressUse();
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			Click("take_all", loot);
+			Assert.Empty(gaunt.inventory.items);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	
@@ -390,7 +415,6 @@ namespace fs.Tests
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// A closet hides the player; the use key brings the player out where the player went in.
 			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
@@ -451,7 +475,6 @@ namespace fs.Tests
 			pre.SetActive(true);
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// The fishing popup as the scene's UI holds it.
 			GameObject go = new GameObject("fishing");
@@ -492,7 +515,6 @@ namespace fs.Tests
 			WorldData world = NewGame();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// The door's code is the world's random element named by its lock uid.
 			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
@@ -516,7 +538,6 @@ namespace fs.Tests
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
 			// for Ingvar's gathering skill.
