@@ -217,6 +217,11 @@ namespace fs
 		public virtual int subType { get { return Types.BASE_MISC; } }
 
 		public BaseEntityData baseEntityData { get { return m_pBaseEntityData; } }
+
+		/// <summary>
+		/// A spawned entity goes by its info's (translated) name, as messages and windows show it.
+		/// </summary>
+		public override string name { get { return m_pBaseEntityData != null ? m_pBaseEntityData.name : base.name; } }
 		public BaseEntityInfo baseEntityInfo { get { return m_pBaseEntityData != null ? m_pBaseEntityData.baseEntityInfo : null; } }
 
 		public override string uid
