@@ -30,15 +30,15 @@ namespace fs
 			
 			if (distance > actor.chrData.meleeHitRange)
 			{
-				Ray ray = new Ray(actorPivot, targetPosPivot);
-				if (!target.collider.Raycast(ray, out hit, distance)) {
+				Ray ray = new Ray(actorPivot, targetPosPivot - actorPivot);
+				if (target.collider.Raycast(ray, out hit, distance)) {
 					distance = hit.distance;
 				}
 				
 				if (distance > actor.chrData.meleeHitRange)
 				{
-					ray = new Ray(actorPivot, target.center);
-					if (!target.collider.Raycast(ray, out hit, distance)) {
+					ray = new Ray(actorPivot, target.center - actorPivot);
+					if (target.collider.Raycast(ray, out hit, distance)) {
 						distance = hit.distance;
 					}
 				}

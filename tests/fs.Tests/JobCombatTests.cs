@@ -328,5 +328,25 @@ namespace fs.Tests
 			Assert.True(spawner == null);
 			Assert.Empty(m_log);
 		}
+	
+		[Fact]
+		public void AStrikeMissesAPlayerWhoHasSteppedOutOfReach()
+		{
+			LoadGameData();
+			Pools();
+			AIPrefab<Gaunt>("gaunt");
+			Player player = World();
+			Gaunt gaunt = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(303001), new Vector3(0f, 0f, 2.5f), Quaternion.Euler(0f, 180f, 0f)) as Gaunt;
+			for (int i = 0; i < 100 && !gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("melee_1"); i++)
+				Frames(1);
+			Assert.Equal(FSMStateType.MeleeAttack, gaunt.activeState);
+
+			// While the clip swings, the player's root motion carries it 3 m back; the hit event
+			// then finds nothing in reach.
+			player.transform.position = new Vector3(0f, 0f, -3f);
+			gaunt.SendMessage("OnAttack", 0);
+			Assert.Equal(100f, player.playerData.health);
+			Assert.Empty(m_log);
+		}
 	}
 }
