@@ -348,5 +348,36 @@ namespace fs.Tests
 			Assert.Equal(100f, player.playerData.health);
 			Assert.Empty(m_log);
 		}
+	
+		[Fact]
+		public void AHunterSpawnedHostileToThePlayerShootsHim()
+		{
+			LoadGameData();
+			Pools();
+			WeaponPrefab("pistol", 0.5f);
+			AIPrefab<HumanNPC>("hunter");
+			Player player = World();
+			// The scene's spawner holds a hunter armed with a pistol, made the player's enemy.
+			GameObject go = new GameObject("spawner");
+			go.SetActive(false);
+			Spawn point = Child(go, "point").AddComponent<Spawn>();
+			point.transform.position = new Vector3(0f, 0f, 8f);
+			point.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			ObjectSpawner spawner = go.AddComponent<ObjectSpawner>();
+			spawner.m_spawnPoints.Add(new Spawner.SpawnItem(point));
+			spawner.m_items.Add(new ObjectSpawner.ObjectItem { id = 203001, weaponId = 601001, playerIsEnemy = true, randomInventory = false });
+			spawner.m_spawnerType = Spawner.SpawnerType.Constantly;
+			go.SetActive(true);
+			Frames(1);
+			SceneManager.instance.UpdatePeriodicallySpawners();
+			HumanNPC hunter = Object.FindObjectOfType<HumanNPC>();
+			Assert.True(hunter.IsEnemy(player));
+
+			// He sees the player within his pistol's range and fires: the bullet hits for 25.
+			Frames(30);
+			Assert.Equal(FSMStateType.RangedAttack, hunter.activeState);
+			Assert.Equal(75f, player.playerData.health);
+			Assert.Empty(m_log);
+		}
 	}
 }
