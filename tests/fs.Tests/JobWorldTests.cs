@@ -19,6 +19,7 @@ namespace fs.Tests
 		public override void Dispose()
 		{
 			Application.logMessageReceived -= m_onLog;
+			PlayerProfile.Deactivate();
 			base.Dispose();
 		}
 
@@ -62,7 +63,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A door of the scene: its prefab's collider, spawned from the scene file's entry.</summary>
-		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1) where T : Door
+		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
 		{
 			GameObject go = new GameObject("door");
 			go.SetActive(false);
@@ -78,6 +79,7 @@ namespace fs.Tests
 			d["key_type"] = keyType;
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
+			d["lock_uid"] = lockUid;
 			door.Spawn(ObjectTools.CreateBaseEntityData(901001, entry));
 			return door;
 		}
@@ -121,6 +123,10 @@ namespace fs.Tests
 			loot = Add<UIPanelLoot>(top.transform, "loot");
 			Set(loot, "m_pBtnTakeAll", Add<UIButton>(loot.transform, "take_all"));
 			Set(manager, "m_pInteractionPanel", panel);
+			UILUCH luch = Add<UILUCH>(ui.transform, "luch");
+			luch.gameObject.SetActive(false);
+			Set(manager, "m_pLUCH", luch);
+			Add<VirtualCursor>(ui.transform, "cursor");
 			ui.SetActive(true);
 			return panel;
 		}
@@ -136,6 +142,90 @@ namespace fs.Tests
 			foreach (UIButton b in panel.GetComponentsInChildren<UIButton>(true))
 				if (b.name == name)
 					UICamera.Notify(b.gameObject, "OnClick", null);
+		}
+
+		/// <summary>
+		/// The player in a world scene (PlayerWorld); faults of the scene's own start are not this
+		/// file's jobs, so the log starts after it.
+		/// </summary>
+		private Player World()
+		{
+			Player player = PlayerWorld.Create();
+			m_log.Clear();
+			return player;
+		}
+
+		/// <summary>
+		/// A game in progress at its start location: the profile MainMenuManager.NewGame makes and
+		/// the location LoadManager.StartLoadWorldScene enters (the scene itself is not loaded).
+		/// </summary>
+		private static WorldData NewGame()
+		{
+			PlayerProfile profile = PlayerProfile.Create(Value.invalid, string.Empty);
+			ValueDictionary data = new ValueDictionary();
+			data["player"] = new ValueDictionary();
+			data["world"] = new ValueDictionary();
+			data["game"] = new ValueDictionary();
+			profile.CreateGameData(data.ToValue());
+			PlayerProfile.Activate(profile);
+			WorldData world = WorldData.instance;
+			world.LoadScene(world.GetMapElement(world.GetEntryPoint(InfoManager.worldInfo.storyModeStartLocation.uid).scene));
+			return world;
+		}
+
+		/// <summary>
+		/// A world object as its prefab holds it: a body and an aim trigger for the player's cursor.
+		/// </summary>
+		private static T Aimable<T>(int id, Vector3 position, System.Action<T> prefab = null) where T : Entity
+		{
+			return Aimable(ObjectTools.CreateBaseEntityData(id), position, prefab);
+		}
+
+		private static T Aimable<T>(BaseEntityData data, Vector3 position, System.Action<T> prefab = null) where T : Entity
+		{
+			GameObject go = new GameObject(data.baseEntityInfo.name) { layer = LayerMask.NameToLayer("Entity") };
+			go.SetActive(false);
+			go.transform.position = position;
+			BoxCollider body = go.AddComponent<BoxCollider>();
+			body.center = Vector3.up;
+			body.size = new Vector3(0.5f, 2f, 0.5f);
+			T e = go.AddComponent<T>();
+			GameObject aim = new GameObject("aim") { layer = LayerMask.NameToLayer("Aim") };
+			aim.transform.SetParent(go.transform, false);
+			BoxCollider box = aim.AddComponent<BoxCollider>();
+			box.center = body.center;
+			box.size = body.size;
+			aim.AddComponent<AimTrigger>().m_relatedObject = e;
+			if (prefab != null)
+				prefab(e);
+			go.SetActive(true);
+			e.Spawn(data);
+			return e;
+		}
+
+		/// <summary>The cursor on an object, a frame for the player to aim at it.</summary>
+		private static void PointAt(Entity e)
+		{
+			EngineHost.mousePosition = PlayerCamera.instance.camera.WorldToScreenPoint(e.center);
+			Frames(2);
+		}
+
+		/// <summary>The use key pressed and released (a short use).</summary>
+		private static void PressUse()
+		{
+			EngineHost.SetKey(KeyCode.E, true);
+			Frames(1);
+			EngineHost.SetKey(KeyCode.E, false);
+			Frames(1);
+		}
+
+		/// <summary>The use key held for more than a second (a long use) and released.</summary>
+		private static void HoldUse()
+		{
+			EngineHost.SetKey(KeyCode.E, true);
+			Frames(60);
+			EngineHost.SetKey(KeyCode.E, false);
+			Frames(1);
 		}
 
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
@@ -160,31 +250,6 @@ namespace fs.Tests
 
 		#endregion
 
-		[Fact]
-		public void GathersByHandAndDigsSnowWithASpade()
-		{
-			LoadGameData();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			Player player = SpawnPlayer();
-
-			// Brushwood is gathered by hand on the held use: three in stock, each unit with one more
-			// for Ingvar's gathering skill.
-			ResourceSource brushwood = Spawn<ResourceSource>(807004);
-			for (int i = 0; i < 4; i++)
-				handler.ProcessUseEntity(brushwood, true);
-			Assert.Equal(6, Count(player.inventory, 610004));
-			Assert.False(brushwood.canUse);
-
-			// The snowdrift needs a spade in the inventory.
-			ResourceSource snow = Spawn<ResourceSource>(807003);
-			handler.ProcessUseEntity(snow, true);
-			Assert.Equal(0, Count(player.inventory, 603239));
-			Give(player, 610003, 1);
-			handler.ProcessUseEntity(snow, true);
-			Assert.Equal(2, Count(player.inventory, 603239));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-	
 		[Fact]
 		public void OpensClosesAndBreaksADoor()
 		{
@@ -282,6 +347,7 @@ namespace fs.Tests
 		public void LootsAllOfACratesRandomInventory()
 		{
 			LoadGameData();
+			NewGame();
 			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = SpawnPlayer();
 
@@ -289,58 +355,198 @@ namespace fs.Tests
 			// half of the time.
 			Container crate = Spawn<Container>(801001);
 			crate.RandomInventory(null, true);
-			Assert.InRange(Count(crate.inventory, 603101), 2, 4);
+			Assert.InRange(Count(crate.inventory, 603101), 1, 3);
 			Assert.Equal(1, Count(crate.inventory, 603001));
-			int food = Count(player.inventory, 603101), ammo = Count(crate.inventory, 604001);
+			int food = Count(crate.inventory, 603101), ammo = Count(crate.inventory, 604001);
 
 			Use(player, crate, false);
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
 			Click("take_all", loot);
 			Assert.Empty(crate.inventory.items);
 			Assert.Equal(1, Count(player.inventory, 603001));
+			Assert.Equal(food, Count(player.inventory, 603101));
 			Assert.Equal(ammo, Count(player.inventory, 604001));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	
 		[Fact]
-		public void PlaysARadioAndKindlesARechargedTorch()
+		public void HidesPlaysARadioAndKindlesATorch()
 		{
 			LoadGameData();
-			new GameObject("noise").AddComponent<NoiseManager>();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			Player player = SpawnPlayer();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+
+			// A closet hides the player; the use key brings the player out where the player went in.
+			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
+			PointAt(closet);
+			PressUse();
+			Assert.True(player.isHidden);
+			Frames(5);
+			Assert.True(player.isHidden);
+			PressUse();
+			Assert.False(player.isHidden);
+			Assert.Equal(0f, player.position.z, 2);
+			ObjectTools.DespawnBaseEntity(closet);
 
 			// A radio set placed from the inventory plays on the set's charge; a press switches it.
 			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
-			GameObject go = new GameObject("radio");
-			go.AddComponent<AudioSource>();
-			Radio radio = go.AddComponent<Radio>();
-			radio.Spawn(set.CreateOnUseData());
+			Radio radio = Aimable<Radio>(set.CreateOnUseData(), new Vector3(0f, 0f, 1f), r => r.gameObject.AddComponent<AudioSource>());
 			Assert.Equal(15f, radio.noiseDistance);
-			handler.ProcessUseEntity(radio, false);
+			PointAt(radio);
+			PressUse();
 			Assert.False(radio.isActivated);
 			Assert.Equal(0f, radio.noiseDistance);
-			handler.ProcessUseEntity(radio, false);
+			PressUse();
 			Assert.True(radio.isActivated);
+			ObjectTools.DespawnBaseEntity(radio);
 
-			// A burnt-out torch of the scene takes firewood, then kindles.
-			go = new GameObject("torch");
-			go.SetActive(false);
-			go.AddComponent<AudioSource>();
-			LightSource torch = go.AddComponent<LightSource>();
-			torch.m_light = new GameObject("light").AddComponent<Light>();
-			go.SetActive(true);
+			// A burnt-out torch of the scene takes firewood, then kindles and burns.
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(808001).Serialize().ToDictionary();
 			entry["light_source"].ToDictionary()["resource"] = 0f;
-			torch.Spawn(ObjectTools.CreateBaseEntityData(808001, entry));
+			LightSource torch = Aimable<LightSource>(ObjectTools.CreateBaseEntityData(808001, entry), new Vector3(0f, 0f, 1f), t =>
+			{
+				t.gameObject.AddComponent<AudioSource>();
+				t.m_light = new GameObject("light").AddComponent<Light>();
+				t.m_lightYPosition = t.m_lightRange = t.m_lightIntensity = t.m_lightShadowStrength = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+				t.m_lightColor = new Gradient();
+			});
 			Assert.False(torch.canUse);
 			InventoryItem wood = Give(player, 610004, 2);
 			Assert.True(torch.Recharge(wood, 1));
 			Assert.Equal(1, Count(player.inventory, 610004));
-			handler.ProcessUseEntity(torch, false);
+			PointAt(torch);
+			PressUse();
 			Assert.True(torch.isActivated);
-			handler.ProcessUseEntity(torch, false);
+			Frames(5);
+			Assert.True(torch.m_light.enabled);
+			PressUse();
 			Assert.False(torch.isActivated);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void FishesForTheChosenHours()
+		{
+			LoadGameData();
+			GameObject pre = new GameObject("pre_load");
+			pre.SetActive(false);
+			UIManager uiManager = pre.AddComponent<UIManager>();
+			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
+			pre.SetActive(true);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+
+			// The fishing popup as the scene's UI holds it.
+			GameObject go = new GameObject("fishing");
+			go.SetActive(false);
+			go.AddComponent<UIWidget>();
+			PopupFishing popup = go.AddComponent<PopupFishing>();
+			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
+			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
+			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
+			Set(popup, "m_pItem", item);
+			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
+			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", slider);
+			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
+			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
+			go.SetActive(true);
+
+			ResourceSource lake = Spawn<ResourceSource>(807002);
+			lake.position = new Vector3(0f, 0f, 1f);
+			Give(player, 610002, 1);
+			Use(player, lake, false);
+			Assert.True(popup.isOpened);
+			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
+			Click("ok", popup);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isInAction);
+			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
+				EngineHost.RunFrame();
+			Assert.False(SceneManager.instance.isInAction);
+			Assert.Equal(2, Count(player.inventory, 603102));
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void OpensACodeDoorWithTheWorldsCode()
+		{
+			LoadGameData();
+			WorldData world = NewGame();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = SpawnPlayer();
+
+			// The door's code is the world's random element named by its lock uid.
+			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
+			string code = (string)world.GetWorldRandomElementValue("radio_code");
+			Use(player, door, true);
+			Click(code[0] == '0' ? "1" : "0", lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Locked, door.lockedType);
+			Click("reset", lockPanel);
+			foreach (char c in code)
+				Click(c.ToString(), lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, door.lockedType);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void GathersByHandChopsWoodAndDigsSnow()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
+			GameObject axe = new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
+			EngineHost.SetPrefab("items/axe", axe);
+			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
+			GameObject pools = new GameObject("pools");
+			pools.SetActive(false);
+			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
+			pools.SetActive(true);
+
+			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
+			// for Ingvar's gathering skill.
+			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
+			PointAt(brushwood);
+			Assert.Same(brushwood, player.aimTarget);
+			for (int i = 0; i < 3; i++)
+				HoldUse();
+			Assert.Equal(6, Count(player.inventory, 610004));
+			Assert.False(brushwood.canUse);
+			ObjectTools.DespawnBaseEntity(brushwood);
+
+			// The snowdrift needs a spade in the inventory.
+			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
+			PointAt(snow);
+			HoldUse();
+			Assert.Equal(0, Count(player.inventory, 603239));
+			Give(player, 610003, 1);
+			HoldUse();
+			Assert.Equal(2, Count(player.inventory, 603239));
+			ObjectTools.DespawnBaseEntity(snow);
+
+			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
+			InventoryItem item = Give(player, 601002, 1);
+			Assert.True(player.EquipSlot(player.weapon1Slot, item));
+			EngineHost.SetKey(KeyCode.Alpha1, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.Alpha1, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
+			PointAt(tree);
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			player.gameObject.SendMessage("OnAttack", 1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(2);
+			Assert.Equal(8, Count(player.inventory, 610004));
+			Assert.Equal(4, tree.resourceQuantity);
+			Assert.Equal(99, item.resource);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
