@@ -146,23 +146,20 @@ namespace fs.Tests
 
 		/// <summary>
 		/// The scene's A* object and its walk graph: a grid of nodes one unit apart over x -3..3,
-		/// z 0..8, linked to their neighbours at A*'s cost of 1000 per unit.
+		/// z 0..length, linked to their neighbours at A*'s cost of 1000 per unit.
 		/// </summary>
-		static WorldGraphNode[,] Graph()
+		static void Graph(int length)
 		{
 			new GameObject("astar").AddComponent<AstarPath>();
 			WorldGraph graph = new WorldGraph();
-			WorldGraphNode[,] nodes = new WorldGraphNode[7, 9];
+			WorldGraphNode[,] nodes = new WorldGraphNode[7, length + 1];
 			for (int x = 0; x < 7; x++)
-				for (int z = 0; z < 9; z++)
-					nodes[x, z] = graph.AddNode(new Vector3(x - 3, 0, z));
-			for (int x = 0; x < 7; x++)
-				for (int z = 0; z < 9; z++)
+				for (int z = 0; z <= length; z++)
 				{
-					if (x < 6) WorldGraph.AddConnection(nodes[x, z], nodes[x + 1, z], 1000);
-					if (z < 8) WorldGraph.AddConnection(nodes[x, z], nodes[x, z + 1], 1000);
+					nodes[x, z] = graph.AddNode(new Vector3(x - 3, 0, z));
+					if (x > 0) WorldGraph.AddConnection(nodes[x - 1, z], nodes[x, z], 1000);
+					if (z > 0) WorldGraph.AddConnection(nodes[x, z - 1], nodes[x, z], 1000);
 				}
-			return nodes;
 		}
 
 		#endregion
@@ -230,7 +227,7 @@ namespace fs.Tests
 			Pools();
 			AIPrefab<Gaunt>("gaunt");
 			Player player = World();
-			Graph();
+			Graph(8);
 			// A stretch of the way between the two cannot be walked: the path goes round it.
 			PathManager path = new GameObject("path").AddComponent<PathManager>();
 			Assert.True(path.UpdatePathArea(new UpdatePathData(new Bounds(new Vector3(0f, 0f, 4f), new Vector3(4.5f, 1f, 0.5f)), false)));
@@ -377,6 +374,28 @@ namespace fs.Tests
 			Frames(30);
 			Assert.Equal(FSMStateType.RangedAttack, hunter.activeState);
 			Assert.Equal(75f, player.playerData.health);
+			Assert.Empty(m_log);
+		}
+	
+		[Fact]
+		public void ARabbitFleesFromThePlayerUntilFarEnough()
+		{
+			LoadGameData();
+			AIPrefab<Animal>("rabbit");
+			Player player = World();
+			Graph(20);
+			Animal rabbit = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(1006001), new Vector3(0f, 0f, 4f), Quaternion.Euler(0f, 180f, 0f)) as Animal;
+			AIPathController pathController = rabbit.GetComponent<AIPathController>();
+
+			// The coward sees the player within its flee distance (10) and runs along flee paths
+			// away from him, until it is far enough to calm down.
+			Frames(5);
+			Assert.Equal(FSMStateType.Flee, rabbit.activeState);
+			Assert.True(pathController.isValid);
+			for (int i = 0; i < 600 && rabbit.activeState == FSMStateType.Flee; i++)
+				Frames(1);
+			Assert.Equal(FSMStateType.Idle, rabbit.activeState);
+			Assert.True(Vector3.Distance(rabbit.position, player.position) > 10f);
 			Assert.Empty(m_log);
 		}
 	}
