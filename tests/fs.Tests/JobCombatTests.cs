@@ -80,7 +80,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A character prefab of the AI: controller, body, animator, hands, barrel and bounds.</summary>
-		GameObject AIPrefab<T>(string name) where T : AI
+		void AIPrefab<T>(string name) where T : AI
 		{
 			GameObject go = Prefab("chrs/" + name, name);
 			go.layer = Consts.L_AI;
@@ -111,7 +111,6 @@ namespace fs.Tests
 			}
 			ai.m_barrel = Child(go, "barrel").transform;
 			ai.m_barrel.localPosition = new Vector3(0f, 1.5f, 0.3f);
-			return go;
 		}
 
 		static InventoryItem Give(Player player, int id, int quantity = 1)
@@ -140,7 +139,6 @@ namespace fs.Tests
 				b.center = new Vector3(0f, 0.9f, 0f);
 				b.size = new Vector3(0.6f, 1.8f, 0.6f);
 			}
-			m_log.Clear();
 			return player;
 		}
 
