@@ -80,7 +80,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A character prefab of the AI: controller, body, animator, hands, barrel and bounds.</summary>
-		GameObject AIPrefab<T>(string name) where T : AI
+		void AIPrefab<T>(string name) where T : AI
 		{
 			GameObject go = Prefab("chrs/" + name, name);
 			go.layer = Consts.L_AI;
@@ -111,7 +111,6 @@ namespace fs.Tests
 			}
 			ai.m_barrel = Child(go, "barrel").transform;
 			ai.m_barrel.localPosition = new Vector3(0f, 1.5f, 0.3f);
-			return go;
 		}
 
 		static InventoryItem Give(Player player, int id, int quantity = 1)
@@ -140,29 +139,25 @@ namespace fs.Tests
 				b.center = new Vector3(0f, 0.9f, 0f);
 				b.size = new Vector3(0.6f, 1.8f, 0.6f);
 			}
-			m_log.Clear();
 			return player;
 		}
 
 		/// <summary>
 		/// The scene's A* object and its walk graph: a grid of nodes one unit apart over x -3..3,
-		/// z 0..8, linked to their neighbours at A*'s cost of 1000 per unit.
+		/// z 0..length, linked to their neighbours at A*'s cost of 1000 per unit.
 		/// </summary>
-		static WorldGraphNode[,] Graph()
+		static void Graph(int length)
 		{
 			new GameObject("astar").AddComponent<AstarPath>();
 			WorldGraph graph = new WorldGraph();
-			WorldGraphNode[,] nodes = new WorldGraphNode[7, 9];
+			WorldGraphNode[,] nodes = new WorldGraphNode[7, length + 1];
 			for (int x = 0; x < 7; x++)
-				for (int z = 0; z < 9; z++)
-					nodes[x, z] = graph.AddNode(new Vector3(x - 3, 0, z));
-			for (int x = 0; x < 7; x++)
-				for (int z = 0; z < 9; z++)
+				for (int z = 0; z <= length; z++)
 				{
-					if (x < 6) WorldGraph.AddConnection(nodes[x, z], nodes[x + 1, z], 1000);
-					if (z < 8) WorldGraph.AddConnection(nodes[x, z], nodes[x, z + 1], 1000);
+					nodes[x, z] = graph.AddNode(new Vector3(x - 3, 0, z));
+					if (x > 0) WorldGraph.AddConnection(nodes[x - 1, z], nodes[x, z], 1000);
+					if (z > 0) WorldGraph.AddConnection(nodes[x, z - 1], nodes[x, z], 1000);
 				}
-			return nodes;
 		}
 
 		#endregion
@@ -230,7 +225,7 @@ namespace fs.Tests
 			Pools();
 			AIPrefab<Gaunt>("gaunt");
 			Player player = World();
-			Graph();
+			Graph(8);
 			// A stretch of the way between the two cannot be walked: the path goes round it.
 			PathManager path = new GameObject("path").AddComponent<PathManager>();
 			Assert.True(path.UpdatePathArea(new UpdatePathData(new Bounds(new Vector3(0f, 0f, 4f), new Vector3(4.5f, 1f, 0.5f)), false)));
@@ -326,6 +321,79 @@ namespace fs.Tests
 			Assert.Same(gaunt, SceneManager.instance.GetEntitiesBySpawner(spawner.uid, true)[0]);
 			// A spawner that removes itself is gone once it has spawned.
 			Assert.True(spawner == null);
+			Assert.Empty(m_log);
+		}
+	
+		[Fact]
+		public void AStrikeMissesAPlayerWhoHasSteppedOutOfReach()
+		{
+			LoadGameData();
+			Pools();
+			AIPrefab<Gaunt>("gaunt");
+			Player player = World();
+			Gaunt gaunt = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(303001), new Vector3(0f, 0f, 2.5f), Quaternion.Euler(0f, 180f, 0f)) as Gaunt;
+			for (int i = 0; i < 100 && !gaunt.m_animator.GetCurrentAnimatorStateInfo(1).IsName("melee_1"); i++)
+				Frames(1);
+			Assert.Equal(FSMStateType.MeleeAttack, gaunt.activeState);
+
+			// While the clip swings, the player's root motion carries it 3 m back; the hit event
+			// then finds nothing in reach.
+			player.transform.position = new Vector3(0f, 0f, -3f);
+			gaunt.SendMessage("OnAttack", 0);
+			Assert.Equal(100f, player.playerData.health);
+			Assert.Empty(m_log);
+		}
+	
+		[Fact]
+		public void AHunterSpawnedHostileToThePlayerShootsHim()
+		{
+			LoadGameData();
+			Pools();
+			WeaponPrefab("pistol", 0.5f);
+			AIPrefab<HumanNPC>("hunter");
+			Player player = World();
+			// The scene's spawner holds a hunter armed with a pistol, made the player's enemy.
+			GameObject go = new GameObject("spawner");
+			go.SetActive(false);
+			Spawn point = Child(go, "point").AddComponent<Spawn>();
+			point.transform.position = new Vector3(0f, 0f, 8f);
+			point.transform.rotation = Quaternion.Euler(0f, 180f, 0f);
+			ObjectSpawner spawner = go.AddComponent<ObjectSpawner>();
+			spawner.m_spawnPoints.Add(new Spawner.SpawnItem(point));
+			spawner.m_items.Add(new ObjectSpawner.ObjectItem { id = 203001, weaponId = 601001, playerIsEnemy = true, randomInventory = false });
+			spawner.m_spawnerType = Spawner.SpawnerType.Constantly;
+			go.SetActive(true);
+			Frames(1);
+			SceneManager.instance.UpdatePeriodicallySpawners();
+			HumanNPC hunter = Object.FindObjectOfType<HumanNPC>();
+			Assert.True(hunter.IsEnemy(player));
+
+			// He sees the player within his pistol's range and fires: the bullet hits for 25.
+			Frames(30);
+			Assert.Equal(FSMStateType.RangedAttack, hunter.activeState);
+			Assert.Equal(75f, player.playerData.health);
+			Assert.Empty(m_log);
+		}
+	
+		[Fact]
+		public void ARabbitFleesFromThePlayerUntilFarEnough()
+		{
+			LoadGameData();
+			AIPrefab<Animal>("rabbit");
+			Player player = World();
+			Graph(20);
+			Animal rabbit = ObjectTools.SpawnBaseEntity(ObjectTools.CreateBaseEntityData(1006001), new Vector3(0f, 0f, 4f), Quaternion.Euler(0f, 180f, 0f)) as Animal;
+			AIPathController pathController = rabbit.GetComponent<AIPathController>();
+
+			// The coward sees the player within its flee distance (10) and runs along flee paths
+			// away from him, until it is far enough to calm down.
+			Frames(5);
+			Assert.Equal(FSMStateType.Flee, rabbit.activeState);
+			Assert.True(pathController.isValid);
+			for (int i = 0; i < 600 && rabbit.activeState == FSMStateType.Flee; i++)
+				Frames(1);
+			Assert.Equal(FSMStateType.Idle, rabbit.activeState);
+			Assert.True(Vector3.Distance(rabbit.position, player.position) > 10f);
 			Assert.Empty(m_log);
 		}
 	}
