@@ -17,7 +17,7 @@ namespace fs
 		public PropsData propsData { get { return entityData as PropsData; } }
 
 		public override int type { get { return Types.ENTITY_PROPS; } }
-		// Props can be aimed at and used unless a kind says otherwise (a container does not).
+		// Props can be aimed at and used; kinds with a condition (a spent torch) override these.
 		public override bool canHighlight { get { return true; } }
 		public override bool canUse { get { return true; } }
 	}
