@@ -127,9 +127,13 @@ namespace fs
 
             Player p = Player.instance;
             // The door stays a trigger until the player leaves its bounds, so it never closes
-            // solid around the player.
-            while (p != null && p.bounds.Intersects(bounds)) {
+            // solid around the player; a toggle meanwhile swings it again.
+            while (p != null && p.bounds.Intersects(bounds) && rotation == m_pTargetRotation) {
                 yield return null;
+            }
+            if (rotation != m_pTargetRotation) {
+                yield return Proccess();
+                yield break;
             }
             SetTrigger(false);
         }

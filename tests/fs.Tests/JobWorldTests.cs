@@ -43,7 +43,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>A door of the scene as its prefab holds it, spawned from the scene file's entry.</summary>
-		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
+		private static T SpawnDoor<T>(float z, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
 		{
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(901001).Serialize().ToDictionary();
 			ValueDictionary d = entry["door"].ToDictionary();
@@ -53,7 +53,7 @@ namespace fs.Tests
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
 			d["lock_uid"] = lockUid;
-			return Aimable<T>(ObjectTools.CreateBaseEntityData(901001, entry), new Vector3(x, 0f, 1.1f), door => door.gameObject.AddComponent<Rigidbody>());
+			return Aimable<T>(ObjectTools.CreateBaseEntityData(901001, entry), new Vector3(0f, 0f, z), door => door.gameObject.AddComponent<Rigidbody>());
 		}
 
 		/// <summary>
@@ -258,7 +258,7 @@ namespace fs.Tests
 			Player player = World();
 
 			// A press of the use key swings a hinged door its range open, another shut.
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f);
 			PointAt(door);
 			PressUse();
 			Assert.Equal(DoorStatus.Opening, door.status);
@@ -281,7 +281,7 @@ namespace fs.Tests
 			ObjectTools.DespawnBaseEntity(door);
 
 			// A sliding door moves its range along its forward axis.
-			SlidingDoor sliding = SpawnDoor<SlidingDoor>(0f, 1.2f);
+			SlidingDoor sliding = SpawnDoor<SlidingDoor>(1.1f, 1.2f);
 			PointAt(sliding);
 			PressUse();
 			Frames(400);
@@ -315,7 +315,7 @@ namespace fs.Tests
 
 			// A door with a key lock (held use): the key in the inventory fills the key slot; Enter
 			// turns it.
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
 			PointAt(door);
 			HoldUse();
 			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
@@ -342,7 +342,7 @@ namespace fs.Tests
 			ObjectTools.DespawnBaseEntity(safe);
 
 			// A door with a key lock picked with a lock pick, which is used up.
-			HingedDoor back = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
+			HingedDoor back = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
 			Give(player, 610035, 2);
 			PointAt(back);
 			HoldUse();
@@ -517,7 +517,7 @@ namespace fs.Tests
 			World();
 
 			// The door's code is the world's random element named by its lock uid.
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
 			string code = (string)world.GetWorldRandomElementValue("radio_code");
 			PointAt(door);
 			HoldUse();
@@ -568,6 +568,28 @@ namespace fs.Tests
 			Assert.Equal(8, Count(player.inventory, 610004));
 			Assert.Equal(4, tree.resourceQuantity);
 			Assert.Equal(99, item.resource);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+	
+		[Fact]
+		public void ADoorClosesWhenToldWhileThePlayerStandsInIt()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// The player stands in the door's way: it stays a trigger until the player leaves, and
+			// a press meanwhile still swings it shut.
+			HingedDoor door = SpawnDoor<HingedDoor>(0.6f, 90f);
+			PointAt(door);
+			PressUse();
+			Frames(60);
+			Assert.Equal(DoorStatus.Opened, door.status);
+			Assert.True(door.collider.isTrigger);
+			PressUse();
+			Frames(60);
+			Assert.Equal(DoorStatus.Closed, door.status);
+			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
