@@ -7,45 +7,17 @@ namespace fs.Tests
 {
 	public class JobCharacterTests : GameTest
 	{
-		readonly List<string> m_exceptions = new List<string>();
-		readonly Application.LogCallback m_onLog;
-
-		public JobCharacterTests()
-		{
-			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_exceptions.Add(c + "\n" + st); };
-			Application.logMessageReceived += m_onLog;
-		}
-
 		/// <summary>No frame of the job ends in an exception.</summary>
 		public override void Dispose()
 		{
-			Application.logMessageReceived -= m_onLog;
 			base.Dispose();
-			Assert.Empty(m_exceptions);
+			Assert.Empty(m_log);
 		}
 
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
 				EngineHost.RunFrame();
-		}
-
-		/// <summary>Sets an inspector field, as the scene or prefab would hold it.</summary>
-		static void Set(object o, string field, object value)
-		{
-			for (System.Type t = o.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(o, value); return; }
-			}
-			throw new System.MissingFieldException(field);
-		}
-
-		static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go.AddComponent<T>();
 		}
 
 		/// <summary>

@@ -6,34 +6,12 @@ namespace fs.Tests
 {
 	public class JobCombatTests : GameTest
 	{
-		private readonly List<string> m_log = new List<string>();
-		private readonly Application.LogCallback m_onLog;
-
-		public JobCombatTests()
-		{
-			m_onLog = (c, s, t) => { if (t == LogType.Exception) m_log.Add(c + "\n" + s); };
-			Application.logMessageReceived += m_onLog;
-		}
-
-		public override void Dispose()
-		{
-			Application.logMessageReceived -= m_onLog;
-			base.Dispose();
-		}
-
 		#region the engine's part: scene objects and prefabs
 
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++)
 				EngineHost.RunFrame();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
-			return go;
 		}
 
 		/// <summary>A prefab being built (inactive, so that its scripts do not wake); Assets hands the built ones to the engine.</summary>

@@ -7,33 +7,7 @@ namespace fs.Tests
 {
 	public class JobCraftTests : GameTest
 	{
-		private readonly List<string> m_log = new List<string>();
-		private readonly Application.LogCallback m_onLog;
-
-		public JobCraftTests()
-		{
-			m_onLog = (c, s, t) => { if (t == LogType.Exception) m_log.Add(c + "\n" + s); };
-			Application.logMessageReceived += m_onLog;
-		}
-
-		public override void Dispose()
-		{
-			Application.logMessageReceived -= m_onLog;
-			base.Dispose();
-		}
-
 		#region the engine's part: scene and prefab objects
-
-		/// <summary>Sets an inspector field as the scene or prefab would.</summary>
-		private static T Set<T>(T obj, string field, object value)
-		{
-			for (System.Type t = obj.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(obj, value); return obj; }
-			}
-			throw new System.MissingFieldException(obj.GetType().Name, field);
-		}
 
 		/// <summary>An object of the scene or a prefab, built under a parent (inactive until the scene starts).</summary>
 		private static T Add<T>(Transform parent, string name) where T : Component
@@ -52,13 +26,6 @@ namespace fs.Tests
 			return c;
 		}
 
-		private static GameObject Root(string name)
-		{
-			GameObject go = new GameObject(name);
-			go.SetActive(false);
-			return go;
-		}
-
 		private static UIPanelTab Tab(Transform parent)
 		{
 			UIPanelTab tab = Add<UIPanelTab>(parent, "tab");
@@ -71,11 +38,6 @@ namespace fs.Tests
 				if (c.name == name)
 					return c;
 			return null;
-		}
-
-		private static void Click(Component c)
-		{
-			UICamera.Notify(c.gameObject, "OnClick", null);
 		}
 
 		/// <summary>

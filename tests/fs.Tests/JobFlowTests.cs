@@ -9,36 +9,12 @@ namespace fs.Tests
 	public class JobFlowTests : GameTest
 	{
 		private const string PROFILE = PlayerProfile.C_DEFAULT_PROFILE_ID;
-		private readonly List<string> m_errors = new List<string>();
-
-		public JobFlowTests()
-		{
-			Application.logMessageReceived += OnLog;
-		}
-
 		public override void Dispose()
 		{
-			Application.logMessageReceived -= OnLog;
 			PlayerProfile.Deactivate();
 			Game.difficulty = Difficulty.Easy;
 			Game.skipIntro = false;
 			base.Dispose();
-		}
-
-		private void OnLog(string text, string trace, LogType type)
-		{
-			if (type == LogType.Exception)
-				m_errors.Add(text + "\n" + trace);
-		}
-
-		private static void Set(object target, string field, object value)
-		{
-			for (System.Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new System.MissingFieldException(field);
 		}
 
 		private static T Get<T>(object target, string field)
@@ -75,13 +51,6 @@ namespace fs.Tests
 			go.SetActive(false);
 			foreach (System.Type t in components)
 				go.AddComponent(t);
-			return go;
-		}
-
-		private static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
 			return go;
 		}
 
@@ -186,7 +155,7 @@ namespace fs.Tests
 			menu.StartNewGame();
 			Run(() => Application.loadedLevelName == "location_000_0" && !LoadManager.instance.isLoading);
 
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 			Assert.Equal(102000, PlayerProfile.instance.player.id);
 			Assert.True(PlayerProfile.Exists(PROFILE));
 			PlayerProfile saved = PlayerProfile.Load(PROFILE, Value.invalid);
@@ -232,7 +201,7 @@ namespace fs.Tests
 			Assert.Equal(items, Player.instance.inventory.items.Count);
 			Assert.Equal(time, WeatherManager.gameTime, 2);
 			Assert.Equal(40f, Player.instance.playerData.health, 1);
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 		private static void TakeEntry(string uid)
@@ -258,7 +227,7 @@ namespace fs.Tests
 			Assert.Equal("location_002_0", WorldData.instance.currentScene.id);
 			Assert.Equal(GameObject.Find("e002_0").transform.position, Player.instance.position);
 			Assert.False(CoreManager.isPaused);
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -285,7 +254,7 @@ namespace fs.Tests
 			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.True(Player.instance == null && SceneManager.instance == null);
 			Assert.True(PlayerProfile.Exists(PROFILE));
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 		private static void Die()
@@ -317,7 +286,7 @@ namespace fs.Tests
 			UICamera.Notify(over.transform.Find("give_up").gameObject, "OnClick", null);
 			Run(() => Application.loadedLevelName == "main" && !LoadManager.instance.isLoading);
 			Assert.False(PlayerProfile.Exists(PROFILE));
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 		private static bool ContinueEnabled(MainMenuManager menu)
@@ -355,7 +324,7 @@ namespace fs.Tests
 			menu.LoadGame();
 			Assert.False(System.IO.Directory.Exists(dir));
 			Assert.Null(PlayerProfile.instance);
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -373,7 +342,7 @@ namespace fs.Tests
 			Assert.Equal("location_002_0", Application.loadedLevelName);
 			Assert.Equal(new Vector3(1f, 0f, 2f), Player.instance.position);
 			Assert.True(SceneData.instance.EventTriggerIsActivated("bridge"));
-			Assert.Empty(m_errors);
+			Assert.Empty(m_log);
 		}
 
 	}

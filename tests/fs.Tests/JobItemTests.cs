@@ -12,44 +12,17 @@ namespace fs.Tests
 	/// </summary>
 	public class JobItemTests : GameTest
 	{
-		readonly List<string> m_faults = new List<string>();
-		readonly Application.LogCallback m_onLog;
-
-		public JobItemTests()
-		{
-			m_onLog = (c, st, t) => { if (t == LogType.Exception) m_faults.Add(c + "\n" + st); };
-			Application.logMessageReceived += m_onLog;
-		}
-
 		public override void Dispose()
 		{
-			Application.logMessageReceived -= m_onLog;
 			// The LUCH screen pauses the game; the pause is static and outlives the test's world.
 			CoreManager.Resume();
 			base.Dispose();
-		}
-
-		static void Set(object target, string field, object value)
-		{
-			for (Type t = target.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(target, value); return; }
-			}
-			throw new MissingFieldException(target.GetType().Name, field);
 		}
 
 		// InfoManager.Awake asked to quit at the licence check, so RunFrames would stop at once.
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++) EngineHost.RunFrame();
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent.transform;
-			return go;
 		}
 
 		/// <summary>
@@ -177,11 +150,6 @@ namespace fs.Tests
 			return player.inventory.AddImmediately(data);
 		}
 
-		static T Add<T>(GameObject parent, string name) where T : Component
-		{
-			return Child(parent, name).AddComponent<T>();
-		}
-
 		static UISlotItem EquipmentSlot(UIEntityWindow window, int supportedType)
 		{
 			UISlotItem slot = Add<UISlotItem>(window.gameObject, "slot" + supportedType);
@@ -282,7 +250,7 @@ namespace fs.Tests
 			Assert.False(selector.isOpened);
 			Assert.Equal(14, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
 			Assert.Equal(19, wood.inventoryItem.quantity);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -319,7 +287,7 @@ namespace fs.Tests
 			WeatherManager.instance.Deserialize(time);
 			Frames(8);
 			Assert.True(meat.data.isRotten);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -363,7 +331,7 @@ namespace fs.Tests
 			Frames(2);
 			Assert.False(held.isActivated);
 			Assert.False(held.m_light.enabled);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -400,7 +368,7 @@ namespace fs.Tests
 			thrown.gameObject.SendMessage("OnCollisionEnter", new Collision { relativeVelocity = new Vector3(0f, -5f, 0f) });
 			Frames(1);
 			Assert.True(thrown == null);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -431,7 +399,7 @@ namespace fs.Tests
 			Assert.Equal(1, kit.quantity);
 			Assert.Equal(1, wood.quantity);
 			Assert.True(phantom == null);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -463,7 +431,7 @@ namespace fs.Tests
 			Assert.Null(player.armorBodySlot.inventoryItem);
 			Assert.False(jacket.isEquiped);
 			Assert.Same(player.inventory, jacket.inventory);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		static void Invoke(UIContext menu, string label)
@@ -518,7 +486,7 @@ namespace fs.Tests
 			Frames(1);
 			Assert.True(placed == null);
 			Assert.NotNull(player.inventory.Find(InfoManager.GetItemInfo(603501)));
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		void TakeInHand(Player player, KeyCode key)
@@ -559,7 +527,7 @@ namespace fs.Tests
 			Assert.Null(player.weapon1Slot.inventoryItem);
 			Assert.Null(player.activeWeapon);
 			Assert.NotNull(Find<Item>(i => i.isThrown));
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 
 		[Fact]
@@ -582,7 +550,7 @@ namespace fs.Tests
 			Assert.True(log == null);
 			Assert.Equal(25, wood.quantity);
 			Assert.False(player.inventory.isOverload);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 	
 		[Fact]
@@ -622,7 +590,7 @@ namespace fs.Tests
 			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(603102)).quantity);
 			Assert.NotNull(campfire.inSlot.inventoryItem);
 			Assert.Equal(2, campfire.inSlot.inventoryItem.quantity);
-			Assert.Empty(m_faults);
+			Assert.Empty(m_log);
 		}
 	}
 }

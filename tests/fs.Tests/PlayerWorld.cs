@@ -1,4 +1,5 @@
 using UnityEngine;
+using static fs.Tests.GameTest;
 
 namespace fs.Tests
 {
@@ -109,13 +110,6 @@ namespace fs.Tests
 			p.m_flashligthPivot = Child(go, "flashlight").transform;
 			p.m_upperBody = Child(go, "spine").transform;
 			p.m_fallDetector = Child(go, "fall_detector").AddComponent<FallDetector>();
-			return go;
-		}
-
-		static GameObject Child(GameObject parent, string name)
-		{
-			GameObject go = new GameObject(name);
-			go.transform.SetParent(parent.transform, false);
 			return go;
 		}
 	}
