@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,40 +5,13 @@ namespace fs.Tests
 {
 	public class JobWorldTests : GameTest
 	{
-		private readonly List<string> m_log = new List<string>();
-		private readonly Application.LogCallback m_onLog;
-
-		public JobWorldTests()
-		{
-			m_onLog = (c, s, t) => { if (t == LogType.Exception) m_log.Add(c + "\n" + s); };
-			Application.logMessageReceived += m_onLog;
-		}
-
 		public override void Dispose()
 		{
-			Application.logMessageReceived -= m_onLog;
 			PlayerProfile.Deactivate();
 			base.Dispose();
 		}
 
 		#region the engine's part: scene and prefab objects
-
-		private static T Set<T>(T obj, string field, object value)
-		{
-			for (System.Type t = obj.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(obj, value); return obj; }
-			}
-			throw new System.MissingFieldException(obj.GetType().Name, field);
-		}
-
-		private static T Add<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			return go.AddComponent<T>();
-		}
 
 		/// <summary>A door of the scene as its prefab holds it, spawned from the scene file's entry.</summary>
 		private static T SpawnDoor<T>(float z, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
