@@ -222,6 +222,146 @@ namespace fs.Tests
 		#endregion
 
 		[Fact]
+		public void GathersByHandChopsWoodAndDigsSnow()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
+			// for Ingvar's gathering skill.
+			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
+			PointAt(brushwood);
+			Assert.Same(brushwood, player.aimTarget);
+			for (int i = 0; i < 3; i++)
+				HoldUse();
+			Assert.Equal(6, Count(player.inventory, 610004));
+			Assert.False(brushwood.canUse);
+			ObjectTools.DespawnBaseEntity(brushwood);
+
+			// The snowdrift needs a spade in the inventory.
+			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
+			PointAt(snow);
+			HoldUse();
+			Assert.Equal(0, Count(player.inventory, 603239));
+			Give(player, 610003, 1);
+			HoldUse();
+			Assert.Equal(2, Count(player.inventory, 603239));
+			ObjectTools.DespawnBaseEntity(snow);
+
+			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
+			InventoryItem item = TakeAxe(player);
+			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
+			PointAt(tree);
+			Swing(player);
+			Assert.Equal(8, Count(player.inventory, 610004));
+			Assert.Equal(4, tree.resourceQuantity);
+			Assert.Equal(99, item.resource);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void FishesForTheChosenHours()
+		{
+			LoadGameData();
+			GameObject pre = new GameObject("pre_load");
+			pre.SetActive(false);
+			UIManager uiManager = pre.AddComponent<UIManager>();
+			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
+			pre.SetActive(true);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// The fishing popup as the scene's UI holds it.
+			GameObject go = new GameObject("fishing");
+			go.SetActive(false);
+			go.AddComponent<UIWidget>();
+			PopupFishing popup = go.AddComponent<PopupFishing>();
+			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
+			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
+			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
+			Set(popup, "m_pItem", item);
+			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
+			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", slider);
+			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
+			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
+			go.SetActive(true);
+
+			// With the tackle the popup offers the hours (3 by default); OK starts the scene's fishing,
+			// which ends with a raw fish and one more for Ingvar's gathering skill.
+			ResourceSource lake = Aimable<ResourceSource>(807002, new Vector3(0f, 0f, 1f));
+			Give(player, 610002, 1);
+			PointAt(lake);
+			PressUse();
+			Assert.True(popup.isOpened);
+			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
+			Click("ok", popup);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isInAction);
+			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
+				EngineHost.RunFrame();
+			Assert.False(SceneManager.instance.isInAction);
+			Assert.Equal(2, Count(player.inventory, 603102));
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void HidesPlaysARadioAndKindlesATorch()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// A closet hides the player; the use key brings the player out where the player went in.
+			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
+			PointAt(closet);
+			PressUse();
+			Assert.True(player.isHidden);
+			Frames(5);
+			Assert.True(player.isHidden);
+			PressUse();
+			Assert.False(player.isHidden);
+			Assert.Equal(0f, player.position.z, 2);
+			ObjectTools.DespawnBaseEntity(closet);
+
+			// A radio set placed from the inventory plays on the set's charge; a press switches it.
+			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
+			Radio radio = Aimable<Radio>(set.CreateOnUseData(), new Vector3(0f, 0f, 1f), r => r.gameObject.AddComponent<AudioSource>());
+			Assert.Equal(15f, radio.noiseDistance);
+			PointAt(radio);
+			PressUse();
+			Assert.False(radio.isActivated);
+			Assert.Equal(0f, radio.noiseDistance);
+			PressUse();
+			Assert.True(radio.isActivated);
+			ObjectTools.DespawnBaseEntity(radio);
+
+			// A burnt-out torch of the scene takes firewood, then kindles and burns.
+			ValueDictionary entry = ObjectTools.CreateBaseEntityData(808001).Serialize().ToDictionary();
+			entry["light_source"].ToDictionary()["resource"] = 0f;
+			LightSource torch = Aimable<LightSource>(ObjectTools.CreateBaseEntityData(808001, entry), new Vector3(0f, 0f, 1f), t =>
+			{
+				t.gameObject.AddComponent<AudioSource>();
+				t.m_light = new GameObject("light").AddComponent<Light>();
+				t.m_lightYPosition = t.m_lightRange = t.m_lightIntensity = t.m_lightShadowStrength = AnimationCurve.Linear(0f, 1f, 1f, 1f);
+				t.m_lightColor = new Gradient();
+			});
+			Assert.False(torch.canUse);
+			InventoryItem wood = Give(player, 610004, 2);
+			Assert.True(torch.Recharge(wood, 1));
+			Assert.Equal(1, Count(player.inventory, 610004));
+			PointAt(torch);
+			PressUse();
+			Assert.True(torch.isActivated);
+			Frames(5);
+			Assert.True(torch.m_light.enabled);
+			PressUse();
+			Assert.False(torch.isActivated);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
 		public void OpensClosesAndBreaksADoor()
 		{
 			LoadGameData();
@@ -322,7 +462,7 @@ namespace fs.Tests
 			Assert.Equal(1, Count(player.inventory, 610035));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
 		[Fact]
 		public void LootsACrateAndABodyOfTheirRandomInventories()
 		{
@@ -379,106 +519,7 @@ namespace fs.Tests
 			Assert.Empty(gaunt.inventory.items);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
-		[Fact]
-		public void HidesPlaysARadioAndKindlesATorch()
-		{
-			LoadGameData();
-			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = World();
 
-			// A closet hides the player; the use key brings the player out where the player went in.
-			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
-			PointAt(closet);
-			PressUse();
-			Assert.True(player.isHidden);
-			Frames(5);
-			Assert.True(player.isHidden);
-			PressUse();
-			Assert.False(player.isHidden);
-			Assert.Equal(0f, player.position.z, 2);
-			ObjectTools.DespawnBaseEntity(closet);
-
-			// A radio set placed from the inventory plays on the set's charge; a press switches it.
-			ItemData set = ObjectTools.CreateBaseEntityData(603401) as ItemData;
-			Radio radio = Aimable<Radio>(set.CreateOnUseData(), new Vector3(0f, 0f, 1f), r => r.gameObject.AddComponent<AudioSource>());
-			Assert.Equal(15f, radio.noiseDistance);
-			PointAt(radio);
-			PressUse();
-			Assert.False(radio.isActivated);
-			Assert.Equal(0f, radio.noiseDistance);
-			PressUse();
-			Assert.True(radio.isActivated);
-			ObjectTools.DespawnBaseEntity(radio);
-
-			// A burnt-out torch of the scene takes firewood, then kindles and burns.
-			ValueDictionary entry = ObjectTools.CreateBaseEntityData(808001).Serialize().ToDictionary();
-			entry["light_source"].ToDictionary()["resource"] = 0f;
-			LightSource torch = Aimable<LightSource>(ObjectTools.CreateBaseEntityData(808001, entry), new Vector3(0f, 0f, 1f), t =>
-			{
-				t.gameObject.AddComponent<AudioSource>();
-				t.m_light = new GameObject("light").AddComponent<Light>();
-				t.m_lightYPosition = t.m_lightRange = t.m_lightIntensity = t.m_lightShadowStrength = AnimationCurve.Linear(0f, 1f, 1f, 1f);
-				t.m_lightColor = new Gradient();
-			});
-			Assert.False(torch.canUse);
-			InventoryItem wood = Give(player, 610004, 2);
-			Assert.True(torch.Recharge(wood, 1));
-			Assert.Equal(1, Count(player.inventory, 610004));
-			PointAt(torch);
-			PressUse();
-			Assert.True(torch.isActivated);
-			Frames(5);
-			Assert.True(torch.m_light.enabled);
-			PressUse();
-			Assert.False(torch.isActivated);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-
-		[Fact]
-		public void FishesForTheChosenHours()
-		{
-			LoadGameData();
-			GameObject pre = new GameObject("pre_load");
-			pre.SetActive(false);
-			UIManager uiManager = pre.AddComponent<UIManager>();
-			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
-			pre.SetActive(true);
-			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = World();
-
-			// The fishing popup as the scene's UI holds it.
-			GameObject go = new GameObject("fishing");
-			go.SetActive(false);
-			go.AddComponent<UIWidget>();
-			PopupFishing popup = go.AddComponent<PopupFishing>();
-			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
-			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
-			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
-			Set(popup, "m_pItem", item);
-			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
-			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
-			Set(popup, "m_pSlider", slider);
-			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
-			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
-			go.SetActive(true);
-
-			ResourceSource lake = Aimable<ResourceSource>(807002, new Vector3(0f, 0f, 1f));
-			Give(player, 610002, 1);
-			PointAt(lake);
-			PressUse();
-			Assert.True(popup.isOpened);
-			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
-			Click("ok", popup);
-			Assert.False(popup.isOpened);
-			Assert.True(SceneManager.instance.isInAction);
-			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
-				EngineHost.RunFrame();
-			Assert.False(SceneManager.instance.isInAction);
-			Assert.Equal(2, Count(player.inventory, 603102));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-	
 		[Fact]
 		public void OpensACodeDoorWithTheWorldsCode()
 		{
@@ -502,46 +543,7 @@ namespace fs.Tests
 			Assert.Equal(LockedType.Unlocked, door.lockedType);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
-		[Fact]
-		public void GathersByHandChopsWoodAndDigsSnow()
-		{
-			LoadGameData();
-			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = World();
 
-			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
-			// for Ingvar's gathering skill.
-			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
-			PointAt(brushwood);
-			Assert.Same(brushwood, player.aimTarget);
-			for (int i = 0; i < 3; i++)
-				HoldUse();
-			Assert.Equal(6, Count(player.inventory, 610004));
-			Assert.False(brushwood.canUse);
-			ObjectTools.DespawnBaseEntity(brushwood);
-
-			// The snowdrift needs a spade in the inventory.
-			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
-			PointAt(snow);
-			HoldUse();
-			Assert.Equal(0, Count(player.inventory, 603239));
-			Give(player, 610003, 1);
-			HoldUse();
-			Assert.Equal(2, Count(player.inventory, 603239));
-			ObjectTools.DespawnBaseEntity(snow);
-
-			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
-			InventoryItem item = TakeAxe(player);
-			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
-			PointAt(tree);
-			Swing(player);
-			Assert.Equal(8, Count(player.inventory, 610004));
-			Assert.Equal(4, tree.resourceQuantity);
-			Assert.Equal(99, item.resource);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-	
 		[Fact]
 		public void ADoorClosesWhenToldWhileThePlayerStandsInIt()
 		{
