@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -7,71 +5,17 @@ namespace fs.Tests
 {
 	public class JobWorldTests : GameTest
 	{
-		private readonly List<string> m_log = new List<string>();
-		private readonly Application.LogCallback m_onLog;
-
-		public JobWorldTests()
-		{
-			m_onLog = (c, s, t) => { if (t == LogType.Exception) m_log.Add(c + "\n" + s); };
-			Application.logMessageReceived += m_onLog;
-		}
-
 		public override void Dispose()
 		{
-			Application.logMessageReceived -= m_onLog;
 			PlayerProfile.Deactivate();
 			base.Dispose();
 		}
 
 		#region the engine's part: scene and prefab objects
 
-		private static T Set<T>(T obj, string field, object value)
+		/// <summary>A door of the scene as its prefab holds it, spawned from the scene file's entry.</summary>
+		private static T SpawnDoor<T>(float z, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
 		{
-			for (System.Type t = obj.GetType(); t != null; t = t.BaseType)
-			{
-				FieldInfo f = t.GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly);
-				if (f != null) { f.SetValue(obj, value); return obj; }
-			}
-			throw new System.MissingFieldException(obj.GetType().Name, field);
-		}
-
-		private static T Add<T>(Transform parent, string name) where T : Component
-		{
-			GameObject go = new GameObject(name);
-			go.transform.parent = parent;
-			return go.AddComponent<T>();
-		}
-
-		/// <summary>The player as its prefab holds it, given the chosen character's data.</summary>
-		private static Player SpawnPlayer()
-		{
-			GameObject go = new GameObject("player");
-			go.SetActive(false);
-			go.AddComponent<Animator>();
-			Player player = go.AddComponent<Player>();
-			go.SetActive(true);
-			player.Spawn(ObjectTools.CreateBaseEntityData(101000));
-			return player;
-		}
-
-		/// <summary>A world object as its prefab holds it, spawned from its data.</summary>
-		private static T Spawn<T>(int id) where T : Entity
-		{
-			T e = new GameObject(id.ToString()).AddComponent<T>();
-			e.Spawn(ObjectTools.CreateBaseEntityData(id));
-			return e;
-		}
-
-		/// <summary>A door of the scene: its prefab's collider, spawned from the scene file's entry.</summary>
-		private static T SpawnDoor<T>(float x, float range, int lockType = 0, int keyType = 0, int lockId = -1, string lockUid = "") where T : Door
-		{
-			GameObject go = new GameObject("door");
-			go.SetActive(false);
-			go.transform.position = new Vector3(x, 0f, 1.5f);
-			go.AddComponent<BoxCollider>();
-			go.AddComponent<Rigidbody>();
-			T door = go.AddComponent<T>();
-			go.SetActive(true);
 			ValueDictionary entry = ObjectTools.CreateBaseEntityData(901001).Serialize().ToDictionary();
 			ValueDictionary d = entry["door"].ToDictionary();
 			d["range"] = range;
@@ -80,15 +24,14 @@ namespace fs.Tests
 			d["locked_type"] = lockType == 0 ? 0 : 1;
 			d["lock_id"] = lockId;
 			d["lock_uid"] = lockUid;
-			door.Spawn(ObjectTools.CreateBaseEntityData(901001, entry));
-			return door;
+			return Aimable<T>(ObjectTools.CreateBaseEntityData(901001, entry), new Vector3(0f, 0f, z), door => door.gameObject.AddComponent<Rigidbody>());
 		}
 
 		/// <summary>
-		/// The scene's UI: the manager and the interaction side panel with the lock and loot panels
-		/// as the scene's prefab holds them.
+		/// The scene's UI, built before the player who links to it: the manager and the interaction
+		/// side panel with the lock and loot panels as the scene's prefab holds them.
 		/// </summary>
-		private static UIInteractionPanel SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot)
+		private static void SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot)
 		{
 			GameObject ui = new GameObject("ui");
 			ui.SetActive(false);
@@ -128,13 +71,6 @@ namespace fs.Tests
 			Set(manager, "m_pLUCH", luch);
 			Add<VirtualCursor>(ui.transform, "cursor");
 			ui.SetActive(true);
-			return panel;
-		}
-
-		/// <summary>The player's use of its aim target, as its hover action signals a press (or a hold).</summary>
-		private static void Use(Player player, BaseEntity target, bool hold)
-		{
-			player.EmitSignal(Player.ON_CHANGE_USE_TARGET, new Value(target), hold);
 		}
 
 		private static void Click(string name, Component panel)
@@ -145,13 +81,16 @@ namespace fs.Tests
 		}
 
 		/// <summary>
-		/// The player in a world scene (PlayerWorld); faults of the scene's own start are not this
-		/// file's jobs, so the log starts after it.
+		/// The player in a world scene (PlayerWorld), and the scene's use handler.
 		/// </summary>
-		private Player World()
+		private static Player World()
 		{
 			Player player = PlayerWorld.Create();
-			m_log.Clear();
+			// The prefab's body is on the player's layer and its hands at the chest.
+			player.gameObject.layer = LayerMask.NameToLayer("Player");
+			foreach (Transform hand in player.m_handsPivots)
+				hand.localPosition = new Vector3(hand.localPosition.x, 1.2f, 0.3f);
+			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 			return player;
 		}
 
@@ -228,6 +167,38 @@ namespace fs.Tests
 			Frames(1);
 		}
 
+		/// <summary>
+		/// The axe (its prefab, and the impact its blows spawn from the scene's pools) equipped and
+		/// taken in hand with its key; the equip clip calls its events.
+		/// </summary>
+		private static InventoryItem TakeAxe(Player player)
+		{
+			EngineHost.SetPrefab("items/axe", new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody)));
+			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
+			GameObject pools = new GameObject("pools");
+			pools.SetActive(false);
+			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
+			pools.SetActive(true);
+			InventoryItem axe = Give(player, 601002, 1);
+			Assert.True(player.EquipSlot(player.weapon1Slot, axe));
+			EngineHost.SetKey(KeyCode.Alpha1, true);
+			Frames(2);
+			EngineHost.SetKey(KeyCode.Alpha1, false);
+			player.gameObject.SendMessage("OnChangeLayer");
+			player.gameObject.SendMessage("OnChangeLayerEnd");
+			return axe;
+		}
+
+		/// <summary>A click of the fire button; the swing clip calls OnAttack.</summary>
+		private static void Swing(Player player)
+		{
+			EngineHost.SetMouseButton(0, true);
+			Frames(1);
+			player.gameObject.SendMessage("OnAttack", 1);
+			EngineHost.SetMouseButton(0, false);
+			Frames(30);
+		}
+
 		/// <summary>Runs frames (InfoManager's licence check has asked to quit; a test runs on behind it).</summary>
 		private static void Frames(int n)
 		{
@@ -251,131 +222,96 @@ namespace fs.Tests
 		#endregion
 
 		[Fact]
-		public void OpensClosesAndBreaksADoor()
+		public void GathersByHandChopsWoodAndDigsSnow()
 		{
 			LoadGameData();
-			SceneUIHandler handler = new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
 
-			handler.ProcessUseEntity(door, false);
-			Assert.Equal(DoorStatus.Opening, door.status);
-			Frames(60);
-			Assert.Equal(DoorStatus.Opened, door.status);
-			Assert.Equal(90f, door.rotation.eulerAngles.y, 1);
+			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
+			// for Ingvar's gathering skill.
+			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
+			PointAt(brushwood);
+			Assert.Same(brushwood, player.aimTarget);
+			for (int i = 0; i < 3; i++)
+				HoldUse();
+			Assert.Equal(6, Count(player.inventory, 610004));
+			Assert.False(brushwood.canUse);
+			ObjectTools.DespawnBaseEntity(brushwood);
 
-			handler.ProcessUseEntity(door, false);
-			Frames(60);
-			Assert.Equal(DoorStatus.Closed, door.status);
-			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
+			// The snowdrift needs a spade in the inventory.
+			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
+			PointAt(snow);
+			HoldUse();
+			Assert.Equal(0, Count(player.inventory, 603239));
+			Give(player, 610003, 1);
+			HoldUse();
+			Assert.Equal(2, Count(player.inventory, 603239));
+			ObjectTools.DespawnBaseEntity(snow);
 
-			// A sliding door moves its range along its forward axis.
-			SlidingDoor sliding = SpawnDoor<SlidingDoor>(5f, 1.2f);
-			sliding.Toggle();
-			Frames(400);
-			Assert.Equal(DoorStatus.Opened, sliding.status);
-			Assert.Equal(2.7f, sliding.position.z, 2);
-			sliding.Toggle();
-			Frames(400);
-			Assert.Equal(DoorStatus.Closed, sliding.status);
-			Assert.Equal(1.5f, sliding.position.z, 2);
-
-			// Two blows of 60 break the door of 100 health; a broken door no longer opens.
-			for (int i = 0; i < 2; i++)
-			{
-				HitData hit = new HitData();
-				hit.type = HitType.Direct;
-				hit.damageData.damage = 60f;
-				door.OnHit(hit);
-			}
-			Assert.True(door.isBroken);
-			Assert.False(door.canUse);
-			Assert.False(door.Toggle());
+			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
+			InventoryItem item = TakeAxe(player);
+			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
+			PointAt(tree);
+			Swing(player);
+			Assert.Equal(8, Count(player.inventory, 610004));
+			Assert.Equal(4, tree.resourceQuantity);
+			Assert.Equal(99, item.resource);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
 		[Fact]
-		public void UnlocksWithLatchKeyCodeAndLockPick()
+		public void FishesForTheChosenHours()
 		{
 			LoadGameData();
-			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
+			GameObject pre = new GameObject("pre_load");
+			pre.SetActive(false);
+			UIManager uiManager = pre.AddComponent<UIManager>();
+			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
+			pre.SetActive(true);
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
 
-			// A crate behind a latch: sliding it open unlocks the crate and shows its loot.
-			Container crate = Spawn<Container>(801001);
-			crate.containerData.lockType = LockType.Simple;
-			crate.containerData.lockedType = LockedType.Locked;
-			Use(player, crate, false);
-			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
-			lockPanel.GetComponentInChildren<UISlider>().value = 1f;
-			Assert.Equal(LockedType.Unlocked, crate.lockedType);
-			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			// The fishing popup as the scene's UI holds it.
+			GameObject go = new GameObject("fishing");
+			go.SetActive(false);
+			go.AddComponent<UIWidget>();
+			PopupFishing popup = go.AddComponent<PopupFishing>();
+			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
+			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
+			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
+			Set(popup, "m_pItem", item);
+			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
+			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
+			Set(popup, "m_pSlider", slider);
+			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
+			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
+			go.SetActive(true);
 
-			// A door with a key lock: the key in the inventory fills the key slot; Enter turns it.
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
-			Use(player, door, true);
-			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
-			Click("enter", lockPanel);
-			Assert.Equal(LockedType.Locked, door.lockedType);
-			Give(player, 610040, 1);
-			lockPanel.UpdateSlotsInfo();
-			Click("enter", lockPanel);
-			Assert.Equal(LockedType.Unlocked, door.lockedType);
-
-			// A crate with a code: the digits typed on the keys, then Enter.
-			Container safe = Spawn<Container>(801001);
-			safe.containerData.lockType = LockType.Key;
-			safe.containerData.keyType = KeyType.Code;
-			safe.containerData.lockedType = LockedType.Locked;
-			safe.containerData.lockUid = "042";
-			Use(player, safe, false);
-			Click("0", lockPanel); Click("4", lockPanel); Click("2", lockPanel);
-			Click("enter", lockPanel);
-			Assert.Equal(LockedType.Unlocked, safe.lockedType);
-			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
-
-			// A door with a key lock picked with a lock pick, which is used up.
-			HingedDoor back = SpawnDoor<HingedDoor>(3f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
-			Give(player, 610035, 2);
-			Use(player, back, true);
-			Click("pick", lockPanel);
-			Assert.Equal(LockedType.Unlocked, back.lockedType);
-			Assert.Equal(1, Count(player.inventory, 610035));
+			// With the tackle the popup offers the hours (3 by default); OK starts the scene's fishing,
+			// which ends with a raw fish and one more for Ingvar's gathering skill.
+			ResourceSource lake = Aimable<ResourceSource>(807002, new Vector3(0f, 0f, 1f));
+			Give(player, 610002, 1);
+			PointAt(lake);
+			PressUse();
+			Assert.True(popup.isOpened);
+			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
+			Click("ok", popup);
+			Assert.False(popup.isOpened);
+			Assert.True(SceneManager.instance.isInAction);
+			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
+				EngineHost.RunFrame();
+			Assert.False(SceneManager.instance.isInAction);
+			Assert.Equal(2, Count(player.inventory, 603102));
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
-		[Fact]
-		public void LootsAllOfACratesRandomInventory()
-		{
-			LoadGameData();
-			NewGame();
-			UIInteractionPanel panel = SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
 
-			// The spawner rolls the crate's inventory from its base scheme: food, bandages, and ammo
-			// half of the time.
-			Container crate = Spawn<Container>(801001);
-			crate.RandomInventory(null, true);
-			Assert.InRange(Count(crate.inventory, 603101), 1, 3);
-			Assert.Equal(1, Count(crate.inventory, 603001));
-			int food = Count(crate.inventory, 603101), ammo = Count(crate.inventory, 604001);
-
-			Use(player, crate, false);
-			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
-			Click("take_all", loot);
-			Assert.Empty(crate.inventory.items);
-			Assert.Equal(1, Count(player.inventory, 603001));
-			Assert.Equal(food, Count(player.inventory, 603101));
-			Assert.Equal(ammo, Count(player.inventory, 604001));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
-		}
-	
 		[Fact]
 		public void HidesPlaysARadioAndKindlesATorch()
 		{
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
 			// A closet hides the player; the use key brings the player out where the player went in.
 			HiddenPlace closet = Aimable<HiddenPlace>(804001, new Vector3(0f, 0f, 1f));
@@ -426,62 +362,177 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void FishesForTheChosenHours()
+		public void OpensClosesAndBreaksADoor()
 		{
 			LoadGameData();
-			GameObject pre = new GameObject("pre_load");
-			pre.SetActive(false);
-			UIManager uiManager = pre.AddComponent<UIManager>();
-			Set(uiManager, "m_pFadeEffect", new GameObject("fade").AddComponent<FadeEffect>());
-			pre.SetActive(true);
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
 
-			// The fishing popup as the scene's UI holds it.
-			GameObject go = new GameObject("fishing");
-			go.SetActive(false);
-			go.AddComponent<UIWidget>();
-			PopupFishing popup = go.AddComponent<PopupFishing>();
-			Set(popup, "m_pItemNSlider", Add<UIWidget>(go.transform, "item_slider"));
-			UIDragableItem item = Add<UIDragableItem>(go.transform, "item");
-			Set(item, "m_pLabel", item.gameObject.AddComponent<UILabel>());
-			Set(popup, "m_pItem", item);
-			UIFloatSlider slider = Add<UIFloatSlider>(go.transform, "slider");
-			Set(slider, "m_pSlider", slider.gameObject.AddComponent<UISlider>());
-			Set(popup, "m_pSlider", slider);
-			Set(popup, "m_pBtnOk", Add<UIButton>(go.transform, "ok"));
-			Set(popup, "m_pBtnCancel", Add<UIButton>(go.transform, "cancel"));
-			go.SetActive(true);
+			// A press of the use key swings a hinged door its range open, another shut.
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f);
+			PointAt(door);
+			PressUse();
+			Assert.Equal(DoorStatus.Opening, door.status);
+			Frames(60);
+			Assert.Equal(DoorStatus.Opened, door.status);
+			Assert.Equal(90f, door.rotation.eulerAngles.y, 1);
+			PressUse();
+			Frames(60);
+			Assert.Equal(DoorStatus.Closed, door.status);
+			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
 
-			ResourceSource lake = Spawn<ResourceSource>(807002);
-			lake.position = new Vector3(0f, 0f, 1f);
-			Give(player, 610002, 1);
-			Use(player, lake, false);
-			Assert.True(popup.isOpened);
-			Assert.Same(Player.instance.inventory.Find(InfoManager.GetItemInfo(610002)), item.item);
-			Click("ok", popup);
-			Assert.False(popup.isOpened);
-			Assert.True(SceneManager.instance.isInAction);
-			for (int i = 0; i < 1000 && SceneManager.instance.isInAction; i++)
-				EngineHost.RunFrame();
-			Assert.False(SceneManager.instance.isInAction);
-			Assert.Equal(2, Count(player.inventory, 603102));
+			// Four blows of the axe (20, and 8 for Ingvar's strength) break the door of 100 health;
+			// a broken door no longer opens.
+			TakeAxe(player);
+			for (int i = 0; i < 4; i++)
+				Swing(player);
+			Assert.True(door.isBroken);
+			Assert.False(door.canUse);
+			Assert.False(door.Toggle(player));
+			ObjectTools.DespawnBaseEntity(door);
+
+			// A sliding door moves its range along its forward axis.
+			SlidingDoor sliding = SpawnDoor<SlidingDoor>(1.1f, 1.2f);
+			PointAt(sliding);
+			PressUse();
+			Frames(400);
+			Assert.Equal(DoorStatus.Opened, sliding.status);
+			Assert.Equal(2.3f, sliding.position.z, 2);
+			sliding.Toggle(player);
+			Frames(400);
+			Assert.Equal(DoorStatus.Closed, sliding.status);
+			Assert.Equal(1.1f, sliding.position.z, 2);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
+		[Fact]
+		public void UnlocksWithLatchKeyCodeAndLockPick()
+		{
+			LoadGameData();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// A crate behind a latch: sliding it open unlocks the crate and shows its loot.
+			Container crate = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
+			crate.containerData.lockType = LockType.Simple;
+			crate.containerData.lockedType = LockedType.Locked;
+			PointAt(crate);
+			PressUse();
+			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
+			lockPanel.GetComponentInChildren<UISlider>().value = 1f;
+			Assert.Equal(LockedType.Unlocked, crate.lockedType);
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			ObjectTools.DespawnBaseEntity(crate);
+
+			// A door with a key lock (held use): the key in the inventory fills the key slot; Enter
+			// turns it.
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610040);
+			PointAt(door);
+			HoldUse();
+			Assert.Same(lockPanel, UIInteractionPanel.activeTopPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Locked, door.lockedType);
+			Give(player, 610040, 1);
+			lockPanel.UpdateSlotsInfo();
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, door.lockedType);
+			ObjectTools.DespawnBaseEntity(door);
+
+			// A crate with a code: the digits typed on the keys, then Enter.
+			Container safe = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
+			safe.containerData.lockType = LockType.Key;
+			safe.containerData.keyType = KeyType.Code;
+			safe.containerData.lockedType = LockedType.Locked;
+			safe.containerData.lockUid = "042";
+			PointAt(safe);
+			PressUse();
+			Click("0", lockPanel); Click("4", lockPanel); Click("2", lockPanel);
+			Click("enter", lockPanel);
+			Assert.Equal(LockedType.Unlocked, safe.lockedType);
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			ObjectTools.DespawnBaseEntity(safe);
+
+			// A door with a key lock picked with a lock pick, which is used up.
+			HingedDoor back = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.KeyId, 610099);
+			Give(player, 610035, 2);
+			PointAt(back);
+			HoldUse();
+			Click("pick", lockPanel);
+			Assert.Equal(LockedType.Unlocked, back.lockedType);
+			Assert.Equal(1, Count(player.inventory, 610035));
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
+		[Fact]
+		public void LootsACrateAndABodyOfTheirRandomInventories()
+		{
+			LoadGameData();
+			NewGame();
+			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
+			Player player = World();
+
+			// The spawner rolls the crate's inventory from its base scheme: food, bandages, and ammo
+			// half of the time.
+			Container crate = Aimable<Container>(801001, new Vector3(0f, 0f, 1f));
+			crate.RandomInventory(null, true);
+			Assert.InRange(Count(crate.inventory, 603101), 1, 3);
+			Assert.Equal(1, Count(crate.inventory, 603001));
+			int food = Count(crate.inventory, 603101), ammo = Count(crate.inventory, 604001);
+
+			PointAt(crate);
+			PressUse();
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			Click("take_all", loot);
+			Assert.Empty(crate.inventory.items);
+			Assert.Equal(1, Count(player.inventory, 603001));
+			Assert.Equal(food, Count(player.inventory, 603101));
+			Assert.Equal(ammo, Count(player.inventory, 604001));
+			ObjectTools.DespawnBaseEntity(crate);
+
+			// A gaunt (its prefab: controller, body, animator, hands) killed with three blows of the
+			// axe; its body holds what its scheme rolls as it dies.
+			Gaunt gaunt = Aimable<Gaunt>(303001, new Vector3(0f, 0f, 1f), g =>
+			{
+				CharacterController cc = g.gameObject.AddComponent<CharacterController>();
+				cc.height = 2f;
+				cc.center = Vector3.up;
+				g.gameObject.AddComponent<Rigidbody>();
+				g.gameObject.AddComponent<CapsuleCollider>();
+				g.gameObject.AddComponent<Animator>();
+				g.gameObject.AddComponent<AudioSource>();
+				g.gameObject.AddComponent<AIPathController>();
+				g.m_rootRenderer = Add<MeshRenderer>(g.transform, "body");
+				g.m_rootRenderer.material = new Material(Shader.Find("Bumped Diffuse"));
+				g.m_handsPivots.Add(g.transform);
+				g.m_handsPivots.Add(g.transform);
+			});
+			TakeAxe(player);
+			PointAt(gaunt);
+			for (int i = 0; i < 3; i++)
+				Swing(player);
+			Assert.True(gaunt.isDead);
+			Assert.NotEmpty(gaunt.inventory.items);
+			PointAt(gaunt);
+			PressUse();
+			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
+			Click("take_all", loot);
+			Assert.Empty(gaunt.inventory.items);
+			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+		}
+
 		[Fact]
 		public void OpensACodeDoorWithTheWorldsCode()
 		{
 			LoadGameData();
 			WorldData world = NewGame();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
-			Player player = SpawnPlayer();
+			World();
 
 			// The door's code is the world's random element named by its lock uid.
-			HingedDoor door = SpawnDoor<HingedDoor>(0f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
+			HingedDoor door = SpawnDoor<HingedDoor>(1.1f, 90f, (int)LockType.Key, (int)KeyType.Code, -1, "radio_code");
 			string code = (string)world.GetWorldRandomElementValue("radio_code");
-			Use(player, door, true);
+			PointAt(door);
+			HoldUse();
 			Click(code[0] == '0' ? "1" : "0", lockPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Locked, door.lockedType);
@@ -492,61 +543,26 @@ namespace fs.Tests
 			Assert.Equal(LockedType.Unlocked, door.lockedType);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
-	
+
 		[Fact]
-		public void GathersByHandChopsWoodAndDigsSnow()
+		public void ADoorClosesWhenToldWhileThePlayerStandsInIt()
 		{
 			LoadGameData();
 			SceneUI(out UIPanelLock lockPanel, out UIPanelLoot loot);
 			Player player = World();
-			new GameObject("ui_handler").AddComponent<SceneUIHandler>();
-			GameObject axe = new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
-			EngineHost.SetPrefab("items/axe", axe);
-			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
-			GameObject pools = new GameObject("pools");
-			pools.SetActive(false);
-			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
-			pools.SetActive(true);
 
-			// Brushwood is gathered by hand on a long use: three in stock, each unit with one more
-			// for Ingvar's gathering skill.
-			ResourceSource brushwood = Aimable<ResourceSource>(807004, new Vector3(0f, 0f, 1f));
-			PointAt(brushwood);
-			Assert.Same(brushwood, player.aimTarget);
-			for (int i = 0; i < 3; i++)
-				HoldUse();
-			Assert.Equal(6, Count(player.inventory, 610004));
-			Assert.False(brushwood.canUse);
-			ObjectTools.DespawnBaseEntity(brushwood);
-
-			// The snowdrift needs a spade in the inventory.
-			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
-			PointAt(snow);
-			HoldUse();
-			Assert.Equal(0, Count(player.inventory, 603239));
-			Give(player, 610003, 1);
-			HoldUse();
-			Assert.Equal(2, Count(player.inventory, 603239));
-			ObjectTools.DespawnBaseEntity(snow);
-
-			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
-			InventoryItem item = Give(player, 601002, 1);
-			Assert.True(player.EquipSlot(player.weapon1Slot, item));
-			EngineHost.SetKey(KeyCode.Alpha1, true);
-			Frames(2);
-			EngineHost.SetKey(KeyCode.Alpha1, false);
-			player.gameObject.SendMessage("OnChangeLayer");
-			player.gameObject.SendMessage("OnChangeLayerEnd");
-			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
-			PointAt(tree);
-			EngineHost.SetMouseButton(0, true);
-			Frames(1);
-			player.gameObject.SendMessage("OnAttack", 1);
-			EngineHost.SetMouseButton(0, false);
-			Frames(2);
-			Assert.Equal(8, Count(player.inventory, 610004));
-			Assert.Equal(4, tree.resourceQuantity);
-			Assert.Equal(99, item.resource);
+			// The player stands in the door's way: it stays a trigger until the player leaves, and
+			// a press meanwhile still swings it shut.
+			HingedDoor door = SpawnDoor<HingedDoor>(0.6f, 90f);
+			PointAt(door);
+			PressUse();
+			Frames(60);
+			Assert.Equal(DoorStatus.Opened, door.status);
+			Assert.True(door.collider.isTrigger);
+			PressUse();
+			Frames(60);
+			Assert.Equal(DoorStatus.Closed, door.status);
+			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
 			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
 		}
 	}
