@@ -575,7 +575,7 @@ namespace fs
         //------------------------------------------------------------------------------------
         public WorldMapElementData GetRandomMapElement()
         {
-            return m_pRandomWorldMapData.Count > 0 ? m_pRandomWorldMapData[UnityEngine.Random.Range(0, m_pRandomWorldMapData.Count - 1)] : null;
+            return m_pRandomWorldMapData.Count > 0 ? m_pRandomWorldMapData[UnityEngine.Random.Range(0, m_pRandomWorldMapData.Count)] : null;
         }
         //------------------------------------------------------------------------------------
         public WorldMapCell GetMapCell(int x, int y)
