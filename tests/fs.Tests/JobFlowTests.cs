@@ -103,25 +103,7 @@ namespace fs.Tests
 			EngineHost.SetPrefab(Consts.P_CAMERA, cam);
 
 			foreach (int id in new[] { 101000, 102000, 103000 })
-			{
-				GameObject go = Prefab("player", typeof(Rigidbody), typeof(FogOfWar), typeof(Animator), typeof(LineRenderer), typeof(Highlightable));
-				go.tag = "Player";
-				CapsuleCollider capsule = go.AddComponent<CapsuleCollider>();
-				capsule.height = 2f;
-				capsule.center = Vector3.up;
-				Player p = go.AddComponent<Player>();
-				p.m_footStepsAudioSource = go.AddComponent<AudioSource>();
-				p.m_baseAudioSource = go.AddComponent<AudioSource>();
-				p.m_actionAudioSource = go.AddComponent<AudioSource>();
-				p.m_boundsCollider = Child(go, "bounds").AddComponent<BoxCollider>();
-				p.m_boundsCrouchCollider = Child(go, "bounds_crouch").AddComponent<BoxCollider>();
-				p.m_handsPivots.Add(Child(go, "hand_l").transform);
-				p.m_handsPivots.Add(Child(go, "hand_r").transform);
-				p.m_flashligthPivot = Child(go, "flashlight").transform;
-				p.m_upperBody = Child(go, "spine").transform;
-				p.m_fallDetector = Child(go, "fall_detector").AddComponent<FallDetector>();
-				EngineHost.SetPrefab(InfoManager.GetChrInfo(id).prefab, go);
-			}
+				EngineHost.SetPrefab(InfoManager.GetChrInfo(id).prefab, PlayerWorld.PlayerPrefab());
 		}
 
 		/// <summary>

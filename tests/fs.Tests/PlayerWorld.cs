@@ -86,7 +86,7 @@ namespace fs.Tests
 		/// <summary>
 		/// The player prefab: body, colliders, animator, audio, hands and the fall detector.
 		/// </summary>
-		static GameObject PlayerPrefab()
+		internal static GameObject PlayerPrefab()
 		{
 			GameObject go = new GameObject("player") { tag = "Player" };
 			go.SetActive(false);
