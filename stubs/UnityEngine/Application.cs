@@ -105,7 +105,7 @@ namespace UnityEngine
 				var b = File.ReadAllBytes(file);
 				return AudioClip.Create("", BitConverter.ToInt32(b, 40) / Math.Max(1, (int)BitConverter.ToInt16(b, 32)), BitConverter.ToInt16(b, 22), BitConverter.ToInt32(b, 24), false);
 			}
-			// Other assets (sounds, shaders) are blank placeholders of the asked type; prefabs and scenes are not written.
+			// Other assets (shaders and the like) are blank placeholders of the asked type; prefabs and scenes are not written.
 			if (type != typeof(Object) && !type.IsAbstract && !typeof(GameObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type) && !typeof(TextAsset).IsAssignableFrom(type) && !typeof(Texture).IsAssignableFrom(type)
 				&& type.GetConstructor(System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null)
 				return (Object)Activator.CreateInstance(type, true);
