@@ -23,6 +23,8 @@ namespace fs
 		{
 			base.Awake();
 			s_instance = this;
+			// The logic clock starts with the core (a float run on for long loses its small steps).
+			s_logicTime = 0f;
 			Consts.Init();
 		}
 
