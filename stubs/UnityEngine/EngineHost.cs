@@ -14,16 +14,13 @@ namespace UnityEngine
 		internal static readonly List<MonoBehaviour> s_behaviours = new List<MonoBehaviour>();
 		internal static readonly List<(Object obj, double at)> s_pendingDestroy = new List<(Object, double)>();
 		internal static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
-		internal static readonly List<Invocation> s_invokes = new List<Invocation>();
-		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>(), s_keysPrev = new HashSet<KeyCode>();
-		internal static readonly HashSet<string> s_buttons = new HashSet<string>(), s_buttonsPrev = new HashSet<string>();
+		internal static readonly HashSet<KeyCode> s_keys = new HashSet<KeyCode>();
 		internal static readonly Dictionary<string, float> s_axes = new Dictionary<string, float>();
 		internal static readonly List<AsyncOperation> s_levelLoads = new List<AsyncOperation>();
 		internal static readonly Dictionary<string, GameObject> s_prefabs = new Dictionary<string, GameObject>();
 		internal static int s_phase;
 		static float s_fixedAccumulator;
 		static bool s_quitSent;
-		internal class Invocation { public MonoBehaviour owner; public string method; public double at; public float rate; }
 
 		public static bool quitRequested { get; internal set; }
 		public static Vector3 mousePosition { get; set; }
@@ -35,14 +32,12 @@ namespace UnityEngine
 		static string PathFrom(string env, string sub) => Environment.GetEnvironmentVariable(env) is string s && s != "" ? s : Path.Combine(Path.GetTempPath(), "fs-unity", sub);
 
 		public static void SetKey(KeyCode key, bool down) { if (down) s_keys.Add(key); else s_keys.Remove(key); }
-		public static void SetButton(string name, bool down) { if (down) s_buttons.Add(name); else s_buttons.Remove(name); }
 		public static void SetAxis(string name, float value) => s_axes[name] = value;
 		public static void SetMouseButton(int button, bool down) => SetKey(KeyCode.Mouse0 + button, down);
 
 		// Puts a prefab into the assets at a Resources path; it leaves the scene (build it inactive to keep its Awake from running), its copies are active.
 		public static void SetPrefab(string path, GameObject prefab) { prefab.SetActive(false); prefab.m_kept = true; s_prefabs[path] = prefab; }
 
-		public static void RunFrames(int n) { for (int i = 0; i < n && !quitRequested; i++) RunFrame(); }
 		public static void RunFrame()
 		{
 			float step = Time.fixedDeltaTime;
@@ -68,12 +63,6 @@ namespace UnityEngine
 			CallStarts();
 			s_phase = 2;
 			Each("Update");
-			foreach (var i in s_invokes.ToArray())
-			{
-				if (i.at > Time.s_time + 1e-6 || !s_invokes.Contains(i)) continue;
-				if (i.rate >= 0) i.at += Math.Max(i.rate, 1e-5f); else s_invokes.Remove(i);
-				if (i.owner && i.owner.gameObject.activeInHierarchy) Call(i.owner, i.method); else if (!i.owner) s_invokes.Remove(i);
-			}
 			Resume(2);
 			s_phase = 3;
 			Each("LateUpdate");
@@ -82,16 +71,14 @@ namespace UnityEngine
 			foreach (var d in s_pendingDestroy.ToArray())
 				if (d.at <= Time.s_time + 1e-6) { s_pendingDestroy.Remove(d); DestroyNow(d.obj); }
 			foreach (var op in s_levelLoads.ToArray()) { s_levelLoads.Remove(op); LoadLevelNow(op); }
-			s_keysPrev.Clear(); s_keysPrev.UnionWith(s_keys);
-			s_buttonsPrev.Clear(); s_buttonsPrev.UnionWith(s_buttons);
 			if (quitRequested && !s_quitSent) { s_quitSent = true; Each("OnApplicationQuit", true); }
 		}
 
 		public static void Reset()
 		{
 			foreach (var go in s_objects.ToArray()) if (go.transform.parent is null) DestroyNow(go);
-			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_invokes.Clear(); s_levelLoads.Clear(); s_prefabs.Clear();
-			s_keys.Clear(); s_keysPrev.Clear(); s_buttons.Clear(); s_buttonsPrev.Clear(); s_axes.Clear();
+			s_objects.Clear(); s_behaviours.Clear(); s_pendingDestroy.Clear(); s_coroutines.Clear(); s_levelLoads.Clear(); s_prefabs.Clear();
+			s_keys.Clear(); s_axes.Clear();
 			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
 			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.deltaTime = Time.unscaledDeltaTime = 0;
@@ -213,7 +200,6 @@ namespace UnityEngine
 			{
 				s_behaviours.Remove(b);
 				StopCoroutines(x => x.m_owner == b);
-				s_invokes.RemoveAll(i => i.owner == b);
 			}
 		}
 		#endregion
@@ -227,7 +213,7 @@ namespace UnityEngine
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!", owner);
 				return null;
 			}
-			var c = new Coroutine { m_owner = owner, m_method = method, m_root = routine };
+			var c = new Coroutine { m_owner = owner, m_method = method };
 			c.m_stack.Push(routine);
 			s_coroutines.Add(c);
 			c.Step();
@@ -416,7 +402,6 @@ namespace UnityEngine
 	{
 		internal MonoBehaviour m_owner;
 		internal string m_method;
-		internal IEnumerator m_root;
 		internal readonly Stack<IEnumerator> m_stack = new Stack<IEnumerator>();
 		internal object m_wait;
 		internal int m_frame, m_phase;

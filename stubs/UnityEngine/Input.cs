@@ -1,29 +1,12 @@
 // Stands in for the Unity engine: input reads the state the host sets through EngineHost (nothing pressed unless set).
-using System;
-using System.Linq;
 
 namespace UnityEngine
 {
 	public static partial class Input
 	{
-		static KeyCode Key(string name) => Enum.TryParse(name.Replace(" ", ""), true, out KeyCode k) ? k : KeyCode.None;
 		public static bool GetKey(KeyCode key) => EngineHost.s_keys.Contains(key);
-		public static bool GetKeyDown(KeyCode key) => EngineHost.s_keys.Contains(key) && !EngineHost.s_keysPrev.Contains(key);
-		public static bool GetKeyUp(KeyCode key) => !EngineHost.s_keys.Contains(key) && EngineHost.s_keysPrev.Contains(key);
-		public static bool GetKey(string name) => GetKey(Key(name));
-		public static bool GetKeyDown(string name) => GetKeyDown(Key(name));
-		public static bool GetKeyUp(string name) => GetKeyUp(Key(name));
-		public static bool GetButton(string name) => EngineHost.s_buttons.Contains(name);
-		public static bool GetButtonDown(string name) => EngineHost.s_buttons.Contains(name) && !EngineHost.s_buttonsPrev.Contains(name);
-		public static bool GetButtonUp(string name) => !EngineHost.s_buttons.Contains(name) && EngineHost.s_buttonsPrev.Contains(name);
 		public static float GetAxis(string name) => EngineHost.s_axes.TryGetValue(name, out var v) ? v : 0;
-		public static float GetAxisRaw(string name) => GetAxis(name);
-		public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-		public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
 		public static Vector3 mousePosition => EngineHost.mousePosition;
-		public static bool anyKey => EngineHost.s_keys.Count > 0 || EngineHost.s_buttons.Count > 0;
-		public static bool anyKeyDown => EngineHost.s_keys.Any(k => !EngineHost.s_keysPrev.Contains(k)) || EngineHost.s_buttons.Any(b => !EngineHost.s_buttonsPrev.Contains(b));
 		public static string[] GetJoystickNames() => EngineHost.joystickNames;
 	}
 

@@ -35,11 +35,8 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) => EngineHost.Clone(original, null, null, null, true);
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Clone(original, position, rotation, null, true);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) => EngineHost.Clone(original, position, rotation, parent, true);
-		public static Object Instantiate(Object original, Transform parent, bool worldPositionStays = false) => EngineHost.Clone(original, null, null, parent, worldPositionStays);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays = false) where T : Object => (T)Instantiate((Object)original, parent, worldPositionStays);
 
 		public static Object[] FindObjectsOfType(Type type)
 		{
@@ -77,7 +74,6 @@ namespace UnityEngine
 		public int layer { get; set; }
 		public bool activeSelf => m_active;
 		public bool activeInHierarchy => m_active && !m_destroyed && (m_transform.parent is null || m_transform.parent.gameObject.activeInHierarchy);
-		public bool CompareTag(string t) => tag == t;
 		public void SetActive(bool value)
 		{
 			if (m_active == value || m_destroyed) return;
@@ -103,10 +99,7 @@ namespace UnityEngine
 
 		public Component GetComponent(Type type) => m_components.FirstOrDefault(type.IsInstanceOfType);
 		public T GetComponent<T>() => (T)(object)GetComponent(typeof(T));
-		public Component GetComponent(string type) => m_components.FirstOrDefault(c => c.GetType().Name == type);
-		public Component[] GetComponents(Type type) => m_components.Where(type.IsInstanceOfType).ToArray();
 		public T[] GetComponents<T>() => m_components.OfType<T>().ToArray();
-		public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(m_components.OfType<T>()); }
 
 		IEnumerable<GameObject> Tree(bool inactive)
 		{
@@ -116,22 +109,12 @@ namespace UnityEngine
 				foreach (var g in t.gameObject.Tree(inactive)) yield return g;
 		}
 		internal IEnumerable<GameObject> Tree() => Tree(true);
-		IEnumerable<GameObject> Up() { for (var t = m_transform; !(t is null); t = t.parent) yield return t.gameObject; }
 		public Component GetComponentInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.m_components).FirstOrDefault(type.IsInstanceOfType);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => (T)(object)GetComponentInChildren(typeof(T), includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.m_components).Where(type.IsInstanceOfType).ToArray();
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => Tree(includeInactive).SelectMany(g => g.m_components).OfType<T>().ToArray();
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-		public Component GetComponentInParent(Type type) => Up().Where(g => g.activeInHierarchy).SelectMany(g => g.m_components).FirstOrDefault(type.IsInstanceOfType);
-		public T GetComponentInParent<T>() => (T)(object)GetComponentInParent(typeof(T));
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => Up().Where(g => includeInactive || g.activeInHierarchy).SelectMany(g => g.m_components).OfType<T>().ToArray();
 
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => EngineHost.Send(new[] { this }, methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => EngineHost.Send(Tree(false), methodName, value, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => BroadcastMessage(methodName, null, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => EngineHost.Send(Up(), methodName, value, options);
-		public void SendMessageUpwards(string methodName, SendMessageOptions options) => SendMessageUpwards(methodName, null, options);
 
 		// A name with '/' is a path from a root object; otherwise the first active object of that name.
 		public static GameObject Find(string name)
@@ -160,28 +143,14 @@ namespace UnityEngine
 		public GameObject gameObject => m_gameObject;
 		public Transform transform => m_gameObject?.transform;
 		public override string name { get => m_gameObject?.name; set { if (!(m_gameObject is null)) m_gameObject.name = value; } }
-		public string tag { get => m_gameObject.tag; set => m_gameObject.tag = value; }
 		public bool CompareTag(string t) => m_gameObject.tag == t;
 		internal virtual bool enabledSelf => true;
-		public Component GetComponent(Type type) => m_gameObject.GetComponent(type);
 		public T GetComponent<T>() => m_gameObject.GetComponent<T>();
-		public Component GetComponent(string type) => m_gameObject.GetComponent(type);
-		public Component[] GetComponents(Type type) => m_gameObject.GetComponents(type);
 		public T[] GetComponents<T>() => m_gameObject.GetComponents<T>();
-		public void GetComponents<T>(List<T> results) => m_gameObject.GetComponents(results);
-		public Component GetComponentInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentInChildren(type, includeInactive);
 		public T GetComponentInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentInChildren<T>(includeInactive);
-		public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => m_gameObject.GetComponentsInChildren(type, includeInactive);
 		public T[] GetComponentsInChildren<T>(bool includeInactive = false) => m_gameObject.GetComponentsInChildren<T>(includeInactive);
-		public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) => m_gameObject.GetComponentsInChildren(includeInactive, results);
-		public Component GetComponentInParent(Type type) => m_gameObject.GetComponentInParent(type);
-		public T GetComponentInParent<T>() => m_gameObject.GetComponentInParent<T>();
-		public T[] GetComponentsInParent<T>(bool includeInactive = false) => m_gameObject.GetComponentsInParent<T>(includeInactive);
 		public void SendMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessage(methodName, value, options);
 		public void SendMessage(string methodName, SendMessageOptions options) => m_gameObject.SendMessage(methodName, options);
-		public void BroadcastMessage(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.BroadcastMessage(methodName, value, options);
-		public void BroadcastMessage(string methodName, SendMessageOptions options) => m_gameObject.BroadcastMessage(methodName, options);
-		public void SendMessageUpwards(string methodName, object value = null, SendMessageOptions options = SendMessageOptions.RequireReceiver) => m_gameObject.SendMessageUpwards(methodName, value, options);
 	}
 
 	public partial class Behaviour : Component
@@ -204,7 +173,6 @@ namespace UnityEngine
 	public partial class MonoBehaviour : Behaviour
 	{
 		internal bool m_started;
-		public static void print(object message) => Debug.Log(message);
 		public Coroutine StartCoroutine(IEnumerator routine) => EngineHost.StartCoroutine(this, routine, null);
 		public Coroutine StartCoroutine(string methodName, object value = null)
 		{
@@ -213,15 +181,7 @@ namespace UnityEngine
 			return EngineHost.StartCoroutine(this, (IEnumerator)m.Invoke(this, m.GetParameters().Length == 0 ? null : new[] { value }), methodName);
 		}
 		public void StopCoroutine(string methodName) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_method == methodName);
-		public void StopCoroutine(IEnumerator routine) => EngineHost.StopCoroutines(c => c.m_owner == this && c.m_root == routine);
-		public void StopCoroutine(Coroutine routine) => EngineHost.StopCoroutines(c => c == routine);
 		public void StopAllCoroutines() => EngineHost.StopCoroutines(c => c.m_owner == this);
-		public void Invoke(string methodName, float time) => InvokeRepeating(methodName, time, -1);
-		public void InvokeRepeating(string methodName, float time, float repeatRate) => EngineHost.s_invokes.Add(new EngineHost.Invocation { owner = this, method = methodName, at = Time.s_time + time, rate = repeatRate });
-		public void CancelInvoke() => EngineHost.s_invokes.RemoveAll(i => i.owner == this);
-		public void CancelInvoke(string methodName) => EngineHost.s_invokes.RemoveAll(i => i.owner == this && i.method == methodName);
-		public bool IsInvoking() => EngineHost.s_invokes.Exists(i => i.owner == this);
-		public bool IsInvoking(string methodName) => EngineHost.s_invokes.Exists(i => i.owner == this && i.method == methodName);
 	}
 
 	public partial class ScriptableObject : Object
@@ -239,7 +199,6 @@ namespace UnityEngine
 	{
 		byte[] m_bytes;
 		public TextAsset() { m_bytes = new byte[0]; }
-		public TextAsset(string text) { m_bytes = System.Text.Encoding.UTF8.GetBytes(text); }
 		internal TextAsset(byte[] bytes) { m_bytes = bytes; }
 		public byte[] bytes => m_bytes;
 		public string text => System.Text.Encoding.UTF8.GetString(m_bytes).TrimStart('\uFEFF');
