@@ -17,7 +17,7 @@ namespace UnityStandardAssets.ImageEffects
 
 	public class VignetteAndChromaticAberration : MonoBehaviour
 	{
-		public enum AberrationMode { Simple, Advanced }
+		public enum AberrationMode { Simple }
 
 		public AberrationMode mode = AberrationMode.Simple;
 		public float intensity = 0.375f, blur, blurSpread = 0.75f, chromaticAberration = 0.2f;

@@ -13,7 +13,7 @@ namespace ClipperLib
 		public IntPoint(double x, double y) { X = (long)x; Y = (long)y; }
 	}
 
-	public enum ClipType { ctIntersection, ctUnion, ctDifference, ctXor }
+	public enum ClipType { ctIntersection, ctUnion, ctDifference }
 
 	public enum PolyType { ptSubject, ptClip }
 

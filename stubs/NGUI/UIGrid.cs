@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal, Vertical }
+	public enum Arrangement { Horizontal }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical }
 
 	public Arrangement arrangement = Arrangement.Horizontal;
@@ -36,7 +36,7 @@ public class UIGrid : UIWidgetContainer
 
 public class UITable : UIWidgetContainer
 {
-	public enum Direction { Down, Up }
+	public enum Direction { Down }
 	public enum Sorting { None, Alphabetic }
 
 	/// Children per row; 0 puts every child on one row.

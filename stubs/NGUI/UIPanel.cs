@@ -3,7 +3,7 @@ using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	public enum Clipping { None, TextureMask, SoftClip, ConstrainButDontClip }
+	public enum Clipping { None }
 
 	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;

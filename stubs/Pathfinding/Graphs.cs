@@ -14,7 +14,7 @@ namespace Pathfinding
 	public delegate bool GraphNodeDelegateCancelable(GraphNode node);
 	public delegate void OnScanStatus(float progress);
 
-	public enum GraphUpdateThreading { UnityThread, SeparateThread, SeparateAndUnityInit }
+	public enum GraphUpdateThreading { UnityThread }
 
 	/// <summary>A position in thousandths of a world unit, as graphs store them.</summary>
 	public struct Int3
@@ -29,9 +29,7 @@ namespace Pathfinding
 		public uint costMagnitude => (uint)Math.Round(Math.Sqrt(sqrMagnitude));
 
 		public static Int3 operator -(Int3 a, Int3 b) => new Int3(a.x - b.x, a.y - b.y, a.z - b.z);
-		public static bool operator ==(Int3 a, Int3 b) => a.x == b.x && a.y == b.y && a.z == b.z;
-		public static bool operator !=(Int3 a, Int3 b) => !(a == b);
-		public override bool Equals(object o) => o is Int3 i && i == this;
+		public override bool Equals(object o) => o is Int3 i && i.x == x && i.y == y && i.z == z;
 		public override int GetHashCode() => HashCode.Combine(x, y, z);
 		public static explicit operator Int3(Vector3 p) => new Int3(p);
 		public static explicit operator Vector3(Int3 p) => new Vector3((float)p.x / Precision, (float)p.y / Precision, (float)p.z / Precision);
@@ -127,7 +125,6 @@ namespace Pathfinding
 	{
 		void UpdateArea(GraphUpdateObject o);
 		void UpdateAreaInit(GraphUpdateObject o);
-		GraphUpdateThreading CanUpdateAsync(GraphUpdateObject o);
 	}
 
 	public class GraphUpdateObject

@@ -62,7 +62,6 @@ namespace UnityEngine
 		public float GetFloat(int id) => m_floats.TryGetValue(id, out float v) ? v : 0f;
 		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
 		public void SetInteger(int id, int value) => m_ints[id] = value;
-		public int GetInteger(int id) => m_ints.TryGetValue(id, out int v) ? v : 0;
 		public void SetBool(string name, bool value) => m_bools[StringToHash(name)] = value;
 		public void SetBool(int id, bool value) => m_bools[id] = value;
 		public bool GetBool(int id) => m_bools.TryGetValue(id, out bool v) && v;

@@ -7,8 +7,7 @@ using System.Linq;
 namespace UnityEngine
 {
 	public enum LogType { Error, Assert, Warning, Log, Exception }
-	public enum RuntimePlatform { OSXPlayer = 1, WindowsPlayer = 2, LinuxPlayer = 13 }
-	public enum CursorMode { Auto, ForceSoftware }
+	public enum CursorMode { Auto }
 
 	public static partial class Application
 	{
@@ -17,8 +16,6 @@ namespace UnityEngine
 		public static event LogCallback logMessageReceived;
 		internal static void Logged(string c, string s, LogType t) => logMessageReceived?.Invoke(c, s, t);
 		public static bool isPlaying => true;
-		public static RuntimePlatform platform => OperatingSystem.IsWindows() ? RuntimePlatform.WindowsPlayer : OperatingSystem.IsMacOS() ? RuntimePlatform.OSXPlayer : RuntimePlatform.LinuxPlayer;
-		public static string version { get; set; } = "1.0";
 		public static string persistentDataPath => Dir(EngineHost.persistentDataPath);
 		public static string dataPath => Dir(EngineHost.dataPath);
 		static string Dir(string p) { Directory.CreateDirectory(p); return p.Replace('\\', '/'); }
@@ -26,13 +23,10 @@ namespace UnityEngine
 		public static string loadedLevelName => s_levels[loadedLevel];
 		public static void Quit() => EngineHost.quitRequested = true;
 		static int Level(string name) { if (!s_levels.Contains(name)) s_levels.Add(name); return s_levels.IndexOf(name); }
-		static int Level(int index) { while (s_levels.Count <= index) s_levels.Add(s_levels.Count.ToString()); return index; }
 		// The scene's file is not written, so loading (at the end of this frame) only clears the scene's objects.
 		static AsyncOperation Load(int level) { var op = new AsyncOperation { m_level = level }; EngineHost.s_levelLoads.Add(op); return op; }
 		public static void LoadLevel(string name) => Load(Level(name));
-		public static void LoadLevel(int index) => Load(Level(index));
 		public static AsyncOperation LoadLevelAsync(string name) => Load(Level(name));
-		public static AsyncOperation LoadLevelAsync(int index) => Load(Level(index));
 	}
 
 	public static partial class Debug
@@ -51,11 +45,8 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void Assert(bool condition) { if (!condition) Write(LogType.Assert, "Assertion failed"); }
-		public static void Assert(bool condition, object message) { if (!condition) Write(LogType.Assert, message); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
 		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
-		public static void Break() { }
 	}
 
 	public static partial class Resources
@@ -113,7 +104,6 @@ namespace UnityEngine
 		}
 
 		public static Object GetBuiltinResource(Type type, string path) => type == typeof(Font) ? new Font(Path.GetFileNameWithoutExtension(path)) : null;
-		public static T GetBuiltinResource<T>(string path) where T : Object => (T)GetBuiltinResource(typeof(T), path);
 		public static void UnloadAsset(Object asset) { foreach (var k in s_cache.Where(p => ReferenceEquals(p.Value, asset)).Select(p => p.Key).ToList()) s_cache.Remove(k); }
 		public static AsyncOperation UnloadUnusedAssets() => new AsyncOperation { m_done = true };
 	}
@@ -121,13 +111,11 @@ namespace UnityEngine
 	public static partial class Time
 	{
 		// Sums are kept in double so that whole numbers of steps land on exact times.
-		internal static double s_time, s_unscaled, s_fixed;
+		internal static double s_time, s_unscaled;
 		public static float time => (float)s_time;
 		public static float deltaTime { get; internal set; }
-		public static float unscaledTime => (float)s_unscaled;
 		public static float unscaledDeltaTime { get; internal set; }
 		public static float realtimeSinceStartup => (float)s_unscaled;
-		public static float fixedTime => (float)s_fixed;
 		public static int frameCount { get; internal set; }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
 		public static float timeScale { get; set; } = 1;
@@ -143,12 +131,10 @@ namespace UnityEngine
 		public static int Range(int min, int max) => max <= min ? min : s_random.Next(min, max);
 		public static Vector2 insideUnitCircle { get { Vector2 v; do v = new Vector2(Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
 		public static Vector3 insideUnitSphere { get { Vector3 v; do v = new Vector3(Range(-1f, 1f), Range(-1f, 1f), Range(-1f, 1f)); while (v.sqrMagnitude > 1); return v; } }
-		public static Vector3 onUnitSphere { get { Vector3 v; do v = insideUnitSphere; while (v.sqrMagnitude < 1e-6f); return v.normalized; } }
 	}
 
 	public static partial class Cursor
 	{
-		public static bool visible { get; set; } = true;
 		public static Texture2D texture { get; private set; }
 		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
 	}
@@ -159,7 +145,6 @@ namespace UnityEngine
 		static readonly string[] s_names = { "Default", "TransparentFX", "Ignore Raycast", null, "Water", "UI", null, null };
 		static readonly List<string> s_layers = new List<string>(s_names.Concat(new string[24]));
 		int m_Mask;
-		public int value { get => m_Mask; set => m_Mask = value; }
 		public static implicit operator int(LayerMask m) => m.m_Mask;
 		public static implicit operator LayerMask(int i) => new LayerMask { m_Mask = i };
 		public static int NameToLayer(string name)
@@ -169,7 +154,6 @@ namespace UnityEngine
 			if (i < 0) { i = s_layers.FindIndex(8, n => n == null); if (i >= 0) s_layers[i] = name; }
 			return i;
 		}
-		public static string LayerToName(int layer) => layer >= 0 && layer < 32 ? s_layers[layer] ?? "" : "";
 	}
 
 	[AttributeUsage(AttributeTargets.Field)] public sealed partial class SerializeField : Attribute { }

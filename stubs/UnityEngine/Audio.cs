@@ -1,8 +1,8 @@
 // Stands in for the Unity engine: audio sources keep their settings and a play position on simulated time; no sound is made.
 namespace UnityEngine
 {
-	public enum AudioRolloffMode { Logarithmic, Linear, Custom }
-	public enum AudioReverbPreset { Off, Generic, PaddedCell, Room, Bathroom, Livingroom, Stoneroom, Auditorium, Concerthall, Cave, Arena, Hangar, CarpetedHallway, Hallway, StoneCorridor, Alley, Forest, City, Mountains, Quarry, Plain, ParkingLot, SewerPipe, Underwater, Drugged, Dizzy, Psychotic, User }
+	public enum AudioRolloffMode { Logarithmic }
+	public enum AudioReverbPreset { Off, Generic, User = 27 }
 
 	public partial class AudioClip : Object
 	{

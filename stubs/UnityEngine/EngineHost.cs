@@ -53,7 +53,6 @@ namespace UnityEngine
 			while (s_fixedAccumulator >= step * 0.9999f && step > 0)
 			{
 				s_fixedAccumulator -= step;
-				Time.s_fixed += step;
 				Time.deltaTime = step;
 				s_phase = 1;
 				Each("FixedUpdate");
@@ -81,7 +80,7 @@ namespace UnityEngine
 			s_keys.Clear(); s_axes.Clear();
 			mousePosition = Vector3.zero; joystickNames = new string[0];
 			quitRequested = s_quitSent = false;
-			Time.s_time = Time.s_unscaled = Time.s_fixed = Time.deltaTime = Time.unscaledDeltaTime = 0;
+			Time.s_time = Time.s_unscaled = Time.deltaTime = Time.unscaledDeltaTime = 0;
 			Time.frameCount = 0; Time.timeScale = 1; Time.fixedDeltaTime = 0.02f; s_fixedAccumulator = 0;
 			Application.s_levels.RemoveRange(1, Application.s_levels.Count - 1);
 			Application.loadedLevel = 0;
@@ -395,7 +394,6 @@ namespace UnityEngine
 		internal bool m_done;
 		internal int m_level;
 		public bool isDone => m_done;
-		public float progress => m_done ? 1 : 0.9f;
 	}
 
 	public sealed partial class Coroutine : YieldInstruction

@@ -3,13 +3,13 @@ using System.Collections.Generic;
 
 namespace UnityEngine.Rendering
 {
-	public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+	public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
 {
 	public enum LightShadows { None, Hard, Soft }
-	public enum RenderTextureFormat { ARGB32, Depth, ARGBHalf, Shadowmap, RGB565, ARGB4444, ARGB1555, Default }
+	public enum RenderTextureFormat { ARGB32, Default = 7 }
 
 	public partial class Camera : Behaviour
 	{
@@ -122,14 +122,11 @@ namespace UnityEngine
 		T Get<T>(string n, T def) => m_props.TryGetValue(n, out object v) ? (T)v : def;
 		public Color GetColor(string name) => Get(name, default(Color));
 		public void SetColor(string name, Color value) => m_props[name] = value;
-		public float GetFloat(string name) => Get(name, 0f);
 		public void SetFloat(string name, float value) => m_props[name] = value;
 		public Texture GetTexture(string name) => Get<Texture>(name, null);
 		public void SetTexture(string name, Texture value) => m_props[name] = value;
 		public Vector2 GetTextureOffset(string name) => Get(name + "_ST.offset", Vector2.zero);
-		public void SetTextureOffset(string name, Vector2 value) => m_props[name + "_ST.offset"] = value;
 		public Vector2 GetTextureScale(string name) => Get(name + "_ST.scale", Vector2.one);
-		public void SetTextureScale(string name, Vector2 value) => m_props[name + "_ST.scale"] = value;
 		public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
 		public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
 	}
@@ -217,7 +214,6 @@ namespace UnityEngine
 		public float duration { get; set; }
 		public bool isPlaying => m_playing && (loop || Time.time - m_at < duration);
 		public void Play() { if (!isPlaying) m_at = Time.time; m_playing = true; }
-		public void Stop() => m_playing = false;
 	}
 
 	public static partial class Graphics
