@@ -5,15 +5,12 @@ public class UIPanel : UIRect
 {
 	public enum Clipping { None }
 
-	[SerializeField] float mAlpha = 1f;
 	[SerializeField] int mDepth = 0;
 
 	public Clipping clipping = Clipping.None;
 	/// Centre (x, y) and size (z, w) of the clip region.
 	public Vector4 baseClipRegion = Vector4.zero;
 	public Vector2 clipSoftness = Vector2.zero;
-
-	public override float alpha { get { return mAlpha; } set { mAlpha = Mathf.Clamp01(value); } }
 
 	public int depth { get { return mDepth; } set { mDepth = value; } }
 

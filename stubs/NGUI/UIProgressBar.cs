@@ -7,7 +7,6 @@ public class UIProgressBar : UIWidgetContainer
 	public static UIProgressBar current;
 
 	public Transform thumb;
-	public UIWidget foregroundWidget;
 	public UIWidget backgroundWidget;
 	/// More than 1 snaps the value to that many evenly spaced steps.
 	public int numberOfSteps = 0;

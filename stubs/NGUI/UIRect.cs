@@ -31,8 +31,6 @@ public abstract class UIRect : MonoBehaviour
 	public AnchorPoint bottomAnchor = new AnchorPoint(0f);
 	public AnchorPoint topAnchor = new AnchorPoint(1f);
 
-	public abstract float alpha { get; set; }
-
 	/// The nearest UIRect above this one.
 	public UIRect parent
 	{
@@ -46,8 +44,6 @@ public abstract class UIRect : MonoBehaviour
 			return null;
 		}
 	}
-
-	public bool isAnchored { get { return leftAnchor.target != null || rightAnchor.target != null || bottomAnchor.target != null || topAnchor.target != null; } }
 
 	/// Anchors all four sides to the object, keeping the current relative and absolute values.
 	public void SetAnchor(GameObject go)

@@ -10,7 +10,6 @@ public abstract class UIBasicSprite : UIWidget
 
 public class UISprite : UIBasicSprite
 {
-	public UIAtlas atlas;
 	public string spriteName;
 }
 

@@ -13,7 +13,7 @@ public class UIWidget : UIRect
 
 	public Color color { get { return mColor; } set { mColor = value; } }
 
-	public override float alpha { get { return mColor.a; } set { mColor.a = value; } }
+	public float alpha { get { return mColor.a; } set { mColor.a = value; } }
 
 	public virtual int minWidth { get { return 2; } }
 	public virtual int minHeight { get { return 2; } }
@@ -21,7 +21,6 @@ public class UIWidget : UIRect
 	public int width { get { return mWidth; } set { mWidth = Mathf.Max(value, minWidth); } }
 	public int height { get { return mHeight; } set { mHeight = Mathf.Max(value, minHeight); } }
 	public int depth { get { return mDepth; } set { mDepth = value; } }
-	public Pivot pivot { get { return mPivot; } set { mPivot = value; } }
 
 	/// The pivot as a fraction of the size, (0,0) bottom-left to (1,1) top-right.
 	public Vector2 pivotOffset { get { return NGUIMath.GetPivotOffset(mPivot); } }
