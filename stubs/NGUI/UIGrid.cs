@@ -4,10 +4,8 @@ using UnityEngine;
 
 public class UIGrid : UIWidgetContainer
 {
-	public enum Arrangement { Horizontal }
 	public enum Sorting { None, Alphabetic, Horizontal, Vertical }
 
-	public Arrangement arrangement = Arrangement.Horizontal;
 	public Sorting sorting = Sorting.None;
 	/// Cells per line; 0 puts every child on one line.
 	public int maxPerLine = 0;
@@ -26,9 +24,7 @@ public class UIGrid : UIWidgetContainer
 		foreach (Transform t in list)
 		{
 			float z = t.localPosition.z;
-			t.localPosition = arrangement == Arrangement.Horizontal
-				? new Vector3(cellWidth * x, -cellHeight * y, z)
-				: new Vector3(cellWidth * y, -cellHeight * x, z);
+			t.localPosition = new Vector3(cellWidth * x, -cellHeight * y, z);
 			if (++x >= maxPerLine && maxPerLine > 0) { x = 0; ++y; }
 		}
 	}
@@ -36,12 +32,10 @@ public class UIGrid : UIWidgetContainer
 
 public class UITable : UIWidgetContainer
 {
-	public enum Direction { Down }
 	public enum Sorting { None, Alphabetic }
 
 	/// Children per row; 0 puts every child on one row.
 	public int columns = 0;
-	public Direction direction = Direction.Down;
 	public Sorting sorting = Sorting.None;
 	public Vector2 padding = Vector2.zero;
 	public bool hideInactive = true;
@@ -76,7 +70,7 @@ public class UITable : UIWidgetContainer
 				Bounds b = bounds[i];
 				Vector3 pos = list[i].localPosition;
 				pos.x = xOffset - b.min.x + padding.x;
-				pos.y = direction == Direction.Down ? -yOffset - b.max.y - padding.y : yOffset - b.min.y + padding.y;
+				pos.y = -yOffset - b.max.y - padding.y;
 				list[i].localPosition = pos;
 				xOffset += colWidth[c] + padding.x * 2f;
 			}

@@ -1,15 +1,10 @@
-// Stands in for NGUI's UIPanel and UIRoot: a panel holds its depth, alpha and clip region; nothing is drawn.
+// Stands in for NGUI's UIPanel and UIRoot: a panel holds its depth and clip softness; nothing is drawn.
 using UnityEngine;
 
 public class UIPanel : UIRect
 {
-	public enum Clipping { None }
-
 	[SerializeField] int mDepth = 0;
 
-	public Clipping clipping = Clipping.None;
-	/// Centre (x, y) and size (z, w) of the clip region.
-	public Vector4 baseClipRegion = Vector4.zero;
 	public Vector2 clipSoftness = Vector2.zero;
 
 	public int depth { get { return mDepth; } set { mDepth = value; } }
@@ -25,10 +20,9 @@ public class UIPanel : UIRect
 		return a.mDepth.CompareTo(b.mDepth);
 	}
 
-	/// The clip region's size, or the screen's when the panel does not clip.
+	/// The screen's size: no panel clips.
 	public Vector2 GetViewSize()
 	{
-		if (clipping != Clipping.None) return new Vector2(baseClipRegion.z, baseClipRegion.w);
 		return new Vector2(Screen.width, Screen.height);
 	}
 }

@@ -1,4 +1,4 @@
-// Stands in for NGUI's UIRect: the base of widgets and panels, holding alpha and the four anchors.
+// Stands in for NGUI's UIRect: the base of widgets and panels, holding the four anchors.
 using UnityEngine;
 
 public abstract class UIRect : MonoBehaviour

@@ -16,6 +16,7 @@ public class UIScrollView : MonoBehaviour
 	bool mIgnoreCallbacks;
 
 	public UIPanel panel { get { if (mPanel == null) mPanel = GetComponent<UIPanel>(); return mPanel; } }
+	Vector2 viewSize => panel != null ? panel.GetViewSize() : Vector2.zero;
 
 	void Awake() { mStartPos = transform.localPosition; mStarted = true; }
 
@@ -31,10 +32,9 @@ public class UIScrollView : MonoBehaviour
 	{
 		if (mIgnoreCallbacks) return;
 		Bounds b = bounds;
-		Vector2 view = panel != null ? panel.GetViewSize() : Vector2.zero;
 		Vector3 pos = transform.localPosition;
-		if (horizontalScrollBar != null) pos.x = mStartPos.x - horizontalScrollBar.value * Mathf.Max(0f, b.size.x - view.x);
-		if (verticalScrollBar != null) pos.y = mStartPos.y + verticalScrollBar.value * Mathf.Max(0f, b.size.y - view.y);
+		if (horizontalScrollBar != null) pos.x = mStartPos.x - horizontalScrollBar.value * Mathf.Max(0f, b.size.x - viewSize.x);
+		if (verticalScrollBar != null) pos.y = mStartPos.y + verticalScrollBar.value * Mathf.Max(0f, b.size.y - viewSize.y);
 		transform.localPosition = pos;
 	}
 
@@ -69,10 +69,9 @@ public class UIScrollView : MonoBehaviour
 	public void UpdatePosition()
 	{
 		Bounds b = bounds;
-		Vector2 view = panel != null ? panel.GetViewSize() : Vector2.zero;
 		Vector3 pos = transform.localPosition;
-		if (canMoveHorizontally) pos.x = Constrain(pos.x, mStartPos.x, b.size.x - view.x, -1f);
-		if (canMoveVertically) pos.y = Constrain(pos.y, mStartPos.y, b.size.y - view.y, 1f);
+		if (canMoveHorizontally) pos.x = Constrain(pos.x, mStartPos.x, b.size.x - viewSize.x, -1f);
+		if (canMoveVertically) pos.y = Constrain(pos.y, mStartPos.y, b.size.y - viewSize.y, 1f);
 		transform.localPosition = pos;
 		UpdateScrollbars();
 	}
@@ -89,11 +88,10 @@ public class UIScrollView : MonoBehaviour
 	public void UpdateScrollbars()
 	{
 		Bounds b = bounds;
-		Vector2 view = panel != null ? panel.GetViewSize() : Vector2.zero;
 		Vector3 pos = transform.localPosition;
 		mIgnoreCallbacks = true;
-		SetBar(horizontalScrollBar, mStartPos.x - pos.x, b.size.x, view.x);
-		SetBar(verticalScrollBar, pos.y - mStartPos.y, b.size.y, view.y);
+		SetBar(horizontalScrollBar, mStartPos.x - pos.x, b.size.x, viewSize.x);
+		SetBar(verticalScrollBar, pos.y - mStartPos.y, b.size.y, viewSize.y);
 		mIgnoreCallbacks = false;
 	}
 
