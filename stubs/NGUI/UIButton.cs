@@ -4,7 +4,7 @@ using UnityEngine;
 
 public class UIButtonColor : UIWidgetContainer
 {
-	public enum State { Normal, Hover, Pressed, Disabled }
+	public enum State { Normal, Disabled }
 
 	public GameObject tweenTarget;
 	public Color disabledColor = Color.grey;

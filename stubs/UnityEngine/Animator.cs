@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public enum AvatarIKGoal { LeftFoot, RightFoot, LeftHand, RightHand }
+	public enum AvatarIKGoal { LeftHand, RightHand }
 
 	public struct AnimatorStateInfo
 	{
@@ -36,8 +36,8 @@ namespace UnityEngine
 		readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
 		readonly Dictionary<int, AnimatorStateInfo> m_states = new Dictionary<int, AnimatorStateInfo>();
 		readonly Dictionary<int, float> m_weights = new Dictionary<int, float>();
-		readonly Vector3[] m_ikPos = new Vector3[4];
-		readonly float[] m_ikWeight = new float[4];
+		readonly Vector3[] m_ikPos = new Vector3[2];
+		readonly float[] m_ikWeight = new float[2];
 		// The state machine behaviours that the controller asset would hold; the host adds them.
 		public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		// Clip length given to a played state (the clips themselves are not loaded).

@@ -171,14 +171,11 @@ namespace UnityEngine
 		public GradientAlphaKey(float alpha, float time) { this.alpha = alpha; this.time = time; }
 	}
 
-	public enum GradientMode { Blend, Fixed }
-
 	[Serializable]
 	public partial class Gradient
 	{
 		public GradientColorKey[] colorKeys = { new GradientColorKey(Color.white, 0), new GradientColorKey(Color.white, 1) };
 		public GradientAlphaKey[] alphaKeys = { new GradientAlphaKey(1, 0), new GradientAlphaKey(1, 1) };
-		public GradientMode mode;
 		public void SetKeys(GradientColorKey[] c, GradientAlphaKey[] a) { colorKeys = c; alphaKeys = a; }
 		public Color Evaluate(float t)
 		{
@@ -192,7 +189,7 @@ namespace UnityEngine
 			if (n == 0) return Vector4.one;
 			if (t <= time(0)) return val(0);
 			for (int i = 1; i < n; i++)
-				if (t <= time(i)) return mode == GradientMode.Fixed ? val(i) : Vector4.Lerp(val(i - 1), val(i), Mathf.InverseLerp(time(i - 1), time(i), t));
+				if (t <= time(i)) return Vector4.Lerp(val(i - 1), val(i), Mathf.InverseLerp(time(i - 1), time(i), t));
 			return val(n - 1);
 		}
 	}
