@@ -101,10 +101,7 @@ namespace fs
 		/// </summary>
 		public void ReleaseLink(ILinkable another)
 		{
-			if (ReferenceEquals(another, null))
-				return;
-			DestroyLink(another);
-			another.DestroyLink(this);
+			Tools.DestroyLink(this, another);
 		}
 
 		public bool IsLinked(ILinkable another)

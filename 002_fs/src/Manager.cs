@@ -8,10 +8,6 @@ namespace fs
 	{
 		public string m_uid = Uid.Generate();
 
-		protected Manager()
-		{
-		}
-
 		public virtual void Prepare()
 		{
 		}

@@ -14,8 +14,6 @@ namespace fs
 			base.Highlight(Consts.HC_PROPS);
 		}
 
-		public PropsData propsData { get { return entityData as PropsData; } }
-
 		public override int type { get { return Types.ENTITY_PROPS; } }
 		// Props can be aimed at and used; kinds with a condition (a spent torch) override these.
 		public override bool canHighlight { get { return true; } }

@@ -13,8 +13,6 @@ namespace fs
 			base.Highlight(Consts.HC_RESTING_PLACE);
 		}
 
-		public RestingPlaceData restingPlaceData { get { return entityData as RestingPlaceData; } }
-
 		public override int subType { get { return Types.PROPS_RESTING_PLACE; } }
 		public override bool canHighlight { get { return true; } }
 		public override bool canUse { get { return true; } }

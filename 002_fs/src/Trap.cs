@@ -8,8 +8,6 @@ namespace fs
 	[AddComponentMenu("LansaRix Studio/Props/Trap")]
 	public class Trap : Props
 	{
-		public TrapData trapData { get { return entityData as TrapData; } }
-
 		public override int subType { get { return Types.PROPS_TRAP; } }
 	}
 }

@@ -8,8 +8,6 @@ namespace fs
 	[AddComponentMenu("LansaRix Studio/Props/Workbench")]
 	public class Workbench : Props
 	{
-		public WorkbenchData workbenchData { get { return entityData as WorkbenchData; } }
-
 		public override int subType { get { return Types.PROPS_WORKBENCH; } }
 		public override bool canHighlight { get { return true; } }
 		public override bool canUse { get { return true; } }
