@@ -61,13 +61,5 @@ namespace fs
 			dict.TryGetValue(key, out v);
 			return v;
 		}
-
-		/// <summary>
-		/// Sets a key of a dictionary value.
-		/// </summary>
-		public static void SetValue<T>(this Value v, string key, T value)
-		{
-			v.ToDictionary()[key] = new Value(value);
-		}
 	}
 }

@@ -270,7 +270,7 @@ namespace fs
 
                         foreach (string langId in vl.Keys)
                         {
-                            vl[langId].SetValue<string>("folder", drectoryPath);
+                            ((ValueDictionary)vl[langId])["folder"] = drectoryPath;
                             m_pLanguages[langId] = new LangInfo(langId, (ValueDictionary)vl[langId], false);
                         }
                     }
