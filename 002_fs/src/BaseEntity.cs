@@ -31,8 +31,6 @@ namespace fs
 
 		private ValueDictionary m_pProperties = new ValueDictionary();
 
-		protected BaseEntity() : base() { }
-
 		#region MonoBehaviour
 		protected override void Awake()
 		{

@@ -23,8 +23,7 @@ namespace fs
 		public override int type { get { return Types.ENTITY_BASE; } }
 		public override int subType { get { return Types.BASE_CONSTRUCTION_OBJECT; } }
 
-		public ConstructionObjectData constructionObjectData { get { return baseEntityData as ConstructionObjectData; } }
-		public bool allowedPlacingInBuilding { get { return constructionObjectData.allowedPlacingInBuilding; } }
+		public bool allowedPlacingInBuilding { get { return (baseEntityData as ConstructionObjectData).allowedPlacingInBuilding; } }
 		public List<Spawner> manualSpawners { get { return m_pManualSpawners; } }
 	}
 

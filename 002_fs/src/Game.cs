@@ -15,9 +15,6 @@ namespace fs
 	/// </summary>
 	public sealed class Game : Singleton<Game>, ISerializable
 	{
-		public Game()
-		{ }
-
 		public Value Serialize()
 		{
 			return new Value(m_pSettings);

@@ -73,7 +73,6 @@ namespace fs
 		public int id { get { return m_pData.id; } }
 		public string uid { get { return m_pData.uid; } }
 		public string name { get { return m_pData.name; } }
-		public string icon { get { return info.icon; } }
 		/// <summary>
 		/// The item kind (Types.ITEM_*); subType is the kind's own class, e.g. the armour or weapon
 		/// type, and falls back to the kind.
