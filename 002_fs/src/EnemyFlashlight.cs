@@ -14,12 +14,8 @@ namespace fs
 
 		public void SetHaloTransparency(float alpha)
 		{
-			if (m_halo == null)
-				return;
-
-			Color c = m_halo.material.color;
-			c.a = alpha;
-			m_halo.material.color = c;
+			if (m_halo != null)
+				Tools.SetAlpha(m_halo.material, alpha);
 		}
 
 		public bool lightIsOn
