@@ -343,15 +343,10 @@ namespace fs
 		public static bool GetButton(string name) { return Held(name); }
 		public static bool GetButtonUp(string name) { return Up(name); }
 
-		public static string GetText(string name)
-		{
-			return GetText(name, 1);
-		}
-
 		/// <summary>
 		/// The localized name of the binding in slot 1 or 2, or of "None" when the slot is empty.
 		/// </summary>
-		public static string GetText(string name, int slot)
+		public static string GetText(string name, int slot = 1)
 		{
 			InputItem item = Item(name);
 			string key = item != null ? item.keys[Mathf.Clamp(slot - 1, 0, 1)] : string.Empty;
