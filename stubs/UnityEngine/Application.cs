@@ -45,8 +45,8 @@ namespace UnityEngine
 		public static void LogError(object message, Object context) => Write(LogType.Error, message);
 		public static void LogException(Exception exception) => Write(LogType.Exception, exception.GetType().Name + ": " + exception.Message, exception.StackTrace ?? "");
 		public static void LogException(Exception exception, Object context) => LogException(exception);
-		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0, bool depthTest = true) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0, bool depthTest = true) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0) { }
 	}
 
 	public static partial class Resources

@@ -177,23 +177,23 @@ namespace UnityEngine
 			if (!isKinematic) velocity += Change(force, mode, mass);
 		}
 
-		public void AddForceAtPosition(Vector3 force, Vector3 position, ForceMode mode = ForceMode.Force) => AddForce(force, mode);
+		public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force);
 
 		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
 		{
 			if (!isKinematic) angularVelocity += Change(torque, mode, mass);
 		}
 
-		public void AddTorque(float x, float y, float z, ForceMode mode = ForceMode.Force) => AddTorque(new Vector3(x, y, z), mode);
+		public void AddTorque(float x, float y, float z) => AddTorque(new Vector3(x, y, z));
 
 		// Full force at the centre, falling off linearly to none at the radius (no falloff when the radius is 0).
-		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f, ForceMode mode = ForceMode.Force)
+		public void AddExplosionForce(float explosionForce, Vector3 explosionPosition, float explosionRadius, float upwardsModifier = 0f)
 		{
 			Vector3 p = transform.position, dir = p - (explosionPosition - Vector3.up * upwardsModifier);
 			float dist = (p - explosionPosition).magnitude;
 			if (explosionRadius > 0f && dist > explosionRadius) return;
 			float k = explosionRadius > 0f ? 1f - dist / explosionRadius : 1f;
-			AddForce(dir.normalized * (explosionForce * k), mode);
+			AddForce(dir.normalized * (explosionForce * k));
 		}
 
 		public bool IsSleeping() => velocity.sqrMagnitude < 0.0001f && angularVelocity.sqrMagnitude < 0.0001f;
@@ -232,11 +232,7 @@ namespace UnityEngine
 		public static Vector3 gravity = new Vector3(0f, -9.81f, 0f);
 		static readonly HashSet<(Collider, Collider)> s_ignored = new HashSet<(Collider, Collider)>();
 
-		public static void IgnoreCollision(Collider collider1, Collider collider2, bool ignore = true)
-		{
-			if (ignore) { s_ignored.Add((collider1, collider2)); s_ignored.Add((collider2, collider1)); }
-			else { s_ignored.Remove((collider1, collider2)); s_ignored.Remove((collider2, collider1)); }
-		}
+		public static void IgnoreCollision(Collider collider1, Collider collider2) { s_ignored.Add((collider1, collider2)); s_ignored.Add((collider2, collider1)); }
 
 		internal static bool Ignored(Collider a, Collider b) => s_ignored.Contains((a, b));
 

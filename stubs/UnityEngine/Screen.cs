@@ -56,6 +56,6 @@ namespace UnityEngine
 		public static int vSyncCount = 1;
 
 		public static int GetQualityLevel() => s_level;
-		public static void SetQualityLevel(int index, bool applyExpensiveChanges = true) => s_level = Mathf.Clamp(index, 0, 5);
+		public static void SetQualityLevel(int index) => s_level = Mathf.Clamp(index, 0, 5);
 	}
 }
