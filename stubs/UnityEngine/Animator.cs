@@ -83,21 +83,20 @@ namespace UnityEngine
 		}
 
 		// A state name may be a full path ("Layer.State"); its tag is taken to be its short name.
-		public void Play(string stateName, int layer = -1, float normalizedTime = float.NegativeInfinity)
+		public void Play(string stateName, int layer = -1)
 		{
 			int dot = stateName.LastIndexOf('.');
-			Enter(StringToHash(dot < 0 ? stateName : stateName.Substring(dot + 1)), StringToHash(stateName), layer, normalizedTime);
+			Enter(StringToHash(dot < 0 ? stateName : stateName.Substring(dot + 1)), StringToHash(stateName), layer);
 		}
 
-		public void Play(int stateNameHash, int layer = -1, float normalizedTime = float.NegativeInfinity) => Enter(stateNameHash, stateNameHash, layer, normalizedTime);
+		public void Play(int stateNameHash, int layer = -1) => Enter(stateNameHash, stateNameHash, layer);
 
 		// Leaves the layer's current state and enters the new one, calling the behaviours as the engine would.
-		void Enter(int shortHash, int fullHash, int layer, float normalizedTime)
+		void Enter(int shortHash, int fullHash, int layer)
 		{
 			if (layer < 0) layer = 0;
 			bool had = m_states.TryGetValue(layer, out AnimatorStateInfo old);
-			float t = float.IsNegativeInfinity(normalizedTime) ? 0f : normalizedTime;
-			AnimatorStateInfo s = new AnimatorStateInfo { shortNameHash = shortHash, fullPathHash = fullHash, tagHash = shortHash, length = stateLength, m_speed = speed, m_start = Time.time - t * stateLength / (speed == 0f ? 1f : speed) };
+			AnimatorStateInfo s = new AnimatorStateInfo { shortNameHash = shortHash, fullPathHash = fullHash, tagHash = shortHash, length = stateLength, m_speed = speed, m_start = Time.time };
 			m_states[layer] = s;
 			foreach (StateMachineBehaviour b in behaviours.ToArray())
 			{
