@@ -87,7 +87,7 @@ namespace UnityEngine
 		{
 			if (type == typeof(Transform)) return null;
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
-				foreach (var t in new[] { r.m_Type0, r.m_Type1, r.m_Type2 })
+				foreach (var t in new[] { r.m_Type0, r.m_Type1 })
 					if (t != null && GetComponent(t) is null && !t.IsAbstract) AddComponent(t);
 			var c = (Component)EngineHost.Create(type);
 			c.m_gameObject = this;

@@ -179,9 +179,9 @@ namespace UnityEngine
 
 		public void AddForceAtPosition(Vector3 force, Vector3 position) => AddForce(force);
 
-		public void AddTorque(Vector3 torque, ForceMode mode = ForceMode.Force)
+		public void AddTorque(Vector3 torque)
 		{
-			if (!isKinematic) angularVelocity += Change(torque, mode, mass);
+			if (!isKinematic) angularVelocity += Change(torque, ForceMode.Force, mass);
 		}
 
 		public void AddTorque(float x, float y, float z) => AddTorque(new Vector3(x, y, z));
