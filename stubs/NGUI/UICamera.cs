@@ -8,7 +8,6 @@ public class UICamera : MonoBehaviour
 	{
 		public Vector2 pos;
 		public GameObject current;
-		public GameObject last;
 	}
 
 	public delegate void OnScreenResize();
@@ -66,7 +65,6 @@ public class UICamera : MonoBehaviour
 	/// the one whose widget is deepest.
 	public static void Raycast(MouseOrTouch touch)
 	{
-		touch.last = touch.current;
 		touch.current = null;
 		lastEventPosition = touch.pos;
 		int bestDepth = int.MinValue;

@@ -135,8 +135,7 @@ namespace UnityEngine
 
 	public static partial class Cursor
 	{
-		public static Texture2D texture { get; private set; }
-		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) => Cursor.texture = texture;
+		public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode cursorMode) { }
 	}
 
 	public partial struct LayerMask

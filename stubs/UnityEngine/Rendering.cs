@@ -156,12 +156,10 @@ namespace UnityEngine
 	public partial class LineRenderer : Renderer
 	{
 		Vector3[] m_points = new Vector3[0];
-		public float startWidth { get; set; } = 1f;
-		public float endWidth { get; set; } = 1f;
 		public int positionCount { get => m_points.Length; set => System.Array.Resize(ref m_points, value); }
 		public void SetVertexCount(int count) => positionCount = count;
 		public void SetPosition(int index, Vector3 position) => m_points[index] = position;
-		public void SetWidth(float start, float end) { startWidth = start; endWidth = end; }
+		public void SetWidth(float start, float end) { }
 	}
 
 	public partial class Mesh : Object

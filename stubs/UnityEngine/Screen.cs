@@ -7,12 +7,12 @@ namespace UnityEngine
 
 	public struct Resolution
 	{
-		public int width, height, refreshRate;
+		public int width, height;
 	}
 
 	public static partial class Screen
 	{
-		static readonly Resolution s_desktop = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+		static readonly Resolution s_desktop = new Resolution { width = 1920, height = 1080 };
 		public static int width { get; private set; } = 1920;
 		public static int height { get; private set; } = 1080;
 		public static bool fullScreen { get; set; } = true;
@@ -24,13 +24,13 @@ namespace UnityEngine
 			{
 				int[] m = { 800, 600, 1024, 768, 1280, 720, 1280, 1024, 1366, 768, 1600, 900, 1920, 1080 };
 				Resolution[] r = new Resolution[m.Length / 2];
-				for (int i = 0; i < r.Length; i++) r[i] = new Resolution { width = m[i * 2], height = m[i * 2 + 1], refreshRate = 60 };
+				for (int i = 0; i < r.Length; i++) r[i] = new Resolution { width = m[i * 2], height = m[i * 2 + 1] };
 				return r;
 			}
 		}
 
 		// In a window this is the desktop's mode; full screen, the mode that was set.
-		public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height, refreshRate = 60 } : s_desktop;
+		public static Resolution currentResolution => fullScreen ? new Resolution { width = width, height = height } : s_desktop;
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{
