@@ -1,4 +1,4 @@
-// Stands in for the Unity engine: the Animator keeps its parameters and the state played on each layer; nothing is animated and no animation events fire.
+// Stands in for the Unity engine: the Animator keeps the parameters it is asked for again and the state played on each layer; nothing is animated and no animation events fire.
 using System.Collections.Generic;
 
 namespace UnityEngine
@@ -32,12 +32,8 @@ namespace UnityEngine
 	public partial class Animator : Behaviour
 	{
 		readonly Dictionary<int, float> m_floats = new Dictionary<int, float>();
-		readonly Dictionary<int, int> m_ints = new Dictionary<int, int>();
 		readonly Dictionary<int, bool> m_bools = new Dictionary<int, bool>();
 		readonly Dictionary<int, AnimatorStateInfo> m_states = new Dictionary<int, AnimatorStateInfo>();
-		readonly Dictionary<int, float> m_weights = new Dictionary<int, float>();
-		readonly Vector3[] m_ikPos = new Vector3[2];
-		readonly float[] m_ikWeight = new float[2];
 		// The state machine behaviours that the controller asset would hold; the host adds them.
 		public List<StateMachineBehaviour> behaviours = new List<StateMachineBehaviour>();
 		// Clip length given to a played state (the clips themselves are not loaded).
@@ -60,16 +56,16 @@ namespace UnityEngine
 		// Eases the parameter toward the value: about two thirds of the way after dampTime.
 		public void SetFloat(int id, float value, float dampTime, float deltaTime) => m_floats[id] = dampTime > 0f ? Mathf.Lerp(GetFloat(id), value, deltaTime / (dampTime + deltaTime)) : value;
 		public float GetFloat(int id) => m_floats.TryGetValue(id, out float v) ? v : 0f;
-		public void SetInteger(string name, int value) => m_ints[StringToHash(name)] = value;
-		public void SetInteger(int id, int value) => m_ints[id] = value;
+		public void SetInteger(string name, int value) { }
+		public void SetInteger(int id, int value) { }
 		public void SetBool(string name, bool value) => m_bools[StringToHash(name)] = value;
 		public void SetBool(int id, bool value) => m_bools[id] = value;
 		public bool GetBool(int id) => m_bools.TryGetValue(id, out bool v) && v;
 		public void SetTrigger(int id) => m_bools[id] = true;
 
-		public void SetLayerWeight(int layerIndex, float weight) => m_weights[layerIndex] = weight;
-		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) => m_ikPos[(int)goal] = goalPosition;
-		public void SetIKPositionWeight(AvatarIKGoal goal, float value) => m_ikWeight[(int)goal] = value;
+		public void SetLayerWeight(int layerIndex, float weight) { }
+		public void SetIKPosition(AvatarIKGoal goal, Vector3 goalPosition) { }
+		public void SetIKPositionWeight(AvatarIKGoal goal, float value) { }
 
 		public AnimatorStateInfo GetCurrentAnimatorStateInfo(int layerIndex) => m_states.TryGetValue(layerIndex, out AnimatorStateInfo s) ? s : default;
 		public AnimatorStateInfo GetNextAnimatorStateInfo(int layerIndex) => default;
