@@ -124,8 +124,7 @@ namespace UnityEngine
 	public static partial class Random
 	{
 		static System.Random s_random = new System.Random(0);
-		static int s_seed;
-		public static int seed { get => s_seed; set { s_seed = value; s_random = new System.Random(value); } }
+		public static int seed { set => s_random = new System.Random(value); }
 		public static float value => (float)s_random.NextDouble();
 		public static float Range(float min, float max) => min + (max - min) * value;
 		public static int Range(int min, int max) => max <= min ? min : s_random.Next(min, max);
