@@ -151,8 +151,11 @@ namespace UnityEngine
 			{
 				if (go.activeInHierarchy != active) return;
 				if (active) Wake(c);
-				else if (c.m_awoken && c.enabledSelf) { Call(c, "OnDisable"); if (c is MonoBehaviour b) b.StopAllCoroutines(); }
-				else if (c is MonoBehaviour b) b.StopAllCoroutines();
+				else
+				{
+					if (c.m_awoken && c.enabledSelf) Call(c, "OnDisable");
+					if (c is MonoBehaviour b) b.StopAllCoroutines();
+				}
 			}
 			foreach (var t in go.transform.m_children.ToArray())
 				if (t.gameObject.m_active && !t.m_destroyed) Activate(t.gameObject, active);
@@ -232,7 +235,7 @@ namespace UnityEngine
 		#endregion
 
 		#region Instantiate
-		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation, Transform parent, bool worldPositionStays)
+		internal static Object Clone(Object original, Vector3? position, Quaternion? rotation)
 		{
 			if (!original) throw new ArgumentException("The Object you want to instantiate is null.");
 			var go = (original as GameObject) ?? (original as Component)?.gameObject;
@@ -249,7 +252,6 @@ namespace UnityEngine
 			foreach (var pair in map.ToArray())
 				if (pair.Key is Component src && !(src is Transform)) CopyFields(src, pair.Value, map);
 			var t = root.transform;
-			if (!(parent is null)) t.SetParent(parent, worldPositionStays);
 			if (position.HasValue) { t.position = position.Value; t.rotation = rotation.Value; }
 			foreach (var g in root.Tree().ToList())
 				if (g.activeInHierarchy) foreach (var c in g.m_components.ToArray()) Wake(c);

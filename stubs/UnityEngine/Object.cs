@@ -33,8 +33,8 @@ namespace UnityEngine
 			if (go) go.transform.root.gameObject.m_kept = true;
 		}
 
-		public static Object Instantiate(Object original) => EngineHost.Clone(original, null, null, null, true);
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Clone(original, position, rotation, null, true);
+		public static Object Instantiate(Object original) => EngineHost.Clone(original, null, null);
+		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) => EngineHost.Clone(original, position, rotation);
 		public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
 		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object => (T)Instantiate((Object)original, position, rotation);
 
