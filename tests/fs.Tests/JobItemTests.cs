@@ -19,7 +19,7 @@ namespace fs.Tests
 			base.Dispose();
 		}
 
-		// InfoManager.Awake asked to quit at the licence check, so RunFrames would stop at once.
+		// Frames run on behind the licence check's request to quit, as the test begins behind it.
 		static void Frames(int n)
 		{
 			for (int i = 0; i < n; i++) EngineHost.RunFrame();
