@@ -323,7 +323,7 @@ namespace fs.Tests
 			Assert.Equal(2, amount.current);
 			Click(create);
 
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 			Assert.Equal(2, player.inventory.Find(InfoManager.GetItemInfo(603301)).quantity);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
 		}
@@ -344,7 +344,7 @@ namespace fs.Tests
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
 			Assert.Equal(axe.maxResource, axe.resource);
 			Assert.InRange(axe.maxResource, 90, 99);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -366,7 +366,7 @@ namespace fs.Tests
 			Assert.Equal(0.15f, ((ArmorItemData)jacket.data).defence);
 			Assert.Equal(1, player.inventory.Find(InfoManager.GetItemInfo(610005)).quantity);
 			Assert.False(jacket.data.isUpgradable);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -397,7 +397,7 @@ namespace fs.Tests
 				EngineHost.RunFrame();
 			Time.fixedDeltaTime = 0.02f;
 			EngineHost.RunFrame();
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 			Assert.NotNull(campfire.outSlot.inventoryItem);
 			Click(Child<UIButton>(panel, "take"));
 			Assert.Equal(603103, player.inventory.Find(InfoManager.GetItemInfo(603103)).id);
@@ -441,7 +441,7 @@ namespace fs.Tests
 			Assert.Equal(1f, CoreManager.logicTimeScale);
 			// The game's clock (in days) went on by the six hours.
 			Assert.InRange(WeatherManager.gameTime - gameTime, 0.25f, 0.26f);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -486,7 +486,7 @@ namespace fs.Tests
 			UnderConstructionObject phantom = player.GetComponentInChildren<UnderConstructionObject>();
 			Assert.Equal(903001, phantom.id);
 			Assert.True(phantom.isPhantom);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -529,7 +529,7 @@ namespace fs.Tests
 			Item dropped = Object.FindObjectOfType<Item>();
 			Assert.Equal(610004, dropped.id);
 			Assert.InRange(Vector3.Distance(dropped.position, site.position), 0f, 2f);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		private static InventoryItem Give(Inventory inventory, int id, int quantity)

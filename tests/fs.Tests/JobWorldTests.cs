@@ -257,7 +257,7 @@ namespace fs.Tests
 			Assert.Equal(8, Count(player.inventory, 610004));
 			Assert.Equal(4, tree.resourceQuantity);
 			Assert.Equal(99, item.resource);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -303,7 +303,7 @@ namespace fs.Tests
 				EngineHost.RunFrame();
 			Assert.False(SceneManager.instance.isInAction);
 			Assert.Equal(2, Count(player.inventory, 603102));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -358,7 +358,7 @@ namespace fs.Tests
 			Assert.True(torch.m_light.enabled);
 			PressUse();
 			Assert.False(torch.isActivated);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -402,7 +402,7 @@ namespace fs.Tests
 			Frames(400);
 			Assert.Equal(DoorStatus.Closed, sliding.status);
 			Assert.Equal(1.1f, sliding.position.z, 2);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -460,7 +460,7 @@ namespace fs.Tests
 			Click("pick", lockPanel);
 			Assert.Equal(LockedType.Unlocked, back.lockedType);
 			Assert.Equal(1, Count(player.inventory, 610035));
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -517,7 +517,7 @@ namespace fs.Tests
 			Assert.Same(loot, UIInteractionPanel.activeTopPanel);
 			Click("take_all", loot);
 			Assert.Empty(gaunt.inventory.items);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -541,7 +541,7 @@ namespace fs.Tests
 				Click(c.ToString(), lockPanel);
 			Click("enter", lockPanel);
 			Assert.Equal(LockedType.Unlocked, door.lockedType);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 
 		[Fact]
@@ -563,7 +563,7 @@ namespace fs.Tests
 			Frames(60);
 			Assert.Equal(DoorStatus.Closed, door.status);
 			Assert.Equal(0f, door.rotation.eulerAngles.y, 1);
-			Assert.True(m_log.Count == 0, string.Join("\n", m_log));
+			NoExceptions();
 		}
 	}
 }
