@@ -377,7 +377,8 @@ namespace fs.Tests
 
 			player.OnHit(new HitData { type = HitType.Direct, damageData = new DamageData { damage = 20f } });
 			Assert.Equal(100f - 26f, data.health, 3);
-			Assert.Equal(25000 / 2, data.carriedWeight);
+			// Half the base weight on Hard; strength's share is added in full.
+			Assert.Equal(25000 / 2 + 3 * 2000, data.carriedWeight);
 		}
 	}
 }

@@ -146,6 +146,7 @@ namespace fs.Tests
 			Add<FallDetector>(prefab.transform, "fall_detector");
 			PlayerData data = ObjectTools.CreateBaseEntityData(101000) as PlayerData;
 			EngineHost.SetPrefab(data.baseEntityInfo.prefab, prefab);
+			PlayerWorld.SnowSourcePrefab();
 			return Player.Spawn(data, Vector3.zero, Quaternion.identity);
 		}
 

@@ -113,6 +113,7 @@ namespace fs.Tests
 				prefab.m_handsPivots.Add(Child(go, "hand" + i).transform);
 			prefab.m_flashligthPivot = Child(go, "flashlight_pivot").transform;
 			Child(go, "fall").AddComponent<FallDetector>();
+			PlayerWorld.SnowSourcePrefab();
 			Player player = Player.Spawn(data, Vector3.zero, Quaternion.identity);
 
 			// The ground the player stands on; the engine tells the fall detector it touches it.
@@ -236,7 +237,7 @@ namespace fs.Tests
 			Assert.Equal(3, player.inventory.Find(InfoManager.GetItemInfo(610004)).quantity);
 			Assert.True(wood == null);
 
-			// 30 firewood weigh more than the player may carry (25): the amount dialog asks how many.
+			// 30 firewood weigh more than the player may carry (31): the amount dialog asks how many.
 			AmountSelector selector = AmountDialog(out UISlider slider, out UIButton ok);
 			wood = Lay(610004, 30, new Vector3(1f, 0f, 0f));
 			Assert.True(SceneUIHandler.instance.ProcessUseEntity(wood, false));
@@ -534,9 +535,9 @@ namespace fs.Tests
 		public void AnItemTooHeavyToCarryStaysOnTheGround()
 		{
 			Player player = World();
-			InventoryItem wood = Give(player, 610004, 24);
+			InventoryItem wood = Give(player, 610004, 30);
 
-			// 24 kg carried of 25: a 1.2 kg jacket is too much and cannot be split.
+			// 30 kg carried of 31 (25 and 2 for each level of strength): a 1.2 kg jacket is too much and cannot be split.
 			Item jacket = Lay(605001, 1, new Vector3(1f, 0f, 0f));
 			Assert.True(SceneUIHandler.instance.ProcessUseEntity(jacket, false));
 			Frames(1);
@@ -548,7 +549,7 @@ namespace fs.Tests
 			Assert.True(SceneUIHandler.instance.ProcessUseEntity(log, false));
 			Frames(1);
 			Assert.True(log == null);
-			Assert.Equal(25, wood.quantity);
+			Assert.Equal(31, wood.quantity);
 			Assert.False(player.inventory.isOverload);
 			Assert.Empty(m_log);
 		}

@@ -6,7 +6,7 @@ namespace fs.Tests
 	/// <summary>
 	/// The engine's part for the character jobs: the objects a world scene holds (the managers of
 	/// core/_Scene, core/_Weather and core/_Camera, the minimap prefab SceneManager instantiates, a
-	/// floor) and the player prefab at its info's path, which the game's own Player.Spawn
+	/// floor) and the player prefab at its info's path (with the snow source's), which the game's own Player.Spawn
 	/// instantiates.
 	/// </summary>
 	public static class PlayerWorld
@@ -83,11 +83,18 @@ namespace fs.Tests
 			return player;
 		}
 
+		/// <summary>The prefab of the hidden snow source that the player spawns to dig in.</summary>
+		internal static void SnowSourcePrefab()
+		{
+			EngineHost.SetPrefab(InfoManager.GetInfo(807003).prefab, new GameObject("snowdrift", typeof(ResourceSource)));
+		}
+
 		/// <summary>
 		/// The player prefab: body, colliders, animator, audio, hands and the fall detector.
 		/// </summary>
 		internal static GameObject PlayerPrefab()
 		{
+			SnowSourcePrefab();
 			GameObject go = new GameObject("player") { tag = "Player" };
 			go.SetActive(false);
 			go.AddComponent<Rigidbody>();
