@@ -277,6 +277,15 @@ namespace fs.Tests
 			Assert.Equal(2, antrazidol.quantity);
 			Assert.Equal(120f, player.playerData.maxStamina, 3);
 
+			// Strength 3 to 4 costs 3 and lets the player carry 2 kg more.
+			Give(player, 609002, 1);
+			int carried = player.playerData.carriedWeight;
+			UISkill strength = System.Array.Find(panel.GetComponentsInChildren<UISkill>(), r => r.info.id == "strength");
+			Click(strength.transform.Find("plus").gameObject);
+			Click(panel.transform.Find("confirm").gameObject);
+			Assert.Equal(4, player.playerData.strength);
+			Assert.Equal(carried + 2000, player.playerData.carriedWeight);
+
 			// Closing the LUCH resumes the game.
 			SceneUIManager.instance.CloseLuch();
 			Frames(60);

@@ -47,6 +47,7 @@ namespace fs.Tests
 				Asset("items/" + item, typeof(MiscItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
 			Asset("items/bottle", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody));
+			Asset("items/bandage", typeof(MedItem), typeof(BoxCollider), typeof(Rigidbody));
 			Child(Asset("items/flashlight", typeof(FlashlightItem), typeof(BoxCollider), typeof(Rigidbody)), "light").AddComponent<Light>();
 			GameObject fire = Asset("props/campfire", typeof(AudioSource), typeof(Campfire), typeof(BoxCollider));
 			Campfire campfire = fire.GetComponent<Campfire>();
@@ -58,6 +59,7 @@ namespace fs.Tests
 			campfire.m_smokeSystem.gameObject.AddComponent<MeshRenderer>();
 			campfire.m_lightYPosition = campfire.m_lightRange = campfire.m_lightIntensity = campfire.m_lightShadowStrength = new AnimationCurve();
 			campfire.m_lightColor = new Gradient();
+			Asset("props/radio", typeof(Radio), typeof(BoxCollider)).GetComponent<Radio>().m_phantomMaterial = new Material(Shader.Find("Standard"));
 			GameObject bag = Asset("props/sleeping_bag", typeof(PortableRestingPlace), typeof(BoxCollider));
 			bag.GetComponent<PortableRestingPlace>().m_phantomMaterial = new Material(Shader.Find("Standard"));
 			// The pools' prefabs: bullets, effects and the base sound.
@@ -400,6 +402,15 @@ namespace fs.Tests
 			Assert.Equal(1, kit.quantity);
 			Assert.Equal(1, wood.quantity);
 			Assert.True(phantom == null);
+
+			// A radio set is placed the same way and stands in the world as a radio.
+			InventoryItem set = Give(player, 603401);
+			Assert.True(player.UseItem(set));
+			Frames(3);
+			Click();
+			Radio radio = Find<Radio>(r => !r.isPhantom);
+			Assert.NotNull(radio);
+			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(603401)));
 			Assert.Empty(m_log);
 		}
 
@@ -432,6 +443,13 @@ namespace fs.Tests
 			Assert.Null(player.armorBodySlot.inventoryItem);
 			Assert.False(jacket.isEquiped);
 			Assert.Same(player.inventory, jacket.inventory);
+
+			// A bandage goes from its context menu into the first quick slot, its object in hand.
+			InventoryItem bandage = Give(player, 603001, 2);
+			SceneUIManager.instance.UpdateAllSlots();
+			Invoke(new UIContextDragable(Find<UIDragableItem>(d => d.item == bandage)), Tr.T("ui.action.equip"));
+			Assert.Same(bandage, player.item1Slot.inventoryItem);
+			Assert.True(player.item1Slot.item is MedItem);
 			Assert.Empty(m_log);
 		}
 

@@ -173,20 +173,27 @@ namespace fs.Tests
 		/// </summary>
 		private static InventoryItem TakeAxe(Player player)
 		{
-			EngineHost.SetPrefab("items/axe", new GameObject("axe", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody)));
 			EngineHost.SetPrefab("effects/impact", new GameObject("impact", typeof(Impact)));
 			GameObject pools = new GameObject("pools");
 			pools.SetActive(false);
 			pools.AddComponent<PoolManager>().m_tempStorage = new GameObject("temp").transform;
 			pools.SetActive(true);
-			InventoryItem axe = Give(player, 601002, 1);
-			Assert.True(player.EquipSlot(player.weapon1Slot, axe));
-			EngineHost.SetKey(KeyCode.Alpha1, true);
+			return TakeInHand(player, 601002);
+		}
+
+		/// <summary>A weapon or tool (its prefab) equipped in the first or second weapon slot and taken in hand with its key.</summary>
+		private static InventoryItem TakeInHand(Player player, int id, bool second = false)
+		{
+			EngineHost.SetPrefab(InfoManager.GetInfo(id).prefab, new GameObject("tool", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody)));
+			InventoryItem tool = Give(player, id, 1);
+			Assert.True(player.EquipSlot(second ? player.weapon2Slot : player.weapon1Slot, tool));
+			KeyCode key = second ? KeyCode.Alpha2 : KeyCode.Alpha1;
+			EngineHost.SetKey(key, true);
 			Frames(2);
-			EngineHost.SetKey(KeyCode.Alpha1, false);
+			EngineHost.SetKey(key, false);
 			player.gameObject.SendMessage("OnChangeLayer");
 			player.gameObject.SendMessage("OnChangeLayerEnd");
-			return axe;
+			return tool;
 		}
 
 		/// <summary>A click of the fire button; the swing clip calls OnAttack.</summary>
@@ -239,16 +246,6 @@ namespace fs.Tests
 			Assert.False(brushwood.canUse);
 			ObjectTools.DespawnBaseEntity(brushwood);
 
-			// The snowdrift needs a spade in the inventory.
-			ResourceSource snow = Aimable<ResourceSource>(807003, new Vector3(0f, 0f, 1f));
-			PointAt(snow);
-			HoldUse();
-			Assert.Equal(0, Count(player.inventory, 603239));
-			Give(player, 610003, 1);
-			HoldUse();
-			Assert.Equal(2, Count(player.inventory, 603239));
-			ObjectTools.DespawnBaseEntity(snow);
-
 			// The tree wants the axe in hand and a swing at it; the swing clip calls OnAttack.
 			InventoryItem item = TakeAxe(player);
 			ResourceSource tree = Aimable<ResourceSource>(807001, new Vector3(0f, 0f, 1f));
@@ -257,6 +254,28 @@ namespace fs.Tests
 			Assert.Equal(8, Count(player.inventory, 610004));
 			Assert.Equal(4, tree.resourceQuantity);
 			Assert.Equal(99, item.resource);
+
+			// Snow is dug where the player stands on snowy open ground, with the spade in hand.
+			GameObject terrain = new GameObject("terrain");
+			terrain.SetActive(false);
+			terrain.AddComponent<TerrainManager>();
+			Terrain ground = Add<Terrain>(terrain, "ground");
+			ground.terrainData = new TerrainData();
+			float[,,] snowLayer = new float[8, 8, 1];
+			for (int y = 0; y < 8; y++)
+				for (int x = 0; x < 8; x++)
+					snowLayer[y, x, 0] = 1f;
+			ground.terrainData.SetAlphamaps(snowLayer);
+			terrain.SetActive(true);
+			ObjectTools.DespawnBaseEntity(tree);
+			EngineHost.mousePosition = Vector3.zero;
+			Frames(1);
+			Assert.Null(player.aimTarget);
+			TakeInHand(player, 610003, true);
+			Frames(1);
+			Assert.True(player.aimTarget is ResourceSource);
+			HoldUse();
+			Assert.Equal(2, Count(player.inventory, 603239));
 			NoExceptions();
 		}
 
