@@ -291,6 +291,20 @@ namespace fs.Tests
 		}
 
 		[Fact]
+		public void RechargingWithoutBatteriesNamesThemInEitherLanguage()
+		{
+			Player player = World();
+			InventoryItem flashlight = Give(player, 602001);
+			flashlight.data.Recharge(-1f);
+			Game.language = "de";
+			Tr.Load();
+			Assert.Equal("Zum Aufladen brauchst du 'Batterien'", Inventory.Recharge(flashlight, 1).message);
+			Game.language = "en";
+			Tr.Load();
+			Assert.Equal("You need 'Batteries' to recharge", Inventory.Recharge(flashlight, 1).message);
+		}
+
+		[Fact]
 		public void FlashlightTogglesOnAPressAndRechargesOnAHold()
 		{
 			Player player = World();
