@@ -387,14 +387,14 @@ namespace fs
 				if ( m_pActiveState == FSMStateType.Idle || m_pActiveState == FSMStateType.Walk || m_pActiveState == FSMStateType.None || m_pActiveState == FSMStateType.Seek
 						|| ( !m_pTarget.hasTarget && ( m_pActiveState == FSMStateType.Follow || m_pActiveState == FSMStateType.PathObstacle ) ) )
 				{
-					// This assigns the field directly, so no link is made to the noise source.
-					m_pNoiseTarget = noise;
+					// SetNoiseTarget links the noise source, so a destroyed source is cleared.
+					SetNoiseTarget( noise );
 
 					ActivateState( m_pNoiseTarget.CreateTarget(), FSMStateType.SeekNoise );
 				}
 				else if ( m_pActiveState == FSMStateType.SeekNoise )
 				{
-					m_pNoiseTarget = noise;
+					SetNoiseTarget( noise );
 
 					SetTarget( m_pNoiseTarget.CreateTarget() );
 				}
@@ -1031,8 +1031,8 @@ namespace fs
 					if ( TestOnAttack( target ) )
 					{
 						// This is called after TestOnAttack and before ActivateState replaces
-						// m_pTarget, so it links the previous target rather than the new one.
-						SetAttackTarget( m_pTarget.target );
+						// m_pTarget, so it links the newly captured target.
+						SetAttackTarget( target.target );
 						ActivateState( target, isRangedAttacker ? FSMStateType.RangedAttack : FSMStateType.MeleeAttack );
 					}
 					else
