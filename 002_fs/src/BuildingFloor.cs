@@ -167,6 +167,9 @@ namespace fs
             // by one floor at most.
             building.UnmanageRenderer(r);
             m_pStaticObjects.Add(r);
+            if (visible != r.enabled)
+                try { r.enabled = visible; }
+                catch { Log.Error("Manage renderer error in '" + building.name + "' building"); }
         }
 
         public void ManageRenderers(List<Renderer> r)
