@@ -523,10 +523,10 @@ namespace fs
 		
 		public virtual bool IsEnemy( Faction other )
 		{
-			// True only when every flag of other is contained in the enemy mask; a combined
-			// faction counts as an enemy only if all its flags are enemies, and Faction.None
-			// (zero) always matches.
-			return (enemies & other) == other;
+			// True when any flag of other is contained in the enemy mask; a combined
+			// faction counts as an enemy if any of its flags is an enemy, and Faction.None
+			// (zero) never matches.
+			return (enemies & other) != 0;
 		}
 		
 		protected virtual Value OnOtherChrFactionChange( CoreObject sender, int signalType, params Value[] optional )
