@@ -299,6 +299,7 @@ namespace fs
                         m_pMoveDirection = Vector3.zero;
                         SetAttackTarget(m_pTarget.target);
                         ActivateState(FSMStateType.RangedAttack);
+                        yield break;
                     }
                 }
 
