@@ -364,13 +364,21 @@ namespace fs
             if (items.Count == 0)
                 return true;
 
+            List<InventoryItem> inventoryItems = new List<InventoryItem>();
+            InventoryItem item;
+
             for (int i = 0; i < items.Count; i++)
-                AddImmediately(items[i], false);
+            {
+                item = AddImmediately(items[i], false);
+
+                if (inventoryItems.Contains(item) == false)
+                    inventoryItems.Add(item);
+            }
 
             Update();
 
             if (m_pEntityData != null)
-                m_pEntityData.OnUpdateInventoryItems(items);
+                m_pEntityData.OnUpdateInventoryItems(inventoryItems);
 
             return true;
         }
@@ -844,8 +852,7 @@ namespace fs
             else
                 m_pExcludedFilterIds = ids;
 
-            if (types != null || ids != null)
-                Update();
+            Update();
         }
 
         /// <summary>
