@@ -47,7 +47,10 @@ namespace fs
 		void Update()
 		{
 			GetComponent<Renderer>().material.SetColor("_Color", m_color);
-			m_pointer.GetComponent<Renderer>().material.SetColor("_Color", m_color);
+			if(m_pointer)
+			{
+				m_pointer.GetComponent<Renderer>().material.SetColor("_Color", m_color);
+			}
 
 			Vector2 v = GetComponent<Renderer>().material.GetTextureOffset("_MainTex");
 			v.x += Time.deltaTime * m_pAniDir * m_scrollSpeed;
