@@ -551,11 +551,14 @@ namespace fs
 				PlayerProfile.instance.Save(parameters);
 			}
 			
-			// If this fails, the coroutine ends without clearing m_pCurrentOperation, and every
-			// later Start* call will return false.
+			// If this fails, the coroutine clears m_pCurrentOperation and hides the loading screen
+			// before it ends, so later Start* calls can run.
 			if (!world.LoadScene(m_pLoadSceneData.scene))
 			{
-				Log.Error("Can't load scene data '" + location.id + " - " + location.scene.name + "'"); yield break;
+				Log.Error("Can't load scene data '" + (location != null ? location.id + " - " + location.scene.name : "null") + "'");
+				m_pCurrentOperation = null;
+				UIManager.instance.ActivateLoadingScreen(false);
+				yield break;
 			}
 			
 			SetupWorldScene();
@@ -567,7 +570,10 @@ namespace fs
 				var operation = Application.LoadLevelAsync(location.scene.id);
 				if (operation == null)
 				{
-					Log.Error("Can't load scene '" + location.scene.id + " - " + location.scene.name + "'"); yield break;
+					Log.Error("Can't load scene '" + location.scene.id + " - " + location.scene.name + "'");
+					m_pCurrentOperation = null;
+					UIManager.instance.ActivateLoadingScreen(false);
+					yield break;
 				}
 				
 				Log.Info("Waiting while scene loading ...");
