@@ -127,7 +127,7 @@ namespace fs
 
         public EffectInfo GetRandomBulletImpact()
         {
-            return m_pBulletImpacts[Random.Range(0, m_pBulletImpacts.Length - 1)];
+            return m_pBulletImpacts[Random.Range(0, m_pBulletImpacts.Length)];
         }
 
         /// <summary>
@@ -152,17 +152,17 @@ namespace fs
 
         public AudioItemInfo GetRandomBulletImpactSound()
         {
-            return m_pBulletImpactsSounds[Random.Range(0, m_pBulletImpactsSounds.Length - 1)];
+            return m_pBulletImpactsSounds[Random.Range(0, m_pBulletImpactsSounds.Length)];
         }
 
         public AudioItemInfo GetRandomMeleeImpactSound()
         {
-            return m_pMeleeImpactsSounds[Random.Range(0, m_pMeleeImpactsSounds.Length - 1)];
+            return m_pMeleeImpactsSounds[Random.Range(0, m_pMeleeImpactsSounds.Length)];
         }
 
         public AudioItemInfo GetRandomUnarmedImpactSound()
         {
-            return m_pUnarmedImpactsSounds[Random.Range(0, m_pUnarmedImpactsSounds.Length - 1)];
+            return m_pUnarmedImpactsSounds[Random.Range(0, m_pUnarmedImpactsSounds.Length)];
         }
 
         /// <summary>
@@ -177,7 +177,7 @@ namespace fs
             {
             case MovementType.Run:
             {
-                int randIndex = Random.Range(0, m_pRun.Length - 1);
+                int randIndex = Random.Range(0, m_pRun.Length);
                 if (m_pRun[randIndex] == null)
                     m_pRun[randIndex] = InfoManager.GetMaterialsSound(m_pRunPaths[randIndex]);
 
@@ -187,7 +187,7 @@ namespace fs
 
             default:
             {
-                int randIndex = Random.Range(0, m_pWalk.Length - 1);
+                int randIndex = Random.Range(0, m_pWalk.Length);
                 if (m_pWalk[randIndex] == null)
                     m_pWalk[randIndex] = InfoManager.GetMaterialsSound(m_pWalkPaths[randIndex]);
 
