@@ -594,9 +594,8 @@ namespace fs {
                     obj.transform.parent = fl_cntr;
                     var em = obj.GetComponent<ObjectEmulator>();
                     if (em != null) {
-                        // This assigns the floor parameter, which is null on this path, not
-                        // floors[0].floor.
-                        em.floor = floor;
+                        // This assigns the floor of the first overlapping area.
+                        em.floor = floors[0].floor;
                     }
                     return true;
                 }
@@ -752,8 +751,8 @@ namespace fs {
         }
 
         /// <summary>
-        /// The walkability argument is not passed on. Every listed area is marked unwalkable,
-        /// offset by the object's position. Always returns true.
+        /// Every listed area, offset by the object's position, is given the walkability
+        /// argument. Always returns true.
         /// </summary>
         public static bool UpdatePath(BaseObject obj, bool walkability) {
             ValueDictionary pars = obj.setupParameters;
@@ -769,7 +768,7 @@ namespace fs {
                     for (int i = 0; i < b_list.Count; i++) {
                         Bounds bound = b_list[i];
                         if (PathManager.instance != null) {
-                            PathManager.instance.UpdatePathArea(new UpdatePathData(new Bounds(obj.position + bound.center, bound.size), false));
+                            PathManager.instance.UpdatePathArea(new UpdatePathData(new Bounds(obj.position + bound.center, bound.size), walkability));
                         }
                     }
                 }
