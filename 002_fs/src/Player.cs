@@ -624,9 +624,9 @@ namespace fs
             if (item != null) EquipSlot(weapon2Slot, item, false);
             // When unarmed with the animator already set up, the unarmed layer is brought to full
             // weight.
-            if (activeWeaponId == 0 && m_pCurrentLayer > 0)
+            if (activeWeaponId == 0)
             {
-                m_animator.SetLayerWeight(m_pCurrentLayer, 1.0f);
+                if (m_pCurrentLayer > 0) m_animator.SetLayerWeight(m_pCurrentLayer, 1.0f);
             }
             else
             {

@@ -162,6 +162,9 @@ namespace fs.Tests
 		{
 			EnterWorld(m => m.SelectPlayerStas());
 			Player.instance.position = new Vector3(3f, 0f, 4f);
+			// A knife in the second weapon slot, not in hand.
+			EngineHost.SetPrefab(InfoManager.GetInfo(601002).prefab, new GameObject("knife", typeof(WeaponItem), typeof(BoxCollider), typeof(Rigidbody)));
+			Assert.True(Player.instance.EquipSlot(Player.instance.weapon2Slot, Player.instance.inventory.Add(ObjectTools.CreateBaseEntityData(601002) as ItemData)));
 			int items = Player.instance.inventory.items.Count;
 			Run(() => WeatherManager.gameTime > 0f);
 			float time = WeatherManager.gameTime;
@@ -184,6 +187,7 @@ namespace fs.Tests
 			Assert.Equal(items, Player.instance.inventory.items.Count);
 			Assert.Equal(time, WeatherManager.gameTime, 2);
 			Assert.Equal(40f, Player.instance.playerData.health, 1);
+			Assert.Null(Player.instance.activeWeapon);
 			Assert.Empty(m_log);
 		}
 
