@@ -217,6 +217,8 @@ namespace fs
 
 		private void UpdateMove()
 		{
+			m_pTargetDistance			= m_distance;
+
 			if(m_pPlayer != null)
 			{
 				// Building and vehicle distances override the zoom level, while m_distance keeps
