@@ -54,9 +54,8 @@ namespace fs
         // 获取世界数据
         public WorldData world {
             get {
-                // Reads through the static instance, not this object, so it returns the active
-                // profile's world even when called on another PlayerGameData.
-                return instance.m_pWorldData;
+                // Returns this object's own world data.
+                return m_pWorldData;
             }
         }
 
