@@ -38,8 +38,8 @@ namespace fs
 		{
 			if (s_instance != null)
 			{
-				// A duplicate destroys only this component. OnDestroy then clears s_instance, even
-				// though that instance belongs to the surviving manager.
+				// A duplicate destroys only this component. OnDestroy leaves s_instance to the
+				// surviving manager.
 				Destroy(this); return;
 			}
 			
@@ -119,7 +119,8 @@ namespace fs
 		{
 			base.OnDestroy();
 			
-			s_instance = null;
+			if (s_instance == this)
+				s_instance = null;
 		}
 		
 		public static void MoveToTemp(Transform obj)
