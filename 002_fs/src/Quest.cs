@@ -559,9 +559,9 @@ namespace fs {
 				if(oi == null) {
 					continue;
 				}
-				// Objectives are keyed by their position in the list, not by their id, so ids are
-				// renumbered from 0 on reload; with ids 1, 2, 4 they come back as 0, 1, 2.
-				objs.Add(i.ToString(), oi.Serialize());
+				// Objectives are keyed by their id as a string, so ids stay the same on reload;
+				// with ids 1, 2, 4 they come back as 1, 2, 4.
+				objs.Add(oi.id.ToString(), oi.Serialize());
 			}
 			// "objectives" is always written, even when empty, because Deserialize casts it
 			// without checking that it exists.
