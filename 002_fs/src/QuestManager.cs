@@ -207,7 +207,7 @@ namespace fs {
             }
 
             if ( !vFounded ) {
-                m_pDialogReplacements.Add ( from, to );
+                m_pDialogReplacements[from] = to;
             }
 
             return true;
