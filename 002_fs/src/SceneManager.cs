@@ -978,6 +978,7 @@ namespace fs
 
 			m_pAction = SceneAction.WorldMap;
 			m_pWorldMapMove = false;
+			m_pPlayerDie = false;
 			EmitSignal(ON_WORLD_MAP_STARTED);
 
 			return true;
@@ -1038,11 +1039,10 @@ namespace fs
 				return false;
 			}
 
-			// m_pAction is cleared before StopWorldMapMove, which returns false unless the action
-			// is WorldMap, so an active move is not cancelled or its time scale reset by this
-			// call.
-			m_pAction = SceneAction.None;
+			// StopWorldMapMove runs while the action is still WorldMap, so an active move is
+			// cancelled and its time scale reset before m_pAction is cleared.
 			StopWorldMapMove();
+			m_pAction = SceneAction.None;
 			m_pCancelOperationFlag = false;
 			EmitSignal(ON_WORLD_MAP_STOPPED);
 
