@@ -171,7 +171,7 @@ namespace fs
             // them.
             if (!m_pChildSpawners.IsEmpty())
             {
-                foreach (Spawner spawner in m_pChildSpawners)
+                foreach (Spawner spawner in new List<Spawner>(m_pChildSpawners))
                 {
                     spawner.Spawn(parameters);
                 }
