@@ -83,6 +83,8 @@ namespace fs
 			// x = 500 gives pixel 256.
 			int x = (int)(((pos.x - tPos.x) / terrainData.size.x) * terrainData.alphamapWidth);
 			int y = (int)(((pos.z - tPos.z) / terrainData.size.z) * terrainData.alphamapHeight);
+			x = Mathf.Clamp(x, 0, terrainData.alphamapWidth - 1);
+			y = Mathf.Clamp(y, 0, terrainData.alphamapHeight - 1);
 
 			float[,,] values = terrainData.GetAlphamaps(x, y, 1, 1);
 			
@@ -143,7 +145,7 @@ namespace fs
 
 			for( int i = 0; i < datas.Length; ++i )
 			{
-				if( datas[i].prefab == prefab )
+				if( datas[i].prefab == prefab.gameObject )
 				{
 					tData = datas[i];
 					n = i;
