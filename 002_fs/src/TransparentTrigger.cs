@@ -182,6 +182,8 @@ namespace fs
 
         IEnumerator Proccess()
         {
+            bool deferredWaited = false;
+
             while (true)
             {
                 ActivationType atype = m_pState;
@@ -195,6 +197,7 @@ namespace fs
 
                 if (m_pState == ActivationType.Activation)
                 {
+                    deferredWaited = false;
                     m_pAlpha -= CoreManager.deltaTime * ACTIVATION_SPEED;
 
                     if (m_pAlpha <= m_alpha + ALPHA_MIN)
@@ -221,10 +224,10 @@ namespace fs
                 }
                 else if (m_pState == ActivationType.Deactivation)
                 {
-                    if (m_deferredDeactivation >= ALPHA_MIN)
+                    if (m_deferredDeactivation >= ALPHA_MIN && !deferredWaited)
                     {
-                        // Waits on every frame of the fade-out, so a nonzero delay also slows the
-                        // fade itself.
+                        // Waits once before the fade-out begins.
+                        deferredWaited = true;
                         yield return new WaitForSeconds(m_deferredDeactivation);
                     }
 
