@@ -124,6 +124,7 @@ namespace fs
 			}
 
 			m_pFlashlightEnergySprite.alpha = 1f;
+			m_pBlinkingNow = false;
 		}
 
 
