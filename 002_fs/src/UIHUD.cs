@@ -124,10 +124,14 @@ namespace fs
 
 		protected override void OnEnable()
 		{                
-			// Coroutines stop when the object is disabled, so the reload and vehicle coroutines
-			// are restarted if their state is still active.
+			// Coroutines stop when the object is disabled, so the reload, vehicle and action
+			// progress coroutines are restarted if their state is still active.
 			if (m_pPlayer != null)
 			{
+				if( m_pPlayer.isInAlternativeAction )
+				{
+					this.StartCoroutine( "ActionProgress" );
+				}
 				if( m_pPlayer.isReloading )
 				{
 					this.StartCoroutine( "WeaponReloading" );
@@ -142,6 +146,12 @@ namespace fs
 
 		protected override void OnDisable()
 		{
+			m_pIsInActionProgress = false;
+			if( m_pActionProgressBar != null && m_pActionProgressBar.gameObject.activeSelf )
+			{
+				NGUITools.SetActive( m_pActionProgressBar.gameObject, false );
+			}
+
 			if( m_pPlayer != null && m_pPlayer.isReloading )
 			{
 				this.StopCoroutine( "WeaponReloading" );
@@ -334,10 +344,11 @@ namespace fs
 			}
 
 			// Blinking starts once either bar is at or below 30% and keeps running until the
-			// current pulse completes. Both bars are dereferenced here, so both must be assigned
-			// by this point.
-			if( m_pBlinkingHealth || m_pBlinkingStamina || 
-			    m_pHealthProgressBar.value <= UIHUD.C_BLINK_THRESHOLD || m_pStaminaProgressBar.value <= UIHUD.C_BLINK_THRESHOLD )
+			// current pulse completes. Both bars are dereferenced here, so blinking runs only
+			// when both are assigned.
+			if( m_pHealthProgressBar != null && m_pStaminaProgressBar != null &&
+			    ( m_pBlinkingHealth || m_pBlinkingStamina || 
+			    m_pHealthProgressBar.value <= UIHUD.C_BLINK_THRESHOLD || m_pStaminaProgressBar.value <= UIHUD.C_BLINK_THRESHOLD ) )
 			{
 				// m_pBlinkProgress runs from 0 to 1 and forms one pulse. It is shared by both
 				// bars, so they blink in step. C_BLINK_TIME is not used in this pulse.
