@@ -79,9 +79,12 @@ namespace fs
 			
 			//get scene to be loaded (the same scene or getting by entry id)
 			WorldMapElementData scene = worldData.GetMapElement(level);
-			// Loading goes on with a null scene after the error is logged.
+			// Loading stops after the error is logged when there is no scene.
 			if (scene == null)
+			{
 				Log.Error("Can't load a scene!");
+				return;
+			}
 			
 			//prepare data for load
 			LoadSceneData data = new LoadSceneData();
