@@ -87,7 +87,7 @@ namespace fs
                     RegisterPanel(panel);
 
                     // Panels start closed so only the one chosen by Open is ever visible.
-                    if (panel.isVisible) 
+                    if (panel != null && panel.isVisible) 
                     {
                         panel.Close();
                     }
