@@ -117,12 +117,13 @@ namespace fs
                 m_pDescriptionCaption.text = Tr.T ("string.description");
             }
 
+            ClearStats ();
             UpdateTextInfo ();
         }
 
         /// <summary>
         /// Without ClearStats before it, this adds stat rows on top of the existing ones;
-        /// UpdateLang relies on the grids being cleared elsewhere.
+        /// UpdateLang clears the grids itself before calling it.
         /// </summary>
         private void UpdateTextInfo() {
             if (itemInfo != null) {
