@@ -107,6 +107,7 @@ namespace fs
                 m_pDescriptionCaption.text = Tr.T ("string.description");
             }
 
+            ClearStats ();
             UpdateTextInfo ();
         }
 
