@@ -186,8 +186,8 @@ namespace fs
 
         public bool Open(string left, string right)
         {
-            // Needs at least one name. Each one is looked up with TryGetValue, so a null name is
-            // unsafe despite this check.
+            // Needs at least one name. Each one is looked up with TryGetValue only when it is not
+            // null.
             if(SceneUIManager.instance.player == null || (string.IsNullOrEmpty(left) && string.IsNullOrEmpty(right))) return false;
 
             Player player = SceneUIManager.instance.player;
@@ -212,8 +212,8 @@ namespace fs
 
             UILUCHPanel pLeft = null;
             UILUCHPanel pRight = null;
-            if(!m_pPanels.TryGetValue(left, out pLeft)) Log.Error("Requested left LUCH panel \"" + left + "\" is not registered in UILUCH!");
-            if(!m_pPanels.TryGetValue(right, out pRight)) Log.Error("Requested right LUCH panel \"" + right + "\" is not registered in UILUCH!");
+            if(left != null && !m_pPanels.TryGetValue(left, out pLeft)) Log.Error("Requested left LUCH panel \"" + left + "\" is not registered in UILUCH!");
+            if(right != null && !m_pPanels.TryGetValue(right, out pRight)) Log.Error("Requested right LUCH panel \"" + right + "\" is not registered in UILUCH!");
 
             if(pLeft != null) pLeft.Open(player);
             if(pRight != null)
