@@ -97,9 +97,9 @@ namespace fs
                     s_leftPanel = this;
                     s_lastLeftPanelName = panelName;
 
-                    // Assumes s_prevRightPanel was set by an earlier HidePanel; if not, it is null
+                    // s_prevRightPanel is set by an earlier HidePanel; if none ran, it is null
                     // here.
-                    if(needOpenSecondPage) s_prevRightPanel.ShowPanel();
+                    if(needOpenSecondPage && s_prevRightPanel != null) s_prevRightPanel.ShowPanel();
                 }
                 else
                 {
@@ -107,7 +107,7 @@ namespace fs
                     s_rightPanel = this;
                     s_lastRightPanelName = panelName;
 
-                    if(needOpenSecondPage) s_prevLeftPanel.ShowPanel();
+                    if(needOpenSecondPage && s_prevLeftPanel != null) s_prevLeftPanel.ShowPanel();
                 }
             }
             else
