@@ -65,6 +65,8 @@ namespace fs
 
     void Start()
     {
+      m_pStarted = true;
+
       if (Control.isJoystick && m_startSelected)
       {
         UICamera.selectedObject = gameObject;
