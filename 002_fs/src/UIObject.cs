@@ -297,7 +297,7 @@ namespace fs
             if (recursive)
             {
                 for (int i = 0; i < m_pChildren.Count; ++i)
-                    m_pChildren[i].ForceHide();
+                    m_pChildren[i].ForceHideRecursive();
             }
 
             isVisible = false;
