@@ -106,6 +106,16 @@ namespace fs
 			Tools.CreateLink(MiniMapManager.instance, this);
 		}
 
+		protected override void OnDisable()
+		{
+			base.OnDisable();
+			// A disabled object stops its coroutines, so a running animation settles at the target zoom.
+			if (!m_pZoomingNow) return;
+			m_pZoomingNow = false;
+			m_pCurrentZoom = m_pToZoom;
+			UpdateMapPosition(m_pCurrentZoom);
+		}
+
 		private void OnApplicationFocus(bool focus)
 		{
 			// Render textures can lose content when the application loses focus, so the map is
