@@ -124,7 +124,15 @@ namespace fs
 
 		public override void Reset()
 		{
-			// The rows are built again on the next refresh; old rows are not removed here.
+			// Old rows are removed here; the rows are built again on the next refresh.
+			if (m_pSkills != null)
+			{
+				for (int i = 0; i < m_pSkills.Length; i++)
+				{
+					Destroy(m_pSkills[i].gameObject);
+				}
+				m_pSkills = null;
+			}
 			m_pInited = false;
 		}
 

@@ -290,6 +290,15 @@ namespace fs.Tests
 			SceneUIManager.instance.CloseLuch();
 			Frames(60);
 			Assert.False(CoreManager.isPaused);
+
+			// After the reset of a load from the game over window the panel lists each skill once.
+			int rows = panel.GetComponentsInChildren<UISkill>(true).Length;
+			UILUCH.instance.Reset();
+			EngineHost.SetKey(KeyCode.K, true);
+			EngineHost.RunFrame();
+			EngineHost.SetKey(KeyCode.K, false);
+			Frames(1);
+			Assert.Equal(rows, panel.GetComponentsInChildren<UISkill>().Length);
 		}
 
 		/// <summary>A lit campfire prefab with its heat volume, near the player.</summary>
