@@ -174,7 +174,7 @@ namespace fs
 			}
 			else
 			{
-				pos.y += w.height * (1.0f - w.pivotOffset.y);
+				pos.y -= w.height * (1.0f - w.pivotOffset.y);
 			}
 
 			if (pos.x + w.width > UIManager.nguiWidth)
