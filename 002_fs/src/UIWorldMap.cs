@@ -160,6 +160,8 @@ namespace fs
 			{
 				ExploreLocation();
 			}
+
+			base.Update();
 		}
 
 		public override void Open()
