@@ -187,15 +187,14 @@ namespace fs
 		}
 
 		public bool Contains(string name) {
-			return Contains(ToDictionary(), name);
+			return ToDictionary() != null && Contains(ToDictionary(), name);
 		}
 
 		public T GetValue<T>(string name, T d)
 		{
 			ValueDictionary dict = ToDictionary();
-			// Without a dictionary this returns a default-constructed T, not the fallback d; for
-			// string T it throws.
-			if (dict == null) return (T)System.Activator.CreateInstance(typeof(T), true);
+			// Without a dictionary this returns the fallback d.
+			if (dict == null) return d;
 			return dict.GetValue<T>(name, d);
 		}
 		
