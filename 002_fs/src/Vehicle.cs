@@ -631,9 +631,9 @@ namespace fs
 			}
 			else if( !energy.DecreaseQuantity( quantity ) ) return false;
 			
-			// Adds the item's energyResource once, then clamps: fuel 90 + 20 with capacity 100
-			// gives 100, and the excess is lost.
-			m_pFuel = Mathf.Clamp( m_pFuel + energy.energyResource, 0, vehicleData.fuelCapacity );
+			// Adds the item's energyResource for each unit used, then clamps: fuel 90 + 20 with
+			// capacity 100 gives 100, and the excess is lost.
+			m_pFuel = Mathf.Clamp( m_pFuel + energy.energyResource * quantity, 0, vehicleData.fuelCapacity );
 			
 			return true;
 		}
@@ -698,7 +698,7 @@ namespace fs
 
 			foreach( GameObject hoverPoint in m_hoverPoints )
 			{
-				if( Physics.Raycast( hoverPoint.transform.position, hoverPoint.transform.TransformDirection( Vector3.down ), out hit, Consts.LM_VEHICLE_OBSTACLE ) ) {
+				if( Physics.Raycast( hoverPoint.transform.position, hoverPoint.transform.TransformDirection( Vector3.down ), out hit, Mathf.Infinity, Consts.LM_VEHICLE_OBSTACLE ) ) {
 					m_pCurrentHeight = hit.distance;
 
 					if( m_pCurrentHeight < m_hoverDistance ) {
