@@ -101,11 +101,11 @@ namespace fs
         //We call drag functions
         if (m_pDragStarted)
         {
-          if (s_lastPressed.activeInHierarchy)
+          if (s_lastPressed != null && s_lastPressed.activeInHierarchy)
           {
-            // The delta runs from the current position back to the press point, not from the last
-            // frame.
-            UICamera.Notify(s_lastPressed, "OnDrag", (Vector2)(m_pDragStartPos - pos));
+            // The delta runs from the last frame's position to the current one.
+            UICamera.Notify(s_lastPressed, "OnDrag", (Vector2)(pos - m_pDragStartPos));
+            m_pDragStartPos = pos;
           }
           else
           {
