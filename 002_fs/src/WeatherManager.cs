@@ -628,9 +628,13 @@ namespace fs {
                         }
                     }
 
-                    // The list is empty when no scheme is due or every probability roll fails, and
-                    // Random.Range(0, 0) then returns 0, so this index throws; at least one scheme
-                    // must stay eligible on every pass.
+                    // The list is empty when no scheme is due or every probability roll fails; the
+                    // pass then waits a frame and tries again.
+                    if (schemes.Count == 0) {
+                        // Lag
+                        yield return null;
+                        continue;
+                    }
                     scheme = schemes[UnityEngine.Random.Range(0, schemes.Count)];
                     // Only lastTime is written by PhaseScheme.Save, so this is the per-scheme
                     // state that stays between appearances.
