@@ -18,7 +18,7 @@ namespace fs
         protected override void Awake()
         {
             if (GetComponent<Collider>() == null)
-                gameObject.AddComponent<Collider>();
+                NGUITools.AddWidgetCollider(gameObject);
 
             base.Awake();
 
