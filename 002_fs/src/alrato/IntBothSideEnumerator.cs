@@ -121,9 +121,8 @@ namespace alrato
 				if (m_pCurPos == value) return;
 				if (m_pPossibleValues.Length == 0)
 				{
-					// In range mode this checks the value against min and max rather than against
-					// 0 and Count.
-					if (value < m_pMin || m_pMax < value) return;
+					// In range mode this checks the position against 0 and Count.
+					if (value < 0 || Count <= value) return;
 				}
 				else
 				{
