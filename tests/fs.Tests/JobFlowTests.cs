@@ -180,6 +180,10 @@ namespace fs.Tests
 
 			MainMenuManager menu = CreateMenu();
 			Assert.True(ContinueEnabled(menu));
+			// A new game with no character chosen starts nothing and leaves the save as it was.
+			menu.StartNewGame();
+			for (int i = 0; i < 3; i++)
+				EngineHost.RunFrame();
 			menu.LoadGame();
 			Run(() => Tools.GetSceneType() == SceneType.World && !LoadManager.instance.isLoading);
 			Assert.Equal(103000, Player.instance.playerData.id);

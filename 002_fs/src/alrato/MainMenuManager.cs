@@ -263,6 +263,12 @@ namespace alrato
 		// Обработка нажатия на кнопки в главном меню. Начало новой игры.
 		private IEnumerator NewGame()
 		{
+			if (m_pSelectedPlayer == 0)
+			{
+				Debug.LogError("Can't satrt new game: player is not selected!");
+				yield break;
+			}
+			
 			// One frame is yielded so the loading screen can draw before the profile work blocks.
 			UIManager.instance.ActivateLoadingScreen(true);
 			yield return null;
@@ -278,8 +284,8 @@ namespace alrato
 			ValueDictionary gameDataParams = new ValueDictionary();
 			gameDataParams["player"] = new Value(new ValueDictionary());
 			
-			// Runs after the old profile was removed and a new one created, so a missing selection
-			// still leaves that new profile in place.
+			// Runs after the old profile was removed and a new one created; a missing selection
+			// is already stopped at the start, before any profile work.
 			if (m_pSelectedPlayer != 0)
 			{
 				gameDataParams["player"].ToDictionary()["id"] = m_pSelectedPlayer;
