@@ -154,6 +154,17 @@ namespace alrato
 		{
 			// The value is used as a dictionary key, so it must be a defined value, not a
 			// position.
+			if (m_pUsedType == typeof(bool))
+			{
+				if (value == m_pPossibleValues[0])
+				{
+					value = 0;
+				}
+				else if (value == m_pPossibleValues[1])
+				{
+					value = 1;
+				}
+			}
 			return Tr.T(dictionaries[m_pUsedType][value]);
 		}
 
