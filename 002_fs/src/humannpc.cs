@@ -538,13 +538,14 @@ namespace fs {
 		}
 
 		private void UpdateAnimationStateWeapon() {
-      // Thrown weapons use the melee animation set; this maps 6 to 1. It overwrites weaponType
-      // itself, so later checks see the mapped value.
-      if (weaponType == 6) {
-        weaponType = 1;
+      // Thrown weapons use the melee animation set; this maps 6 to 1. Only the animator value
+      // is mapped, and weaponType itself keeps its value.
+      int animWeaponType = weaponType;
+      if (animWeaponType == 6) {
+        animWeaponType = 1;
       }
 
-      m_animator.SetInteger(AP_WEAPON, weaponType);
+      m_animator.SetInteger(AP_WEAPON, animWeaponType);
     }
 
 		private void UpdateActiveWeaponType() {
@@ -863,7 +864,7 @@ namespace fs {
 			// Random.Range with int arguments excludes the upper bound, so shotsInRow (2,5) gives
 			// bursts of 2 to 4 shots. A range like (0,0) returns 0, which the next line raises to
 			// 1 so a burst always has at least one shot.
-			nextShotsInRow = Random.Range(humanNPCInfo.shotsInRow.x, humanNPCInfo.shotsInRow.y);
+			nextShotsInRow = Random.Range(humanNPCData.shotsInRow.x, humanNPCData.shotsInRow.y);
 			if (nextShotsInRow < 1) nextShotsInRow = 1;
 		}
 
