@@ -287,6 +287,7 @@ namespace fs
             // ignoring terrain shapes.
             for (int i = 0; i < shapes.Count; i++)
             {
+                if (shapes[i].layer != layer) continue;
                 if (shapes[i].mode == ShapeDrawMode.Additive) // AdditiveShape
                 {
                     _additiveShapes.Add(shapes[i]);
@@ -510,7 +511,7 @@ namespace fs
             List<Vector3> normals = new List<Vector3>();
             Mesh mesh = new Mesh();
 
-            for (int j = 0; j < polygons.Count; j++)
+            for (int j = 0; j < meshes.Count; j++)
             {
                 // Each triangle corner is converted back to world units at y 0 and welded, so a
                 // position already in vertices reuses its index and corners shared by several
@@ -531,24 +532,10 @@ namespace fs
                         triangles.Add(vertices.Count - 1);
 
                         Vector2 v = Vector2.zero;
-                        // The normal is found by matching the corner against the outline points,
-                        // then against each hole. A corner found in neither keeps a zero XZ part,
+                        // The normal is found by matching the corner against each polygon's outline
+                        // points, then against its holes. A corner found in none keeps a zero XZ part,
                         // giving a normal of (0, m_pYNormalOffset, 0).
-                        if (polygons[j].points.Contains(_point))
-                        {
-                            v = polygons[j].vNormals[polygons[j].points.IndexOf(_point)];
-                        }
-                        else // we look in the holes
-                        {
-                            foreach (DPolygon _hole in polygons[j].holes)
-                            {
-                                if (_hole.points.Contains(_point))
-                                {
-                                    v = _hole.vNormals[_hole.points.IndexOf(_point)];
-                                    break;
-                                }
-                            }
-                        }
+                        v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
 
@@ -565,21 +552,7 @@ namespace fs
                         triangles.Add(vertices.Count - 1);
 
                         Vector2 v = Vector2.zero;
-                        if (polygons[j].points.Contains(_point))
-                        {
-                            v = polygons[j].vNormals[polygons[j].points.IndexOf(_point)];
-                        }
-                        else // we look in the holes
-                        {
-                            foreach (DPolygon _hole in polygons[j].holes)
-                            {
-                                if (_hole.points.Contains(_point))
-                                {
-                                    v = _hole.vNormals[_hole.points.IndexOf(_point)];
-                                    break;
-                                }
-                            }
-                        }
+                        v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
 
@@ -596,21 +569,7 @@ namespace fs
                         triangles.Add(vertices.Count - 1);
 
                         Vector2 v = Vector2.zero;
-                        if (polygons[j].points.Contains(_point))
-                        {
-                            v = polygons[j].vNormals[polygons[j].points.IndexOf(_point)];
-                        }
-                        else // we look in the holes
-                        {
-                            foreach (DPolygon _hole in polygons[j].holes)
-                            {
-                                if (_hole.points.Contains(_point))
-                                {
-                                    v = _hole.vNormals[_hole.points.IndexOf(_point)];
-                                    break;
-                                }
-                            }
-                        }
+                        v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
                 }
@@ -640,6 +599,21 @@ namespace fs
             SetMeshMaterialProperties();
             mr.material = m_meshMaterial;
             mf.mesh = mesh;
+        }
+
+        private Vector2 FindVertexNormal(List<DPolygon> polygons, TriangleNet.Geometry.Vertex point)
+        {
+            foreach (DPolygon _polygon in polygons)
+            {
+                int index = _polygon.points.IndexOf(point);
+                if (index >= 0) return _polygon.vNormals[index];
+                foreach (DPolygon _hole in _polygon.holes)
+                {
+                    index = _hole.points.IndexOf(point);
+                    if (index >= 0) return _hole.vNormals[index];
+                }
+            }
+            return Vector2.zero;
         }
 
         private Vector2 CalculateOutwardNormal(TriangleNet.Geometry.Vertex _a, TriangleNet.Geometry.Vertex _b, TriangleNet.Geometry.Vertex _c)
