@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 using UnityEngine;
 
@@ -6,8 +7,9 @@ namespace fs
 {
 	/// <summary>
 	/// Base of the game's scene objects. Links tie two objects together: each side keeps the
-	/// other in its list (Tools.CreateLink makes both sides) and is told when a link is made or
-	/// broken. Signals are sent by EmitSignal to the methods connected to this object; a
+	/// other in its list (Tools.CreateLink makes both sides) and is told when the first link is
+	/// made or the last broken; each reference to an object (a target, an attack target) holds
+	/// and releases its own link. Signals are sent by EmitSignal to the methods connected to this object; a
 	/// connection lasts while its object stays linked (breaking the link disconnects it) and is
 	/// skipped once that object is destroyed.
 	/// </summary>
@@ -61,18 +63,19 @@ namespace fs
 
 		public virtual void CreateLink(ILinkable another)
 		{
-			if (another == null || m_pLinks.Contains(another))
+			if (another == null)
 				return;
 			m_pLinks.Add(another);
-			OnCreateLink(another);
+			if (m_pLinks.IndexOf(another) == m_pLinks.Count - 1)
+				OnCreateLink(another);
 		}
 
 		/// <summary>
-		/// Breaks this side of the link and drops the signals connected by that object.
+		/// Breaks this side of one link; with the last one the signals connected by that object drop.
 		/// </summary>
 		public virtual void DestroyLink(ILinkable another)
 		{
-			if (!m_pLinks.Remove(another))
+			if (!m_pLinks.Remove(another) || m_pLinks.Contains(another))
 				return;
 			DisconnectSignals(another as CoreObject);
 			OnDestroyLinks(new List<ILinkable> { another });
@@ -127,11 +130,11 @@ namespace fs
 		}
 
 		/// <summary>
-		/// A copy of the current links.
+		/// A copy of the linked objects, each once.
 		/// </summary>
 		public ILinkable[] links
 		{
-			get { return m_pLinks.ToArray(); }
+			get { return m_pLinks.Distinct().ToArray(); }
 		}
 
 		#endregion
