@@ -274,7 +274,7 @@ namespace fs
             // off a nearer one.
             if(!m_pNoiseTarget.isValid || noise.Distance(center) < m_pNoiseTarget.Distance(center))
             {
-                m_pNoiseTarget = noise;
+                SetNoiseTarget(noise);
                 
                 if((m_pActiveState == FSMStateType.Idle || m_pActiveState == FSMStateType.Walk || m_pActiveState == FSMStateType.None ||
                     m_pActiveState == FSMStateType.Seek || ((m_pActiveState == FSMStateType.Follow || m_pActiveState == FSMStateType.PathObstacle) && !m_pTarget.hasTarget)))
@@ -619,7 +619,7 @@ namespace fs
 
                 if(TestOnAttack(newTarget))
                 {
-                    SetAttackTarget(m_pTarget.target);
+                    SetAttackTarget(newTarget.target);
                     ActivateState(newTarget, FSMStateType.MeleeAttack, false);
                 }
                 else ActivateState(newTarget, FSMStateType.Follow, false);
