@@ -34,7 +34,7 @@ namespace fs
             // RequireComponent already adds a collider when the script is added; this covers
             // objects where it is missing anyway.
             if (!this.GetComponent<Collider>())
-                this.gameObject.AddComponent<Collider>();
+                NGUITools.AddWidgetCollider(this.gameObject);
         }
 
         /// <summary>
@@ -59,8 +59,9 @@ namespace fs
 
         private void OnDestroy()
         {
-            // This also clears the static when an extra copy is destroyed.
-            s_instance = null;
+            // An extra copy leaves the static to the first one.
+            if (s_instance == this)
+                s_instance = null;
         }
 
         #region Non-inherited Properties
