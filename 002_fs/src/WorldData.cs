@@ -412,9 +412,8 @@ namespace fs
             if (lst.Count == 0)
                 return false;
 
-            // Random.Range with ints excludes its upper bound, so the last free pixel is never
-            // picked. A list with one pixel still returns it.
-            int pos = lst[UnityEngine.Random.Range(0, lst.Count - 1)];
+            // Random.Range with ints excludes its upper bound, so any free pixel can be picked.
+            int pos = lst[UnityEngine.Random.Range(0, lst.Count)];
             // Pixel index to mask x/y (rows counted up from the bottom, so y is flipped), then to
             // map units.
             Vector2i worldPos = GetMapCoordFromGridCoord(pos % m_pGridSizeX, m_pGridSizeY - (pos / m_pGridSizeX));
