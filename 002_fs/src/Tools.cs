@@ -172,7 +172,13 @@ namespace fs
 				return;
 			Transform t = parent.transform;
 			for (int i = t.childCount - 1; i >= 0; i--)
-				UObject.Destroy(t.GetChild(i).gameObject);
+			{
+				// Taken off first, as the engine destroys at the end of the frame and the callers
+				// count and fill the rows again at once.
+				Transform child = t.GetChild(i);
+				child.parent = null;
+				UObject.Destroy(child.gameObject);
+			}
 		}
 
 		public static void DestroyAllChilds(this GameObject parent)
