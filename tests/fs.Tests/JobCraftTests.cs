@@ -238,7 +238,7 @@ namespace fs.Tests
 		}
 
 		/// <summary>
-		/// A new game (job 3) in its start location (job 5): the profile steps of MainMenuManager's new
+		/// A new game in its start location: the profile steps of MainMenuManager's new
 		/// game, its activation, and the scene the world load puts the player in.
 		/// </summary>
 		private static void EnterStartLocation()
@@ -389,7 +389,7 @@ namespace fs.Tests
 			Assert.True(campfire.isActivated);
 			Assert.Null(player.inventory.Find(InfoManager.GetItemInfo(610004)));
 
-			// Dropping the fish on the raw slot ends in the campfire's EquipSlot (drag and drop is job 17).
+			// Dropping the fish on the raw slot ends in the campfire's EquipSlot (drag and drop is tested with the inventory).
 			Assert.True(campfire.EquipSlot(campfire.inSlot, fish));
 			// The player stands in the fire's warmth volume; half an hour of cooking in 10-second steps.
 			campfire.OnVolumeTriggerEnter(player.GetComponent<Collider>());

@@ -129,7 +129,7 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void Job3_NewGameAsChosenCharacter()
+		public void NewGameAsChosenCharacter()
 		{
 			StartProgram();
 			MainMenuManager menu = CreateMenu();
@@ -158,7 +158,7 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void Job4_SaveProgressAndContinue()
+		public void SaveProgressAndContinue()
 		{
 			EnterWorld(m => m.SelectPlayerStas());
 			Player.instance.position = new Vector3(3f, 0f, 4f);
@@ -202,7 +202,7 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void Job5_EnterTheWorldAndMoveBetweenLocations()
+		public void EnterTheWorldAndMoveBetweenLocations()
 		{
 			EnterWorld(m => m.SelectPlayerIngvar());
 			Assert.Equal(101000, Player.instance.playerData.id);
@@ -222,7 +222,7 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void Job6_PauseResumeAndLeaveToTheMainMenu()
+		public void PauseResumeAndLeaveToTheMainMenu()
 		{
 			EnterWorld(m => m.SelectPlayerMaria());
 			EngineHost.RunFrame();
@@ -258,7 +258,7 @@ namespace fs.Tests
 		}
 
 		[Fact]
-		public void Job7_DeathAndGameOver()
+		public void DeathAndGameOver()
 		{
 			EnterWorld(m => m.SelectPlayerIngvar());
 			WindowGameOver over = UIManager.gameOverWindow;
