@@ -313,9 +313,9 @@ namespace fs
         }
 
         /// <summary>
-        /// Despite its name, this property returns the FuelItemInfo for this item.
+        /// The FuelItemInfo for this item.
         /// </summary>
-        public FuelItemInfo portableTrapItemInfo
+        public FuelItemInfo fuelItemInfo
         {
             get
             {
@@ -463,9 +463,9 @@ namespace fs
         }
 
         /// <summary>
-        /// Despite its name, this property returns the NoteItemInfo for this item.
+        /// The NoteItemInfo for this item.
         /// </summary>
-        public NoteItemInfo miscInfo
+        public NoteItemInfo noteInfo
         {
             get
             {

@@ -11,9 +11,9 @@ namespace fs {
 #region BaseEntity
 
 		/// <summary>
-		/// Despite its name, this gives the PortableRestingPlaceData of this entity.
+		/// The PortableRestingPlaceData of this entity.
 		/// </summary>
-		public PortableRestingPlaceData hiddenPlaceData {
+		public PortableRestingPlaceData portableRestingPlaceData {
 			get { return this.entityData as PortableRestingPlaceData; }
 		}
 

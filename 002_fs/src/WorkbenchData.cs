@@ -7,7 +7,7 @@ namespace fs
 		/// <summary>
 		/// Adds no saved state of its own. Only PropsData health persists.
 		/// </summary>
-		public WorkbenchInfo hiddenPlaceInfo { get { return entityInfo as WorkbenchInfo; } }
+		public WorkbenchInfo workbenchInfo { get { return entityInfo as WorkbenchInfo; } }
 
 		public WorkbenchData(WorkbenchInfo info) : base(info)
 		{
