@@ -331,7 +331,7 @@ namespace fs
 			// A hit can stun only when the player sent it. For example, 20 damage with a
 			// stunBaseValue of 6 gives a chance of 20 * 0.3 / 6 = 1.0, which always stuns.
 			if ( Player.instance != null && hit.sender == Player.instance )
-			if ( Probability.Occurrence( hit.damageData.damage * 0.3f / aiInfo.stunBaseValue ) )
+			if ( Probability.Occurrence( hit.damageData.damage * Consts.C_STUN_MULTIPLIER / aiInfo.stunBaseValue ) )
 				Stun();
 
 			EmitSignal( ON_HIT, new Value( hit ) );
@@ -343,7 +343,7 @@ namespace fs
 
 			// The stun lasts 1.5 s from now; isStuned stays true while the time is at or before
 			// m_pStunTime.
-			m_pStunTime = CoreManager.time + 1.5f;
+			m_pStunTime = CoreManager.time + Consts.C_AI_STUN_TIME;
 			
 			if ( m_pStunParticles != null && !m_pStunParticles.activeSelf )
 				m_pStunParticles.SetActive( true );
@@ -648,7 +648,7 @@ namespace fs
 			else
 				m_pPathController.ResetPath();
 
-			m_pNextRepathTime	= CoreManager.time + 0.25f;
+			m_pNextRepathTime	= CoreManager.time + Consts.C_REPATH_RATE;
 			m_pNeedRepath		= false;
 		}
 

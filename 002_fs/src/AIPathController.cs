@@ -123,8 +123,8 @@ namespace fs
 
 		public bool StartSearchFleePath(Vector3 target, Animal a)
 		{
-			// fleeParams.x is the flee distance and fleeParams.y the spread, cast to int.
-			return StartSearchFleePath(position, target, a.animalInfo.fleeParams.x, (int)a.animalInfo.fleeParams.y);
+			// fleeParams.x is the flee distance and fleeParams.y the spread.
+			return StartSearchFleePath(position, target, a.animalInfo.fleeParams.x, a.animalInfo.fleeParams.y);
 		}
 
 		public void StopSearchPath()
@@ -291,7 +291,7 @@ namespace fs
 
 		public override int type
 		{
-			get { return 1; }
+			get { return Types.CONTROLLER_PATHFINDER; }
 		}
 
 		public float remainingDistance

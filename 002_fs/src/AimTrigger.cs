@@ -37,7 +37,7 @@ namespace fs
 
         public override int type
         {
-            get { return 1; }
+            get { return Types.TRIGGER_AIM; }
         }
         public override bool canUse
         {

@@ -132,7 +132,7 @@ namespace fs
             {
                 // A copy of the aim trigger stays behind as a plain collider on the default layer.
                 // Removing the AimTrigger component keeps the copy from acting as an aim target.
-                GameObject dead = (GameObject)Instantiate(m_aimTrigger.gameObject);
+                GameObject dead = Instantiate(m_aimTrigger.gameObject);
                 dead.name = "Dead_Collider";
                 dead.layer = Consts.L_DEFAULT;
                 Destroy(dead.GetComponent<AimTrigger>());
@@ -311,7 +311,7 @@ namespace fs
             Chr chr = sender as Chr;
             
             // Any other signal, or a missing faction argument, returns false.
-            if(chr.IsNull() || signalType != 110 || optional.Length < 1)
+            if(chr.IsNull() || signalType != ON_FACTION_CHANGE || optional.Length < 1)
                 return false;
 
             Faction faction = (Faction)optional[0].ToInt();
@@ -847,7 +847,7 @@ namespace fs
                         
                         // Sources farther than 50 units, farther than the noise's reach or beyond
                         // sight are only approached by position. The noise itself is then cleared.
-                        if(dist > 50f || dist > m_pNoiseTarget.distance || dist > visionDistance)
+                        if(dist > Consts.C_MAX_NOISE_DISTANCE || dist > m_pNoiseTarget.distance || dist > visionDistance)
                         {
                             SetTarget(m_pNoiseTarget.position);
                             m_pNoiseTarget = NoiseData.none;

@@ -119,7 +119,7 @@ namespace fs
 
         public override int type
         {
-            get { return 7; }
+            get { return Types.TRIGGER_AREA; }
         }
 
         #endregion

@@ -110,7 +110,7 @@ public class AudioBackgroundSound : CoreObject
     protected override void Awake() {
         base.Awake();
 
-        m_audioSource = GetComponent<AudioSource>() as AudioSource;
+        m_audioSource = GetComponent<AudioSource>();
 
         Init();
 
@@ -424,7 +424,7 @@ public class AudioBackgroundSound : CoreObject
 
     public override int objectType {
         get {
-            return 3;
+            return Types.OBJECT_CONTROLLER;
         }
     }
 

@@ -58,7 +58,7 @@ namespace fs
 				// Heat scales with lit fires per box volume, capped at full. Example: volume 256
 				// with one lit fire gives 64/256*1 = 0.25 of v; volume 128 with two lit fires
 				// gives 1.0.
-				result += v * Mathf.Clamp01(64.0f / m_pVolume * enabledCampfiresCount);
+				result += v * Mathf.Clamp01(Consts.C_MIN_TEMPERATURE_BONUS_VOLUME / m_pVolume * enabledCampfiresCount);
 
 				return result;
 			}

@@ -122,7 +122,7 @@ namespace fs
 
 			// A random unit-sphere offset scaled by 1-accuracy is added to a point 7 units ahead.
 			// Accuracy 1 gives no spread; 0.56 gives up to 0.44 units at 7 units.
-			dir					= (sourcePosition + dir * 7.0f + sphereDir * (1.0f - accuracy)) - sourcePosition;
+			dir					= (sourcePosition + dir * Consts.C_TEST_ACCURACY_DISTANCE + sphereDir * (1.0f - accuracy)) - sourcePosition;
 			
 			bullet.rotation		= Quaternion.LookRotation(dir);
 			bullet.m_pRicocheted	= false;

@@ -74,10 +74,9 @@ namespace fs {
 			// isCharged.
 			campfireData.Update();
 
-			float time = 0.0f;
 			// Normalized position in the fire loop, used as the key for all light curves and the
 			// colour gradient.
-			time = m_fireSystem.time / m_fireSystem.duration;
+			float time = m_fireSystem.time / m_fireSystem.duration;
 
 			float spark = 0.0f;
 			// Spark follows the live particle count, so light and sound fade as particles die out

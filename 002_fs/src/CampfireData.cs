@@ -41,8 +41,8 @@ namespace fs
 			@params["cookable"] = true;
 			m_pIn = new InventorySlot(@params);
 
-			m_pPot = new InventorySlot(14);
-			m_pContainer = new InventorySlot(15);
+			m_pPot = new InventorySlot(Types.ITEM_POT);
+			m_pContainer = new InventorySlot(Types.ITEM_CONTAINER);
 
 			m_pInventory = new Inventory(this);
 			// Starts fully fuelled from info, overriding the field's initial 1.

@@ -217,7 +217,7 @@ namespace fs
 			// most one target link at a time.
 			if( m_pTarget.hasTarget )
 			{
-				ReleaseLink( (ILinkable)m_pTarget.target );
+				ReleaseLink( m_pTarget.target );
 			}
 			
 			m_pTarget = target;

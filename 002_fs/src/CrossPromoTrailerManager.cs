@@ -18,7 +18,7 @@ namespace fs
 
         public override int objectType {
             get {
-                return 1005;
+                return Types.UI_COMPONENT;
             }
         }
 

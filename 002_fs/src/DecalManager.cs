@@ -52,7 +52,7 @@ namespace fs
 				return;
 
 			Quaternion rot = Quaternion.FromToRotation(Vector3.up, ground.normal) * Quaternion.Euler(0f, Random.Range(0f, 360f), 0f);
-			Transform decal = Instantiate(s_instance.m_bloodDecal, ground.point + ground.normal * 0.01f, rot) as Transform;
+			Transform decal = Instantiate(s_instance.m_bloodDecal, ground.point + ground.normal * 0.01f, rot);
 			s_instance.Add(decal, target.floor);
 		}
 

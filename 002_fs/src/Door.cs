@@ -388,7 +388,7 @@ namespace fs
                         if (rigidbody == null || rigidbody.isKinematic) {
                             continue;
                         }
-                        rigidbody.AddExplosionForce(30f, playerCenter, damagingRadius, 0f);
+                        rigidbody.AddExplosionForce(Consts.C_DOOR_DESTROY_EXPLOSIVE_FORCE, playerCenter, damagingRadius, 0f);
                     }
                 }
             }

@@ -273,7 +273,7 @@ namespace fs
                 m_animator.SetBool("dead", isDead);
                 m_animator.SetBool("moving", isMoving);
 
-                m_animator.SetLayerWeight(0, m_pWalkWeight);
+                m_animator.SetLayerWeight(AL_WALK, m_pWalkWeight);
                 m_animator.SetLayerWeight(AL_RUN, m_pRunWeight);
                 // The attack layer is fully on or off, with no blending.
                 m_animator.SetLayerWeight(AL_ATTACK, isInAttack ? 1.0f : 0.0f);
@@ -711,7 +711,7 @@ namespace fs
                         float targetDistance = Vector3.Distance(m_pNoiseTarget.position, center);
                         // If the noise is more than 50 m away, or further than its reported
                         // distance, the creature falls back to walking to its last known position.
-                        if(targetDistance > 50.0f
+                        if(targetDistance > Consts.C_MAX_NOISE_DISTANCE
                             || targetDistance > m_pNoiseTarget.distance)
                         {
                             SetTarget(m_pNoiseTarget.position);

@@ -300,8 +300,6 @@ public abstract class Entity : BaseEntity, IHitable {
             Renderer rr = m_pRenderers[i];
 
             if (m_pPhantom) {
-                rr = m_pRenderers[i];
-
                 // Every material slot is filled so multi-material renderers show the phantom look
                 // completely.
                 Material[] materials = new Material[rr.materials.Length];

@@ -39,8 +39,7 @@ namespace fs
 
 		public override Value Serialize()
 		{
-			var res = base.Serialize().ToDictionary();
-			return res;
+			return base.Serialize().ToDictionary();
 		}
 
 		public override bool Deserialize(Value value)

@@ -14,7 +14,7 @@ namespace fs
         public EntryType m_entryType;
         public SceneInfoObject m_localSceneInfo;
         public List<SpawnItem> m_spawnPoints = new List<SpawnItem>();
-        public override int type { get { return 10; } }
+        public override int type { get { return Types.TRIGGER_SCENE_ENTRY_POINT; } }
         public override string name { get { return m_name; } }
         public string entryUid { get { return m_entryUid; } }
         public string outEntryUid { get { return m_outEntryUid; } }

@@ -7,8 +7,8 @@ namespace fs
     {
         public EntryArea m_entryArea;
 
-        public override int type { get { return 9; } }
-        public override int subType { get { return 2; } }
+        public override int type { get { return Types.ENTITY_BASE; } }
+        public override int subType { get { return Types.BASE_ENTRY_POINT; } }
         public override bool canHighlight { get { return false; } }
         public override bool canUse { get { return false; } }
         public override bool canAim { get { return false; } }

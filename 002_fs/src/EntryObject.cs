@@ -15,8 +15,8 @@ namespace fs
         public EntryType m_entryType;
         public SceneInfoObject m_localSceneInfo;
         public List<SpawnItem> m_spawnPoints = new List<SpawnItem>();
-        public override int type { get { return 9; } }
-        public override int subType { get { return 2; } }
+        public override int type { get { return Types.ENTITY_BASE; } }
+        public override int subType { get { return Types.BASE_ENTRY_POINT; } }
         public override bool canHighlight { get { return canUse; } }
         public override bool canUse { get { return m_entryType != EntryType.PortalOnlyOut && m_entryType != EntryType.SceneOnlyOut; } }
         public override bool canAim { get { return canUse; } }
@@ -103,8 +103,7 @@ namespace fs
         /// </summary>
         public override bool Activate(ActivationData data)
         {
-            bool result = SceneManager.instance.AcquireEntry(this);
-            return result;
+            return SceneManager.instance.AcquireEntry(this);
         }
 
         public override bool Setup(ValueDictionary parameters)
