@@ -19,12 +19,12 @@ namespace fs
 		/// <summary>
 		/// Defaults to 1 both here and when the config omits the key.
 		/// </summary>
-		protected int m_pExplosiveType = 1;
+		protected int m_pExplosiveType = Types.EXPLOSIVE_TIMER;
 
 		public ExplosiveItemInfo(int id, ValueDictionary parameters) : base(id, parameters)
 		{
 			m_pTimerValue = GetValue<float>("timer_value", 0.0f);
-			m_pExplosiveType = GetValue<int>("explosive_type", 1);
+			m_pExplosiveType = GetValue<int>("explosive_type", Types.EXPLOSIVE_TIMER);
 			m_pDamage = GetValue<float>("damage", 0.0f);
 			m_pRange = GetValue<float>("range", 0.0f);
 			// Four-component bleeding and burn parameters, zero when absent.

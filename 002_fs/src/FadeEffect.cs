@@ -201,7 +201,7 @@ namespace fs
 					continue;
 				}
 
-				List<Pair<string, int>> tags = new List<Pair<string, int>>();
+				List<Pair<string, int>> tags;
 				s = StringTools.ReplaceTags(s, out tags);
 
 				int prevPos = 0;

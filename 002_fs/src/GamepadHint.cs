@@ -22,7 +22,7 @@ public class GamepadHint : CoreObject
 	/// Fixed type id for this CoreObject; other popups and items use their own ids (the draggable
 	/// item uses 1004).
 	/// </summary>
-	public override int objectType { get { return 1000; } }
+	public override int objectType { get { return Types.UI_OBJECT; } }
 
 	public bool opened{ 
 		get{ return m_pIsOpened; } 

@@ -583,65 +583,65 @@ namespace fs
 
                 switch (type)
                 {
-                    case 6:
+                    case Types.ENTITY_ITEM:
                         switch(subType)
                         {
-                            case 11:
+                            case Types.ITEM_EXPLOSIVE:
                                 m_pItems[id] = new ExplosiveItemInfo(id, o);
                                 break;
-                            case 1:
+                            case Types.ITEM_WEAPON:
                                 m_pItems[id] = new WeaponItemInfo(id, o);
                                 break;
-                            case 4:
+                            case Types.ITEM_AMMO:
                                 m_pItems[id] = new AmmoItemInfo(id, o);
                                 break;
-                            case 5:
+                            case Types.ITEM_ARMOR:
                                 m_pItems[id] = new ArmorItemInfo(id, o);
                                 break;
-                            case 7:
+                            case Types.ITEM_BAG:
                                 m_pItems[id] = new BagItemInfo(id, o);
                                 break;
-                            case 3:
+                            case Types.ITEM_USABLE:
                                 int bwid = o["usable_type"].ToInt();
                                 switch(bwid)
                                 {
-                                    case 2:
+                                    case Types.USABLE_FOOD:
                                         m_pItems[id] = new SuppliesItemInfo(id, o);
                                         break;
-                                    case 6:
+                                    case Types.USABLE_DRINK:
                                         m_pItems[id] = new SuppliesItemInfo(id, o);
                                         break;
-                                    case 1:
+                                    case Types.USABLE_MED:
                                         m_pItems[id] = new MedItemInfo(id, o);
                                         break;
-                                    case 3:
+                                    case Types.USABLE_CAMPFIRE:
                                         m_pItems[id] = new CampfireItemInfo(id, o);
                                         break;
-                                    case 4:
+                                    case Types.USABLE_RADIO:
                                         m_pItems[id] = new RadioItemInfo(id, o);
                                         break;
-                                    case 5:
+                                    case Types.USABLE_PORTABLE_RESTING_PLACE:
                                         m_pItems[id] = new PortableRestingPlaceItemInfo(id, o);
                                         break;
-                                    case 7:
+                                    case Types.USABLE_PORTABLE_TRAP:
                                         m_pItems[id] = new PortableTrapItemInfo(id, o);
                                         break;
-                                    case 8:
+                                    case Types.USABLE_FUEL:
                                         m_pItems[id] = new FuelItemInfo(id, o);
                                         break;
                                 }
                                 break;
-                            case 10:
+                            case Types.ITEM_MISC:
                                 m_pItems[id] = new MiscItemInfo(id, o);
                                 break;
-                            case 9:
+                            case Types.ITEM_UNIQUE:
                                 m_pItems[id] = new UniqueItemInfo(id, o);
                                 break;
-                            case 2:
+                            case Types.ITEM_GADGET:
                                 int gId = o["gadget_type"].ToInt();
                                 switch(gId)
                                 {
-                                    case 1:
+                                    case Types.GADGET_FLASHLIGHT:
                                         m_pItems[id] = new FlashlightItemInfo(id, o);
                                         break;
                                     default:
@@ -649,24 +649,24 @@ namespace fs
                                         break;
                                 }
                                 break;
-                            case 12:
+                            case Types.ITEM_NOTE:
                                 m_pItems[id] = new NoteItemInfo(id, o);
                                 break;
-                            case 14:
+                            case Types.ITEM_POT:
                                 m_pItems[id] = new PotItemInfo(id, o);
                                 break;
-                            case 15:
+                            case Types.ITEM_CONTAINER:
                                 m_pItems[id] = new ContainerItemInfo(id, o);
                                 break;
                         }
                         break;
-                    case 1:
+                    case Types.ENTITY_PLAYER:
                         m_pChrs[id] = new PlayerInfo(id, o);
                         break;
-                    case 2:
+                    case Types.ENTITY_NPC:
                         switch(subType)
                         {
-                            case 3:
+                            case Types.NPC_HUMAN:
                                 m_pChrs[id] = new HumanNPCInfo(id, o);
                                 break;
                             default:
@@ -674,19 +674,19 @@ namespace fs
                                 break;
                         }
                         break;
-                    case 10:
+                    case Types.ENTITY_ANIMAL:
                         m_pChrs[id] = new AnimalInfo(id, o);
                         break;
-                    case 3:
+                    case Types.ENTITY_ENEMY:
                         switch(subType)
                         {
-                            case 3:
+                            case Types.ENEMY_GAUNT:
                                 m_pChrs[id] = new GauntInfo(id, o);
                                 break;
-                            case 2:
+                            case Types.ENEMY_PIERCER:
                                 m_pChrs[id] = new PiercerInfo(id, o);
                                 break;
-                            case 4:
+                            case Types.ENEMY_JACKAL_JUMPER:
                                 m_pChrs[id] = new JackalJumperInfo(id, o);
                                 break;
                             default:
@@ -694,67 +694,67 @@ namespace fs
                                 break;
                         }
                         break;
-                    case 4:
+                    case Types.ENTITY_VEHICLE:
                         m_pVehicles[id] = new VehicleInfo(id, o);
                         break;
-                    case 7:
+                    case Types.ENTITY_BULLET:
                         m_pBullets[id] = new BulletInfo(id, o);
                         break;
-                    case 8:
+                    case Types.ENTITY_PROPS:
                         switch(subType)
                         {
-                            case 5:
+                            case Types.PROPS_RESTING_PLACE:
                                 m_pProps[id] = new RestingPlaceInfo(id, o);
                                 break;
-                            case 6:
+                            case Types.PROPS_PORTABLE_RESTING_PLACE:
                                 m_pProps[id] = new PortableRestingPlaceInfo(id, o);
                                 break;
-                            case 4:
+                            case Types.PROPS_HIDDEN_PLACE:
                                 m_pProps[id] = new HiddenPlaceInfo(id, o);
                                 break;
-                            case 1:
+                            case Types.PROPS_CONTAINER:
                                 m_pProps[id] = new ContainerInfo(id, o);
                                 break;
-                            case 2:
+                            case Types.PROPS_CAMPFIRE:
                                 m_pProps[id] = new CampfireInfo(id, o);
                                 break;
-                            case 3:
+                            case Types.PROPS_RADIO:
                                 m_pProps[id] = new RadioInfo(id, o);
                                 break;
-                            case 7:
+                            case Types.PROPS_RESOURCE_SOURCE:
                                 m_pProps[id] = new ResourceSourceInfo(id, o);
                                 break;
-                            case 8:
+                            case Types.PROPS_LIGHT_SOURCE:
                                 m_pProps[id] = new LightSourceInfo(id, o);
                                 break;
-                            case 9:
+                            case Types.PROPS_WORKBENCH:
                                 m_pProps[id] = new WorkbenchInfo(id, o);
                                 break;
-                            case 10:
+                            case Types.PROPS_TRAP:
                                 m_pProps[id] = new TrapInfo(id, o);
                                 break;
                         }
                         break;
-                    case 9:
+                    case Types.ENTITY_BASE:
                         switch(subType)
                         {
-                            case 1:
+                            case Types.BASE_DOOR:
                                 m_pDoors[id] = new DoorInfo(id, o);
                                 break;
-                            case 3:
+                            case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
                                 m_pUnderConstructionObjects[id] = new UnderConstructionObjectInfo(id, o);
                                 break;
-                            case 4:
+                            case Types.BASE_CONSTRUCTION_OBJECT:
                                 int ct = o["construction_type"].ToInt();
                                 switch(ct)
                                 {
-                                    case 1:
+                                    case Types.CONSTRUCTION_BUILDING:
                                         m_pConstructionObjects[id] = new BuildingConstructionObjectInfo(id, o);
                                         break;
-                                    case 2:
+                                    case Types.CONSTRUCTION_BARRAGE:
                                         m_pConstructionObjects[id] = new BarrageConstructionObjectInfo(id, o);
                                         break;
-                                    case 0:
+                                    case Types.CONSTRUCTION_MISC:
                                         m_pConstructionObjects[id] = new MiscConstructionObjectInfo(id, o);
                                         break;
                                     default:
@@ -767,13 +767,13 @@ namespace fs
                                 break;
                         }
                         break;
-                    case 5:
+                    case Types.ENTITY_EFFECT:
                         switch(subType)
                         {
-                            case 1:
+                            case Types.EFFECT_IMPACT:
                                 m_pImpacts[id] = new EffectInfo(id, o);
                                 break;
-                            case 2:
+                            case Types.EFFECT_MUZZLE:
                                 m_pMuzzles[id] = new EffectInfo(id, o);
                                 break;
                         }
@@ -1012,7 +1012,7 @@ namespace fs
 
         public static new InfoManager instance { get { return s_instance; } }
 
-        public override int type { get { return 5; } }
+        public override int type { get { return Types.MANAGER_INFO; } }
 
 		public static MaterialInfo GetMaterialInfo(MaterialType type)
 		{
@@ -1051,7 +1051,7 @@ namespace fs
 
         public static bool IsSimpleObject(int id)
         {
-            return (id < 100000);
+            return (id < ENTITIES_OFSET);
         }
 
         public static int GetObjectType(int id)
@@ -1162,7 +1162,7 @@ namespace fs
 
             type = GetObjectType(id);
 
-            if(id < 100000)
+            if(id < ENTITIES_OFSET)
             {
                 info = GetSimpleInfo(id);
             }
@@ -1172,51 +1172,51 @@ namespace fs
 
                 switch(type)
                 {
-                    case 1:
+                    case Types.ENTITY_PLAYER:
                         info = GetChrInfo(id);
                         break;
-                    case 5:
+                    case Types.ENTITY_EFFECT:
                         switch(subType)
                         {
-                            case 1:
+                            case Types.EFFECT_IMPACT:
                                 info = GetImpactInfo(id);
                                 break;
-                            case 2:
+                            case Types.EFFECT_MUZZLE:
                                 info = GetMuzzleInfo(id);
                                 break;
                         }
                         break;
-                    case 4:
+                    case Types.ENTITY_VEHICLE:
                         info = GetVehicleInfo(id);
                         break;
-                    case 2:
+                    case Types.ENTITY_NPC:
                         info = GetChrInfo(id);
                         break;
-                    case 10:
+                    case Types.ENTITY_ANIMAL:
                         info = GetChrInfo(id);
                         break;
-                    case 3:
+                    case Types.ENTITY_ENEMY:
                         info = GetChrInfo(id);
                         break;
-                    case 7:
+                    case Types.ENTITY_BULLET:
                         info = GetBulletInfo(id);
                         break;
-                    case 8:
+                    case Types.ENTITY_PROPS:
                         info = GetPropsInfo(id);
                         break;
-                    case 6:
+                    case Types.ENTITY_ITEM:
                         info = GetItemInfo(id);
                         break;
-                    case 9:
+                    case Types.ENTITY_BASE:
                         switch(subType)
                         {
-                            case 1:
+                            case Types.BASE_DOOR:
                                 info = GetDoorInfo(id);
                                 break;
-                            case 3:
+                            case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
                                 info = GetUnderConstructionObjectInfo(id);
                                 break;
-                            case 4:
+                            case Types.BASE_CONSTRUCTION_OBJECT:
                                 info = GetConstructionObjectInfo(id);
                                 break;
                             default:
@@ -1447,22 +1447,22 @@ namespace fs
         { 
             int type = GetObjectType(info.id);
 
-            if( info.id < 100000 )
+            if( info.id < ENTITIES_OFSET )
                 return GetSimplePrefab(info);
             else
             {
                 switch(type)
                 {
-                    case  5: 
-                    case  9: return GetBaseEntityPrefab(info);
-                    case  8: return GetPropPrefab(info);
-                    case  4: return GetVehiclePrefab(info);
-                    case  1:
-                    case  2:
-                    case  3:
-                    case  10: return GetChrPrefab(info);
-                    case  6: return GetItemPrefab(info);
-                    case  7: return GetBulletPrefab(info);
+                    case Types.ENTITY_EFFECT: 
+                    case Types.ENTITY_BASE: return GetBaseEntityPrefab(info);
+                    case Types.ENTITY_PROPS: return GetPropPrefab(info);
+                    case Types.ENTITY_VEHICLE: return GetVehiclePrefab(info);
+                    case Types.ENTITY_PLAYER:
+                    case Types.ENTITY_NPC:
+                    case Types.ENTITY_ENEMY:
+                    case Types.ENTITY_ANIMAL: return GetChrPrefab(info);
+                    case Types.ENTITY_ITEM: return GetItemPrefab(info);
+                    case Types.ENTITY_BULLET: return GetBulletPrefab(info);
                 }
             }
             return null;

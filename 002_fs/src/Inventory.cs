@@ -215,7 +215,7 @@ namespace fs
 
             // Sets rot before the merge check so an overdue food item joins the rotten stack and
             // not the good one.
-            if (itemData.subType == 3 && itemData.canGetRotten && itemData.isRotten == false && itemData.rotStarted && itemData.timeTillGetRotten < WeatherManager.gameTime)
+            if (itemData.subType == Types.ITEM_USABLE && itemData.canGetRotten && itemData.isRotten == false && itemData.rotStarted && itemData.timeTillGetRotten < WeatherManager.gameTime)
                 itemData.isRotten = true;
 
             InventoryItem sameItem = null;
@@ -430,7 +430,7 @@ namespace fs
             {
                 if (m_pItems[i].info == itemInfo)
                 {
-                    if (itemInfo.subType == 3 && m_pItems[i].canGetRotten && rottenType != RottenType.Both)
+                    if (itemInfo.subType == Types.ITEM_USABLE && m_pItems[i].canGetRotten && rottenType != RottenType.Both)
                     {
                         if ((m_pItems[i].data.isRotten && rottenType == RottenType.OnlyGood) || (!m_pItems[i].data.isRotten && rottenType == RottenType.OnlyRotten))
                             continue;
@@ -455,7 +455,7 @@ namespace fs
             {
                 if (m_pItems[i].info == itemInfo)
                 {
-                    if (itemInfo.subType == 3 && m_pItems[i].canGetRotten && rottenType != RottenType.Both)
+                    if (itemInfo.subType == Types.ITEM_USABLE && m_pItems[i].canGetRotten && rottenType != RottenType.Both)
                     {
                         if ((m_pItems[i].data.isRotten && rottenType == RottenType.OnlyGood) || (!m_pItems[i].data.isRotten && rottenType == RottenType.OnlyRotten))
                             continue;
@@ -820,7 +820,7 @@ namespace fs
 
         public int GetMoney()
         {
-            InventoryItem item = Find(609001);
+            InventoryItem item = Find(Id.MONEY);
 
             if (item != null)
                 return item.quantity;
@@ -871,7 +871,7 @@ namespace fs
                 item = m_pItems[i];
                 itemData = item.data;
 
-                if (itemData.subType == 3 && itemData.canGetRotten && !itemData.isRotten && itemData.rotStarted && itemData.timeTillGetRotten < gt)
+                if (itemData.subType == Types.ITEM_USABLE && itemData.canGetRotten && !itemData.isRotten && itemData.rotStarted && itemData.timeTillGetRotten < gt)
                 {
                     itemData.isRotten = true;
                     rotten.Add(item);

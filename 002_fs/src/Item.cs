@@ -370,7 +370,7 @@ public abstract class Item : Entity
     public Vector3 m_dropRotation = Vector3.zero;
 
     /* Interfaces */
-    public override int type { get { return 6; } }
+    public override int type { get { return Types.ENTITY_ITEM; } }
     /// <summary>
     /// Highlighting and use are allowed only for items not held.
     /// </summary>

@@ -124,7 +124,7 @@ namespace fs
 
             // Spoilage is saved only for subtype 3 items with a positive best-before time, and the
             // timer only while not yet rotten.
-            if (subType == 3 && canGetRotten)
+            if (subType == Types.ITEM_USABLE && canGetRotten)
             {
                 subData["is_rotten"] = m_pIsRotten;
                 if (!m_pIsRotten)
@@ -156,7 +156,7 @@ namespace fs
             foreach (KeyValuePair<string, Value> kvpair in upgrades)
                 m_pAppliedUpgrades[kvpair.Key] = kvpair.Value.ToInt();
 
-            if (subType == 3 && canGetRotten)
+            if (subType == Types.ITEM_USABLE && canGetRotten)
             {
                 m_pIsRotten = data.GetValue("is_rotten", false);
                 if (!m_pIsRotten)

@@ -84,7 +84,7 @@ namespace fs
 			
 			m_pPlaceable = GetValue<bool>("placeable", false);
 
-			m_pToolClass = GetValue<int>("tool_class", 0);
+			m_pToolClass = GetValue<int>("tool_class", Types.TOOL_CLASS_NONE);
 
 			m_pCookable = GetValue<bool>("cookable", false);
 			// Stored in seconds; config gives hours, so 0.5 becomes the equivalent of half an
@@ -255,7 +255,7 @@ namespace fs
 		{
 			get
 			{
-				return 0 != toolClass;
+				return Types.TOOL_CLASS_NONE != toolClass;
 			}
 		}
 		

@@ -145,13 +145,13 @@ namespace fs
 			var attackType = AttackType.Melee;
 
 			switch (weaponType) {
-			case 1:
+			case Types.WEAPON_MELEE:
 				attackType = AttackType.MeleeWeapon;
 				break;
-			case 6:
+			case Types.WEAPON_THROW:
 				attackType = AttackType.RangedNotInterruptible;
 				break;
-			case -1:
+			case Types.WEAPON_NO_WEAPON:
 				attackType = AttackType.Melee;
 				break;
 			default:

@@ -329,11 +329,11 @@ namespace fs
 			
 			Application.LoadLevel("main");
 			
-			UIManager.instance.ActivateFade(true, 0.25f);
+			UIManager.instance.ActivateFade(true, Consts.C_LOADSCENE_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.3f));
 			
 			UIManager.instance.ActivateLoadingScreen(false);
-			UIManager.instance.ActivateFade(false, 0.25f);
+			UIManager.instance.ActivateFade(false, Consts.C_LOADSCENE_FADE_TIME);
 			
 			// The operation is released before the caches are cleared, so a new load may start in
 			// the meantime.
@@ -361,7 +361,7 @@ namespace fs
 			
 			Application.LoadLevel("location_000_0");
 			
-			UIManager.instance.ActivateFade(true, 0.25f);
+			UIManager.instance.ActivateFade(true, Consts.C_LOADSCENE_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.3f));
 			
 			UIManager.instance.ActivateLoadingScreen(false);
@@ -414,7 +414,7 @@ namespace fs
 			
 			Application.LoadLevel("location_000_1");
 			
-			UIManager.instance.ActivateFade(true, 0.25f);
+			UIManager.instance.ActivateFade(true, Consts.C_LOADSCENE_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.3f));
 			
 			UIManager.instance.ActivateLoadingScreen(false);
@@ -489,7 +489,7 @@ namespace fs
 		{
 			if (m_pLoadSceneData.fadeIn)
 			{
-				UIManager.instance.ActivateFade(true, 0.25f);
+				UIManager.instance.ActivateFade(true, Consts.C_LOADSCENE_FADE_TIME);
 				yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.3f));
 			}
 			else
@@ -618,7 +618,7 @@ namespace fs
 			
 			if (m_pLoadSceneData.fadeIn)
 			{
-				UIManager.instance.ActivateFade(true, 0.25f);
+				UIManager.instance.ActivateFade(true, Consts.C_LOADSCENE_FADE_TIME);
 				yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.3f));
 			}
 			else
@@ -633,7 +633,7 @@ namespace fs
 			
 			if (m_pLoadSceneData.fadeOut)
 			{
-				UIManager.instance.ActivateFade(false, 0.25f);
+				UIManager.instance.ActivateFade(false, Consts.C_LOADSCENE_FADE_TIME);
 			}
 			else
 			{

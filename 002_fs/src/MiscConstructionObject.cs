@@ -45,9 +45,7 @@ namespace fs
         /// </summary>
         public override Value Serialize()
         {
-            Value v = base.Serialize();
-
-            return v;
+            return base.Serialize();
         }
 
         /// <summary>

@@ -29,7 +29,7 @@ namespace fs
 		{
 			get
 			{
-				return 10;
+				return Types.ITEM_MISC;
 			}
 		}
 	}

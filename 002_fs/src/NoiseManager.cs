@@ -105,7 +105,7 @@ namespace fs
 				// A listener hears a noise only within both the noise's own distance and a hard
 				// cap of 50 units. For example, a noise with distance 80 still reaches only
 				// listeners up to 50 away.
-				if (distance <= 50.0f && distance <= noise.distance)
+				if (distance <= Consts.C_MAX_NOISE_DISTANCE && distance <= noise.distance)
 				{
 					listener.OnNoise(noise);
 				}

@@ -139,27 +139,27 @@ namespace fs
                     {
                         switch (item.parametersValues[k].type)
                         {
-                            case 2:
+                            case Value.TYPE_BOOL:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].b);
                             break;
 
-                            case 3:
+                            case Value.TYPE_INTEGER:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].i);
                             break;
 
-                            case 5:
+                            case Value.TYPE_FLOAT:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].f);
                             break;
 
-                            case 4:
+                            case Value.TYPE_STRING:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].s);
                             break;
 
-                            case 8:
+                            case Value.TYPE_VECTOR2:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].v2);
                             break;
 
-                            case 9:
+                            case Value.TYPE_VECTOR3:
                                 entityParameters[item.parametersKeys[k]] = (Value)(item.parametersValues[k].v3);
                             break;
                         }
@@ -189,15 +189,15 @@ namespace fs
                         int subType = InfoManager.GetObjectSubType(item.id);
                         switch (type)
                         {
-                            case 6:
+                            case Types.ENTITY_ITEM:
                             {
                                 ItemData bed = ObjectTools.CreateBaseEntityData(item.id) as ItemData;
                                 baseEntity = fs.Item.Spawn(bed, position, rotation, m_floor);
                             }
                             break;
 
-                            case 9:
-                                if (subType == 4)
+                            case Types.ENTITY_BASE:
+                                if (subType == Types.BASE_CONSTRUCTION_OBJECT)
                                 {
                                     ConstructionObjectData constructionData = ObjectTools.CreateBaseEntityData(item.id) as ConstructionObjectData;
                                     baseEntity = ObjectTools.SpawnBaseEntity(constructionData, position, rotation, m_floor, isScaled, scale);
@@ -206,7 +206,7 @@ namespace fs
                                     // entity holds.
                                     switch (constructionData.constructionType)
                                     {
-                                        case 1:
+                                        case Types.CONSTRUCTION_BUILDING:
                                         {
                                             BuildingConstructionObjectData buildingData = constructionData as BuildingConstructionObjectData;
                                             if (SteamworksManager.statsValid)
@@ -280,8 +280,8 @@ namespace fs
                                 }
                             break;
 
-                            case 8:
-                                if (subType == 1)
+                            case Types.ENTITY_PROPS:
+                                if (subType == Types.PROPS_CONTAINER)
                                 {
                                     ContainerData bed = ObjectTools.CreateBaseEntityData(item.id) as ContainerData;
                                     bed.lockType = item.lockType;
@@ -298,9 +298,9 @@ namespace fs
                                 }
                             break;
 
-                            case 2:
+                            case Types.ENTITY_NPC:
                                 NPCData npc;
-                                if (subType == 3)
+                                if (subType == Types.NPC_HUMAN)
                                 {
                                     npc = ObjectTools.CreateBaseEntityData(item.id) as HumanNPCData;
                                     (npc as HumanNPCData).weaponId = item.weaponId;
@@ -334,7 +334,7 @@ namespace fs
                                 baseEntity = ObjectTools.SpawnBaseEntity(npc, position, rotation, m_floor, isScaled, scale);
                             break;
 
-                            case 10:
+                            case Types.ENTITY_ANIMAL:
                                 AnimalData animal = ObjectTools.CreateBaseEntityData(item.id) as AnimalData;
                                 AssignFactions(animal, item.faction, ref item.enemies);
                                 animal.dialogId = item.dialogId;
@@ -345,7 +345,7 @@ namespace fs
                                 baseEntity = ObjectTools.SpawnBaseEntity(animal, position, rotation, m_floor, isScaled, scale);
                             break;
 
-                            case 3:
+                            case Types.ENTITY_ENEMY:
                                 EnemyData enemy = ObjectTools.CreateBaseEntityData(item.id) as EnemyData;
                                 AssignFactions(enemy, item.faction, ref item.enemies);
                                 enemy.dialogId = item.dialogId;
@@ -433,7 +433,7 @@ namespace fs
 
         public override int type
         {
-            get { return 2; }
+            get { return Types.SPAWNER_OBJECT; }
         }
     }
 }

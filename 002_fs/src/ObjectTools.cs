@@ -34,44 +34,43 @@ namespace fs {
                 var et_st = et.subType;
                 filter += "/entity";
                 switch (et_t) {
-                    // The base, item and prop subtypes are matched by raw numbers here, while
-                    // CreateBaseEntityData matches named constants, so the two tables must be kept
-                    // in step by hand.
+                    // The subtype cases here mirror those in CreateBaseEntityData, so the two
+                    // tables must be kept in step by hand.
                     case Types.ENTITY_BASE:
                         filter += "/base";
                         switch (et_st) {
-                            case 0: filter += "/misc"; break;
-                            case 1: filter += "/door"; break;
-                            case 3: filter += "/under_construction"; break;
-                            case 4: filter += "/construction"; break;
+                            case Types.BASE_MISC: filter += "/misc"; break;
+                            case Types.BASE_DOOR: filter += "/door"; break;
+                            case Types.BASE_UNDER_CONSTRUCTION_OBJECT: filter += "/under_construction"; break;
+                            case Types.BASE_CONSTRUCTION_OBJECT: filter += "/construction"; break;
                         }
                         break;
                     case Types.ENTITY_ITEM:
                         filter += "/item";
                         switch (et_st) {
-                            case 4: filter += "/ammo"; break;
-                            case 5: filter += "/armor"; break;
-                            case 7: filter += "/bag"; break;
-                            case 2: filter += "/gadget"; break;
-                            case 10: filter += "/misc"; break;
-                            case 12: filter += "/notes"; break;
-                            case 14: filter += "/pots"; break;
-                            case 15: filter += "/containers"; break;
-                            case 9: filter += "/unique"; break;
-                            case 3: filter += "/usable"; break;
-                            case 1: filter += "/weapon"; break;
-                            case 11: filter += "/explosive"; break;
+                            case Types.ITEM_AMMO: filter += "/ammo"; break;
+                            case Types.ITEM_ARMOR: filter += "/armor"; break;
+                            case Types.ITEM_BAG: filter += "/bag"; break;
+                            case Types.ITEM_GADGET: filter += "/gadget"; break;
+                            case Types.ITEM_MISC: filter += "/misc"; break;
+                            case Types.ITEM_NOTE: filter += "/notes"; break;
+                            case Types.ITEM_POT: filter += "/pots"; break;
+                            case Types.ITEM_CONTAINER: filter += "/containers"; break;
+                            case Types.ITEM_UNIQUE: filter += "/unique"; break;
+                            case Types.ITEM_USABLE: filter += "/usable"; break;
+                            case Types.ITEM_WEAPON: filter += "/weapon"; break;
+                            case Types.ITEM_EXPLOSIVE: filter += "/explosive"; break;
                         }
                         break;
                     case Types.ENTITY_PROPS:
                         filter += "/props";
                         switch (et_st) {
-                            case 5: filter += "/resting_place"; break;
-                            case 4: filter += "/hidden_place"; break;
-                            case 1: filter += "/container"; break;
-                            case 2: filter += "/campfire"; break;
-                            case 3: filter += "/radio"; break;
-                            case 6: filter += "/portable_resting_place"; break;
+                            case Types.PROPS_RESTING_PLACE: filter += "/resting_place"; break;
+                            case Types.PROPS_HIDDEN_PLACE: filter += "/hidden_place"; break;
+                            case Types.PROPS_CONTAINER: filter += "/container"; break;
+                            case Types.PROPS_CAMPFIRE: filter += "/campfire"; break;
+                            case Types.PROPS_RADIO: filter += "/radio"; break;
+                            case Types.PROPS_PORTABLE_RESTING_PLACE: filter += "/portable_resting_place"; break;
                         }
                         break;
                     case Types.ENTITY_NPC:
@@ -165,9 +164,9 @@ namespace fs {
                         switch (st) {
                             // Each branch casts with "as". If the info object's class does not
                             // match its type or subtype numbers, the constructor receives null.
-                            case 1: data = new DoorData(info as DoorInfo); break;
-                            case 3: data = new UnderConstructionObjectData(info as UnderConstructionObjectInfo); break;
-                            case 4:
+                            case Types.BASE_DOOR: data = new DoorData(info as DoorInfo); break;
+                            case Types.BASE_UNDER_CONSTRUCTION_OBJECT: data = new UnderConstructionObjectData(info as UnderConstructionObjectInfo); break;
+                            case Types.BASE_CONSTRUCTION_OBJECT:
                                 ConstructionObjectInfo cinfo = info as ConstructionObjectInfo;
                                 // When the subtype is 4 but the info is not a
                                 // ConstructionObjectInfo, cinfo is null and this line throws.
@@ -495,13 +494,13 @@ namespace fs {
                 case Types.ENTITY_BASE:
                     st = entity.subType;
                     switch (st) {
-                        case 3:
+                        case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
                             UnderConstructionObject uc_obj = entity as UnderConstructionObject;
                             if (!uc_obj.allowedPlacingInBuilding) {
                                 return false;
                             }
                             break;
-                        case 4:
+                        case Types.BASE_CONSTRUCTION_OBJECT:
                             ConstructionObject obj_t = entity as ConstructionObject;
                             if (!obj_t.allowedPlacingInBuilding) {
                                 return false;
@@ -535,25 +534,25 @@ namespace fs {
             
             System.Collections.Generic.List<BuildingFloorArea> floors = OverlapObject<BuildingFloorArea>(center, bound);
             if (floors != null && !floors.IsEmpty()) {
-                BuildingFloorArea m_floor = null;
+                BuildingFloorArea floorArea = null;
                 for (int i = 0; i < floors.Count; i++) {
                     // Keeps the highest-level area whose collider contains the bounds center. On
                     // equal levels, the later area wins because of ">=".
-                    if (m_floor == null || floors[i].level >= m_floor.level) {
+                    if (floorArea == null || floors[i].level >= floorArea.level) {
                         if (floors[i].collider.bounds.Contains(bound.center)) {
-                            m_floor = floors[i];
+                            floorArea = floors[i];
                         }
                     }
                 }
                 
-                if (m_floor == null) {
+                if (floorArea == null) {
                     return false;
                 }
                 
                 if (entity != null) {
-                    entity.ActivateFloor(m_floor, true);
+                    entity.ActivateFloor(floorArea, true);
                 } else {
-                    obj.SetFloor(m_floor.floor);
+                    obj.SetFloor(floorArea.floor);
                 }
                 return true;
             }
@@ -570,8 +569,7 @@ namespace fs {
                 System.Collections.Generic.List<Renderer> appls = new System.Collections.Generic.List<Renderer>(obj.GetComponentsInChildren<Renderer>());
                 floor.ManageRenderers(appls);
                 
-                var fl_cntr = floor.objectsContainer;
-                obj.transform.parent = fl_cntr;
+                obj.transform.parent = floor.objectsContainer;
                 var em = obj.GetComponent<ObjectEmulator>();
                 if (em != null) {
                     em.floor = floor;
@@ -590,8 +588,7 @@ namespace fs {
                     System.Collections.Generic.List<Renderer> appls = new System.Collections.Generic.List<Renderer>(obj.GetComponentsInChildren<Renderer>());
                     floors[0].floor.ManageRenderers(appls);
                     
-                    var fl_cntr = floors[0].floor.objectsContainer;
-                    obj.transform.parent = fl_cntr;
+                    obj.transform.parent = floors[0].floor.objectsContainer;
                     var em = obj.GetComponent<ObjectEmulator>();
                     if (em != null) {
                         // This assigns the floor of the first overlapping area.
@@ -681,11 +678,11 @@ namespace fs {
         public static System.Collections.Generic.List<T> OverlapObject<T>(Vector3 pos, Bounds b) where T : Component {
             Collider[] colliders = Tools.OverlapBounds(pos, b);
             var list = new System.Collections.Generic.List<T>();
-            T tmp;
+            T component;
             for (int i = 0; i < colliders.Length; i++) {
-                tmp = colliders[i].GetComponent<T>();
-                if (tmp != null) {
-                    list.Add(tmp);
+                component = colliders[i].GetComponent<T>();
+                if (component != null) {
+                    list.Add(component);
                 }
             }
             
@@ -778,8 +775,7 @@ namespace fs {
         }
         
         public static ExtractResourceResult ExtractResources(ExtractResourceData data) {
-            ExtractResourceResult ret;
-            ret = new ExtractResourceResult();
+            ExtractResourceResult ret = new ExtractResourceResult();
             System.Collections.Generic.List<ItemData> ress = new System.Collections.Generic.List<ItemData>();
             ResourceSource sr = data.resourceSource;
             

@@ -865,14 +865,14 @@ namespace fs
             m_pRenewProbability = this.GetValue<float>("renew_probability", 1.0f);
             m_pMaxQuantity = this.GetValue<int>("max_quantity", 1);
 
-            m_pToolClass = this.GetValue<int>("tool_class", 0);
+            m_pToolClass = this.GetValue<int>("tool_class", Types.TOOL_CLASS_NONE);
 
             m_pLongExtractionPeriod = this.GetValue<float>("long_extraction_period", 1.0f);
             // When the key is missing, the default quantity of 2 is used, not 1.
             m_pLongExtractionQuantity = this.GetValue<int>("long_extraction_quantity", 2);
             m_pLongExtractionProbability = this.GetValue<float>("long_extraction_probability", 1.0f);
 
-            m_pResourceSourceType = this.GetValue<int>("resource_source_type", 0);
+            m_pResourceSourceType = this.GetValue<int>("resource_source_type", Types.RESOURCE_SOURCE_STANDART);
 
             // The stored int is cast straight to the enum, with 0 as the default.
             m_pOutOfResourceAction = (OutOfResourceAction)this.GetValue<int>("out_of_resource_action", 0);
