@@ -428,7 +428,7 @@ namespace fs
             }
 
             // After every scene load the last ground position is reset.
-            Tools.ConnectSignal(LoadManager.instance, 1, this, OnLoadSceneCompleted);
+            Tools.ConnectSignal(LoadManager.instance, LoadManager.ON_LOAD_COMPLETED, this, OnLoadSceneCompleted);
         }
 
         protected override void Start()
@@ -475,7 +475,7 @@ namespace fs
             {
                 if (m_animator.enabled)
                 {
-                    AnimatorStateInfo deathState = m_animator.GetCurrentAnimatorStateInfo(6);
+                    AnimatorStateInfo deathState = m_animator.GetCurrentAnimatorStateInfo(AL_DEATH);
                     // Once a death state passes 80% of its length, control goes to the ragdoll.
                     if (m_pASDeathList.Contains(deathState.shortNameHash) && deathState.normalizedTime >= 0.8f)
                     {
@@ -738,18 +738,18 @@ namespace fs
         }
 
         /// <summary>
-        /// Returns -1 when unarmed, 0x06 for throwables, and otherwise the weapon data's
-        /// weaponType.
+        /// Returns WEAPON_NO_WEAPON when unarmed, WEAPON_THROW for throwables, and otherwise the
+        /// weapon data's weaponType.
         /// </summary>
         private int GetActiveWeaponType()
         {
             if (activeWeapon != null)
             {
-                if (activeWeapon.isThrowable) return 0x06; // i.e. ArmedType.Thrown
+                if (activeWeapon.isThrowable) return Types.WEAPON_THROW;
                 WeaponItemData weaponData = activeWeapon.itemData as WeaponItemData;
                 return weaponData.weaponType;
             }
-            return -1;
+            return Types.WEAPON_NO_WEAPON;
         }
 
         public List<CraftingRecipe> GetCraftingRecipes()
@@ -811,7 +811,7 @@ namespace fs
                 ThrowData throwData;
                 if (ChrTools.CanThrow(this, item.info, throwFrom, 
                     Control.isJoystick ? m_pThrowCoord : m_pCursorWorldPos, 
-                    isInBuilding ? 35f : Player.C_MAX_UPPER_BODY_ANGLE, Consts.LM_THROW, out throwData))
+                    isInBuilding ? Consts.C_THROW_BUILDING_ANGLE : Player.C_MAX_UPPER_BODY_ANGLE, Consts.LM_THROW, out throwData))
                 {
                     bool destroyed = false;
                     if (item.storedSeparately)
@@ -915,7 +915,7 @@ namespace fs
                 {
                     if (SteamworksManager.statsValid)
                     {
-                        SteamworksManager.stats.AddFishesCatched((int)resource.quantity);
+                        SteamworksManager.stats.AddFishesCatched(resource.quantity);
                     }
                 }
             }
@@ -935,7 +935,7 @@ namespace fs
             Vector3 pos = position;
             switch (m_pParentEntity.type)
             {
-                case 4: // ObjectType.Vehicle:
+                case Types.ENTITY_VEHICLE:
                     // Leaving a vehicle needs a free exit spot. Without one the player stays
                     // inside. Other hiding spots return the player to where they entered.
                     if (!m_pVehicle.FindOutPosition(out pos))
@@ -991,7 +991,7 @@ namespace fs
 
             switch (m_pParentEntity.type)
             {
-                case 4: // ObjectType.Vehicle:
+                case Types.ENTITY_VEHICLE:
                     if(SteamworksManager.statsValid)
                     {
                         SteamworksManager.stats.EnterACar();
@@ -1048,8 +1048,8 @@ namespace fs
                 {
                     CancelAnimAction(false);
                 }
-                activeWeapon.weapon.DisconnectSignal(2, this);
-                activeWeapon.weapon.DisconnectSignal(1, this);
+                activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_WEAPON_RELOADED, this);
+                activeWeapon.weapon.DisconnectSignal(WeaponItem.ON_WEAPON_START_RELOAD, this);
                 activeWeapon.weapon.Reset();
                 activeWeapon.weapon.owner = null;
             }
@@ -1059,8 +1059,8 @@ namespace fs
             if (activeWeapon != null && activeWeapon.weapon != null)
             {
                 activeWeapon.weapon.owner = this;
-                activeWeapon.weapon.ConnectSignal(2, this, OnWeaponReloaded);
-                activeWeapon.weapon.ConnectSignal(1, this, OnWeaponStartReload);
+                activeWeapon.weapon.ConnectSignal(WeaponItem.ON_WEAPON_RELOADED, this, OnWeaponReloaded);
+                activeWeapon.weapon.ConnectSignal(WeaponItem.ON_WEAPON_START_RELOAD, this, OnWeaponStartReload);
                 if (!immediately)
                 {
                     switch (activeWeapon.weapon.weaponClass)
@@ -1107,7 +1107,7 @@ namespace fs
 
             // Recoil values are only needed on the handgun and rifle layers, the only ones with
             // hand IK.
-            if (m_pCurrentLayer == 4 || m_pCurrentLayer == 3)
+            if (m_pCurrentLayer == AL_RIFLE || m_pCurrentLayer == AL_PISTOL)
             {
                 if (activeWeapon != null && activeWeapon.weapon != null)
                 {
@@ -1128,8 +1128,8 @@ namespace fs
             if (weaponSlot == null 
                 || weaponSlot.weapon == null || weaponSlot.weapon.owner != this) return;
 
-            weaponSlot.weapon.DisconnectSignal(2, this);
-            weaponSlot.weapon.DisconnectSignal(1, this);
+            weaponSlot.weapon.DisconnectSignal(WeaponItem.ON_WEAPON_RELOADED, this);
+            weaponSlot.weapon.DisconnectSignal(WeaponItem.ON_WEAPON_START_RELOAD, this);
             weaponSlot.weapon.Reset();
             weaponSlot.weapon.owner = null;
         }
@@ -1602,7 +1602,7 @@ namespace fs
             }
 
             // The hit is stored so OnDie can pick a matching death animation.
-            EmitSignal(4, new Value(hit));
+            EmitSignal(ON_HIT, new Value(hit));
             m_pLastHit = hit;
         }
 
@@ -1739,7 +1739,7 @@ namespace fs
                     {
                         dieActionId = 0x05;
                     }
-                    else if (m_pCurrentLayer == 4)
+                    else if (m_pCurrentLayer == AL_RIFLE)
                     {
                         dieActionId = 0x03;
                     }
@@ -1767,7 +1767,7 @@ namespace fs
                 // never the crouch death at index 0.
                 dieActionId = UnityEngine.Random.Range(1, m_pASDeathList.Length);
             }
-            m_animator.Play(m_pASDeathList[dieActionId], 6);
+            m_animator.Play(m_pASDeathList[dieActionId], AL_DEATH);
 
             ActivateWeapon(null, true);
             ActivateItemImmediately(null);
@@ -1805,7 +1805,7 @@ namespace fs
         /// </summary>
         protected void UpdateEntityControl()
         {
-            if (m_pParentEntity.type == 4) // ObjectType.Vehicle)
+            if (m_pParentEntity.type == Types.ENTITY_VEHICLE)
             {
                 UpdateVehicleControl();
             }
@@ -1952,19 +1952,19 @@ namespace fs
 
                 if (featuredLength > 0)
                 {
-                    float v2, v3, angle2;
+                    float sectorValue, bestSectorValue, sectorScale;
                     float halfFOVAngle = m_pFogOfWar.viewAngle / 2;
-                    angle2 = 1f;
-                    v3 = 1f;
+                    sectorScale = 1f;
+                    bestSectorValue = 1f;
                     Trigger aimEntityTrigger = null;
 
                     // The view angle is sampled in 5 directions at 3 distances. For a 90 degree
                     // view angle the directions are -45, -27, -9, 9 and 27 degrees (steps of 18).
-                    // The distances are 1/3, 2/3 and 1 unit, because angle2 is 1.
+                    // The distances are 1/3, 2/3 and 1 unit, because sectorScale is 1.
                     int samples = 3;
                     int samplesCount = 5;
                     float degreesOffset = m_pFogOfWar.viewAngle / samplesCount;
-                    float distanceOffset = angle2 / samples;
+                    float distanceOffset = sectorScale / samples;
 
                     Vector3 closestPoint; Vector3 dir;
                     NPC npc;
@@ -1980,23 +1980,23 @@ namespace fs
                         if (npc != null && !npc.canHighlight) continue;
 
                         closestPoint = featuredObjects[i].ClosestPointOnBounds(center);
-                        // A lower PointInSectorValue means a better fit. v3 starts at 1, so only
+                        // A lower PointInSectorValue means a better fit. bestSectorValue starts at 1, so only
                         // candidates scoring 1 or less are accepted. A candidate hidden behind
                         // LM_PLAYER_AIM_OBSTACLES is skipped.
-                        v2 = Tools.PointInSectorValue(center, closestPoint, m_pRealBodyDirection, angle2, C_MIN_AIM_TARGET_ANGLE);
-                        if (v2 <= v3 &&
+                        sectorValue = Tools.PointInSectorValue(center, closestPoint, m_pRealBodyDirection, sectorScale, C_MIN_AIM_TARGET_ANGLE);
+                        if (sectorValue <= bestSectorValue &&
                             !Physics.Raycast(center, closestPoint - center, Vector3.Distance(closestPoint, center), Consts.LM_PLAYER_AIM_OBSTACLES))
                         {
-                            v3 = v2;
+                            bestSectorValue = sectorValue;
                             aimEntityTrigger = highlightEntityTrigger;
                         }
                         closestPoint = featuredObjects[i].ClosestPointOnBounds(position);
                         Debug.DrawLine(position, closestPoint, Color.yellow);
-                        v2 = Tools.PointInSectorValue(position, closestPoint, m_pRealBodyDirection, angle2, C_MIN_AIM_TARGET_ANGLE);
-                        if (v2 <= v3 &&
+                        sectorValue = Tools.PointInSectorValue(position, closestPoint, m_pRealBodyDirection, sectorScale, C_MIN_AIM_TARGET_ANGLE);
+                        if (sectorValue <= bestSectorValue &&
                             !Physics.Raycast(position, closestPoint - position, Vector3.Distance(closestPoint, position), Consts.LM_PLAYER_AIM_OBSTACLES))
                         {
-                            v3 = v2;
+                            bestSectorValue = sectorValue;
                             aimEntityTrigger = highlightEntityTrigger;
                         }
 
@@ -2006,11 +2006,11 @@ namespace fs
                             for (int i2 = 1; i2 <= samples; i2++)
                             {
                                 closestPoint = featuredObjects[i].ClosestPointOnBounds(center + dir * (distanceOffset * i2));
-                                v2 = Tools.PointInSectorValue(center, closestPoint, m_pRealBodyDirection, angle2, C_MIN_AIM_USE_ANGLE);
-                                if (v2 <= v3 &&
+                                sectorValue = Tools.PointInSectorValue(center, closestPoint, m_pRealBodyDirection, sectorScale, C_MIN_AIM_USE_ANGLE);
+                                if (sectorValue <= bestSectorValue &&
                                     !Physics.Raycast(center, closestPoint - center, Vector3.Distance(closestPoint, center), Consts.LM_PLAYER_AIM_OBSTACLES))
                                 {
-                                    v3 = v2;
+                                    bestSectorValue = sectorValue;
                                     aimEntityTrigger = highlightEntityTrigger;
                                 }
                             }
@@ -2025,11 +2025,11 @@ namespace fs
                                 for (int i2 = 1; i2 <= samples; i2++)
                                 {
                                     closestPoint = featuredObjects[i].ClosestPointOnBounds(position + dir * (distanceOffset * i2));
-                                    v2 = Tools.PointInSectorValue(position, closestPoint, m_pRealBodyDirection, angle2, C_MIN_AIM_USE_ANGLE);
-                                    if (v2 <= v3 &&
+                                    sectorValue = Tools.PointInSectorValue(position, closestPoint, m_pRealBodyDirection, sectorScale, C_MIN_AIM_USE_ANGLE);
+                                    if (sectorValue <= bestSectorValue &&
                                         !Physics.Raycast(position, closestPoint - position, Vector3.Distance(closestPoint, position), Consts.LM_PLAYER_AIM_OBSTACLES))
                                     {
-                                        v3 = v2;
+                                        bestSectorValue = sectorValue;
                                         aimEntityTrigger = highlightEntityTrigger;
                                     }
                                 }
@@ -2135,7 +2135,7 @@ namespace fs
             // Checks whether walls hide the player from the camera, using a 0.7-wide box that is
             // 1.2 tall when crouching and 1.8 when standing. The rays run from its corners, edge
             // midpoints and centre line.
-            int blockCount = 0;
+            int clearRayCount = 0;
             Vector3 playerCenter = PlayerCamera.instance.center;
             float halfPlayerWidth = 0.35f;
             float height = m_pIsCrouching ? 1.2f : 1.8f;
@@ -2143,58 +2143,58 @@ namespace fs
 
             bool invisible = false;
 
-            // Thirteen rays are cast from points on the player's body towards the camera. Despite
-            // its name, blockCount goes up when TestWallVisionRay finds nothing in the way, so it
+            // Thirteen rays are cast from points on the player's body towards the camera.
+            // clearRayCount goes up when TestWallVisionRay finds nothing in the way, so it
             // counts the rays that reach the camera. The threshold of 0.25 is crossed at four
             // clear rays (4 / 13 = 0.31, while 3 / 13 = 0.23). From that point the result is
             // settled, which is why the first five checks stop as soon as four rays are clear.
-            if(!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, halfPlayerWidth), playerCenter)) blockCount++;
+            if(!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, halfPlayerWidth), playerCenter)) clearRayCount++;
 
-            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
+            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
             if (!invisible)
             {
-                if (!TestWallVisionRay(position + new Vector3(0, halfHeight, halfPlayerWidth), playerCenter)) blockCount++;
+                if (!TestWallVisionRay(position + new Vector3(0, halfHeight, halfPlayerWidth), playerCenter)) clearRayCount++;
 
-                invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
                 if (!invisible)
                 {
-                    if (!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, 0), playerCenter)) blockCount++;
+                    if (!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, 0), playerCenter)) clearRayCount++;
 
-                    invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                    invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
                     if (!invisible)
                     {
-                        if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, -halfPlayerWidth), playerCenter)) blockCount++;
+                        if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, -halfPlayerWidth), playerCenter)) clearRayCount++;
 
-                        invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                        invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
                         if (!invisible)
                         {
-                            if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, 0), playerCenter)) blockCount++;
+                            if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight, -halfPlayerWidth), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight, -halfPlayerWidth), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, -halfPlayerWidth), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(halfPlayerWidth, halfHeight, -halfPlayerWidth), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, halfPlayerWidth), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(-halfPlayerWidth, halfHeight, halfPlayerWidth), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, 0.2f, 0), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, 0.2f, 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, 0.2f + ((halfHeight - 0.2f)/2f), 0), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, 0.2f + ((halfHeight - 0.2f)/2f), 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight, 0), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight, 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight + ((height - halfHeight)/2f), 0), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, halfHeight + ((height - halfHeight)/2f), 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
-                            if (!TestWallVisionRay(position + new Vector3(0, height, 0), playerCenter)) blockCount++;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            if (!TestWallVisionRay(position + new Vector3(0, height, 0), playerCenter)) clearRayCount++;
 
-                            invisible = (blockCount / 13f) >= C_WALL_VISION_THRESHOLD;
+                            invisible = (clearRayCount / 13f) >= C_WALL_VISION_THRESHOLD;
                         }
                     }
                 }
@@ -2202,7 +2202,7 @@ namespace fs
             // The final flag is true when at most three of the thirteen rays reach the camera. In
             // that case the player is drawn with a constant highlight. With four or more clear
             // rays the highlight is off.
-            invisible = (blockCount / 13f) <= C_WALL_VISION_THRESHOLD;
+            invisible = (clearRayCount / 13f) <= C_WALL_VISION_THRESHOLD;
 
             // The highlight is only touched when the state changes, so the colour is not rebuilt
             // every frame.
@@ -2343,7 +2343,7 @@ namespace fs
 
         public static Player instance { get { return s_instance; } }
 
-        public override int type { get { return 1; } }
+        public override int type { get { return Types.ENTITY_PLAYER; } }
         public PlayerData playerData { get { return entityData as PlayerData; } }
         public PlayerInfo playerInfo { get { return playerData.playerInfo; } }
         public BaseObject aimTarget { get { return m_pAimTarget; } }
@@ -2377,9 +2377,9 @@ namespace fs
             {
                 // Progress is linear over 1 second, so half a second gives 0.5.
                 if (m_pUseTargetAlternativeUse)
-                    return Mathf.Clamp01((CoreManager.time - m_pUseTargetTime) / 1f);
+                    return Mathf.Clamp01((CoreManager.time - m_pUseTargetTime) / Consts.C_ALTERNATIVE_ACTION_TIME);
                 else if (m_pFlashlightAlternativeUse)
-                    return Mathf.Clamp01((CoreManager.time - m_pFlashlightTime) / 1f);
+                    return Mathf.Clamp01((CoreManager.time - m_pFlashlightTime) / Consts.C_ALTERNATIVE_ACTION_TIME);
                 return 0f;
             }
         }
@@ -2591,7 +2591,7 @@ namespace fs
                                 // upper-body turn inside buildings and 50 outside. Without a valid
                                 // arc, no line is drawn.
                                 if (ChrTools.CanThrow(this, activeWeapon.inventoryItem.info, center, m_pCursorWorldPos,
-                                    isInBuilding ? 35f : Player.C_MAX_UPPER_BODY_ANGLE, Consts.LM_THROW, out throwData))
+                                    isInBuilding ? Consts.C_THROW_BUILDING_ANGLE : Player.C_MAX_UPPER_BODY_ANGLE, Consts.LM_THROW, out throwData))
                                 {
                                     m_pActionTrajectory = throwData.trajectory;
                                 }
@@ -2656,7 +2656,7 @@ namespace fs
                 }
                 else if (m_pFlashlightAlternativeUse)
                 {
-                    if (CoreManager.time - m_pFlashlightTime >= 1f)
+                    if (CoreManager.time - m_pFlashlightTime >= Consts.C_ALTERNATIVE_ACTION_TIME)
                     {
                         if (Control.flashlight || Control.flashlightUp)
                         {
@@ -2783,7 +2783,7 @@ namespace fs
                 else if (m_pUseTargetLong != null && m_pUseTargetLong == m_pAimTarget)
                 {
                     BaseObject obj;
-                    if (CoreManager.time - m_pUseTargetTime >= 1f)
+                    if (CoreManager.time - m_pUseTargetTime >= Consts.C_ALTERNATIVE_ACTION_TIME)
                     {
                         if (Control.action || Control.actionUp)
                         {
@@ -2902,7 +2902,7 @@ namespace fs
                         if (Control.rotation)
                         {
                             // Holding rotate turns the phantom 35 degrees per second.
-                            m_pActionObjectRotation *= Quaternion.Euler(0f, 35f * CoreManager.deltaTime, 0f);
+                            m_pActionObjectRotation *= Quaternion.Euler(0f, Consts.C_BUILD_OBJECT_ROTATION * CoreManager.deltaTime, 0f);
                         }
                         m_pActionActor.rotation = m_pActionObjectRotation;
                     }
@@ -3070,7 +3070,7 @@ namespace fs
                         float forward = -Control.aimForward;
                         // Aim-stick dead zone: below 0.18 on both axes, the last target direction
                         // is kept.
-                        if (Mathf.Abs(right) > 0.18f || Mathf.Abs(forward) > 0.18f)
+                        if (Mathf.Abs(right) > Consts.C_AIM_GAMEPAD_DEADZONE || Mathf.Abs(forward) > Consts.C_AIM_GAMEPAD_DEADZONE)
                         {
                             m_pCursorDirectionTarget = right * m_pScreenMovementRight + forward * m_pScreenMovementForward;
                         }
@@ -3289,7 +3289,7 @@ namespace fs
                     }
 
                     // Jump Trigger
-                    if (Control.jump && stamina >= 5f)
+                    if (Control.jump && stamina >= Consts.C_STAMINA_JUMP_CONSUMPTION)
                     {
                         // A jump costs nothing here, but it needs at least 5 stamina. While
                         // running, the animator's run-jump handles it. Otherwise JumpEnter picks a
@@ -3470,7 +3470,7 @@ namespace fs
             {
                 // During an equip state, the new layer's weight follows the LayerCurve animation
                 // parameter, which fades the weapon stance in.
-                if (_asEquipList.Contains(m_animator.GetCurrentAnimatorStateInfo(0).shortNameHash))
+                if (_asEquipList.Contains(m_animator.GetCurrentAnimatorStateInfo(AL_WEAPON_CHANGE).shortNameHash))
                 {
                     m_pAPValue = m_animator.GetFloat(_apLayerCurve);
                     m_animator.SetLayerWeight(m_pCurrentLayer, m_pAPValue);
@@ -3516,7 +3516,7 @@ namespace fs
         {
             if (isInActionSequence || actionTypeInternal == ActionType.Reload) return;
 
-            if (m_pCurrentLayer == 4 || (m_pCurrentLayer == 3 && !m_pIsRunning))
+            if (m_pCurrentLayer == AL_RIFLE || (m_pCurrentLayer == AL_PISTOL && !m_pIsRunning))
             {
                 if (activeWeapon != null && activeWeapon.weapon != null)
                 {
@@ -3536,7 +3536,7 @@ namespace fs
                         // While equipping, the left hand's weight is the layer curve squared, so
                         // the hand snaps to the grip late in the fade. At curve 0.5 the weight is
                         // only 0.25.
-                        if (m_pInChangeWeaponSequence && _asEquipList.Contains(m_animator.GetCurrentAnimatorStateInfo(0).shortNameHash))
+                        if (m_pInChangeWeaponSequence && _asEquipList.Contains(m_animator.GetCurrentAnimatorStateInfo(AL_WEAPON_CHANGE).shortNameHash))
                         {
                             m_animator.SetIKPositionWeight(AvatarIKGoal.LeftHand, m_pAPValue * m_pAPValue);
                         }
@@ -3582,7 +3582,7 @@ namespace fs
                     if (m_pIsCrouching) m_pIsCrouching = false;
                 }
             }
-            else if(layerIndex == 5)
+            else if(layerIndex == AL_ATTACK)
             {
                 m_pLastAttackLayerAnimHash = stateInfo.shortNameHash;
             }
@@ -3610,7 +3610,7 @@ namespace fs
             {
                 m_pLastMeleeAttackAnimation = 0;
             }
-            else if(m_pInThrowSequence && layerIndex == 5 && stateInfo.shortNameHash == _asThrow)
+            else if(m_pInThrowSequence && layerIndex == AL_ATTACK && stateInfo.shortNameHash == _asThrow)
             {
                 m_pInThrowSequence = false;
             }
@@ -3765,16 +3765,15 @@ namespace fs
             actionTypeInternal = ActionType.Attack;
 
             ShotResult result;
-            // -1 means unarmed and 0x06 means thrown, as produced by GetActiveWeaponType.
             int weaponType = GetActiveWeaponType();
-            if (weaponType != -1 && weaponType != Types.WEAPON_MELEE && weaponType != 0x06)
+            if (weaponType != Types.WEAPON_NO_WEAPON && weaponType != Types.WEAPON_MELEE && weaponType != Types.WEAPON_THROW)
             {
                 result = activeWeapon.weapon.Shot(m_pTarget);
             }
-            else if (weaponType == -1)
+            else if (weaponType == Types.WEAPON_NO_WEAPON)
             {
                 // Unarmed
-                result = new ShotResult(stamina >= 6f, string.Empty, 0);
+                result = new ShotResult(stamina >= Consts.C_STAMINA_MELEE_CONSUMPTION, string.Empty, 0);
             }
             else if (weaponType == Types.WEAPON_MELEE)
             {
@@ -3792,7 +3791,7 @@ namespace fs
                 switch (m_pCurrentLayer)
                 {
                     case AL_NO_WEAPON:
-                        if (weaponType == 0x06)
+                        if (weaponType == Types.WEAPON_THROW)
                         {
                             ThrowObject();
                         }
@@ -3906,7 +3905,7 @@ namespace fs
             // Check and send reload command
             if (activeWeapon != null && activeWeapon.weapon.Reload())
             {
-                m_animator.Play(_asReloading, 5);
+                m_animator.Play(_asReloading, AL_ATTACK);
                 actionTypeInternal = ActionType.Reload;
             }
         }
@@ -3966,7 +3965,7 @@ namespace fs
         private void JumpExit()
         {
             m_pInJumpSequence = false;
-            animActionType = 0;
+            animActionType = C_ACT_NONE;
             m_pCapsuleCollider.height = m_pStartColliderHeight;
             m_pCapsuleCollider.center = m_pStartColliderCenter;
             if(m_pRigidbody != null && !m_pRigidbody.useGravity)
@@ -3997,13 +3996,13 @@ namespace fs
                 m_pNextWeapon = nextWeapon;
                 // The rifle layer uses the top equip animation, both when leaving it and when
                 // arming it from unarmed. Everything else uses the bottom one.
-                if (m_pCurrentLayer == 4 || (activeWeapon == null && GetLayerByWeapon(nextWeapon) == 4))
+                if (m_pCurrentLayer == AL_RIFLE || (activeWeapon == null && GetLayerByWeapon(nextWeapon) == AL_RIFLE))
                 {
-                    m_animator.Play(_asEquipTop, 0);
+                    m_animator.Play(_asEquipTop, AL_WEAPON_CHANGE);
                 }
                 else
                 {
-                    m_animator.Play(_asEquipBottom, 0);
+                    m_animator.Play(_asEquipBottom, AL_WEAPON_CHANGE);
                 }
             }
         }
@@ -4027,8 +4026,8 @@ namespace fs
                 int layer = GetLayerByWeapon(m_pNextWeapon);
                 m_animator.SetLayerWeight(m_pCurrentLayer, 0.0f);
                 if (m_pCurrentLayer != layer &&
-                    ((layer == 4 && activeWeapon != null) ||
-                    (m_pCurrentLayer == 4 && m_pNextWeapon != null)))
+                    ((layer == AL_RIFLE && activeWeapon != null) ||
+                    (m_pCurrentLayer == AL_RIFLE && m_pNextWeapon != null)))
                 {
                     m_animator.SetTrigger(_apDoubleWeaponChange);
                     ActivateWeapon(null);
@@ -4062,15 +4061,15 @@ namespace fs
         /// </summary>
         private int GetLayerByWeapon(WeaponItem weapon)
         {
-            if (weapon == null) return 1;
+            if (weapon == null) return AL_NO_WEAPON;
 
             switch (weapon.weaponType)
             {
-                case Types.WEAPON_MELEE: return 2;
-                case Types.WEAPON_PISTOLET: return 3;
-                case 6: // Thrown
-                    return 1;
-                default: return 4;
+                case Types.WEAPON_MELEE: return AL_MELEE;
+                case Types.WEAPON_PISTOLET: return AL_PISTOL;
+                case Types.WEAPON_THROW:
+                    return AL_NO_WEAPON;
+                default: return AL_RIFLE;
 
             }
         }

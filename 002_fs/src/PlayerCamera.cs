@@ -553,7 +553,7 @@ namespace fs
 			
 			if(hitData != null && hitData.damageData.damage > 0.0f)
 			{
-				m_pBloodVignetteEffect.OnPlayerHit((float)hitData.damageData.damage);
+				m_pBloodVignetteEffect.OnPlayerHit(hitData.damageData.damage);
 			}
 
 			return true;

@@ -383,7 +383,7 @@ namespace fs
 			if( m_pActiveWeapon != null && m_pActiveWeapon.item != null )
 				m_pStamina -= m_pActiveWeapon.weaponData.staminaConsumption;
 			else
-				m_pStamina -= 6;
+				m_pStamina -= Consts.C_STAMINA_MELEE_CONSUMPTION;
 
 			UpdateStaminaCooldown();
 		}
@@ -393,7 +393,7 @@ namespace fs
 		/// </summary>
 		public void OnJump()
 		{
-			m_pStamina -= 5;
+			m_pStamina -= Consts.C_STAMINA_JUMP_CONSUMPTION;
 
 			UpdateStaminaCooldown();
 		}
@@ -413,7 +413,7 @@ namespace fs
 			try
 			{
 				if( player != null )
-					player.EmitSignal( 201 );
+					player.EmitSignal( Player.ON_CHANGE_ACTIVE_WEAPON );
 			}
 			catch {}
 		}
@@ -466,14 +466,14 @@ namespace fs
 			m_pStamina = m_pMaxStamina;
 			health = maxHealth;
 			
-			player.EmitSignal( 200, "bleeding" );
-			player.EmitSignal( 200, "burns" );
-			player.EmitSignal( 200, "dehydration" );
-			player.EmitSignal( 200, "fatigue" );
-			player.EmitSignal( 200, "fractures" );
-			player.EmitSignal( 200, "hunger" );
-			player.EmitSignal( 200, "poisoning" );
-			player.EmitSignal( 200, "temperature" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "bleeding" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "burns" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "dehydration" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "fatigue" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "fractures" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "hunger" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "poisoning" );
+			player.EmitSignal( Player.ON_CHANGE_CONDITION, "temperature" );
 		}
 
 		/// <summary>
@@ -545,60 +545,60 @@ namespace fs
 				
 				if( player != null )
 				{
-					player.EmitSignal( 217, new Value( data ) );
+					player.EmitSignal( Player.ON_USE_ITEM, new Value( data ) );
 
-					// Signal 200 fires only for conditions this item actually changes.
+					// ON_CHANGE_CONDITION fires only for conditions this item actually changes.
 					if( data.isRotten )
 					{
 						if( data.spoiledBleeding != 0.0f )
-							player.EmitSignal( 200, "bleeding" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "bleeding" );
 
 						if( data.spoiledBurns != 0.0f )
-							player.EmitSignal( 200, "burns" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "burns" );
 
 						if( data.spoiledDehydration != 0.0f )
-							player.EmitSignal( 200, "dehydration" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "dehydration" );
 
 						if( data.spoiledFatigue != 0.0f )
-							player.EmitSignal( 200, "fatigue" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "fatigue" );
 
 						if( data.spoiledFractures != 0.0f )
-							player.EmitSignal( 200, "fractures" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "fractures" );
 
 						if( data.spoiledHunger != 0.0f )
-							player.EmitSignal( 200, "hunger" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "hunger" );
 
 						if( data.spoiledPoisoning != 0.0f )
-							player.EmitSignal( 200, "poisoning" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "poisoning" );
 
 						if( data.spoiledTemperature != 0.0f )
-							player.EmitSignal( 200, "temperature" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "temperature" );
 					}
 					else
 					{
 						if( data.bleeding != 0.0f )
-							player.EmitSignal( 200, "bleeding" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "bleeding" );
 
 						if( data.burns != 0.0f )
-							player.EmitSignal( 200, "burns" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "burns" );
 
 						if( data.dehydration != 0.0f )
-							player.EmitSignal( 200, "dehydration" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "dehydration" );
 
 						if( data.fatigue != 0.0f )
-							player.EmitSignal( 200, "fatigue" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "fatigue" );
 
 						if( data.fractures != 0.0f )
-							player.EmitSignal( 200, "fractures" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "fractures" );
 
 						if( data.hunger != 0.0f )
-							player.EmitSignal( 200, "hunger" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "hunger" );
 
 						if( data.poisoning != 0.0f )
-							player.EmitSignal( 200, "poisoning" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "poisoning" );
 
 						if( data.temperature != 0.0f )
-							player.EmitSignal( 200, "temperature" );
+							player.EmitSignal( Player.ON_CHANGE_CONDITION, "temperature" );
 					}
 				}
 				
@@ -622,8 +622,8 @@ namespace fs
 
 			//Старые значения состояний
 			byte oldBleedingType = bleedingType;
-			// Condition stages are captured before this tick changes anything, so that signal 200
-			// is sent only for conditions whose stage actually changed.
+			// Condition stages are captured before this tick changes anything, so that
+			// ON_CHANGE_CONDITION is sent only for conditions whose stage actually changed.
 			byte oldBurnsType = burnsType;
 			byte oldDehydrationType = dehydrationType;
 			byte oldFatigueType = fatigueType;
@@ -681,7 +681,7 @@ namespace fs
 			
 			//Температура
 			//Температура среды
-			float st = Mathf.Min( WeatherManager.temperature, -5.0f );
+			float st = Mathf.Min( WeatherManager.temperature, Consts.C_MAX_WEATHER_TEMP );
 
 			if( player.floor != null )
 				st += Tools.CalcAverageTemperature( player.activedFloors );
@@ -716,7 +716,7 @@ namespace fs
 						continue;
 					}
 
-					bonus = item.Value.temperatureBonus * Mathf.Clamp01( (item.Value.logicTime - CoreManager.logicTime) / 3.0f );
+					bonus = item.Value.temperatureBonus * Mathf.Clamp01( (item.Value.logicTime - CoreManager.logicTime) / Consts.C_HEAT_FADE_TIME );
 				}
 
 				// OTB combines temperature sources. A bonus whose sign differs from the running
@@ -754,7 +754,7 @@ namespace fs
 			{
 				st += playerInfo.runTemperatureBonus;
 
-				m_pStamina = Mathf.Clamp( m_pStamina - 10.0f * CoreManager.deltaTime, 0.0f, m_pMaxStamina );
+				m_pStamina = Mathf.Clamp( m_pStamina - Consts.C_STAMINA_RUN_CONSUMPTION * CoreManager.deltaTime, 0.0f, m_pMaxStamina );
 
 				UpdateStaminaCooldown();
 			}
@@ -764,7 +764,7 @@ namespace fs
 			}
 			else if( CoreManager.time > m_pStaminaCooldownTime )
 			{
-				m_pStamina = Mathf.Clamp( m_pStamina + 10.0f * CoreManager.deltaTime, 0.0f, m_pMaxStamina );
+				m_pStamina = Mathf.Clamp( m_pStamina + Consts.C_STAMINA_RESTORATION * CoreManager.deltaTime, 0.0f, m_pMaxStamina );
 			}
 
 			//Температура от одежды
@@ -829,28 +829,28 @@ namespace fs
 			if( player != null )
 			{
 				if( oldBleedingType != bleedingType )
-					player.EmitSignal( 200, "bleeding" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "bleeding" );
 
 				if( oldBurnsType != burnsType )
-					player.EmitSignal( 200, "burns" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "burns" );
 
 				if( oldDehydrationType != dehydrationType )
-					player.EmitSignal( 200, "dehydration" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "dehydration" );
 
 				if( oldFatigueType != fatigueType )
-					player.EmitSignal( 200, "fatigue" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "fatigue" );
 
 				if( oldFracturesType != fracturesType )
-					player.EmitSignal( 200, "fractures" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "fractures" );
 
 				if( oldHungerType != hungerType )
-					player.EmitSignal( 200, "hunger" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "hunger" );
 
 				if( oldPoisoningType != poisoningType )
-					player.EmitSignal( 200, "poisoning" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "poisoning" );
 
 				if( oldTemperatureType != temperatureType )
-					player.EmitSignal( 200, "temperature" );
+					player.EmitSignal( Player.ON_CHANGE_CONDITION, "temperature" );
 			}
 		}
 
@@ -861,7 +861,7 @@ namespace fs
 		{
 			// Regeneration waits 1.7 s after the last exertion. Every call pushes the deadline
 			// forward.
-			m_pStaminaCooldownTime = CoreManager.time + 1.7f;
+			m_pStaminaCooldownTime = CoreManager.time + Consts.C_STAMINA_COOLDOWN;
 		}
 		#endregion
 		
@@ -912,7 +912,7 @@ namespace fs
 		{
 			//Увеличиваем урон в режиме сложности Hard
 			if( m_pDifficulty == Difficulty.Hard )
-				damageData.damage *= 1.3f;
+				damageData.damage *= Consts.C_HARD_DAMAGE_MULTIPLIER;
 			
 			// Defence is subtracted from the incoming damage, but what remains never falls below
 			// damageAbsorption times the damage. Example: damage 20, defence 25 and absorption 0.2
@@ -929,49 +929,49 @@ namespace fs
 			if( damageData.bleeding != 0.0f )
 			{
 				m_pBleeding = Mathf.Clamp01( m_pBleeding - damageData.bleeding );
-				player.EmitSignal( 200, "bleeding" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "bleeding" );
 			}
 
 			if( damageData.burns != 0.0f )
 			{
 				m_pBurns = Mathf.Clamp01( m_pBurns - damageData.burns );
-				player.EmitSignal( 200, "burns" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "burns" );
 			}
 
 			if( damageData.dehydration != 0.0f )
 			{
 				m_pDehydration = Mathf.Clamp01( m_pDehydration - damageData.dehydration );
-				player.EmitSignal( 200, "dehydration" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "dehydration" );
 			}
 
 			if( damageData.fatigue != 0.0f )
 			{
 				m_pFatigue = Mathf.Clamp01( m_pFatigue - damageData.fatigue );
-				player.EmitSignal( 200, "fatigue" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "fatigue" );
 			}
 
 			if( damageData.fractures != 0.0f )
 			{
 				m_pFractures = Mathf.Clamp01( m_pFractures - damageData.fractures );
-				player.EmitSignal( 200, "fractures" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "fractures" );
 			}
 
 			if( damageData.hunger != 0.0f )
 			{
 				m_pHunger = Mathf.Clamp01( m_pHunger - damageData.hunger );
-				player.EmitSignal( 200, "hunger" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "hunger" );
 			}
 
 			if( damageData.poisoning != 0.0f )
 			{
 				m_pPoisoning = Mathf.Clamp01( m_pPoisoning - damageData.poisoning );
-				player.EmitSignal( 200, "poisoning" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "poisoning" );
 			}
 
 			if( damageData.temperature != 0.0f )
 			{
 				m_pTemperature = Mathf.Clamp01( m_pTemperature - damageData.temperature );
-				player.EmitSignal( 200, "temperature" );
+				player.EmitSignal( Player.ON_CHANGE_CONDITION, "temperature" );
 			}
 		}
 
@@ -986,7 +986,7 @@ namespace fs
 			
 			//Эм.... мы не знаем о том, будет ли наносится урон в последующих кадрах, поэтому добавляем
 			//ещё 3 секунды.
-			float ltime = CoreManager.logicTime + 3.0f;
+			float ltime = CoreManager.logicTime + Consts.C_HEAT_FADE_TIME;
 
 			//Добавляем или изменяем источник
 			if( m_pTemperatureSources.ContainsKey( hit.sender ) )
@@ -1307,7 +1307,7 @@ namespace fs
 				return null;
 			}
 			// The requested slot is used only if it holds an item. Otherwise the first filled slot
-			// is chosen, and 0 if none. Signal 205 is always sent.
+			// is chosen, and 0 if none. ON_CHANGE_USE_ITEM is always sent.
 			set {
 				if( value == item1Slot && item1Slot.isEquiped )
 					m_pActiveItem = 1;
@@ -1321,7 +1321,7 @@ namespace fs
 					m_pActiveItem = 0;
 
 				if( player != null )
-					player.EmitSignal( 205 );
+					player.EmitSignal( Player.ON_CHANGE_USE_ITEM );
 			}
 		}
 

@@ -146,10 +146,10 @@ namespace fs
                     // Picks one entry at random from the list; the type code decides whether it is
                     // a fixed count or a range to draw from.
                     Value randvalue = _valueList[Random.Range(0, _valueList.Count)];
-                    if (randvalue.type == 3) {
+                    if (randvalue.type == Value.TYPE_INTEGER) {
                         quantity = (int)randvalue;
                     }
-                    else if(randvalue.type == 14) {
+                    else if(randvalue.type == Value.TYPE_VECTOR2I) {
                         // Random.Range on ints excludes the upper bound, so a pair (1, 4) gives 1
                         // to 3.
                         quantity = Random.Range(randvalue.ToVector2i().x,randvalue.ToVector2i().y );
@@ -168,10 +168,10 @@ namespace fs
                         if (itemValue.TryGetValue("max_resource", out value)) {
                             _valueList = (ValueList)value;
                             Value randvalue = _valueList[Random.Range(0, _valueList.Count)];
-                            if (randvalue.type == 5) {
+                            if (randvalue.type == Value.TYPE_FLOAT) {
                                 resourceMax = (float)randvalue;
                             }
-                            else if(randvalue.type == 8) {
+                            else if(randvalue.type == Value.TYPE_VECTOR2) {
                                 resourceMax = Random.Range(randvalue.ToVector2().x,randvalue.ToVector2().y );
                             }
                         }
@@ -179,10 +179,10 @@ namespace fs
                         if (itemValue.TryGetValue("resource", out value)) {
                             _valueList = (ValueList)value;
                             Value randvalue = _valueList[Random.Range(0, _valueList.Count)];
-                            if (randvalue.type == 5) {
+                            if (randvalue.type == Value.TYPE_FLOAT) {
                                 resource = (float)randvalue;
                             }
-                            else if(randvalue.type == 8) {
+                            else if(randvalue.type == Value.TYPE_VECTOR2) {
                                 resource = Random.Range(randvalue.ToVector2().x,randvalue.ToVector2().y );
                             }
                         }
@@ -190,10 +190,10 @@ namespace fs
                         if (itemValue.TryGetValue("energy_resource", out value)) {
                             _valueList = (ValueList)value;
                             Value randvalue = _valueList[Random.Range(0, _valueList.Count)];
-                            if (randvalue.type == 5) {
+                            if (randvalue.type == Value.TYPE_FLOAT) {
                                 energyResource = (float)randvalue;
                             }
-                            else if(randvalue.type == 8) {
+                            else if(randvalue.type == Value.TYPE_VECTOR2) {
                                 energyResource = Random.Range(randvalue.ToVector2().x,randvalue.ToVector2().y );
                             }
 
@@ -289,7 +289,7 @@ namespace fs
             data["world"] = m_pWorldData.Serialize();
 
             // 天气系统
-            data["awt"] = ( WeatherManager.instance != null ) ? WeatherManager.instance.Serialize() : ( m_pLoadedAWTData != null ) ? m_pLoadedAWTData.ToValue() : (Value)Value.invalid ;
+            data["awt"] = ( WeatherManager.instance != null ) ? WeatherManager.instance.Serialize() : ( m_pLoadedAWTData != null ) ? m_pLoadedAWTData.ToValue() : Value.invalid ;
             m_pLoadedAWTData = data["awt"].isValid ? data["awt"].ToDictionary() : null ;
 
             // 保存加密
@@ -327,11 +327,11 @@ namespace fs
                 m_pLoadedWorldData = (ValueDictionary)data["world"];
                 m_pWorldData.Deserialize(m_pLoadedWorldData);
 
-                Value hasVehicle;
+                Value vehicleValue;
                 // A vehicle entry exists only if the player was in a vehicle when saved.
-                bool result = data.TryGetValue("vehicle", out hasVehicle);
+                bool result = data.TryGetValue("vehicle", out vehicleValue);
                 if (result)
-                    m_pLoadedVehicleData = hasVehicle.ToDictionary();
+                    m_pLoadedVehicleData = vehicleValue.ToDictionary();
                 else
                     m_pLoadedVehicleData = null;
             }

@@ -121,9 +121,9 @@ namespace fs
             // seconds.
             m_pHungerTime = Tools.HoursToSeconds((float)(parameters["hunger_time"]));
             // Resting factors default to 1.0 when the key is absent.
-            m_pHungerRestingFactor = (float)(parameters.GetValue<float>("hunger_resting_factor", 1.0f));
+            m_pHungerRestingFactor = parameters.GetValue<float>("hunger_resting_factor", 1.0f);
             m_pDehydrationTime = Tools.HoursToSeconds((float)(parameters["dehydration_time"]));
-            m_pDehydrationRestingFactor = (float)(parameters.GetValue<float>("dehydration_resting_factor", 1.0f));
+            m_pDehydrationRestingFactor = parameters.GetValue<float>("dehydration_resting_factor", 1.0f);
 
             m_pFatigueTime = Tools.HoursToSeconds((float)(parameters["fatigue_time"]));
             m_pFatigueRestingTime = Tools.HoursToSeconds((float)(parameters["fatigue_resting_time"]));
@@ -137,14 +137,14 @@ namespace fs
 
             // Each component is scaled by 3600, turning hours into seconds; for example, (1, 0.5,
             // 2) becomes (3600, 1800, 7200).
-            m_pInfluenceHungerHealthTime = parameters["influence_hunger_health_time"].ToVector3() * 3600.0f;
-            m_pInfluenceDehydrationHealthTime = parameters["influence_dehydration_health_time"].ToVector3() * 3600.0f;
-            m_pInfluenceBleedingHealthTime = parameters["influence_bleeding_health_time"].ToVector3() * 3600.0f;
-            m_pInfluencePoisoningHealthTime = parameters["influence_poisoning_health_time"].ToVector3() * 3600.0f;
-            m_pInfluenceBurnsHealthTime = parameters["influence_burns_health_time"].ToVector3() * 3600.0f;
-            m_pInfluenceTemperatureHealthTime = parameters["influence_temperature_health_time"].ToVector3() * 3600.0f;
-            m_pInfluencePoisoningDehydrationTime = parameters["influence_poisoning_dehydration_time"].ToVector2() * 3600.0f;
-            m_pInfluencePoisoningFatigueTime = parameters["influence_poisoning_fatigue_time"].ToVector2() * 3600.0f;
+            m_pInfluenceHungerHealthTime = parameters["influence_hunger_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluenceDehydrationHealthTime = parameters["influence_dehydration_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluenceBleedingHealthTime = parameters["influence_bleeding_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluencePoisoningHealthTime = parameters["influence_poisoning_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluenceBurnsHealthTime = parameters["influence_burns_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluenceTemperatureHealthTime = parameters["influence_temperature_health_time"].ToVector3() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluencePoisoningDehydrationTime = parameters["influence_poisoning_dehydration_time"].ToVector2() * Consts.C_SECONDS_IN_HOUR;
+            m_pInfluencePoisoningFatigueTime = parameters["influence_poisoning_fatigue_time"].ToVector2() * Consts.C_SECONDS_IN_HOUR;
 
             // Accuracy and melee affection vectors are taken as given, without time conversion.
             m_pAccuracyAffectionBleeding = (Vector3)m_pParameters["accuracy_affection_bleeding"];

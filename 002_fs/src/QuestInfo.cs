@@ -199,18 +199,16 @@ namespace fs {
 					Log.Error(string.Format("Can't find ItemInfo with id '{0}'", pair.Key));
 					return false;
 				}
-				ItemData id = ItemTools.CreateItemData(ii);
+				ItemData itemData = ItemTools.CreateItemData(ii);
 				// Separately stored items get one inventory item each, so quantity 3 gives 3
 				// items; others get one stack with quantity 3.
 				if(ii.storedSeparately) {
 					for (int i = 0; i < pair.Value; i++) {
-						InventoryItem x = ItemTools.CreateInventoryItem(id);
-						giveItems.Add(x);
+						giveItems.Add(ItemTools.CreateInventoryItem(itemData));
 					}
 				} else {
-					id.quantity = pair.Value;
-					InventoryItem x = ItemTools.CreateInventoryItem(id);
-					giveItems.Add(x);
+					itemData.quantity = pair.Value;
+					giveItems.Add(ItemTools.CreateInventoryItem(itemData));
 				}
 			}
 			return GiveItems(p, giveItems);
@@ -245,12 +243,10 @@ namespace fs {
 				// to the single-resource branch.
 				if(ii.storedSeparately && pair.Value > 1) {
 					for (int i = 0; i < pair.Value; i++) {
-						ItemResource ir = new ItemResource(ii, 1);
-						takeItems.Add(ir);
+						takeItems.Add(new ItemResource(ii, 1));
 					}
 				} else {
-					ItemResource ir = new ItemResource(ii, pair.Value);
-					takeItems.Add(ir);
+					takeItems.Add(new ItemResource(ii, pair.Value));
 				}
 			}
 			return TakeItems(fromPlayer, takeItems);

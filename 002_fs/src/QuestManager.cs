@@ -37,7 +37,7 @@ namespace fs {
         }
 
         public override int type {
-            get { return 25; }
+            get { return Types.MANAGER_QUESTS; }
         }
 
         public List<Quest> activeQuests {

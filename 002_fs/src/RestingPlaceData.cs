@@ -15,9 +15,7 @@ namespace fs
 
 		public override Value Serialize()
 		{
-			var res = base.Serialize();
-
-			return res;
+			return base.Serialize();
 		}
 
 		public override bool Deserialize(Value value)

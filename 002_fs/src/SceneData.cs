@@ -69,10 +69,10 @@ namespace fs
                     m_pEventTriggers[uid] = new EventTriggerData(uid, (ValueDictionary)ets[uid]);
                 }
 
-                ValueDictionary t1 = m_pSaveData.GetValue("audio_event_triggers", new ValueDictionary());
-                foreach (string uid in t1.Keys)
+                ValueDictionary audioEventTriggers = m_pSaveData.GetValue("audio_event_triggers", new ValueDictionary());
+                foreach (string uid in audioEventTriggers.Keys)
                 {
-                    m_pAudioEventTriggers[uid] = new EventTriggerData(uid, (ValueDictionary)t1[uid]);
+                    m_pAudioEventTriggers[uid] = new EventTriggerData(uid, (ValueDictionary)audioEventTriggers[uid]);
                 }
 
                 m_pIsNew = false;
@@ -93,15 +93,15 @@ namespace fs
                 return false;
 
             ValueDictionary data = (ValueDictionary)SceneManager.instance.Serialize();
-            ValueDictionary t0 = new ValueDictionary();
+            ValueDictionary eventTriggers = new ValueDictionary();
             foreach (string uid in m_pEventTriggers.Keys)
-                t0[uid] = m_pEventTriggers[uid].Serialize();
-            data["event_triggers"] = t0;
+                eventTriggers[uid] = m_pEventTriggers[uid].Serialize();
+            data["event_triggers"] = eventTriggers;
 
-            ValueDictionary t1 = new ValueDictionary();
+            ValueDictionary audioEventTriggers = new ValueDictionary();
             foreach (string uid in m_pAudioEventTriggers.Keys)
-                t1[uid] = m_pAudioEventTriggers[uid].Serialize();
-            data["audio_event_triggers"] = t1;
+                audioEventTriggers[uid] = m_pAudioEventTriggers[uid].Serialize();
+            data["audio_event_triggers"] = audioEventTriggers;
 
             // Saving always stamps the current format version, which dataVersion reads back after
             // Load.

@@ -51,12 +51,12 @@ namespace fs
             if (m_pParameters.TryGetValue("entry_points", out e))
             {
                 EntryPointInfo ei;
-                foreach(string i in e.ToList().ToList<string>())
+                foreach(string uid in e.ToList().ToList<string>())
                 {
                     // An unknown uid yields null, which is still stored, so both collections can
                     // hold null entries.
-                    ei = InfoManager.worldInfo.GetEntryPoint(i);
-                    m_pEntryPoints[i] = ei;
+                    ei = InfoManager.worldInfo.GetEntryPoint(uid);
+                    m_pEntryPoints[uid] = ei;
                     m_pEntryPointsList.Add(ei);
                 }
             }

@@ -46,7 +46,7 @@ namespace fs
         #endregion
 
         #region Properties
-        public override int objectType { get { return 11; } }
+        public override int objectType { get { return Types.OBJECT_SCENE_INFO; } }
         public string uid { get { return m_pUid; } }
         public bool isGlobal { get { return m_pIsGlobal; } }
         public bool isRegistered { get { return s_available.Contains(this); } }

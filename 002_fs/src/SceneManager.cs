@@ -62,10 +62,10 @@ namespace fs
 			minimap.transform.parent = transform;
 
 			s_instance = this;
-			// The link to LoadManager plus signal 1 makes OnLoadSceneCompleted run after every
-			// load. That call resumes the game and clears the SceneLoad action.
+			// The link to LoadManager plus ON_LOAD_COMPLETED makes OnLoadSceneCompleted run after
+			// every load. That call resumes the game and clears the SceneLoad action.
 			Tools.CreateLink(this, LoadManager.instance);
-			Tools.ConnectSignal(LoadManager.instance, 1, this, OnLoadSceneCompleted);
+			Tools.ConnectSignal(LoadManager.instance, LoadManager.ON_LOAD_COMPLETED, this, OnLoadSceneCompleted);
 		}
 
 		protected override void Start()
@@ -104,7 +104,7 @@ namespace fs
 				{
 					// 6.25 is 2.5 squared, so the acquired entry is released once the player is
 					// more than 2.5 units from its centre.
-					if ((eo.center - Player.instance.center).sqrMagnitude > 6.25f)
+					if ((eo.center - Player.instance.center).sqrMagnitude > Consts.C_MAX_ENTRY_SQR_DISTANCE)
 					{
 						ReleaseEntry(m_pAcquiredEntry);
 					}
@@ -141,14 +141,14 @@ namespace fs
 							// AI is switched off beyond 40 units from the camera, or on the world
 							// map. It is switched back on within 40 units. This runs once per
 							// second, not every frame.
-							if (m_pAction == SceneAction.WorldMap || Vector3.Distance(it.center, cp) > 40.0f)
+							if (m_pAction == SceneAction.WorldMap || Vector3.Distance(it.center, cp) > Consts.C_AI_MAX_ACTIVE_DISTANCE)
 							{
 								it.enable = false;
 								continue;
 							}
 						}
 
-						if (!it.enable && m_pAction != SceneAction.WorldMap && Vector3.Distance(it.center, cp) <= 40.0f)
+						if (!it.enable && m_pAction != SceneAction.WorldMap && Vector3.Distance(it.center, cp) <= Consts.C_AI_MAX_ACTIVE_DISTANCE)
 						{
 							it.enable = true;
 						}
@@ -407,7 +407,7 @@ namespace fs
 
 					switch (entity.type)
 					{
-					case 4:
+					case Types.ENTITY_VEHICLE:
 						// The vehicle the player is sitting in is not saved with the scene.
 						if (Player.instance != null && Player.instance.isInVehicle && Player.instance.parentVehicle == entity)
 						{
@@ -416,11 +416,11 @@ namespace fs
 						objData = entity.Serialize();
 						if (objData.isValid) vehiclesData.Add(objData);
 						break;
-					case 8:
+					case Types.ENTITY_PROPS:
 						objData = entity.Serialize();
 						if (objData.isValid) propsData.Add(objData);
 						break;
-					case 3:
+					case Types.ENTITY_ENEMY:
 						Enemy enemy = entity as Enemy;
 
 						if (enemy.isDead)
@@ -436,7 +436,7 @@ namespace fs
 						}
 
 						break;
-					case 2:
+					case Types.ENTITY_NPC:
 						NPC npc = entity as NPC;
 
 						if (npc.isDead)
@@ -452,7 +452,7 @@ namespace fs
 						}
 
 						break;
-					case 6:
+					case Types.ENTITY_ITEM:
 						Item item = entity as Item;
 
 						if (item.isEquiped)
@@ -463,10 +463,10 @@ namespace fs
 						objData = entity.Serialize();
 						if (objData.isValid) itemsData.Add(objData);
 						break;
-					case 9:
+					case Types.ENTITY_BASE:
 						switch (entity.subType)
 						{
-						case 1:
+						case Types.BASE_DOOR:
 							Door door = entity as Door;
 
 							if (door.isBroken)
@@ -477,15 +477,15 @@ namespace fs
 							objData = entity.Serialize();
 							if (objData.isValid) doorsData.Add(objData);
 							break;
-						case 4:
+						case Types.BASE_CONSTRUCTION_OBJECT:
 							objData = entity.Serialize();
 							if (objData.isValid) constructionsData.Add(objData);
 							break;
-						case 3:
+						case Types.BASE_UNDER_CONSTRUCTION_OBJECT:
 							objData = entity.Serialize();
 							if (objData.isValid) underConstructionsData.Add(objData);
 							break;
-						case 2:
+						case Types.BASE_ENTRY_POINT:
 							objData = entity.Serialize();
 							if (objData.isValid) entriesData.Add(objData);
 							break;
@@ -847,7 +847,7 @@ namespace fs
 			}
 			else
 			{
-				UIManager.instance.ActivateFade(true, 5.0f, texts);
+				UIManager.instance.ActivateFade(true, Consts.C_DIE_FADE_TIME, texts);
 				yield return StartCoroutine(Coroutine.WaitForRealSeconds(5.01f));
 			}
 
@@ -871,7 +871,7 @@ namespace fs
 			else
 			{
 				//Показ окна с сообщением о том, что игрок мёртв.
-				UIManager.gameOverWindow.Open(1.0f);
+				UIManager.gameOverWindow.Open(Consts.C_GAMOVER_WINDOW_FADE_TIME);
 			}
 
 			yield break;
@@ -881,7 +881,7 @@ namespace fs
 		{
 			// Every activity refuses to start during another action. Fishing and resting also
 			// refuse at 5.0 health or below.
-			if (m_pAction != SceneAction.None || Player.instance.health <= 5.0f)
+			if (m_pAction != SceneAction.None || Player.instance.health <= Consts.C_CRITICAL_HEALTH_LEVEL)
 			{
 				return false;
 			}
@@ -897,17 +897,17 @@ namespace fs
 
 		private IEnumerator FishingProccess(FishingData data)
 		{
-			UIManager.instance.ActivateFade(true, 1.0f);
+			UIManager.instance.ActivateFade(true, Consts.C_FISHING_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(1.01f));
 
 			float startPlayerHealth = Player.instance.health;
-			float restingTime = 0.0f;
+			float fishingTime = 0.0f;
 			bool canceled = false;
 			string err = string.Empty;
 
 			// Game time runs fast during the activity. The scale is computed from 2 hours and
 			// reset to 1 on exit.
-			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(2.0f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(Consts.C_FISHING_TIME_FACTOR));
 
 			while (true)
 			{
@@ -917,18 +917,18 @@ namespace fs
 				}
 
 				float playerHealth = Player.instance.health;
-				restingTime += CoreManager.deltaTime;
+				fishingTime += CoreManager.deltaTime;
 
 				// Like resting, fishing ends after half the requested duration. The full duration
 				// is still passed to ExtractResource below.
-				if (restingTime > data.duration * 0.5f)
+				if (fishingTime > data.duration * 0.5f)
 				{
 					break;
 				}
 
 				// Cancels if health falls to half of its value at the start or lower, or to the
 				// 5.0 floor. For example, starting at 80 cancels at 40 or below.
-				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= 5.0f)
+				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= Consts.C_CRITICAL_HEALTH_LEVEL)
 				{
 					canceled = true;
 					err = Tr.T("ui.message.fishing_not_possible");
@@ -946,7 +946,7 @@ namespace fs
 			}
 
 			CoreManager.logicTimeScale = 1.0f;
-			UIManager.instance.ActivateFade(false, 1.0f);
+			UIManager.instance.ActivateFade(false, Consts.C_FISHING_FADE_TIME);
 			// One frame passes after the fade-out before the action is cleared and the result
 			// signals fire.
 			yield return null;
@@ -991,7 +991,7 @@ namespace fs
 				return false;
 			}
 
-			if (Player.instance.health <= 5.0f)
+			if (Player.instance.health <= Consts.C_CRITICAL_HEALTH_LEVEL)
 			{
 				SceneUIManager.ShowMessage(Tr.T("ui.message.moving_not_possible"), LogType.Error);
 				return false;
@@ -1006,7 +1006,7 @@ namespace fs
 			}
 
 			m_pWorldMapMove = true;
-			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(0.2f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(Consts.C_WORLD_MOVE_TIME_FACTOR));
 			m_pUpdateWorldMapMove = Coroutine.StartCoroutineWithResult(this, WorldMapProccess());
 			EmitSignal(ON_WORLD_MAP_MOVE_STARTED);
 
@@ -1073,7 +1073,7 @@ namespace fs
 				// Same health rule as resting. The move stops on a halving of start health or at
 				// the 5.0 floor. A start health of 0 would make the ratio NaN or infinite, so only
 				// the floor check applies then.
-				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= 5.0f)
+				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= Consts.C_CRITICAL_HEALTH_LEVEL)
 				{
 					canceled = true;
 					err = Tr.T("ui.message.moving_not_possible");
@@ -1136,7 +1136,7 @@ namespace fs
 
 		public bool StartResting(RestingData data)
 		{
-			if (m_pAction != SceneAction.None || Player.instance.health <= 5.0f)
+			if (m_pAction != SceneAction.None || Player.instance.health <= Consts.C_CRITICAL_HEALTH_LEVEL)
 			{
 				return false;
 			}
@@ -1151,7 +1151,7 @@ namespace fs
 
 		private IEnumerator RestingProccess(RestingData data)
 		{
-			UIManager.instance.ActivateFade(true, 1.0f);
+			UIManager.instance.ActivateFade(true, Consts.C_RESTING_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(1.01f));
 
 			float startPlayerHealth = Player.instance.health;
@@ -1159,7 +1159,7 @@ namespace fs
 			bool canceled = false;
 			string err = string.Empty;
 
-			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(2.0f));
+			CoreManager.logicTimeScale = WeatherManager.RealToWorldTime(Tools.HoursToSeconds(Consts.C_RESTING_TIME_FACTOR));
 
 			while (true)
 			{
@@ -1180,7 +1180,7 @@ namespace fs
 					break;
 				}
 
-				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= 5.0f)
+				if (playerHealth / startPlayerHealth <= 0.5f || playerHealth <= Consts.C_CRITICAL_HEALTH_LEVEL)
 				{
 					canceled = true;
 					err = Tr.T("ui.message.resting_not_possible");
@@ -1198,7 +1198,7 @@ namespace fs
 			}
 
 			CoreManager.logicTimeScale = 1.0f;
-			UIManager.instance.ActivateFade(false, 1.0f);
+			UIManager.instance.ActivateFade(false, Consts.C_RESTING_FADE_TIME);
 			yield return null;
 			m_pAction = SceneAction.None;
 			m_pCancelOperationFlag = false;
@@ -1231,7 +1231,7 @@ namespace fs
 
 		private IEnumerator TeleportationProccess(TeleportationData data)
 		{
-			UIManager.instance.ActivateFade(true, 0.25f);
+			UIManager.instance.ActivateFade(true, Consts.C_TELEPORTATION_FADE_TIME);
 			yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.26f));
 
 			// Without a spawn point the player stays in place, but the scene info still switches.
@@ -1252,7 +1252,7 @@ namespace fs
 				data.entry.localSceneInfo.Activate();
 			}
 
-			UIManager.instance.ActivateFade(false, 0.25f);
+			UIManager.instance.ActivateFade(false, Consts.C_TELEPORTATION_FADE_TIME);
 			yield return null;
 			m_pAction = SceneAction.None;
 			m_pCancelOperationFlag = false;
@@ -1444,10 +1444,10 @@ namespace fs
 
 			if (pl != null)
 			{
-				Tools.ConnectSignal(pl, 4, this, OnPlayerHit);
+				Tools.ConnectSignal(pl, Entity.ON_HIT, this, OnPlayerHit);
 				// Only the hit signal is disconnected in OnDestroyLinks. The die signal connection
 				// stays.
-				Tools.ConnectSignal(pl, 100, this, OnPlayerDie);
+				Tools.ConnectSignal(pl, Chr.ON_DIE, this, OnPlayerDie);
 				return;
 			}
 
@@ -1476,7 +1476,7 @@ namespace fs
 
 				if (pl != null)
 				{
-					Tools.DisconnectSignal(pl, 4, this);
+					Tools.DisconnectSignal(pl, Entity.ON_HIT, this);
 					continue;
 				}
 
@@ -1675,7 +1675,7 @@ namespace fs
 		{
 			get
 			{
-				return 2;
+				return Types.MANAGER_SCENE;
 			}
 		}
 

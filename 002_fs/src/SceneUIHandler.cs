@@ -32,8 +32,8 @@ namespace fs {
 
             UIDragableItem item = another as UIDragableItem;
             if (item != null) {
-                // Signal 501 from a draggable item is routed to the drag-drop handler.
-                item.ConnectSignal(501, this, OnSlotDragDrop);
+                // ON_DRAG_N_DROP from a draggable item is routed to the drag-drop handler.
+                item.ConnectSignal(UIDragableItem.ON_DRAG_N_DROP, this, OnSlotDragDrop);
             }
         }
 

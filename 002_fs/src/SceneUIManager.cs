@@ -609,14 +609,14 @@ namespace fs
 				Debug.Log("Player linked!");
 				// Brings the HUD up to date right away instead of waiting for the next player
 				// update signal.
-				OnPlayerUpdate(player, 209);
+				OnPlayerUpdate(player, Player.ON_UPDATE);
 			}
 			else if (another is SceneManager)
 			{
 				SceneManager sm = another as SceneManager;
-				Tools.ConnectSignal(sm, 103, this, OnRestingCanceled);
-				Tools.ConnectSignal(sm, 109, this, OnAcquireEntry);
-				Tools.ConnectSignal(sm, 110, this, OnReleaseEntry);
+				Tools.ConnectSignal(sm, SceneManager.ON_RESTING_CANCELED, this, OnRestingCanceled);
+				Tools.ConnectSignal(sm, SceneManager.ON_ACQUIRE_ENTRY, this, OnAcquireEntry);
+				Tools.ConnectSignal(sm, SceneManager.ON_RELEASE_ENTRY, this, OnReleaseEntry);
 			}
 		}
 		
@@ -713,10 +713,10 @@ namespace fs
 		{
 			if (p == null) return;
 			
-			Tools.ConnectSignal(p, 100, this, OnPlayerDie);
-			Tools.ConnectSignal(p, 208, this, OnPlayerChangeUseTarget);
-			Tools.ConnectSignal(p, 217, this, OnPlayerUseItem);
-			Tools.ConnectSignal(p, 209, this, OnPlayerUpdate);
+			Tools.ConnectSignal(p, Chr.ON_DIE, this, OnPlayerDie);
+			Tools.ConnectSignal(p, Player.ON_CHANGE_USE_TARGET, this, OnPlayerChangeUseTarget);
+			Tools.ConnectSignal(p, Player.ON_USE_ITEM, this, OnPlayerUseItem);
+			Tools.ConnectSignal(p, Player.ON_UPDATE, this, OnPlayerUpdate);
 		}
 		
 		public void ShowMap()

@@ -35,7 +35,7 @@ namespace fs
 			bool desactivation = true;
 
 			if( PlayerCamera.instance != null )
-				desactivation = Mathf.Sqrt( m_pBound.SqrDistance( Tools.HorizontalPosition( PlayerCamera.instance.position ) ) ) >= 10 + ( int ) Video.effectsQuality;
+				desactivation = Mathf.Sqrt( m_pBound.SqrDistance( Tools.HorizontalPosition( PlayerCamera.instance.position ) ) ) >= Consts.C_MAX_SNOW_DUST_DISTANCE + ( int ) Video.effectsQuality;
 
 			if( gameObject.activeSelf && desactivation )
 			{

@@ -48,7 +48,7 @@ namespace fs
 
         public override int type
         {
-            get { return 6; }
+            get { return Types.TRIGGER_SPAWN_POINT; }
         }
 
         public bool randomizeScale

@@ -319,7 +319,7 @@ namespace fs
         {
             get
             {
-                return 10;
+                return Types.OBJECT_SPAWNER;
             }
         }
 

@@ -498,8 +498,8 @@ public class SteamStatsAndAchievements : MonoBehaviour
 				}
 
 				// Character checks
-				diffAchievement = Player.instance.subType == 1 ? (int)Achievement.SOLDIER :
-					Player.instance.subType == 3 ? (int)Achievement.PUNK :
+				diffAchievement = Player.instance.subType == Types.PLAYER_INGVAR ? (int)Achievement.SOLDIER :
+					Player.instance.subType == Types.PLAYER_STAS ? (int)Achievement.PUNK :
 					(int)Achievement.SCIENTIST;
 				// Player subType 1 maps to SOLDIER and 3 to PUNK. Any other value maps to
 				// SCIENTIST.

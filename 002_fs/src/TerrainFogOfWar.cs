@@ -84,7 +84,7 @@ namespace fs
             // and the outer rectangle.
             const int nVertCount = 12;
             // Forty-eight indices, not triangles: sixteen triangles times three.
-            const int nTriCount = 48;
+            const int nIndexCount = 48;
 
             // 创建顶点坐标
             Vector3[] vecVertices = new Vector3[nVertCount] {
@@ -125,7 +125,7 @@ namespace fs
 			};
 
 			// 创建三角形顶点索引
-			int[] vecIndices = new int[nTriCount] {
+			int[] vecIndices = new int[nIndexCount] {
 				0,8,9, 0,9,1,
 				1,9,10,1,10,2,
 				2,10,11,2,11,3,
@@ -159,7 +159,7 @@ namespace fs
 		{
 			get
 			{
-				return 2;
+				return Types.CONTROLLER_FOG_OF_WAR;
 			}
 		}
 

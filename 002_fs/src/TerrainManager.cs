@@ -112,15 +112,15 @@ namespace fs
 
 			float[] values = TerrainManager.GetTextureMix(pos);
 		
-			float m_max = 0;
+			float maxWeight = 0;
 			int n = 0;
 			
 			for( int i = 0; i < values.Length; ++i )
 			{
-				if( values[i] > m_max )
+				if( values[i] > maxWeight )
 				{
 					n = i;
-					m_max = values[i];
+					maxWeight = values[i];
 				}
 			}
 
@@ -158,7 +158,7 @@ namespace fs
 				List<TreePrototype> treePrototypes = new List<TreePrototype>(datas);
 				tData = new TreePrototype();
 
-				tData.bendFactor = 0.25f;
+				tData.bendFactor = Consts.C_TREE_BEND_FACTOR;
 				tData.prefab = prefab.gameObject;
 
 				treePrototypes.Add(tData);
@@ -171,8 +171,7 @@ namespace fs
 				t.terrainData.treePrototypes = datas;
 			}
 
-			TerrainTreeData result = new TerrainTreeData(tData, n);
-			return result;
+			return new TerrainTreeData(tData, n);
 		}
 
 		public static MaterialType GetMaterialType(int tex)
@@ -258,7 +257,7 @@ namespace fs
 		{
 			get
 			{
-				return 7;
+				return Types.MANAGER_TERRAIN;
 			}
 		}
 

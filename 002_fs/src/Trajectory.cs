@@ -98,26 +98,26 @@ namespace fs
             float dXZ = sourceToTarget.magnitude;
 
             // Speed for angle a comes from v^2 = g*d^2*(1 + tan^2 a) / (2*(d*tan a - dy)).
-            float varToIdk = 0.5f * Physics.gravity.magnitude * (dXZ * dXZ);
+            float halfGravityDistanceSq = 0.5f * Physics.gravity.magnitude * (dXZ * dXZ);
 
             //get the tan square and add 1 to it
             float tanSquare = Mathf.Tan(radians) * Mathf.Tan(radians) + 1;
 
-            float varToIdk2 = varToIdk * tanSquare;
+            float numerator = halfGravityDistanceSq * tanSquare;
 
             //get the height difference between the two positions
             float dy = destinationPos.y - sourcePos.y;
 
             //denominator in our velocity formula
-            float dXZandradians = dXZ * Mathf.Tan(radians) - dy;
+            float denominator = dXZ * Mathf.Tan(radians) - dy;
 
-            float varToIdk3 = varToIdk2 / dXZandradians;
+            float speedSquared = numerator / denominator;
 
             //take the square root to get the speed and scale the direction
-            float vz = Mathf.Sqrt(varToIdk3);
+            float speed = Mathf.Sqrt(speedSquared);
 
             // dir is expected to be a unit vector so that its length equals the speed.
-            return vz * dir;
+            return speed * dir;
         }
 
         /// <summary>

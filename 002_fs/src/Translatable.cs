@@ -115,7 +115,7 @@ namespace fs
 
         public override int objectType
         {
-            get { return 1006; }
+            get { return Types.UI_TRANSLATOR; }
         }
 
         #endregion

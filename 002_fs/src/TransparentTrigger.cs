@@ -264,7 +264,7 @@ namespace fs
 
         public override int type
         {
-            get { return 9; }
+            get { return Types.TRIGGER_TRANSPARENT; }
         }
 
         #endregion

@@ -87,7 +87,7 @@ namespace fs
 
         public override int objectType
         {
-            get { return 2; }
+            get { return Types.OBJECT_TRIGGER; }
         }
 
         public abstract int type { get; }

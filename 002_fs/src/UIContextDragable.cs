@@ -343,18 +343,18 @@ namespace fs
 			List<InventoryItem> items;
 			// Built before breaking, since the item's quantity may change afterwards; e.g. "Rope
 			// x3".
-			string msg2 = m_pActiveItem.item.name + (m_pActiveItem.item.storedSeparately ? string.Empty : " x" + AmountSelector.instance.selectedAmount);
+			string brokenText = m_pActiveItem.item.name + (m_pActiveItem.item.storedSeparately ? string.Empty : " x" + AmountSelector.instance.selectedAmount);
 			ItemTools.BreakItem(m_pActiveItem.item, AmountSelector.instance.selectedAmount, out items);
 			
 			//get string of items
-			string msg3 = string.Empty;
+			string receivedText = string.Empty;
 			// Each received item goes on its own line; the quantity suffix is left out for
 			// separately stored items.
 			for (int i = 0; i < items.Count; i++)
-				msg3 += "\n" + items[i].name + (items[i].storedSeparately ? string.Empty : " x" + items[i].quantity);
+				receivedText += "\n" + items[i].name + (items[i].storedSeparately ? string.Empty : " x" + items[i].quantity);
 			
 			//show message box
-			SceneUIManager.ShowMessage(string.Format(Tr.T("ui.message.broken_received"), msg2, msg3));
+			SceneUIManager.ShowMessage(string.Format(Tr.T("ui.message.broken_received"), brokenText, receivedText));
 			
 			//update all slots
 			SceneUIManager.instance.UpdateAllSlots();

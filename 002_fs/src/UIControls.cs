@@ -221,7 +221,7 @@ namespace fs
 
         public override int objectType
         {
-            get { return 1005; }
+            get { return Types.UI_COMPONENT; }
         }
     }
 }

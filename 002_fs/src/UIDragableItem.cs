@@ -51,7 +51,7 @@ public class UIDragableItem : CoreObject, System.IComparable<UIDragableItem>
 
 	 
 
-	public override int objectType { get { return 1004; } }
+	public override int objectType { get { return Types.UI_ITEM; } }
 	public static UISlot sourceSlot { get { return s_sourceSlot; } }
 	public static UISlot targetSlot { get { return s_targetSlot; } set { s_targetSlot = value; } }
 	public static UIDragableItem sourceItem { get { return s_item; } }

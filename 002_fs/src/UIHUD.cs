@@ -173,7 +173,7 @@ namespace fs
 				RegisterPlayer( m_pPlayer );
 
 				// Update all
-				OnPlayerUpdate( m_pPlayer, 209, new Value[] { } );
+				OnPlayerUpdate( m_pPlayer, Player.ON_UPDATE, new Value[] { } );
 
 				if( m_pHealthProgressBar != null )
 				{
@@ -267,9 +267,9 @@ namespace fs
 			else
 			{
 				string name = string.Empty;
-				// Type 6 entities are cast to Item without a check. Quantity is appended only for
-				// stackable items.
-				if( e.type == 6 )
+				// ENTITY_ITEM entities are cast to Item without a check. Quantity is appended only
+				// for stackable items.
+				if( e.type == Types.ENTITY_ITEM )
 				{
 					Item item = e as Item;
 					if( !item.inventoryItem.storedSeparately )
@@ -475,10 +475,10 @@ namespace fs
 					NGUITools.SetActive(m_pLblTime.gameObject, true);
 				}
 
-				float	curTime = WeatherManager.dayTime * 24f;
+				float	curTime = WeatherManager.dayTime * Consts.C_HOUR_IN_DAY;
 				// dayTime is a fraction of the day. For example, 0.5625 × 24 = 13.5, which shows
 				// as "13:30".
-				m_pLblTime.text = string.Format("{0}:{1}", UITools.AddZeroes( Mathf.FloorToInt(curTime), 2 ), UITools.AddZeroes( Mathf.FloorToInt( ( curTime % 1f ) * 60f ), 2 ) );
+				m_pLblTime.text = string.Format("{0}:{1}", UITools.AddZeroes( Mathf.FloorToInt(curTime), 2 ), UITools.AddZeroes( Mathf.FloorToInt( ( curTime % 1f ) * Consts.C_MINUTES_IN_HOUR ), 2 ) );
 			}
 			else if( m_pLblTime.gameObject.activeSelf )
 			{
@@ -529,23 +529,23 @@ namespace fs
 				return;
 			}
 
-			Tools.ConnectSignal( p, 200, this, UpdatePlayerConditions );
-			Tools.ConnectSignal( p, 201, this, OnChangeActiveWeapon );
-			Tools.ConnectSignal( p, 205, this, OnPlayerChangeUseItem );
-			Tools.ConnectSignal( p, 206, this, OnPlayerChangeParentEntity );
-			Tools.ConnectSignal( p, 207, this, OnPlayerChangeAimTarget );
-			Tools.ConnectSignal( p, 210, this, OnWeaponStartReload );
-			Tools.ConnectSignal( p, 211, this, OnWeaponReloaded );
-			Tools.ConnectSignal( p, 212, this, OnStartAction );
-			Tools.ConnectSignal( p, 213, this, OnActionCompleted );
-			Tools.ConnectSignal( p, 215, this, OnChangeActionType);
-			Tools.ConnectSignal( p, 216, this, OnSetUpObject);
+			Tools.ConnectSignal( p, Player.ON_CHANGE_CONDITION, this, UpdatePlayerConditions );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_ACTIVE_WEAPON, this, OnChangeActiveWeapon );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_USE_ITEM, this, OnPlayerChangeUseItem );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_PARENT_ENTITY, this, OnPlayerChangeParentEntity );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_AIM_TARGET, this, OnPlayerChangeAimTarget );
+			Tools.ConnectSignal( p, Player.ON_WEAPON_START_RELOAD, this, OnWeaponStartReload );
+			Tools.ConnectSignal( p, Player.ON_WEAPON_RELOADED, this, OnWeaponReloaded );
+			Tools.ConnectSignal( p, Player.ON_START_ACTION, this, OnStartAction );
+			Tools.ConnectSignal( p, Player.ON_ACTION_COMPLETED, this, OnActionCompleted );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_ACTION_TYPE, this, OnChangeActionType);
+			Tools.ConnectSignal( p, Player.ON_SET_UP_OBJECT, this, OnSetUpObject);
 
-			Tools.ConnectSignal( p, 2, this, OnPlayerChangeInventory );
-			Tools.ConnectSignal( p, 1, this, OnPlayerChangeInventory );
-			Tools.ConnectSignal( p, 3, this, OnEquipInventoryItem );
-			Tools.ConnectSignal( p, 202, this, OnPlayerChangeGadget );
-			Tools.ConnectSignal(p, 209, this, this.OnPlayerUpdate);
+			Tools.ConnectSignal( p, Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnPlayerChangeInventory );
+			Tools.ConnectSignal( p, Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnPlayerChangeInventory );
+			Tools.ConnectSignal( p, Entity.ON_EQUIP_INVENTORY_ITEM, this, OnEquipInventoryItem );
+			Tools.ConnectSignal( p, Player.ON_CHANGE_GADGET, this, OnPlayerChangeGadget );
+			Tools.ConnectSignal(p, Player.ON_UPDATE, this, this.OnPlayerUpdate);
 
 		}		
 
@@ -894,7 +894,7 @@ namespace fs
 				NGUITools.SetActive( m_pReloadingTexture.gameObject, false );
 			}
 
-			OnChangeActiveWeapon( sender, 201 );
+			OnChangeActiveWeapon( sender, Player.ON_CHANGE_ACTIVE_WEAPON );
 
 			return true;
 		}
@@ -928,7 +928,7 @@ namespace fs
 
 		private Value OnSetUpObject( CoreObject sender, int signalType, params Value[] optional )
 		{
-			if( sender == null || signalType != 216 || optional.Length < 2 )
+			if( sender == null || signalType != Player.ON_SET_UP_OBJECT || optional.Length < 2 )
 			{
 				return false;
 			}
@@ -1003,7 +1003,7 @@ namespace fs
 			}
 			else if( slot == m_pPlayer.activeWeapon )
 			{
-				OnChangeActiveWeapon( sender, 201, null );
+				OnChangeActiveWeapon( sender, Player.ON_CHANGE_ACTIVE_WEAPON, null );
 			}
 
 			return true;
@@ -1071,7 +1071,7 @@ namespace fs
 			// it.
 			if( m_pPlayer != null && !m_pPlayer.isInEntity )
 			{
-				OnPlayerChangeAimTarget( m_pPlayer, 207, new  Value( m_pPlayer.aimTarget ) );
+				OnPlayerChangeAimTarget( m_pPlayer, Player.ON_CHANGE_AIM_TARGET, new  Value( m_pPlayer.aimTarget ) );
 			}
 		}
 

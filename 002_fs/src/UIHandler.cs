@@ -113,7 +113,7 @@ namespace fs
 		//return type
 		public override int type
 		{
-			get { return 1; }
+			get { return Types.HANDLER_UI; }
 		}
 	}
 }

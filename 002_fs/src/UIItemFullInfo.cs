@@ -139,7 +139,7 @@ namespace fs
                     AddStat (true, Tr.T ("string.weight") + "(" + Tr.T ("string.kg") + "): " + (m_pItem == null ? m_pInfo.weight : m_pItem.weight) / 1000.0f);
 
                     // Resource is shown only for separately stored items, except the
-                    // DifferentlyStored subtype; a live item shows current/max, e.g. "30/100".
+                    // ITEM_NOTE subtype; a live item shows current/max, e.g. "30/100".
                     if (itemInfo.storedSeparately && itemInfo.subType != Types.ITEM_NOTE) {
                         AddStat (false, Tr.T ("string.resource") + ": " + (m_pItem != null ? m_pItem.resource + "/" + m_pItem.maxResource : m_pInfo.resource.ToString()));
                     }

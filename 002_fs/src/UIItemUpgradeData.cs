@@ -10,7 +10,7 @@ namespace fs
 	{
 		//===============================
 
-		public override int objectType { get { return 1005; } }
+		public override int objectType { get { return Types.UI_COMPONENT; } }
 
 		//--------------------------------
 

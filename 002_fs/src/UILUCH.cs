@@ -276,8 +276,7 @@ namespace fs
         {
             if(string.IsNullOrEmpty(panelName)) return null;
 
-            UILUCHPanel panel = m_pPanels.TryGetValue(panelName);
-            return panel;
+            return m_pPanels.TryGetValue(panelName);
         }
 
         /// <summary>
