@@ -150,7 +150,7 @@ namespace fs
 					continue;
 				
 				//obtain images
-				List<Pair<string, int>> imageList = new List<Pair<string, int>>();
+				List<Pair<string, int>> imageList;
 				str = StringTools.ReplaceTags(str, out imageList);
 				
 				//get substrings and images between them
@@ -299,7 +299,7 @@ namespace fs
 		//this scene object type
 		public override int objectType
 		{
-			get { return 1005; }
+			get { return Types.UI_COMPONENT; }
 		}
 	}
 }

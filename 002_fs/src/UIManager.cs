@@ -311,7 +311,7 @@ namespace fs
 		/// <summary>
 		/// Fixed type id for this manager.
 		/// </summary>
-		public override int type { get { return 20; } }
+		public override int type { get { return Types.MANAGER_UI; } }
 
 		// Returns screen width in pixels.
 		public static float width { get { return Screen.width;  } }

@@ -61,8 +61,7 @@ namespace fs
             if(m_pLblLocName == null)
                 Debug.Log("\"Scene Name\" UILabel is not set in inspector!\n" + Tools.GetFullName(this.transform));
 
-            UIWidget mySize = GetComponent<UIWidget>();
-            mySize.SetDimensions(WorldInfo.MAP_X_SIZE, WorldInfo.MAP_Y_SIZE);
+            GetComponent<UIWidget>().SetDimensions(WorldInfo.MAP_X_SIZE, WorldInfo.MAP_Y_SIZE);
 
             Tools.CreateLink(SceneManager.instance, this);
             Tools.CreateLink(UIManager.instance, this);
@@ -74,7 +73,7 @@ namespace fs
             base.OnCreateLink(another);
 
             if(another is SceneManager)
-                Tools.ConnectSignal(another as SceneManager, 114, this, OnMapMoveCanceled);
+                Tools.ConnectSignal(another as SceneManager, SceneManager.ON_WORLD_MAP_MOVE_CANCELED, this, OnMapMoveCanceled);
             else if(another is WorldManager)
             {
                 WorldManager wm = another as WorldManager;
@@ -102,11 +101,11 @@ namespace fs
 
 		public void OnClick()
 		{
-            Vector2 tmpPos;
+            Vector2 clickPos;
             if(Control.isJoystick)
-                tmpPos = transform.InverseTransformPoint(VirtualCursor.instance.transform.position);
+                clickPos = transform.InverseTransformPoint(VirtualCursor.instance.transform.position);
             else
-                tmpPos = NGUIMath.ScreenToParentPixels(UICamera.lastEventPosition, this.transform);
+                clickPos = NGUIMath.ScreenToParentPixels(UICamera.lastEventPosition, this.transform);
 
 			// While travelling, any click stops the move and hides the marker instead of setting a
 			// new one.
@@ -118,17 +117,17 @@ namespace fs
             }
 
             
-            // The second click travels to the stored first-click point, not to tmpPos, so the
+            // The second click travels to the stored first-click point, not to clickPos, so the
             // player ends exactly under the marker.
-            if(Mathf.Abs(m_pLastClickPos.x - tmpPos.x) <= m_pDoubleClickMaxOffset.x && Mathf.Abs(m_pLastClickPos.y - tmpPos.y) <= m_pDoubleClickMaxOffset.y)
+            if(Mathf.Abs(m_pLastClickPos.x - clickPos.x) <= m_pDoubleClickMaxOffset.x && Mathf.Abs(m_pLastClickPos.y - clickPos.y) <= m_pDoubleClickMaxOffset.y)
             {
                 MoveTo(m_pLastClickPos);
                 return;
             }
 
-            m_pLastClickPos = tmpPos;
+            m_pLastClickPos = clickPos;
             m_pSpriteMoveMarker.alpha = 1;
-            m_pSpriteMoveMarker.transform.localPosition = tmpPos;                        
+            m_pSpriteMoveMarker.transform.localPosition = clickPos;                        
 		}
 
         public void OnScroll(float delta)
@@ -209,7 +208,7 @@ namespace fs
                 // through OnCreateTemporaryFixed.
                 if(locationsList[i].scene.type != WorldMapElementType.Temporary || locationsList[i].isTemporaryFixed)
                 {
-                    UIMapLocation uiLoc = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabLocation) as UIMapLocation;
+                    UIMapLocation uiLoc = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabLocation);
                     uiLoc.Init(locationsList[i]);
                     m_pLocations.Add(uiLoc.id, uiLoc);
                 }
@@ -220,7 +219,7 @@ namespace fs
 			{
 				for(int y = 0; y < WorldInfo.MAP_GRID_SIZE_Y; y++)
 				{
-					UIMapCell uiCell = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabCell) as UIMapCell;
+					UIMapCell uiCell = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabCell);
                     uiCell.Init(x, y);
                     // Y grows downward on screen, so row y is placed at negative y.
                     uiCell.transform.localPosition = new Vector3(x * WorldInfo.MapCellWidth, -y * WorldInfo.MapCellHeight, 0f);
@@ -310,7 +309,7 @@ namespace fs
             if(data == null)
                 return false;
             
-            UIMapLocation uiLoc = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabLocation) as UIMapLocation;
+            UIMapLocation uiLoc = UITools.AddChild(m_pGridWidget.gameObject, m_pPrefabLocation);
             uiLoc.Init(data);
             // Add throws if the id is already present, so each fixed temporary place must be
             // announced only once.
@@ -403,7 +402,7 @@ namespace fs
             isPlayerMoving = false;
         }
 
-        public override int objectType { get { return 1005; } }
+        public override int objectType { get { return Types.UI_COMPONENT; } }
         public bool isInited { get { return m_pMapInited; } }
 
         /// <summary>

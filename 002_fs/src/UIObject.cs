@@ -12,7 +12,7 @@ namespace fs
         public const int ON_VISIBILITY_CHANGE = 4700;
 
 
-        public override int objectType { get { return 1000; } }
+        public override int objectType { get { return Types.UI_OBJECT; } }
         public UIWidget widget { get { return m_pWidget; } }
         public bool isVisible
         {

@@ -11,7 +11,7 @@ namespace fs
     /// </summary>
     public class UIObjectManager : Manager
     {
-        public override int type { get { return 1001; } }
+        public override int type { get { return Types.UI_OBJECT_MANAGER; } }
         public int priority { get { return m_pPriority; } }
         /// <summary>
         /// Each priority step reserves a band of 100 panel depths; for example, priority 3 starts
@@ -352,16 +352,16 @@ namespace fs
 
                 Array.Sort(panels, UIPanel.CompareFunc);
 
-                int temp = startPanel.depth;
+                int lastDepth = startPanel.depth;
                 for (int i = 0; i < pcount; ++i)
                 {
                     UIPanel p = panels[i];
 
-                    if (p.depth == temp)
+                    if (p.depth == lastDepth)
                         p.depth = newDepth;
                     else
                     {
-                        temp = p.depth;
+                        lastDepth = p.depth;
                         p.depth = ++newDepth;
                     }
                 }

@@ -348,16 +348,16 @@ namespace fs
 
 				GameObject resObj = NGUITools.AddChild(m_pIngredientsTable.gameObject, m_pPrefabIngredient.gameObject);
 
-				UIBuildIngredient res_ = resObj.GetComponent<UIBuildIngredient>();
+				UIBuildIngredient uiIngredient = resObj.GetComponent<UIBuildIngredient>();
 
-				if(res_ == null)
+				if(uiIngredient == null)
 				{
 					continue;
 				}
 
-				res_.Init(res);
+				uiIngredient.Init(res);
 
-				m_pIngredients.Add(res_);
+				m_pIngredients.Add(uiIngredient);
 			}
 
 			// The sorted order is written into the names ("00", "01", ...) because the table lays

@@ -101,13 +101,13 @@ namespace fs
 				m_pBtnToggle.onClick.Add(new EventDelegate(ToggleFire));
 			}
 
-			// Linking to the slot makes its signals reach this panel. Signal 310 reports a change
-			// of the raw item.
+			// Linking to the slot makes its signals reach this panel. ON_ITEM_CHANGE reports a
+			// change of the raw item.
 			Tools.CreateLink(UIManager.instance, this);
 			if (m_pRawSlot != null)
 			{
 				Tools.CreateLink(m_pRawSlot, this);
-				Tools.ConnectSignal(m_pRawSlot, 310, this, OnInSlotItemChange);
+				Tools.ConnectSignal(m_pRawSlot, UISlotItem.ON_ITEM_CHANGE, this, OnInSlotItemChange);
 			}
 		}
 
@@ -192,9 +192,9 @@ namespace fs
 			if (another is Campfire)
 			{
 				m_pCampfire = another as Campfire;
-				// Signal 200 from the campfire means cooking finished. The slots are refreshed so
+				// ON_COOKED from the campfire means cooking finished. The slots are refreshed so
 				// the cooked result appears.
-				Tools.ConnectSignal(m_pCampfire, 200, this, OnCooked);
+				Tools.ConnectSignal(m_pCampfire, Campfire.ON_COOKED, this, OnCooked);
 			}
 
 			base.OnCreateLink(another);
@@ -218,8 +218,8 @@ namespace fs
 		#endregion
 
 		/// <summary>
-		/// Handler for signal 310 from the raw slot. It returns false when the slot content has not
-		/// changed (the same item, or still empty), so the pot and container hints are not shown
+		/// Handler for ON_ITEM_CHANGE from the raw slot. It returns false when the slot content has
+		/// not changed (the same item, or still empty), so the pot and container hints are not shown
 		/// twice. Otherwise it returns true after the hints.
 		/// </summary>
 		private Value OnInSlotItemChange(CoreObject obj, int signal, params Value[] param)
@@ -229,10 +229,10 @@ namespace fs
 				return false;
 			}
 
-			InventoryItem file = (InventoryItem)param[0].ToObject();
-			if (file != null)
+			InventoryItem previousItem = (InventoryItem)param[0].ToObject();
+			if (previousItem != null)
 			{
-				if (m_pRawSlot.item != null && m_pRawSlot.item == file)
+				if (m_pRawSlot.item != null && m_pRawSlot.item == previousItem)
 				{
 					return false;
 				}
@@ -261,15 +261,15 @@ namespace fs
 				if (needContainer)
 				{
 					ItemInfo[] containerInfo = m_pRawSlot.item.requiredContainers;
-					string conatainsrs = string.Empty;
+					string containerNames = string.Empty;
 					if (containerInfo.Length > 0)
 					{
 						for (int i = 0; i < containerInfo.Length; ++i)
 						{
-							conatainsrs += (i > 0 ? ", " : string.Empty) + containerInfo[i].name;
+							containerNames += (i > 0 ? ", " : string.Empty) + containerInfo[i].name;
 						}
 					}
-					SceneUIManager.ShowMessage(string.Format(Tr.T("ui.hint.suitable_containers_for"), m_pRawSlot.item.name, conatainsrs), LogType.Warning);
+					SceneUIManager.ShowMessage(string.Format(Tr.T("ui.hint.suitable_containers_for"), m_pRawSlot.item.name, containerNames), LogType.Warning);
 				}
 			}
 

@@ -164,7 +164,7 @@ namespace fs
             while (gameObject.activeSelf)
             {
                 UpdateInfo();
-                yield return StartCoroutine(Coroutine.WaitForRealSeconds(0.25f));
+                yield return StartCoroutine(Coroutine.WaitForRealSeconds(UIConsts.STATUS_UPDATE_TIME));
             }
         }
 

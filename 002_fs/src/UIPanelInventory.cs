@@ -18,9 +18,9 @@ namespace fs
 
             if (m_pItemsSlot != null) {
                 Tools.CreateLink(this, m_pItemsSlot);
-                // Signal 301 from the item grid reports a selected item; the same number is
+                // ON_SELECT_ITEM from the item grid reports a selected item; the same signal is
                 // checked in ShowInventoryItemInfo and sent by Open.
-                Tools.ConnectSignal(m_pItemsSlot, 301, this, ShowInventoryItemInfo);
+                Tools.ConnectSignal(m_pItemsSlot, UISlotInventory.ON_SELECT_ITEM, this, ShowInventoryItemInfo);
             }
             UpdateLang();
 
@@ -48,8 +48,8 @@ namespace fs
                 return;
             }
 
-            // Sends 301 with no item so the detail view starts out empty.
-            ShowInventoryItemInfo(this, 301, null);
+            // Sends ON_SELECT_ITEM with no item so the detail view starts out empty.
+            ShowInventoryItemInfo(this, UISlotInventory.ON_SELECT_ITEM, null);
         }
 
         public override void UpdateSlotsInfo()
@@ -73,8 +73,8 @@ namespace fs
         public Value ShowInventoryItemInfo(CoreObject sender, int signalType, params Value[] optional)
         {
             // Returns false while hidden or for any other signal, so the item details are only
-            // changed for a 301 selection.
-            if (!isVisible || signalType != 301)
+            // changed for an ON_SELECT_ITEM selection.
+            if (!isVisible || signalType != UISlotInventory.ON_SELECT_ITEM)
                 return false;
 
             // The first optional argument is the dragged item; if it is missing or of another

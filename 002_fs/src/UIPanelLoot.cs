@@ -39,8 +39,8 @@ namespace fs
             if (m_pInventorySlot != null)
             {
                 Tools.CreateLink(this, m_pInventorySlot);
-                // Signal 301 reports the selected item from the slot and drives the icon preview.
-                Tools.ConnectSignal(m_pInventorySlot, 301, this, ShowInventoryItemInfo);
+                // ON_SELECT_ITEM reports the selected item from the slot and drives the icon preview.
+                Tools.ConnectSignal(m_pInventorySlot, UISlotInventory.ON_SELECT_ITEM, this, ShowInventoryItemInfo);
             }
 
             Tools.CreateLink(UIManager.instance, this);
@@ -85,7 +85,7 @@ namespace fs
             m_pInventorySlot.inventory = m_pSlotsEntity.inventory;
 
             // A null argument clears the preview icon left over from the last opened entity.
-            ShowInventoryItemInfo(this, 301, null);
+            ShowInventoryItemInfo(this, UISlotInventory.ON_SELECT_ITEM, null);
         }
 
         public override bool OnApplySettings(SettingsType settingsType, Value settings)
@@ -114,7 +114,7 @@ namespace fs
 
         public Value ShowInventoryItemInfo(CoreObject sender, int signalType, params Value[] optional)
         {
-            if (signalType != 301)
+            if (signalType != UISlotInventory.ON_SELECT_ITEM)
                 return false;
 
             UIDragableItem item = Tools.GetOptionalAs<UIDragableItem>(0, optional);

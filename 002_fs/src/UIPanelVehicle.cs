@@ -62,7 +62,7 @@ namespace fs
             if (m_pInventorySlot != null)
             {
                 Tools.CreateLink(this, m_pInventorySlot);
-                Tools.ConnectSignal(m_pInventorySlot, 301, this, ShowInventoryItemInfo);
+                Tools.ConnectSignal(m_pInventorySlot, UISlotInventory.ON_SELECT_ITEM, this, ShowInventoryItemInfo);
             }
 
             Tools.CreateLink(UIManager.instance, this);
@@ -105,7 +105,7 @@ namespace fs
             m_pInventorySlot.FilterByAll();
             m_pInventorySlot.inventory = m_pVehicle.inventory;
 
-            ShowInventoryItemInfo(this, 301, null);
+            ShowInventoryItemInfo(this, UISlotInventory.ON_SELECT_ITEM, null);
 
             // Started by name, so a coroutine can be stopped the same way; each Open starts a new
             // one.
@@ -144,7 +144,7 @@ namespace fs
 
         public Value ShowInventoryItemInfo(CoreObject sender, int signalType, params Value[] optional)
         {
-            if (signalType != 301)
+            if (signalType != UISlotInventory.ON_SELECT_ITEM)
                 return false;
 
             UIDragableItem item = Tools.GetOptionalAs<UIDragableItem>(0, optional);

@@ -260,10 +260,10 @@ namespace fs
 		public override void OnCreateLink (ILinkable another)
 		{
 			base.OnCreateLink (another);
-			// Inventory slot signal 301 reports item selection; other linked objects get no
-			// handler here.
+			// The inventory slot's ON_SELECT_ITEM reports item selection; other linked objects get
+			// no handler here.
 			if (another is UISlotInventory)
-				Tools.ConnectSignal (another as UISlotInventory, 301, this, OnItemSelect);
+				Tools.ConnectSignal (another as UISlotInventory, UISlotInventory.ON_SELECT_ITEM, this, OnItemSelect);
 		}
 
 		//--------------------------------
@@ -291,9 +291,9 @@ namespace fs
 
 		public override void Open(Entity e)
 		{
-			// Only entities with type 8 and subType 9 are accepted; any other entity logs an error
-			// and the panel stays closed.
-			if (e.type != 8 || e.subType != 9)
+			// Only workbench props are accepted; any other entity logs an error and the panel stays
+			// closed.
+			if (e.type != Types.ENTITY_PROPS || e.subType != Types.PROPS_WORKBENCH)
 			{
 				Log.Error("Entity for UIPanelWorkbench.Open must be an Workbench entity! Error emmiter: " +
 					Tools.GetFullName(transform));
@@ -334,13 +334,13 @@ namespace fs
 		private Value OnItemSelect(CoreObject sender, int signalType, params Value[] optional)
 		{
 			// Returning false leaves the signal unhandled; true means it was handled here.
-			if (signalType != 301)
+			if (signalType != UISlotInventory.ON_SELECT_ITEM)
 				return false;
 
-			UIDragableItem inventoryItem = Tools.GetOptionalAs<UIDragableItem>(0, optional);
+			UIDragableItem draggedItem = Tools.GetOptionalAs<UIDragableItem>(0, optional);
 			// A missing or empty dragged slot clears the item, which resets the panel to its
 			// "nothing to" state.
-			this.inventoryItem = inventoryItem == null ? null : inventoryItem.item;
+			this.inventoryItem = draggedItem == null ? null : draggedItem.item;
 
 			UpdateSlotsInfo();
 

@@ -77,7 +77,7 @@ namespace fs
             if (b == null)
                 return;
 
-            var Substitutes = new List<Pair<string, int>>();
+            List<Pair<string, int>> Substitutes;
             // The success text replaces the description only once an objective is both finished
             // and successful.
             string text = StringTools.ReplaceTags(b.isFinished && b.isSuccessful ? b.successText : b.description, out Substitutes);

@@ -55,7 +55,7 @@ public class UIFloatSlider : MonoBehaviour
 		// Units are cut to 5 characters.
 		if(value.IsEmpty())
 			m_pUnits = string.Empty;
-		else m_pUnits = value.Length > 5 ? value.Substring(0, 5) : value;
+		else m_pUnits = value.Length > UIConsts.UNIT_STRING_LENGTH ? value.Substring(0, UIConsts.UNIT_STRING_LENGTH) : value;
 	} }
 
 #region MonoBehaviour functions
@@ -141,7 +141,7 @@ public class UIIntSlider : MonoBehaviour
 	public string units { get{ return m_pUnits; } set{ 
 		if(value.IsEmpty())
 			m_pUnits = string.Empty;
-		else m_pUnits = value.Length > 5 ? value.Substring(0, 5) : value;
+		else m_pUnits = value.Length > UIConsts.UNIT_STRING_LENGTH ? value.Substring(0, UIConsts.UNIT_STRING_LENGTH) : value;
 	} }
 	public Color labelColor { 
 		get{ return m_pLblCurrent != null ? m_pLblCurrent.color : Color.white; } 

@@ -5,7 +5,7 @@ namespace fs
     [RequireComponent(typeof(Collider))]
     public abstract class UISlot : Translatable
     {
-        public override int objectType { get { return 1003; } }
+        public override int objectType { get { return Types.UI_SLOT; } }
         public virtual SlotType slotType { get { return SlotType.Default; } }
         public bool isInventory { get { return slotType == SlotType.Inventory; } }
         public bool isInventoryItem { get { return slotType == SlotType.Item; } }

@@ -147,10 +147,10 @@ public class UISlotInventory : UISlot {
         if (another is Entity)
         {
             Entity entity = another as Entity;
-            // Any of signal types 1, 2 or 3 from a linked entity rebuilds the item list.
-            Tools.ConnectSignal(entity, 3, this, OnChangeInventory);
-            Tools.ConnectSignal(entity, 1, this, OnChangeInventory);
-            Tools.ConnectSignal(entity, 2, this, OnChangeInventory);
+            // Removing, updating or equipping items on a linked entity rebuilds the item list.
+            Tools.ConnectSignal(entity, Entity.ON_EQUIP_INVENTORY_ITEM, this, OnChangeInventory);
+            Tools.ConnectSignal(entity, Entity.ON_REMOVE_INVENTORY_ITEMS, this, OnChangeInventory);
+            Tools.ConnectSignal(entity, Entity.ON_UPDATE_INVENTORY_ITEMS, this, OnChangeInventory);
         }
     }
 

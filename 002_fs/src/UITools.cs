@@ -260,11 +260,11 @@ namespace fs
 				return false;
 
 			// Если дистанция до тру центра объекта меньше дистанции использования => можно взаимодействовать:
-			if (Vector3.Distance(target.center, Player.instance.center) <= 3.0f)
+			if (Vector3.Distance(target.center, Player.instance.center) <= Consts.C_MAX_USE_TARGET_DISTANCE)
 				return true;			
 			// Либо пытаемся проверить дистанцию относительно Collider'а объекта:
 			else
-				return target.collider != null && Vector3.Distance(target.collider.ClosestPointOnBounds(Player.instance.center), Player.instance.center) <= 3.0f;
+				return target.collider != null && Vector3.Distance(target.collider.ClosestPointOnBounds(Player.instance.center), Player.instance.center) <= Consts.C_MAX_USE_TARGET_DISTANCE;
 		}
 	}
 }

@@ -206,7 +206,7 @@ public abstract class UIWindow : UIObject
 
     public override int objectType
     {
-        get { return 1002; }
+        get { return Types.UI_WINDOW; }
     }
 
     public bool isOpened

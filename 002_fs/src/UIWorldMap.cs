@@ -363,7 +363,7 @@ namespace fs
 
 				UpdateInfo();
 
-				yield return StartCoroutine( Coroutine.WaitForRealSeconds( 0.25f ) );
+				yield return StartCoroutine( Coroutine.WaitForRealSeconds( UIConsts.STATUS_UPDATE_TIME ) );
 			}
 		}
 		private IEnumerator Zooming()

@@ -16,7 +16,7 @@ namespace fs
 		{
 			get
 			{
-				return 9;
+				return Types.ITEM_UNIQUE;
 			}
 		}
 	}

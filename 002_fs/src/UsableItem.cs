@@ -26,7 +26,7 @@ namespace fs
 		{
 			get
 			{
-				return 3;
+				return Types.ITEM_USABLE;
 			}
 		}
 	}

@@ -260,16 +260,16 @@ namespace fs
             if( isDead ) return;
 
             DamageData damageData = hit.damageData;
-            damageData.damage               *= 0.4f;
+            damageData.damage               *= Consts.C_IN_CAR_DAMAGE_MULTIPLIER;
             damageData.bleeding             *= 0;
-            damageData.burns                *= 0.4f;
+            damageData.burns                *= Consts.C_IN_CAR_DAMAGE_MULTIPLIER;
             damageData.dehydration           = 0;
             damageData.fatigue               = 0;
             damageData.fractures             = 0;
             damageData.hunger                = 0;
             damageData.poisoning             = 0;
-            damageData.temperature          *= 0.4f;
-            damageData.temperatureBonus     *= 0.4f;
+            damageData.temperature          *= Consts.C_IN_CAR_DAMAGE_MULTIPLIER;
+            damageData.temperatureBonus     *= Consts.C_IN_CAR_DAMAGE_MULTIPLIER;
 
             Player.instance.OnHit( hit );
         }

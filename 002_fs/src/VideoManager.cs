@@ -12,7 +12,7 @@ namespace fs
 
         public override int type
         {
-            get { return 12; }
+            get { return Types.MANAGER_VIDEO; }
         }
 
 		protected override void Awake()

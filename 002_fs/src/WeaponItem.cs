@@ -55,8 +55,7 @@ namespace fs
 		public override void OnDestroyLinks (List<ILinkable> links)
 		{
 			for (var i = 0; i < links.Count; i++) {
-				var link = links [i];
-				var owner = link as Entity;
+				var owner = links [i] as Entity;
 
 				if (owner != null && owner == m_pOwner) {
 					m_pOwner = null;
@@ -261,7 +260,7 @@ namespace fs
 		{
 			get
 			{
-				return 1;
+				return Types.ITEM_WEAPON;
 			}
 		}
 

@@ -82,7 +82,7 @@ namespace fs
             if (resource <= 0)
                 return false;
 
-            if (weaponType == 1 && weaponType == 6)
+            if (weaponType == Types.WEAPON_MELEE && weaponType == Types.WEAPON_THROW)
                 return true;
 
             return ammoCounter > 0 && AvailableAmmo() > 0;
@@ -246,7 +246,7 @@ namespace fs
         /// <summary>
         /// Weapon class 3 counts as melee.
         /// </summary>
-        public bool isMelee { get { return weaponClass == 3; } }
+        public bool isMelee { get { return weaponClass == Types.WEAPON_CLASS_MELEE; } }
         public int ammoCapacity { get { return m_pAmmoCapacity; } private set { m_pAmmoCapacity = value; } }
         public bool multiBullets { get { return weaponInfo.multiBullets; } }
         public int multiBulletsCount { get { return weaponInfo.multiBulletsCount; } }

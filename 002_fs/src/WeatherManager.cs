@@ -998,7 +998,7 @@ namespace fs {
         public static float RealToWorldTime (float relativeTime) {
             // Maps real seconds to sky seconds by day length over 86400; with a 1200-second day,
             // 60 real seconds give about 0.83.
-            return (relativeTime * WeatherManager.dayLength / 86400.0f);
+            return (relativeTime * WeatherManager.dayLength / Consts.C_SECONDS_IN_DAY);
         }
 
         #endregion

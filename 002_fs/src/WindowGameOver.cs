@@ -96,13 +96,13 @@ namespace fs
 
             // The window is closed and the player despawned before this check, so a missing
             // profile leaves only the error.
-            if (!PlayerProfile.Exists("ad967a28-7610-41fb-94df-b74712940875"))
+            if (!PlayerProfile.Exists(PlayerProfile.C_DEFAULT_PROFILE_ID))
             {
                 Log.Error("Default player profile don't exists, loading should not be called, \"Load Last Save\" button must be disabled!");
                 return;
             }
 
-            PlayerProfile profile = PlayerProfile.Load("ad967a28-7610-41fb-94df-b74712940875", Value.invalid);
+            PlayerProfile profile = PlayerProfile.Load(PlayerProfile.C_DEFAULT_PROFILE_ID, Value.invalid);
             ValueDictionary sceneParams = new ValueDictionary();
             sceneParams["new_game"] = false;
             sceneParams["profile"]  = new Value(profile);
@@ -118,7 +118,7 @@ namespace fs
             UIManager.instance.ActivateFade(false, 0.25f);
 
             // The default profile is removed, so Load Last Save has nothing to load afterwards.
-            PlayerProfile.Remove("ad967a28-7610-41fb-94df-b74712940875");
+            PlayerProfile.Remove(PlayerProfile.C_DEFAULT_PROFILE_ID);
             LoadManager.instance.StartLoadMainScene();
         }
 

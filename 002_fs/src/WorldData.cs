@@ -54,12 +54,12 @@ namespace fs
             _mdict["version"] = VERSION;
 
             // Writes a copy of the random values rather than the live dictionary.
-            ValueDictionary test = new ValueDictionary();
+            ValueDictionary randomElements = new ValueDictionary();
             foreach (string id in m_pWorldRandomElements.Keys)
             {
-                test[id] = m_pWorldRandomElements[id];
+                randomElements[id] = m_pWorldRandomElements[id];
             }
-            _mdict["world_random_elements"] = test;
+            _mdict["world_random_elements"] = randomElements;
 
             ValueList _marr = new ValueList();
             for (int i = 0; i < WorldInfo.MAP_GRID_SIZE_X; i++)
@@ -113,10 +113,10 @@ namespace fs
             // Reads event_triggers, notes, world_random_elements, world_map_grid and
             // world_map_elements without a default, so these keys must be present. Only
             // audio_event_triggers and quests are optional.
-            ValueDictionary _grid = (ValueDictionary)_mdict["event_triggers"];
-            foreach (string uid in _grid.Keys)
+            ValueDictionary _triggers = (ValueDictionary)_mdict["event_triggers"];
+            foreach (string uid in _triggers.Keys)
             {
-                m_pEventTriggers[uid] = new EventTriggerData(uid, (ValueDictionary)_grid[uid]);
+                m_pEventTriggers[uid] = new EventTriggerData(uid, (ValueDictionary)_triggers[uid]);
             }
 
             ValueDictionary _eventTriggers = _mdict.GetValue<ValueDictionary>("audio_event_triggers", new ValueDictionary());

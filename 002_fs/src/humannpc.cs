@@ -55,7 +55,7 @@ namespace fs {
 
 		private WeaponItem m_pWeapon = null;
 		private AmmoItemData ammoData = null;
-		private int weaponType = -1;
+		private int weaponType = fs.Types.WEAPON_NO_WEAPON;
 
 		private bool m_pIsRangedWeapon = false;
 		private float nextShootTime = -1f;
@@ -202,8 +202,8 @@ namespace fs {
 			if (another is WeaponItem) {
 				var weapon = another as WeaponItem;
 
-				Tools.ConnectSignal(weapon, 1, this, OnReloadStart);
-				Tools.ConnectSignal(weapon, 2, this, OnReloadEnd);
+				Tools.ConnectSignal(weapon, WeaponItem.ON_WEAPON_START_RELOAD, this, OnReloadStart);
+				Tools.ConnectSignal(weapon, WeaponItem.ON_WEAPON_RELOADED, this, OnReloadEnd);
 			}
 		}
 
@@ -242,8 +242,8 @@ namespace fs {
 			var sender = hit.sender as Chr;
 
 			// Only a hit from a living character that is not already the current target changes
-			// state. Allies who hit the NPC, or characters of type 1, become personal enemies, and
-			// the NPC stops ignoring their noise.
+			// state. Allies who hit the NPC, or the player, become personal enemies, and the NPC
+			// stops ignoring their noise.
 			if (!isStuned && !chrData.isDying && !this.isDead && hit.sender != null && hit.sender is Chr && !m_pTarget.IsSameTarget(hit.sender)) {
 				if (IsEnemy(sender)) {
 					if (CheckVisibleTarget(sender))
@@ -251,7 +251,7 @@ namespace fs {
 					else
 						ActivateState(hit.sender.position, FSMStateType.Seek);
 
-				} else if (sender.type == 1 || sender.IsEnemy(this)) {
+				} else if (sender.type == fs.Types.ENTITY_PLAYER || sender.IsEnemy(this)) {
 					aiData.AddPersonalEnemy(sender.uid);
 
 					UnmanageIgnoredNoiseSource(sender as INoiseSource);
@@ -280,9 +280,9 @@ namespace fs {
 		/// 
 		protected override Value OnOtherChrFactionChange(CoreObject sender, int signalType, params Value[] optional) {
 			var chr = sender as Chr;
-			// Signal 110 carries the new faction as its first optional value. Other signals, or
-			// signals without that value, are ignored.
-			if (chr == null || signalType != 110 || optional.Length < 1) return false;
+			// ON_FACTION_CHANGE carries the new faction as its first optional value. Other
+			// signals, or signals without that value, are ignored.
+			if (chr == null || signalType != Chr.ON_FACTION_CHANGE || optional.Length < 1) return false;
 
 			var faction = (Faction)optional[0].ToInt();
 
@@ -538,18 +538,18 @@ namespace fs {
 		}
 
 		private void UpdateAnimationStateWeapon() {
-      // Thrown weapons use the melee animation set; this maps 6 to 1. Only the animator value
-      // is mapped, and weaponType itself keeps its value.
+      // Thrown weapons use the melee animation set; this maps WEAPON_THROW to WEAPON_MELEE. Only
+      // the animator value is mapped, and weaponType itself keeps its value.
       int animWeaponType = weaponType;
-      if (animWeaponType == 6) {
-        animWeaponType = 1;
+      if (animWeaponType == fs.Types.WEAPON_THROW) {
+        animWeaponType = fs.Types.WEAPON_MELEE;
       }
 
       m_animator.SetInteger(AP_WEAPON, animWeaponType);
     }
 
 		private void UpdateActiveWeaponType() {
-			weaponType = -1;
+			weaponType = fs.Types.WEAPON_NO_WEAPON;
 
 			if (m_pWeapon != null) {
 				if (m_pWeapon.weaponData.isThrowable) {
@@ -580,16 +580,15 @@ namespace fs {
 			// again after the new weapon spawns.
 			UnequipWeapon(false);
 
-			// Only type 6 entities with subType 1 or 11 are equipped. Anything else leaves the NPC
-			// unarmed, with the animator updated to match.
+			// Only weapon and explosive items are equipped. Anything else leaves the NPC unarmed,
+			// with the animator updated to match.
 			BaseEntityInfo weapon_info = InfoManager.GetInfo(weaponId) as BaseEntityInfo;
-			if (weapon_info == null || weapon_info.type != 6 || weapon_info.subType != 1 && weapon_info.subType != 11) {
+			if (weapon_info == null || weapon_info.type != fs.Types.ENTITY_ITEM || weapon_info.subType != fs.Types.ITEM_WEAPON && weapon_info.subType != fs.Types.ITEM_EXPLOSIVE) {
 				UpdateAnimationStateWeapon();
 				return;
 			}
 
-			Vector3 v3 = Vector3.zero;
-			m_pWeapon = ObjectTools.SpawnBaseEntity(weapon_info, v3, Quaternion.identity) as WeaponItem;
+			m_pWeapon = ObjectTools.SpawnBaseEntity(weapon_info, Vector3.zero, Quaternion.identity) as WeaponItem;
 			if (m_pWeapon == null) {
 				UpdateAnimationStateWeapon();
 				return;
@@ -693,7 +692,7 @@ namespace fs {
 		private void UpdateAttackType()
 		{
 			UpdateActiveWeaponType();
-			m_pIsRangedWeapon = weaponType != fs.Types.WEAPON_MELEE && weaponType != -1;
+			m_pIsRangedWeapon = weaponType != fs.Types.WEAPON_MELEE && weaponType != fs.Types.WEAPON_NO_WEAPON;
 
 			if (m_pIsRangedWeapon)
 				ResetShots();
@@ -722,7 +721,7 @@ namespace fs {
             // The throw uses a lower limit inside buildings (35 instead of 50), passed as the
             // throw's bound to CanThrow.
             if (ChrTools.CanThrow(this, m_pWeapon.itemInfo, barrelPos, m_pTarget.position,
-			                      isInBuilding ? 35f : 50f, Consts.LM_THROW, out throwData))
+			                      isInBuilding ? Consts.C_THROW_BUILDING_ANGLE : Consts.C_THROW_ANGLE, Consts.LM_THROW, out throwData))
 			{
 				Item throwItem;
 				// The thrower's own controller is ignored so the item does not hit it when thrown.
@@ -758,10 +757,10 @@ namespace fs {
 		{
 			if (m_pPathObstacleTarget == null || m_pPathObstacleTarget.isDead) return true;
 
-			// Type 9 with subType 1 is handled as a door. Unlocked or lockless doors are toggled;
-			// simple locks are picked first. Other lock types keep the obstacle in place, so the
-			// NPC keeps attacking it.
-			if (m_pPathObstacleTarget.type == 9 && m_pPathObstacleTarget.subType == 1) {
+			// Only doors are handled. Unlocked or lockless doors are toggled; simple locks are
+			// picked first. Other lock types keep the obstacle in place, so the NPC keeps attacking
+			// it.
+			if (m_pPathObstacleTarget.type == fs.Types.ENTITY_BASE && m_pPathObstacleTarget.subType == fs.Types.BASE_DOOR) {
 				var door = m_pPathObstacleTarget as Door;
 				if (door == null) return false;
 				if (door.isOpened) return true;
@@ -807,7 +806,7 @@ namespace fs {
 			// Only firearms go through Shot. Melee, unarmed and thrown attacks count as a
 			// successful attack straight away, and their effect comes from the animation event
 			// that calls OnAttack.
-			if (weaponType != -1 && weaponType != fs.Types.WEAPON_MELEE && weaponType != fs.Types.WEAPON_THROW) {
+			if (weaponType != fs.Types.WEAPON_NO_WEAPON && weaponType != fs.Types.WEAPON_MELEE && weaponType != fs.Types.WEAPON_THROW) {
 				result = m_pWeapon.Shot(m_pTarget);
 			} else {
 				result = new ShotResult(true, string.Empty, 0);
@@ -837,7 +836,7 @@ namespace fs {
 						lastShootTime = Time.time;
 						nextShootTime = lastShootTime + m_pWeapon.weaponData.attackRate;
 						break;
-					case -1:
+					case fs.Types.WEAPON_NO_WEAPON:
 						m_animator.Play("melee", AL_ATTACK);
 						break;
 					case fs.Types.WEAPON_THROW:
@@ -1002,7 +1001,7 @@ namespace fs {
 					// Noises that are far away or beyond their own reach are walked to as a
 					// position. A nearby visible source that is not an enemy is ignored from then
 					// on, and the NPC turns toward it and goes idle.
-					if (distance > 50f || distance > m_pNoiseTarget.distance || distance > visionDistance) {
+					if (distance > Consts.C_MAX_NOISE_DISTANCE || distance > m_pNoiseTarget.distance || distance > visionDistance) {
 						SetTarget(m_pNoiseTarget.position);
 
 						m_pNoiseTarget = NoiseData.none;

@@ -403,9 +403,7 @@ namespace fs
                 // last point takes 0 as next.
                 for (int i = 0; i < _polygon.points.Count; i++)
                 {
-                    int pr = 0, nx = 0;
-                    pr = i - 1;
-                    nx = i + 1;
+                    int pr = i - 1, nx = i + 1;
                     if (pr < 0)
                     {
                         pr = _polygon.points.Count - 1;
@@ -428,9 +426,7 @@ namespace fs
                     {
                         for (int i = 0; i < _hole.points.Count; i++)
                         {
-                            int pr = 0, nx = 0;
-                            pr = i - 1;
-                            nx = i + 1;
+                            int pr = i - 1, nx = i + 1;
                             if (pr < 0)
                             {
                                 pr = _hole.points.Count - 1;
@@ -454,9 +450,7 @@ namespace fs
                 DPolygon _polygon = polygons[p];
                 for (int i = 0; i < _polygon.points.Count; i++)
                 {
-                    int pr = 0, nx = 0;
-                    pr = i - 1;
-                    nx = i + 1;
+                    int pr = i - 1, nx = i + 1;
                     if (pr < 0)
                     {
                         pr = _polygon.points.Count - 1;
@@ -475,9 +469,7 @@ namespace fs
                 {
                     for (int i = 0; i < _hole.points.Count; i++)
                     {
-                        int pr = 0, nx = 0;
-                        pr = i - 1;
-                        nx = i + 1;
+                        int pr = i - 1, nx = i + 1;
                         if (pr < 0)
                         {
                             pr = _hole.points.Count - 1;
@@ -531,11 +523,10 @@ namespace fs
                         vertices.Add(_2dpoint);
                         triangles.Add(vertices.Count - 1);
 
-                        Vector2 v = Vector2.zero;
                         // The normal is found by matching the corner against each polygon's outline
                         // points, then against its holes. A corner found in none keeps a zero XZ part,
                         // giving a normal of (0, m_pYNormalOffset, 0).
-                        v = FindVertexNormal(polygons, _point);
+                        Vector2 v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
 
@@ -551,8 +542,7 @@ namespace fs
                         vertices.Add(_2dpoint);
                         triangles.Add(vertices.Count - 1);
 
-                        Vector2 v = Vector2.zero;
-                        v = FindVertexNormal(polygons, _point);
+                        Vector2 v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
 
@@ -568,8 +558,7 @@ namespace fs
                         vertices.Add(_2dpoint);
                         triangles.Add(vertices.Count - 1);
 
-                        Vector2 v = Vector2.zero;
-                        v = FindVertexNormal(polygons, _point);
+                        Vector2 v = FindVertexNormal(polygons, _point);
                         normals.Add(new Vector3(v.x, m_pYNormalOffset, v.y));
                     }
                 }
@@ -625,8 +614,8 @@ namespace fs
             Vector2 ab = b - a;
             Vector2 ac = c - a;
             Vector2 rab = new Vector2(-ab.y, ab.x);
-            float calcSmth = Vector2.Dot(rab, ac);
-            if (calcSmth > 0.0f) return rab;
+            float side = Vector2.Dot(rab, ac);
+            if (side > 0.0f) return rab;
             return rab;
         }
 
@@ -751,7 +740,7 @@ namespace fs
         {
             get
             {
-                return 24;
+                return Types.MANAGER_MINIMAP;
             }
         }
 

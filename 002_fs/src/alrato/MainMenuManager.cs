@@ -127,7 +127,7 @@ namespace alrato
 				if (m_pBtnContinue != null)
 				{
 					// Continue is only clickable when the single fixed-id profile has been saved.
-					m_pBtnContinue.isEnabled = PlayerProfile.Exists("ad967a28-7610-41fb-94df-b74712940875");		
+					m_pBtnContinue.isEnabled = PlayerProfile.Exists(PlayerProfile.C_DEFAULT_PROFILE_ID);		
 				}
 			}
 		}
@@ -192,13 +192,13 @@ namespace alrato
 		public void LoadGame()
 		{
 			// Fallback for when Continue was left enabled with no saved profile.
-			if (!PlayerProfile.Exists("ad967a28-7610-41fb-94df-b74712940875"))
+			if (!PlayerProfile.Exists(PlayerProfile.C_DEFAULT_PROFILE_ID))
 			{
 				Log.Error("Default player profile don't exists, loading should not be called, \"Continue\" button must be disabled!");
 				return;
 			}
 
-			PlayerProfile profile = PlayerProfile.Load("ad967a28-7610-41fb-94df-b74712940875", Value.invalid);
+			PlayerProfile profile = PlayerProfile.Load(PlayerProfile.C_DEFAULT_PROFILE_ID, Value.invalid);
 			ValueDictionary startGameData = new ValueDictionary();
 			startGameData["new_game"] = false;
 			startGameData["profile"] = new Value(profile);
@@ -274,12 +274,12 @@ namespace alrato
 			yield return null;
 			
 			//if profile exists, delete it;
-			if (PlayerProfile.Exists("ad967a28-7610-41fb-94df-b74712940875"))
+			if (PlayerProfile.Exists(PlayerProfile.C_DEFAULT_PROFILE_ID))
 			{
-				PlayerProfile.Remove("ad967a28-7610-41fb-94df-b74712940875");
+				PlayerProfile.Remove(PlayerProfile.C_DEFAULT_PROFILE_ID);
 			}
 
-			PlayerProfile profile = PlayerProfile.Create(Value.invalid, "ad967a28-7610-41fb-94df-b74712940875");
+			PlayerProfile profile = PlayerProfile.Create(Value.invalid, PlayerProfile.C_DEFAULT_PROFILE_ID);
 			
 			ValueDictionary gameDataParams = new ValueDictionary();
 			gameDataParams["player"] = new Value(new ValueDictionary());
@@ -303,8 +303,7 @@ namespace alrato
 				
 			// Saves with empty extra data so the new profile exists on disk before the game
 			// starts.
-			ValueDictionary p = new ValueDictionary();			
-			profile.Save(new Value(p));		
+			profile.Save(new Value(new ValueDictionary()));		
 			
 			ValueDictionary startGameData = new ValueDictionary();
 			startGameData["new_game"] = true;

@@ -153,7 +153,7 @@ namespace alrato
 		public override int objectType
 		{
 			// Type id reported to the Translatable system.
-			get { return 1005; }
+			get { return Types.UI_COMPONENT; }
 		}
 	}
 }
