@@ -1,7 +1,6 @@
-// Namespaces of outside code that the game's files name in `using` but take nothing from (pb and
-// pb.ECSystem, FSMaterials, FSDataBase, fastJSON, Unibill.Impl.UnibillParser). A namespace exists
-// only with a type in it, so each holds one internal marker (pb.ECSystem's also makes pb).
-namespace pb.ECSystem { internal static class Namespace { } }
+// Namespaces of outside code that the game's files name in `using` but take nothing from
+// (FSMaterials, FSDataBase, fastJSON, Unibill.Impl.UnibillParser). A namespace exists only with a
+// type in it, so each holds one internal marker.
 namespace FSMaterials { internal static class Namespace { } }
 namespace FSDataBase { internal static class Namespace { } }
 namespace fastJSON { internal static class Namespace { } }
