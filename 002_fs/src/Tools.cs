@@ -170,15 +170,9 @@ namespace fs
 		{
 			if (parent == null)
 				return;
-			Transform t = parent.transform;
-			for (int i = t.childCount - 1; i >= 0; i--)
-			{
-				// Taken off first, as the engine destroys at the end of the frame and the callers
-				// count and fill the rows again at once.
-				Transform child = t.GetChild(i);
-				child.parent = null;
-				UObject.Destroy(child.gameObject);
-			}
+			// NGUI takes each child off before destroying it, as the engine destroys at the end of
+			// the frame and the callers count and fill the rows again at once.
+			NGUITools.DestroyChildren(parent.transform);
 		}
 
 		public static void DestroyAllChilds(this GameObject parent)
