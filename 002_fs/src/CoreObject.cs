@@ -65,8 +65,9 @@ namespace fs
 		{
 			if (another == null)
 				return;
+			bool first = !m_pLinks.Contains(another);
 			m_pLinks.Add(another);
-			if (m_pLinks.IndexOf(another) == m_pLinks.Count - 1)
+			if (first)
 				OnCreateLink(another);
 		}
 
