@@ -338,6 +338,10 @@ public class AudioBackgroundSound : CoreObject
             yield break;
         }
 
+        // isPlaying turns true before the delay, so a second Play waits on this run and a Stop
+        // or pause during the delay reaches it.
+        m_pIsPlaying = true;
+
         // Equal bounds give a fixed delay. Otherwise the delay is random between them. A delay of
         // zero or less skips the wait.
         float delay = (Mathf.Approximately(m_pDelayTime.x, m_pDelayTime.y))
@@ -357,9 +361,6 @@ public class AudioBackgroundSound : CoreObject
                 ? CoreManager.realDeltaTime
                 : CoreManager.deltaTime;
         }
-
-        // isPlaying turns true only once the delay has elapsed.
-        m_pIsPlaying = true;
 
         while (m_pIsPlaying) {
             currentClip = GetNextClip();
