@@ -44,7 +44,9 @@ namespace fs
 				}
 			}
 			
-			float angleFactor = Vector3.Angle(actor.faceDirectionForward, targetPosPivot - actorPosPivot) / actor.chrData.meleeAttackAngle;
+			// The attack angle spans both sides of the facing, so the angle off it is measured
+			// against half of it.
+			float angleFactor = Vector3.Angle(actor.faceDirectionForward, targetPosPivot - actorPosPivot) / (actor.chrData.meleeAttackAngle / 2);
 			float distanceFactor = distance / actor.chrData.meleeHitRange;
 			
 			hitObject.obj = target;
@@ -435,6 +437,8 @@ namespace fs
 				//Проверяем, можно ли поставить на текущую позицию
 				
 				Bounds bounds = actionActor.bounds;
+				// The bounds are moved to the spot, as the object is checked where it will stand.
+				bounds.center += pos - actionActor.position;
 				
 				Vector3 shift;
 				float deltaY = actor.bounds.size.y / 8f;

@@ -61,6 +61,8 @@ namespace fs.Tests
 		void AIPrefab<T>(string name) where T : AI
 		{
 			GameObject go = Prefab("chrs/" + name, name);
+			// The layers are named as the core starts, which in the game comes first.
+			Consts.Init();
 			go.layer = Consts.L_AI;
 			CharacterController cc = go.AddComponent<CharacterController>();
 			cc.height = 2f;
@@ -314,8 +316,14 @@ namespace fs.Tests
 				Frames(1);
 			Assert.Equal(FSMStateType.MeleeAttack, gaunt.activeState);
 
-			// While the clip swings, the player's root motion carries it 3 m back; the hit event
-			// then finds nothing in reach.
+			// While the clip swings, the player steps 45 degrees to the side of the gaunt's
+			// facing, outside the 60 degree swing though near; the hit event finds nothing.
+			player.transform.position = gaunt.position + Quaternion.Euler(0f, 45f, 0f) * gaunt.faceDirectionForward * 1.8f;
+			gaunt.SendMessage("OnAttack", 0);
+			Assert.Equal(100f, player.playerData.health);
+
+			// Or the player's root motion carries it 3 m back; the hit event then finds nothing
+			// in reach.
 			player.transform.position = new Vector3(0f, 0f, -3f);
 			gaunt.SendMessage("OnAttack", 0);
 			Assert.Equal(100f, player.playerData.health);

@@ -403,6 +403,16 @@ namespace fs.Tests
 			Assert.NotNull(phantom);
 			Assert.True(phantom.isPhantom);
 
+			// A spot is judged with the phantom standing on it: a stone beside it, off the way
+			// from the player, bars the fire.
+			Vector3 spot = player.position + (phantom.position.x > player.position.x ? Vector3.left : Vector3.right) * 2f;
+			Assert.True(ChrTools.CanPlace(player, phantom, spot, Consts.LM_FLOOR, Consts.LM_PLAYER_USE_OBSTACLES, out Vector3 at, 3f));
+			GameObject stone = new GameObject("stone") { layer = Consts.L_OBSTACLE };
+			stone.AddComponent<BoxCollider>().size = Vector3.one * 0.2f;
+			stone.transform.position = spot + new Vector3(0f, 0.3f, 0.4f);
+			Assert.False(ChrTools.CanPlace(player, phantom, spot, Consts.LM_FLOOR, Consts.LM_PLAYER_USE_OBSTACLES, out at, 3f));
+			UnityEngine.Object.DestroyImmediate(stone);
+
 			// The confirm button places it on the ground, lit, and takes one kit.
 			EngineHost.SetMouseButton(0, true);
 			Frames(1);
