@@ -92,8 +92,11 @@ namespace fs
                     ActivateBuilding(true);
 
                 m_pCurrentFloor = pNewFloor;
-                if (!m_pCurrentFloor.visible)
-                    m_pCurrentFloor.SetVisible(true);
+                // The current floor and every floor below it are shown again, as an earlier
+                // actor on a lower level may have hidden them.
+                foreach (var pFloor in m_pFloors)
+                    if (pFloor.level <= m_pCurrentFloor.level && !pFloor.visible)
+                        pFloor.SetVisible(true);
 
                 HideUpperFloors(m_pCurrentFloor.level);
             }

@@ -365,7 +365,20 @@ namespace fs.Tests
 			area.m_relatedObject = floor;
 			area.m_temperatureBonus = 4f;
 			floor.m_areas.Add(area);
-			house.AddComponent<Building>().m_floors.Add(new Building.Floor { floor = floor });
+			Building building = house.AddComponent<Building>();
+			building.m_floors.Add(new Building.Floor { floor = floor });
+			BuildingFloorArea Upper(int level)
+			{
+				BuildingFloor upper = Add<BuildingFloor>(house, "floor" + level);
+				upper.m_level = level;
+				BuildingFloorArea upperArea = Add<BuildingFloorArea>(upper.gameObject, "area");
+				upperArea.gameObject.AddComponent<BoxCollider>();
+				upperArea.m_relatedObject = upper;
+				upper.m_areas.Add(upperArea);
+				building.m_floors.Add(new Building.Floor { floor = upper });
+				return upperArea;
+			}
+			BuildingFloorArea first = Upper(1), second = Upper(2), third = Upper(3);
 			house.SetActive(true);
 			Frames(2);
 
@@ -379,6 +392,13 @@ namespace fs.Tests
 			Frames(2);
 			Assert.Null(player.floor);
 			Assert.Equal(-5f, data.surroundTemperature);
+
+			// On the first floor the floors above are hidden; stepping from there onto the third
+			// shows the second again.
+			first.SendMessage("OnTriggerEnter", player.collider);
+			Assert.False(second.floor.visible || third.floor.visible);
+			third.SendMessage("OnTriggerEnter", player.collider);
+			Assert.True(second.floor.visible && third.floor.visible);
 		}
 
 		[Fact]
