@@ -153,13 +153,12 @@ public sealed class ItemRandomSchemeSelector
                 }
                 break;
 
-            // Also draws with replacement, so the same scheme can appear more than once in the
-            // output.
+            // Every scheme is rolled once against its chance.
             case RandomSelectType.All:
                 for (int i = 0; i < m_pSchemes.Count; ++i)
                 {
                     
-                    scheme = m_pSchemes[Random.Range(0, m_pSchemes.Count)];
+                    scheme = m_pSchemes[i];
                     if (scheme.probability >= 1 || (scheme.probability < 1 && Probability.Occurrence(scheme.probability)))
                     {
                         schemes.Add(scheme);

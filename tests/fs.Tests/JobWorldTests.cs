@@ -508,6 +508,16 @@ namespace fs.Tests
 			Assert.Equal(ammo, Count(player.inventory, 604001));
 			ObjectTools.DespawnBaseEntity(crate);
 
+			// A selector that takes all of its schemes rolls each of them once.
+			ItemRandomSchemeSelector all = new ItemRandomSchemeSelector(2, JSON.Parse("{\"name\":\"all\",\"type\":1,\"schemes\":[1]}"));
+			var schemes = (System.Collections.Generic.List<ItemRandomScheme>)typeof(ItemRandomSchemeSelector).GetField("m_pSchemes", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(all);
+			schemes.Add(new ItemRandomScheme(2, JSON.Parse("{\"name\":\"more\",\"type\":0,\"items\":[]}")));
+			for (int i = 0; i < 10; i++)
+			{
+				Assert.True(all.GetRandom(out var rolled));
+				Assert.Equal(schemes, rolled);
+			}
+
 			// A gaunt (its prefab: controller, body, animator, hands) killed with three blows of the
 			// axe; its body holds what its scheme rolls as it dies.
 			Gaunt gaunt = Aimable<Gaunt>(303001, new Vector3(0f, 0f, 1f), g =>
