@@ -326,7 +326,7 @@ namespace fs
         }
 
         /// <summary>
-        /// Offsets the child panels by the start depth, sorts them, and packs them into consecutive
+        /// Lifts the child panels above the start depth, sorts them, and packs them into consecutive
         /// depths. Panels that had equal depths stay equal. Returns how many depth steps were used
         /// above the start. For example, with a start of 5 and children at 0, 0 and 2, the children
         /// become 6, 6 and 7, and the method returns 2.
@@ -347,7 +347,7 @@ namespace fs
                     if (panels[i] == startPanel)
                         continue;
 
-                    panels[i].depth += newDepth;
+                    panels[i].depth += newDepth + 1;
                 }
 
                 Array.Sort(panels, UIPanel.CompareFunc);
